@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NvUnionHuntPorpertyItem : MonoBehaviour {
+
+    public UISprite propertySprite;
+    public UILabel propertyLabel;
+
+}

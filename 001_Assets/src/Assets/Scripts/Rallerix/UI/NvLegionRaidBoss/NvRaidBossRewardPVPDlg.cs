@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class NvRaidBossRewardPVPDlg : NvRaidRewardBase
+{
+	//DECLARE ELEMENT COLLECTOR BEGIN
+	//DECLARE ELEMENT COLLECTOR END
+}

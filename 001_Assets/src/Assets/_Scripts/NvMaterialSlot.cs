@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class NvDonateMaterialSlot: NvMaterialSlotBase
+{
+
+}
+
+
+public class NvMaterialSlot : NvMaterialSlotBase
+{ 
+}

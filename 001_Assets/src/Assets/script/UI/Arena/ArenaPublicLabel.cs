@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ArenaPublicLabel
+{
+    public NvUILabel mLblPVPEnergyNumber;
+
+    public NvUILabel mLblBattleMsg;
+
+    public NvUILabel mLblNoneRival;
+};

@@ -1,0 +1,80 @@
+using NetworkUtils;
+
+/// <summary>
+/// 武器解除専用 プロキシ
+/// </summary>
+public class NvCharaCraftTakeOffProxy : NvProxy
+{
+	protected NvPlayerData.NvCraftAttrData mCraft = null;
+	
+	/// <summary>
+	/// コンストラクタ
+	/// </summary>
+	public NvCharaCraftTakeOffProxy() : base() {}
+
+	// ========================================================================
+	// 取得
+	// ========================================================================
+	/// <summary>武器</summary>
+	public NvPlayerData.NvCraftAttrData Craft { get { return mCraft; } }
+	
+    /// <summary>
+	/// 武器解除を要求
+	/// </summary>
+	public void RequestCharaCraftTakeOff(int craftID, int craftRegDate, int charaID, int charaRegDate)
+	{
+        NetworkArgument arg = NvNetworkHandler.getInstance().queryNetworkArgument( (uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_TAKE_OFF );
+		arg.modifyField( "craft_id", craftID.ToString() );
+        arg.modifyField( "craft_reg_date", craftRegDate.ToString() );
+        arg.modifyField( "chara_id", charaID.ToString() );
+		arg.modifyField( "chara_reg_date", charaRegDate.ToString() );
+		
+		NvNetworkHandler.getInstance().postCommand(
+            (uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_TAKE_OFF,
+            arg,
+            OnOk,
+            OnFailed,
+			false
+        );
+	}
+	
+	/// <summary> 
+	/// 武器解除が成功
+	/// </summary>
+	private void OnOk(uint msgId, object obj, object userObj)
+	{
+		MsgBase msg_result = (MsgBase)obj;
+		
+		if (msg_result.isSuccess)
+		{
+			NetworkUtils.ENetworkCmd cmd = (NetworkUtils.ENetworkCmd)msgId;
+			
+			switch (cmd)
+			{
+				case NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_TAKE_OFF:
+				{
+					UpdateCraftData(obj as MsgCharaCraftTakeOff);
+					break;
+				}
+			}
+		}
+		
+		NotifySuccess(msgId, obj, userObj);
+	}
+	
+	/// <summary>
+	/// 武器解除が失敗
+	/// </summary>
+	private void OnFailed(uint msgId, string errMessage, object userObj)
+	{
+		NotifyFailed(msgId, errMessage, userObj);
+	}
+	
+	/// <summary>
+	/// 武器解除情報をアップデート
+	/// </summary>
+	private void UpdateCraftData(MsgCharaCraftTakeOff msg)
+	{
+		mCraft = msg.craft.Clone();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIHelpContent : MonoBehaviour
+{
+    public UITexture ItemSprite;
+    public UILabel ItemLabel;
+}

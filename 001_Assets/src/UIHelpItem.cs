@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIHelpItem : MonoBehaviour
+{
+    public UISprite BGSprite;
+    public UISprite TitleSprite;
+}

@@ -1,0 +1,5 @@
+public enum HelpSideType
+{
+	Left,
+	Right
+}
