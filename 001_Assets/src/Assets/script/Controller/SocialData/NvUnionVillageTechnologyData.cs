@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+// The same five data classes stand fuller in TechnologyListData.cs (initial values, MaterialListItemData.Clone), which is built; this copy is left out.
+#if TECHNOLOGY_DATA_COPY
 public class TechnologyItemData
 {
 	public string item_disc;                /// 项目描述
@@ -19,6 +21,7 @@ public class TechnologyItemData
 	public bool is_max_lv;                  /// 是否最高级 
 }
 
+#endif
 public class TechnologyLvUpData
 {
 	public bool can_upgrade;
@@ -29,6 +32,7 @@ public class TechnologyLvUpData
 	public List<TechnologyItemData> next_lv = new List<TechnologyItemData>();
 }
 
+#if TECHNOLOGY_DATA_COPY
 public class TechnologyListData
 {
 	public int sm_lv;
@@ -61,6 +65,7 @@ public class TechnologyDonateBackData
 	public bool is_max_lv;                  /// 是否最高级 
 }
 
+#endif
 [System.Serializable]
 public class TabBtnItem
 {

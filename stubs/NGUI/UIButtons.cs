@@ -1,0 +1,177 @@
+// Stand-in for NGUI (2.x): UIButtonColor, UIButton, UIImageButton and UIButtonMessage. UIButtonMessage sends its
+// function to its target (itself when none) with the button's GameObject as argument when its trigger arrives
+// (OnClick, OnPress, OnHover, OnDoubleClick, as UICamera sends them); UIButton's enabled state is its collider's.
+// [DefaultValue(null)] marks references that NGUI treats as optional: left empty, NGUI uses its own default.
+using UnityEngine;
+
+public class UIButtonColor : MonoBehaviour
+{
+	[System.ComponentModel.DefaultValue(null)] public GameObject tweenTarget;
+	public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
+	public Color pressed = Color.grey;
+	public float duration = 0.2f;
+
+	protected Color mColor;
+	protected bool mStarted = false;
+	protected bool mHighlighted = false;
+
+	public Color defaultColor
+	{
+		get { Start(); return mColor; }
+		set { Start(); mColor = value; }
+	}
+
+	void Start()
+	{
+		if (!mStarted)
+		{
+			Init();
+			mStarted = true;
+		}
+	}
+
+	protected void Init()
+	{
+		if (tweenTarget == null) tweenTarget = gameObject;
+		UIWidget widget = NGUITools.Existing<UIWidget>(tweenTarget);
+		if (widget != null) mColor = widget.color;
+		else
+		{
+			Renderer ren = NGUITools.Existing<Renderer>(tweenTarget);
+			mColor = ren != null ? ren.material.color : Color.white;
+		}
+	}
+
+	void OnDisable()
+	{
+		if (mStarted && tweenTarget != null)
+		{
+			TweenColor tc = NGUITools.Existing<TweenColor>(tweenTarget);
+			if (tc != null)
+			{
+				tc.color = mColor;
+				tc.enabled = false;
+			}
+		}
+	}
+
+	public virtual void OnPress(bool isPressed)
+	{
+		if (!enabled) return;
+		if (!mStarted) Start();
+		TweenColor.Begin(tweenTarget, duration, isPressed ? pressed : (mHighlighted ? hover : mColor));
+	}
+
+	public virtual void OnHover(bool isOver)
+	{
+		if (!enabled) return;
+		if (!mStarted) Start();
+		TweenColor.Begin(tweenTarget, duration, isOver ? hover : mColor);
+		mHighlighted = isOver;
+	}
+}
+
+public class UIButton : UIButtonColor
+{
+	public Color disabledColor = Color.grey;
+
+	public override void OnHover(bool isOver) { if (isEnabled) base.OnHover(isOver); }
+	public override void OnPress(bool isPressed) { if (isEnabled) base.OnPress(isPressed); }
+
+	// A button is enabled when its collider is (no collider: disabled), as in NGUI 2.x.
+	public bool isEnabled
+	{
+		get
+		{
+			Collider col = collider;
+			return col != null && col.enabled;
+		}
+		set
+		{
+			Collider col = collider;
+			if (col == null) return;
+			if (col.enabled != value)
+			{
+				col.enabled = value;
+				UpdateColor(value, false);
+			}
+		}
+	}
+
+	// Tweens the target to its normal or disabled colour; immediate sets it at once.
+	public void UpdateColor(bool shouldBeEnabled, bool immediate)
+	{
+		if (tweenTarget == null) return;
+		if (!mStarted) { mStarted = true; Init(); }
+		Color c = shouldBeEnabled ? defaultColor : disabledColor;
+		TweenColor tc = TweenColor.Begin(tweenTarget, 0.15f, c);
+		if (immediate)
+		{
+			tc.color = c;
+			tc.enabled = false;
+		}
+	}
+}
+
+// Swaps its target sprite between the normal, hover and pressed sprite names.
+public class UIImageButton : MonoBehaviour
+{
+	[System.ComponentModel.DefaultValue(null)] public UISprite target;
+	public string normalSprite;
+	public string hoverSprite;
+	public string pressedSprite;
+
+	void OnEnable()
+	{
+		if (target == null) target = NGUITools.ExistingInChildren<UISprite>(gameObject);
+		SetSprite(normalSprite);
+	}
+
+	void OnHover(bool isOver) { if (enabled) SetSprite(isOver ? hoverSprite : normalSprite); }
+
+	void OnPress(bool pressed) { if (enabled) SetSprite(pressed ? pressedSprite : normalSprite); }
+
+	void SetSprite(string spriteName)
+	{
+		if (target == null || string.IsNullOrEmpty(spriteName)) return;
+		target.spriteName = spriteName;
+		target.MakePixelPerfect();
+	}
+}
+
+public class UIButtonMessage : MonoBehaviour
+{
+	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+
+	[System.ComponentModel.DefaultValue(null)] public GameObject target;
+	public string functionName;
+	public Trigger trigger = Trigger.OnClick;
+	public bool includeChildren = false;
+
+	void OnHover(bool isOver)
+	{
+		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
+	}
+
+	void OnPress(bool isPressed)
+	{
+		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
+	}
+
+	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
+
+	void OnDoubleClick() { if (enabled && trigger == Trigger.OnDoubleClick) Send(); }
+
+	void Send()
+	{
+		if (string.IsNullOrEmpty(functionName)) return;
+		if (target == null) target = gameObject;
+
+		if (includeChildren)
+		{
+			foreach (Transform t in target.GetComponentsInChildren<Transform>())
+				t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		}
+		else target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+}

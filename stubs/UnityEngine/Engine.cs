@@ -1,0 +1,592 @@
+// Stand-in for the Unity engine's player loop: not a Unity API but the part of the engine that runs scripts.
+// Step() runs one frame: Start, Update, coroutines, Invoke, animations, LateUpdate, end-of-frame coroutines,
+// destruction and level loading, in Unity's order. The Player and the tests drive the game through it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		public const float FrameTime = 1f / 30f;
+		const int MaxPlaceholderDepth = 4;
+
+		static readonly List<GameObject> s_Objects = new List<GameObject>();
+		static readonly List<Component> s_Ticked = new List<Component>();
+		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+		static readonly List<Invocation> s_Invokes = new List<Invocation>();
+		static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, MethodInfo[]> s_Methods = new Dictionary<string, MethodInfo[]>();
+		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+		static string s_PendingLevel;
+		static bool s_PendingAdditive;
+
+		/// <summary>Exceptions thrown by game code that the engine caught and logged, as Unity does.</summary>
+		public static readonly List<Exception> Exceptions = new List<Exception>();
+		public static int FrameCount { get; private set; }
+
+		class Invocation { public MonoBehaviour owner; public string method; public float time; public float repeat; }
+
+		public static void Step(int frames)
+		{
+			for (int i = 0; i < frames; i++) Step();
+		}
+
+		public static void Step()
+		{
+			FrameCount++;
+			Time.Advance(FrameTime);
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (!mb.m_Started && Runs(mb))
+				{
+					mb.m_Started = true;
+					Call(mb, "Start");
+				}
+			}
+			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "Update");
+			ResumeCoroutines(false);
+			RunInvokes();
+			foreach (Component c in s_Ticked.ToArray())
+				if (c is Animation a && !a.m_Destroyed && a.enabled && a.gameObject.activeInHierarchy) a.Tick(Time.deltaTime);
+			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "LateUpdate");
+			ResumeCoroutines(true);
+			RunDestroys();
+			RunLevelLoad();
+		}
+
+		/// <summary>Destroys every object and clears time, coroutines and preferences: a fresh start for tests.</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
+			s_Objects.Clear();
+			s_Ticked.Clear();
+			s_Coroutines.Clear();
+			s_Invokes.Clear();
+			s_PendingDestroy.Clear();
+			s_PendingLevel = null;
+			Exceptions.Clear();
+			FrameCount = 0;
+			Time.Reset();
+			PlayerPrefs.DeleteAll();
+			Resources.ClearCache();
+			Application.m_LoadedLevelName = "";
+		}
+
+		static IEnumerable<MonoBehaviour> Behaviours() { return s_Ticked.OfType<MonoBehaviour>().ToArray(); }
+
+		static bool Runs(MonoBehaviour mb)
+		{
+			return !mb.m_Destroyed && mb.m_Awoken && mb.enabled && mb.gameObject.activeInHierarchy;
+		}
+
+		/// <summary>Root objects of the scene, in creation order.</summary>
+		public static GameObject[] Roots()
+		{
+			return s_Objects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
+		}
+
+		internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(go => !go.m_Destroyed).ToArray(); }
+
+		internal static void Register(GameObject go)
+		{
+			if (!go.m_Asset) s_Objects.Add(go);
+		}
+
+		// ---- exceptions -------------------------------------------------------------------------------
+
+		internal static void Report(Exception e)
+		{
+			while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+			Exceptions.Add(e);
+			Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+		}
+
+		// ---- components and activation -----------------------------------------------------------------
+
+		internal static Type FindType(string name)
+		{
+			if (s_Types.TryGetValue(name, out Type t)) return t;
+			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+				t = types.FirstOrDefault(x => x.Name == name && x.DeclaringType == null);
+				if (t != null) break;
+			}
+			s_Types[name] = t;
+			return t;
+		}
+
+		internal static bool CanAdd(Type type)
+		{
+			return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface
+				&& !type.ContainsGenericParameters && type != typeof(Transform);
+		}
+
+		internal static Component AddComponent(GameObject go, Type type, bool awake)
+		{
+			if (type == typeof(Transform)) return go.transform;
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (go.FindComponent(req.m_Type0) == null && CanAdd(req.m_Type0)) AddComponent(go, req.m_Type0, awake);
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.m_GameObject = go;
+			go.m_Components.Add(c);
+			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
+			if (go.m_Placeholder) FillPlaceholderFields(c);
+			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
+			return c;
+		}
+
+		static void Awaken(Component c)
+		{
+			c.m_Awoken = true;
+			Call(c, "Awake");
+			if (!c.m_Destroyed && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy) Call(c, "OnEnable");
+		}
+
+		/// <summary>The objects of a subtree that are active now; pass it to ApplyActivation after a change.</summary>
+		internal static HashSet<GameObject> ActiveSet(GameObject root)
+		{
+			HashSet<GameObject> set = new HashSet<GameObject>();
+			if (root.activeInHierarchy) CollectActive(root, set);
+			return set;
+		}
+
+		static void CollectActive(GameObject go, HashSet<GameObject> set)
+		{
+			set.Add(go);
+			foreach (Transform t in go.transform.m_Children)
+				if (t.m_GameObject.m_ActiveSelf) CollectActive(t.m_GameObject, set);
+		}
+
+		internal static void ApplyActivation(GameObject go, HashSet<GameObject> before)
+		{
+			if (go.m_Asset || go.m_Destroyed) return;
+			bool now = go.activeInHierarchy, was = before.Contains(go);
+			if (now && !was)
+			{
+				foreach (Component c in go.m_Components.ToArray())
+				{
+					if (c.m_Destroyed) continue;
+					if (!c.m_Awoken) Awaken(c);
+					else if (c is Behaviour b && b.enabled) Call(c, "OnEnable");
+				}
+			}
+			else if (!now && was)
+			{
+				foreach (Component c in go.m_Components.ToArray())
+				{
+					if (c.m_Awoken && c is Behaviour b && b.enabled && !c.m_Destroyed) Call(c, "OnDisable");
+					if (c is MonoBehaviour mb) StopCoroutines(mb, null);
+				}
+			}
+			foreach (Transform child in go.transform.m_Children.ToArray()) ApplyActivation(child.m_GameObject, before);
+		}
+
+		// ---- placeholders ------------------------------------------------------------------------------
+
+		internal static GameObject CreatePlaceholderChild(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name, parent.m_Asset);
+			child.m_Placeholder = true;
+			child.m_PlaceholderDepth = parent.m_PlaceholderDepth + 1;
+			child.transform.parent = parent.transform;
+			child.transform.localPosition = Vector3.zero;
+			child.transform.localRotation = Quaternion.identity;
+			child.transform.localScale = Vector3.one;
+			return child;
+		}
+
+		// Unity serializes public and [SerializeField] fields; the engine's own components keep all their state.
+		static IEnumerable<FieldInfo> SerializedFields(Type type)
+		{
+			for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					if (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || t.Assembly == typeof(Engine).Assembly) yield return f;
+				}
+		}
+
+		// A component on a placeholder gets its null object references set to blank placeholder objects,
+		// standing in for what the missing prefab would have held.
+		static void FillPlaceholderFields(Component c)
+		{
+			GameObject go = c.gameObject;
+			if (go.m_PlaceholderDepth >= MaxPlaceholderDepth || c.GetType().Assembly == typeof(Engine).Assembly) return;
+			foreach (FieldInfo f in SerializedFields(c.GetType()))
+			{
+				Type ft = f.FieldType;
+				if (f.GetValue(c) != null || NullByDefault(f)) continue;
+				if (ft == typeof(GameObject)) f.SetValue(c, CreatePlaceholderChild(go, f.Name));
+				else if (ft == typeof(Transform)) f.SetValue(c, CreatePlaceholderChild(go, f.Name).transform);
+				else if (CanAdd(ft)) f.SetValue(c, AddComponent(CreatePlaceholderChild(go, f.Name), ft, true));
+			}
+		}
+
+		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
+		static bool NullByDefault(FieldInfo f)
+		{
+			return f.GetCustomAttribute<System.ComponentModel.DefaultValueAttribute>() is System.ComponentModel.DefaultValueAttribute d && d.Value == null;
+		}
+
+		// ---- instantiate ---------------------------------------------------------------------------------
+
+		internal static Object Instantiate(Object original)
+		{
+			if (original is GameObject go) return CloneHierarchy(go, out _);
+			if (original is Component comp)
+			{
+				CloneHierarchy(comp.gameObject, out Dictionary<Object, Object> map);
+				return map[comp];
+			}
+			Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+			foreach (FieldInfo f in original.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsInitOnly) f.SetValue(copy, f.GetValue(original));
+			copy.name = original.name + "(Clone)";
+			return copy;
+		}
+
+		static GameObject CloneHierarchy(GameObject src, out Dictionary<Object, Object> map)
+		{
+			map = new Dictionary<Object, Object>();
+			GameObject root = CloneObjects(src, map);
+			foreach (KeyValuePair<Object, Object> pair in map.ToArray())
+				if (pair.Key is Component from && !(from is Transform))
+					foreach (FieldInfo f in SerializedFields(from.GetType()))
+						f.SetValue(pair.Value, MapValue(f.GetValue(from), map));
+			root.name = src.name + "(Clone)";
+			root.transform.position = src.transform.position;
+			root.transform.rotation = src.transform.rotation;
+			root.transform.localScale = src.transform.localScale;
+			ApplyActivation(root, new HashSet<GameObject>());
+			return root;
+		}
+
+		static GameObject CloneObjects(GameObject src, Dictionary<Object, Object> map)
+		{
+			GameObject go = new GameObject(src.name, false);
+			go.m_ActiveSelf = src.m_ActiveSelf;
+			go.m_Placeholder = src.m_Placeholder;
+			go.m_PlaceholderDepth = src.m_PlaceholderDepth;
+			go.layer = src.layer;
+			go.tag = src.tag;
+			map[src] = go;
+			map[src.transform] = go.transform;
+			foreach (Component c in src.m_Components)
+			{
+				if (c is Transform || c.m_Destroyed) continue;
+				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+				copy.m_GameObject = go;
+				go.m_Components.Add(copy);
+				if (copy is MonoBehaviour || copy is Animation) s_Ticked.Add(copy);
+				map[c] = copy;
+			}
+			foreach (Transform child in src.transform.m_Children)
+			{
+				if (child.m_Destroyed) continue;
+				GameObject cc = CloneObjects(child.m_GameObject, map);
+				cc.transform.m_Parent = go.transform;
+				go.transform.m_Children.Add(cc.transform);
+				cc.transform.localPosition = child.localPosition;
+				cc.transform.localRotation = child.localRotation;
+				cc.transform.localScale = child.localScale;
+			}
+			return go;
+		}
+
+		static object MapValue(object v, Dictionary<Object, Object> map)
+		{
+			if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+			if (v is Array arr)
+			{
+				Array copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
+				for (int i = 0; i < arr.Length; i++) copy.SetValue(MapValue(arr.GetValue(i), map), i);
+				return copy;
+			}
+			if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList copy = (IList)Activator.CreateInstance(v.GetType());
+				foreach (object item in list) copy.Add(MapValue(item, map));
+				return copy;
+			}
+			return v;
+		}
+
+		// ---- destroy and levels ----------------------------------------------------------------------------
+
+		internal static void ScheduleDestroy(Object obj, float delay)
+		{
+			if (!Object.IsNull(obj)) s_PendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+		}
+
+		static void RunDestroys()
+		{
+			foreach (KeyValuePair<Object, float> p in s_PendingDestroy.ToArray())
+			{
+				if (p.Value > Time.time) continue;
+				s_PendingDestroy.Remove(p);
+				DestroyNow(p.Key);
+			}
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (Object.IsNull(obj)) return;
+			if (obj is GameObject go)
+			{
+				foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.m_GameObject);
+				bool active = go.activeInHierarchy;
+				foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, active);
+				go.transform.m_Parent?.m_Children.Remove(go.transform);
+				go.transform.m_Parent = null;
+				go.transform.m_Destroyed = true;
+				go.m_Destroyed = true;
+				s_Objects.Remove(go);
+			}
+			else if (obj is Component c)
+			{
+				if (c is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
+				DestroyComponent(c, c.gameObject.activeInHierarchy);
+				c.gameObject.m_Components.Remove(c);
+			}
+			else obj.m_Destroyed = true;
+		}
+
+		static void DestroyComponent(Component c, bool active)
+		{
+			if (c is Transform) return;
+			if (c.m_Awoken && active && c is Behaviour b && b.enabled) Call(c, "OnDisable");
+			if (c.m_Awoken) Call(c, "OnDestroy");
+			if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+			c.m_Destroyed = true;
+			s_Ticked.Remove(c);
+		}
+
+		internal static void KeepOnLoad(Object target)
+		{
+			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go != null) go.transform.root.gameObject.m_KeepOnLoad = true;
+		}
+
+		internal static void LoadLevel(string name, bool additive)
+		{
+			s_PendingLevel = name;
+			s_PendingAdditive = additive;
+		}
+
+		static void RunLevelLoad()
+		{
+			if (s_PendingLevel == null) return;
+			string name = s_PendingLevel;
+			bool additive = s_PendingAdditive;
+			s_PendingLevel = null;
+			if (additive) return;
+			foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
+			Application.m_LoadedLevelName = name;
+			foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
+		}
+
+		// ---- finding ---------------------------------------------------------------------------------
+
+		internal static Object[] FindSceneObjects(Type type, bool includeInactive)
+		{
+			List<Object> found = new List<Object>();
+			foreach (GameObject go in SceneObjects())
+			{
+				if (!includeInactive && !go.activeInHierarchy) continue;
+				if (type.IsInstanceOfType(go)) found.Add(go);
+				foreach (Component c in go.m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) found.Add(c);
+			}
+			Type element = typeof(Object).IsAssignableFrom(type) ? type : typeof(Object);
+			Object[] result = (Object[])Array.CreateInstance(element, found.Count);
+			for (int i = 0; i < found.Count; i++) result[i] = found[i];
+			return result;
+		}
+
+		internal static GameObject FindGameObject(string path)
+		{
+			string[] parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+			foreach (GameObject go in SceneObjects())
+			{
+				if (go.name != parts[0] || !go.activeInHierarchy) continue;
+				if (path.StartsWith("/") && go.transform.m_Parent != null) continue;
+				if (parts.Length == 1) return go;
+				Transform t = go.transform.Find(parts[1]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+
+		// ---- messages ------------------------------------------------------------------------------------
+
+		static MethodInfo[] Methods(Type type, string name)
+		{
+			string key = type.AssemblyQualifiedName + ":" + name;
+			if (s_Methods.TryGetValue(key, out MethodInfo[] ms)) return ms;
+			List<MethodInfo> list = new List<MethodInfo>();
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == name && m.GetParameters().Length <= 1 && !m.ContainsGenericParameters
+						&& !list.Any(x => x.GetBaseDefinition() == m.GetBaseDefinition())) list.Add(m);
+			ms = list.ToArray();
+			s_Methods[key] = ms;
+			return ms;
+		}
+
+		static MethodInfo Pick(MethodInfo[] ms, object arg)
+		{
+			MethodInfo best = null;
+			foreach (MethodInfo m in ms)
+			{
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length == 1 && arg != null && ps[0].ParameterType.IsInstanceOfType(arg)) return m;
+				if (ps.Length == 0 && (best == null || arg == null)) best = m;
+				else if (ps.Length == 1 && best == null && (arg == null || IsNumericPair(ps[0].ParameterType, arg))) best = m;
+			}
+			return best;
+		}
+
+		static bool IsNumericPair(Type t, object arg) { return t.IsPrimitive && arg.GetType().IsPrimitive; }
+
+		/// <summary>Calls a method by name on a behaviour, starting it as a coroutine if it is one.</summary>
+		internal static object InvokeMethod(Component target, string name, object arg, out bool found)
+		{
+			MethodInfo m = Pick(Methods(target.GetType(), name), arg);
+			found = m != null;
+			if (m == null) return null;
+			object result = null;
+			try
+			{
+				ParameterInfo[] ps = m.GetParameters();
+				object[] args = ps.Length == 0 ? null : new[] { Convert(arg, ps[0].ParameterType) };
+				result = m.Invoke(target, args);
+			}
+			catch (Exception e) { Report(e); }
+			return result;
+		}
+
+		static object Convert(object arg, Type t)
+		{
+			if (arg == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+			if (t.IsInstanceOfType(arg)) return arg;
+			return System.Convert.ChangeType(arg, t);
+		}
+
+		internal static void Call(Component c, string name)
+		{
+			if (!(c is MonoBehaviour mb)) return;
+			object r = InvokeMethod(mb, name, null, out _);
+			if (r is IEnumerator routine && !mb.m_Destroyed) StartCoroutine(mb, routine, name);
+		}
+
+		/// <summary>SendMessage: every behaviour on an active object that has the method receives it.</summary>
+		internal static bool Deliver(GameObject go, string name, object arg)
+		{
+			if (!go.activeInHierarchy) return false;
+			bool any = false;
+			foreach (Component c in go.m_Components.ToArray())
+			{
+				if (!(c is MonoBehaviour mb) || c.m_Destroyed) continue;
+				object r = InvokeMethod(mb, name, arg, out bool found);
+				any |= found;
+				if (r is IEnumerator routine && !mb.m_Destroyed) StartCoroutine(mb, routine, name);
+			}
+			return any;
+		}
+
+		// ---- coroutines and invoke -------------------------------------------------------------------------
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			if (!owner.gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
+			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			s_Coroutines.Add(co);
+			Advance(co);
+			return co;
+		}
+
+		static void Advance(Coroutine co)
+		{
+			bool more;
+			try { more = co.m_Routine.MoveNext(); }
+			catch (Exception e) { Report(e); more = false; }
+			if (!more)
+			{
+				co.m_Done = true;
+				s_Coroutines.Remove(co);
+				return;
+			}
+			object y = co.m_Routine.Current;
+			co.m_Wait = y;
+			if (y is WaitForSeconds w) co.m_ResumeTime = Time.time + w.m_Seconds;
+			co.m_ResumeFrame = FrameCount + 1;
+		}
+
+		static bool Ready(Coroutine co, bool endOfFrame)
+		{
+			object y = co.m_Wait;
+			if (y is WaitForEndOfFrame) return endOfFrame;
+			if (endOfFrame) return false;
+			if (y is WaitForSeconds) return Time.time >= co.m_ResumeTime;
+			if (y is WWW www) return www.isDone;
+			if (y is Coroutine nested) return nested.m_Done;
+			return FrameCount >= co.m_ResumeFrame;
+		}
+
+		static void ResumeCoroutines(bool endOfFrame)
+		{
+			foreach (Coroutine co in s_Coroutines.ToArray())
+			{
+				if (co.m_Done) continue;
+				if (co.m_Owner.m_Destroyed) { co.m_Done = true; s_Coroutines.Remove(co); continue; }
+				if (Ready(co, endOfFrame)) Advance(co);
+			}
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner, string methodName)
+		{
+			foreach (Coroutine co in s_Coroutines.ToArray())
+			{
+				if (co.m_Owner != (object)owner || (methodName != null && co.m_MethodName != methodName)) continue;
+				co.m_Done = true;
+				s_Coroutines.Remove(co);
+			}
+		}
+
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		{
+			s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.time + time, repeat = repeat });
+		}
+
+		internal static void CancelInvoke(MonoBehaviour owner, string method)
+		{
+			s_Invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+		}
+
+		internal static bool IsInvoking(MonoBehaviour owner, string method)
+		{
+			return s_Invokes.Any(i => i.owner == (object)owner && i.method == method);
+		}
+
+		static void RunInvokes()
+		{
+			foreach (Invocation inv in s_Invokes.ToArray())
+			{
+				if (inv.owner.m_Destroyed) { s_Invokes.Remove(inv); continue; }
+				if (inv.time > Time.time) continue;
+				if (inv.repeat > 0f) inv.time += inv.repeat;
+				else s_Invokes.Remove(inv);
+				Call(inv.owner, inv.method);
+			}
+		}
+	}
+}
