@@ -89,6 +89,27 @@ namespace UnityEngine
 			return s_Objects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
 		}
 
+		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
+		public static Component PlaceInScene(Type script, string name)
+		{
+			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			return go.AddComponent(script);
+		}
+
+		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
+		public static GameObject FindByPath(string path)
+		{
+			string[] parts = path.TrimStart('/').Split(new[] { '/' }, 2);
+			foreach (GameObject root in Roots())
+			{
+				if (root.name != parts[0]) continue;
+				if (parts.Length == 1) return root;
+				Transform t = root.transform.Find(parts[1]);
+				if (t != null) return t.gameObject;
+			}
+			return null;
+		}
+
 		internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(go => !go.m_Destroyed).ToArray(); }
 
 		internal static void Register(GameObject go)
@@ -107,7 +128,8 @@ namespace UnityEngine
 
 		// ---- components and activation -----------------------------------------------------------------
 
-		internal static Type FindType(string name)
+		/// <summary>A type of any loaded assembly by its (non-nested) name.</summary>
+		public static Type FindType(string name)
 		{
 			if (s_Types.TryGetValue(name, out Type t)) return t;
 			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
@@ -438,20 +460,22 @@ namespace UnityEngine
 			return ms;
 		}
 
+		// The most derived method wins (Methods lists them from the script's own class down to its bases):
+		// one that takes the argument, else one without parameters, else one the argument converts to.
 		static MethodInfo Pick(MethodInfo[] ms, object arg)
 		{
-			MethodInfo best = null;
+			MethodInfo exact = null, none = null, converted = null;
 			foreach (MethodInfo m in ms)
 			{
 				ParameterInfo[] ps = m.GetParameters();
-				if (ps.Length == 1 && arg != null && ps[0].ParameterType.IsInstanceOfType(arg)) return m;
-				if (ps.Length == 0 && (best == null || arg == null)) best = m;
-				else if (ps.Length == 1 && best == null && (arg == null || IsNumericPair(ps[0].ParameterType, arg))) best = m;
+				if (ps.Length == 0) none = none ?? m;
+				else if (arg != null && ps[0].ParameterType.IsInstanceOfType(arg)) exact = exact ?? m;
+				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg)) converted = converted ?? m;
 			}
-			return best;
+			return exact ?? none ?? converted;
 		}
 
-		static bool IsNumericPair(Type t, object arg) { return t.IsPrimitive && arg.GetType().IsPrimitive; }
+		static bool IsNumericPair(Type t, object arg) { return t.IsPrimitive && (arg.GetType().IsPrimitive || arg is string); }
 
 		/// <summary>Calls a method by name on a behaviour, starting it as a coroutine if it is one.</summary>
 		internal static object InvokeMethod(Component target, string name, object arg, out bool found)

@@ -230,5 +230,6 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
+		public T GetStatic<T>(string fieldName) { return default(T); }
 	}
 }

@@ -151,7 +151,7 @@ public class TeamTab
 }
 
 [Serializable] //标记此类可以序列化
-public class NvUIForm : NvUIDialogBase
+public class NvUIForm : NvFormTabPage
 {
     public TeamTab[] m_Tabs = null;
     public Transform m_TabsParent = null;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Ballance;
-using Utility = Ballance.Utility;
+//using Utility = Ballance.Utility;
 
 //================================================================
 // Name:    NvTitleSceneUIView

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Ballance;
-using Utility = Ballance.Utility;
+//using Utility = Ballance.Utility;
 using mHotween;
 //================================================================
 // Name:    NvTrainController

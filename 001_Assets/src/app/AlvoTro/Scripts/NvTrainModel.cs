@@ -1,7 +1,7 @@
 using UnityEngine;
 using Ballance;
 using mMessage;
-using Utility = Ballance.Utility;
+//using Utility = Ballance.Utility;
 //================================================================
 // Name:    NvTrainModel
 // Date:    2012/11/24

@@ -88,7 +88,7 @@ public class NvTimerController : MonoBehaviour {
                         }
                         m_FinishTimer[pair.Key].Add(timer);
                         Utility.DebugLogWarning("%%%%%%%%%%%%%%%%%%%%%%%%%%%%%===>>>m_Timers:timepass " + m_Timers.Count
-                        + " pair.Value: " + pair.Value.Count +"  listern: "+ timer.m_Obj.gameObject.GetAllName()
+                        + " pair.Value: " + pair.Value.Count +"  listern: "+ NvGlobalFunc.GetAllName(timer.m_Obj.gameObject)
                         +" type: "+timer.m_Obj.GetType().ToString());
                     }
                 }

@@ -117,7 +117,7 @@ public class NvRaidBossView : ViewBase
 	}
 	
 	public void OpenRewardUI(int rewardtype,object arg,NvRaidRewardBase.DelegateOnOver callback,
-		NvUIDialogManager.CreateDialogCallBack creatover)
+		NvUIDialogManager.CreateDialogCallBack creatover = null)
 	{
 		string nammetmp 				= "RaidReward_" + rewardtype;
 		NvRaidRewardBase tmpdlg 		= null;

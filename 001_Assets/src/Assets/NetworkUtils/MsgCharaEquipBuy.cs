@@ -1,0 +1,4 @@
+// Reply of buying equipment (equipBuy); registered in NvNetworkUtilsInitializer, no caller reads more than MsgBase.
+public class MsgCharaEquipBuy : MsgBase
+{
+}

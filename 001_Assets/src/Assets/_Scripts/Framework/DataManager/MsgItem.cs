@@ -1,0 +1,4 @@
+// An entry of MsgGetBldgList.dialog; the client reads none of its parts.
+public class MsgItem
+{
+}

@@ -1,0 +1,4 @@
+// Reply of the friends lists (friendListAll, friendRequest): all of FriendsAll.
+public class MsgFriendListAll : FriendsAll
+{
+}

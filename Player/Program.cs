@@ -1,0 +1,87 @@
+// The Player: what Unity does with the game's first scene. It creates the game's root object (NvGame), runs frames,
+// and takes commands on standard input, one a line:
+//   add <Component> [name]         a GameObject holding that script, as a scene would place it
+//   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
+//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
+//   frames <n>                     run n frames
+//   tree [object path]             the hierarchy with active state, each label's text and sprite name
+//   quit
+using System;
+using System.Text;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Console.OutputEncoding = Encoding.UTF8;
+		System.Reflection.Assembly.Load("Game");
+		Type root = Engine.FindType("NvGame");
+		if (root != null) Engine.PlaceInScene(root, "NvGame");
+		Engine.Step();
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) continue;
+			if (words[0] == "quit") break;
+			try { Run(words); }
+			catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+		}
+		return 0;
+	}
+
+	static void Run(string[] w)
+	{
+		switch (w[0])
+		{
+			case "add":
+				Type type = Engine.FindType(w[1]);
+				if (type == null || !typeof(Component).IsAssignableFrom(type)) { Console.WriteLine("no script " + w[1]); return; }
+				Engine.PlaceInScene(type, w.Length > 2 ? w[2] : w[1]);
+				Engine.Step();
+				break;
+			case "click":
+				Target(w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Engine.Step();
+				break;
+			case "send":
+				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
+				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
+				Target(w[1])?.SendMessage(rest[0], rest.Length > 1 ? rest[1] : null, SendMessageOptions.DontRequireReceiver);
+				Engine.Step();
+				break;
+			case "frames":
+				Engine.Step(int.Parse(w[1]));
+				break;
+			case "tree":
+				if (w.Length > 1) { GameObject go = Target(w[1]); if (go != null) Print(go.transform, 0); }
+				else foreach (GameObject go in Engine.Roots()) Print(go.transform, 0);
+				break;
+			default:
+				Console.WriteLine("unknown command " + w[0]);
+				break;
+		}
+	}
+
+	static GameObject Target(string path)
+	{
+		GameObject go = Engine.FindByPath(path) ?? GameObject.Find(path);
+		if (go == null) Console.WriteLine("no object " + path);
+		return go;
+	}
+
+	static void Print(Transform t, int depth)
+	{
+		GameObject go = t.gameObject;
+		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+		if (!go.activeSelf) sb.Append(" (inactive)");
+		// GetComponents, not GetComponent: a placeholder would add a blank one.
+		UILabel label = go.GetComponents<UILabel>().Length > 0 ? go.GetComponents<UILabel>()[0] : null;
+		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		UISprite sprite = go.GetComponents<UISprite>().Length > 0 ? go.GetComponents<UISprite>()[0] : null;
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [").Append(sprite.spriteName).Append(']');
+		Console.WriteLine(sb.ToString());
+		foreach (Transform child in t) Print(child, depth + 1);
+	}
+}
