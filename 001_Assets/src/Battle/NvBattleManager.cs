@@ -1,5 +1,6 @@
 using UnityEngine;
 
+#if false // BattleMode is built from new/mmo/base-components/UnityComponents/Config/BuffGUIDefine.cs
 public enum BattleMode
 {
     DungeonBattle = 1,              // 刷怪模式
@@ -15,6 +16,7 @@ public enum BattleMode
     TreasureHunt,                   // 表示猎宝的战斗
     WorldBossBattle,                // 世界Boss战
 };
+#endif
 
 public class NvBattleManager : MonoBehaviour
 {

@@ -5,6 +5,7 @@ using System;
 [System.Serializable]
 public class MotionEvent
 {
+    public static class EMotionEvtType { public const int Roletweendone = (int)MotionEvtType.FadeOut; }	// the dead role's fade-out event
     public string m_ResStr = string.Empty;
     public int m_KeyFrameTime;
     public int m_MotionEvtType;

@@ -19,6 +19,9 @@ public class MsgWorldSession : MsgBase
 
 public class WorldServerStatus
 {
+    public enum EServerStatus { E_STATUS_NONE = 0, E_STATUS_NEW, E_STATUS_RECOMMEND, E_STATUS_NORMAL, E_STATUS_MAINTAIN, E_STATUS_CROWD }
+    public enum EFlag { E_FLAG_NO = 0, E_FLAG_YES = 1, E_FLAG_NEW = 2 }	// open_flag: 0 closed (maintenance), 1 open, 2 new
+
     public int status;
     public int open_flag;
     public string name;

@@ -28,6 +28,7 @@ public class NvConstructionQuestGroup
     public enum QuestShowBBType
     {
         QUESTNEW,
+        NEWQUEST = QUESTNEW,
         QUESTOVER,
         NOQUEST
     }

@@ -515,13 +515,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
                     mMainDesc.SetDesc(slot.mChara, true);
                     mPetDescPanel.setVisible(false); 
                 }
-                else if(slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+                else if(slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
                 {
                     mMainDesc.setVisible(true);
                     mMainDesc.SetDesc(slot.mChara, true);
                     mPetDescPanel.setVisible(false); 
                 }
-                else if (slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+                else if (slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
                 {
                     mPetDescPanel.setVisible(true);
                     mPetDescPanel.SetDesc(slot.mChara, true);
@@ -547,13 +547,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
             mReceiverDesc.setVisible(false);
         }
 
-        if (slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+        if (slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
         {
             mMainDesc.setVisible(true);
             mMainDesc.SetDesc(slot.mChara, true);
             mPetDescPanel.setVisible(false); 
         }
-        else if (slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+        else if (slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
         {
             mPetDescPanel.setVisible(true);
             mPetDescPanel.SetDesc(slot.mChara, true);
@@ -603,13 +603,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
         }
         else if ((NvCharaSlot)sender == mLineageCharas[1])
         {
-            if (chara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+            if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
             {
                 mMainDesc.setVisible(true);
                 mMainDesc.SetDesc(chara, true);
                 mPetDescPanel.setVisible(false); 
             }
-            else if (chara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+            else if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
             {
                 mPetDescPanel.setVisible(true);
                 mPetDescPanel.SetDesc(chara, true);
@@ -618,13 +618,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
         }
         else
         {
-            if (chara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+            if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
             {
                 mMainDesc.setVisible(true);
                 mMainDesc.SetDesc(chara, true);
                 mPetDescPanel.setVisible(false); 
             }
-            else if (chara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+            else if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
             {
                 mPetDescPanel.setVisible(true);
                 mPetDescPanel.SetDesc(chara, true);
@@ -670,7 +670,7 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
         }
         else if (secondslot == mLineageCharas[1])
         {
-            if (secondslot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+            if (secondslot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
             {
                 mMainDesc.setVisible(true);
                 mMainDesc.SetDesc(secondslot.mChara, true);
@@ -697,13 +697,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
                 mReceiverDesc.SetDesc(firstslot.mChara, false);
             }
             
-            if (secondslot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+            if (secondslot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
             {
                 mMainDesc.setVisible(true);
                 mMainDesc.SetDesc(secondslot.mChara, true);
                 mPetDescPanel.setVisible(false); 
             }
-            else if(secondslot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+            else if(secondslot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
             {
                 mPetDescPanel.setVisible(true);
                 mPetDescPanel.SetDesc(secondslot.mChara, true);
@@ -728,13 +728,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
                 mLastSelectedSlot = slot;
                 mLastSelectedSlot.ShowHighlightenBox(true);
 
-                if (mLastSelectedSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+                if (mLastSelectedSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
                 {
                     mMainDesc.setVisible(true);
                     mMainDesc.SetDesc(mLastSelectedSlot.mChara, true);
                     mPetDescPanel.setVisible(false); 
                 }
-                else if (mLastSelectedSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+                else if (mLastSelectedSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
                 {
                     mPetDescPanel.setVisible(true);
                     mPetDescPanel.SetDesc(mLastSelectedSlot.mChara, true);
@@ -758,13 +758,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
         int storage_page_slot = 0;
         if (shouldhightlightchara != null)
         {
-            if (shouldhightlightchara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+            if (shouldhightlightchara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
             {
                 isNinjaTab = true;
                 NvGlobalFunc.SetCheckSpriteList(mButtonNinjaSprite, true);
                 NvGlobalFunc.SetCheckSpriteList(mButtonPetSprite, false);
             }
-            else if (shouldhightlightchara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+            else if (shouldhightlightchara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
             {
                 isNinjaTab = false;
                 NvGlobalFunc.SetCheckSpriteList(mButtonNinjaSprite, false);
@@ -825,12 +825,12 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
 
             if(isNinjaTab)
             {
-                mCharasInventory[i].mCanNotSaveCharaType = NvFormingProxy.FormingCharacterType.Chara;
+                mCharasInventory[i].mCanNotSaveCharaType = (int)NvFormingProxy.FormingCharacterType.Chara;
                 mCharasInventory[i].SetCanNotSaveCharaType(NvFormingProxy.FormingCharacterType.Pet);
             }
             else
             {
-                mCharasInventory[i].mCanNotSaveCharaType = NvFormingProxy.FormingCharacterType.Chara;
+                mCharasInventory[i].mCanNotSaveCharaType = (int)NvFormingProxy.FormingCharacterType.Chara;
                 mCharasInventory[i].SetCanNotSaveCharaType(NvFormingProxy.FormingCharacterType.Chara);
             }
         }
@@ -1079,13 +1079,13 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
             NvFormingProxy.FormingCharacter mainchara = mLineageCharas[0].mChara;
             float num= 0.0f;
             if (mLineageCharas[1].HasChara)
-                num += (mLineageCharas[1].mChara.charaType == NvFormingProxy.FormingCharacterType.Chara) ? mLineageCharas[1].mChara.pts :
+                num += (mLineageCharas[1].mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara) ? mLineageCharas[1].mChara.pts :
                     mLineageCharas[1].mChara.exp;
             if (mLineageCharas[2].HasChara)
-                num += (mLineageCharas[2].mChara.charaType == NvFormingProxy.FormingCharacterType.Chara) ? mLineageCharas[2].mChara.pts :
+                num += (mLineageCharas[2].mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara) ? mLineageCharas[2].mChara.pts :
                     mLineageCharas[2].mChara.exp;
             if (mLineageCharas[3].HasChara)
-                num += (mLineageCharas[3].mChara.charaType == NvFormingProxy.FormingCharacterType.Chara) ? mLineageCharas[3].mChara.pts :
+                num += (mLineageCharas[3].mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara) ? mLineageCharas[3].mChara.pts :
                     mLineageCharas[3].mChara.exp;
 
             float result = num * Mathf.Pow((float)mainchara.pts, (float)mCurrentPlayer.CostSettings.gold_training) / 47.5f;

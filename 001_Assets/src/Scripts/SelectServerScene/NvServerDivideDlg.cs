@@ -251,7 +251,7 @@ public class NvServerDivideDlg : MonoBehaviour
 	{
 		NvNetworkHandler.getInstance().postCommandSafe(
 			11004u,
-			(object)null,
+			null,
 			new NetworkUtils.NetworkGenericCallback( OnGetWorldOk ),
 			new NetworkUtils.NetworkGenericErrorCallback( OnGetWorldError ),
 			false );

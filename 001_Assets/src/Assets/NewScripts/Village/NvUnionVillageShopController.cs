@@ -50,7 +50,7 @@ public class NvUnionVillageShopController : NvUnionVillageBaseController {
 		arg.addField("guild_id", player.guild_id.ToString());
 		
 		NvNetworkHandler nh = NvNetworkHandler.getInstance();
-        nh.postCommand(NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_SHOP_MAINDATA, arg, new NetworkUtils.NetworkGenericCallback(OnOK), new NetworkUtils.NetworkGenericErrorCallback(OnFail),true);		
+        nh.postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_SHOP_MAINDATA, arg, new NetworkUtils.NetworkGenericCallback(OnOK), new NetworkUtils.NetworkGenericErrorCallback(OnFail),true);		
 	}
 
     public void request_villageshop_buy(int item_index ,int item_num)
@@ -62,7 +62,7 @@ public class NvUnionVillageShopController : NvUnionVillageBaseController {
         arg.addField("buy_num", item_num.ToString());
 
         NvNetworkHandler nh = NvNetworkHandler.getInstance();
-        nh.postCommand(NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_SHOP_BUY, arg, new NetworkUtils.NetworkGenericCallback(OnOK), new NetworkUtils.NetworkGenericErrorCallback(OnFail),true);
+        nh.postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_SHOP_BUY, arg, new NetworkUtils.NetworkGenericCallback(OnOK), new NetworkUtils.NetworkGenericErrorCallback(OnFail),true);
     }
 	
 	#region network

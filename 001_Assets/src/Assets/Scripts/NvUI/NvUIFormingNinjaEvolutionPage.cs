@@ -150,7 +150,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
 
     private void RealInit()
     {
-        if (mFormingProxy.RequestCharaList((uint)MsgCharaList.CONTENT.ALL))
+        if (mFormingProxy.RequestCharaList((int)MsgCharaList.CONTENT.ALL))
         {
             Lock();
         }

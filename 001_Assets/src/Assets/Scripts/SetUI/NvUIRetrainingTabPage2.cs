@@ -186,7 +186,7 @@ public class NvUIRetrainingTabPage2 : NvUIFormTabBase , IPlayerDataListener
         {
             sum = sum + _n;
         }
-        return (int)Mathf.Floor(Mathf.Pow(sum, mCurrentPlayer.CostSettings.gold_retrain) / 47.5f);
+        return (int)Mathf.Floor(Mathf.Pow(sum, (float)mCurrentPlayer.CostSettings.gold_retrain) / 47.5f);
     }
 
     private bool CheckGold(NvFormingProxy.FormingCharacter chr)

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NvGame.Event;
+//using NvGame.Event;
 
 public class BattleCharaDesc
 {

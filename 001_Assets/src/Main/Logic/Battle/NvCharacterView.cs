@@ -1015,7 +1015,7 @@ public class NvCharacterView: MonoBehaviour
         {
             string modelresource = m_Appearance.m_allItems[NvConst.EAppearPartType.BODY.ToString()].m_ResName;
             string modelResname = string.Empty;
-            modelResname = NvGlobalFunc.GetLastString(modelresource, '/');
+            modelResname = NvGlobalFunc.GetLastString(modelresource, new[]{'/'});
             return GetClipResNameByClipName(desc.m_ClipName, modelResname);
         }
         return string.Empty;
@@ -1795,7 +1795,7 @@ public class NvCharacterView: MonoBehaviour
         {
             if (item != null)
             {
-                item.DeletEfx();
+                item.DeletEfx(null);
             }
         }
 

@@ -1,7 +1,7 @@
 using System;
 
-namespace PlayerInfo
-{
+//namespace PlayerInfo (a class PlayerInfo, MsgWorld.cs, takes that name; the users name the interfaces unqualified)
+//{
     public interface IPlayerDataListener
     {
         void OnPlayerDataOk(NvPlayer player, uint msgId, object msgObj, object userObj);
@@ -12,4 +12,4 @@ namespace PlayerInfo
     {
         void OnPlayerFieldValueChange(string fieldName, System.Object oldValue, System.Object newValue);
     }
-}
+//}

@@ -59,7 +59,7 @@ using UnityEngine;
 		protected override void OnDlgInit()
 		{
 			mAvatarShow.m_Avatarvis = false;
-            m_TimerCtr.SetTimer(this, Apply, null, IsCanApply);
+            m_TimerCtr.SetTimer(this, Apply, null, IsCanApply, null);
 		}
 
         private bool IsCanApply(object arg)

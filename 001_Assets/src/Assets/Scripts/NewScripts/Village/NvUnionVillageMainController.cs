@@ -37,7 +37,7 @@ public class NvUnionVillageMainController : NvUnionVillageBaseController {
         arg.addField("guild_id", guild_id.ToString());
 
         NvNetworkHandler nh = NvNetworkHandler.getInstance();
-        nh.postCommand(NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_BUILDINGINFO, arg, new NetworkUtils.NetworkGenericCallback(OnOk),
+        nh.postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_BUILDINGINFO, arg, new NetworkUtils.NetworkGenericCallback(OnOk),
             new NetworkUtils.NetworkGenericErrorCallback(OnError));
     }
 

@@ -4,6 +4,8 @@ using NetworkUtils;
 
 public class NvShopProxy : NvProxy
 {
+	// ShopItemInfo.pay_type: 1 mcoin, 2 gold (money), 3 maturity (NvShopDlgNew uses the same numbers)
+	public enum PAY_TYPE { COIN = 1, NCOIN = 2, EVENT_POINT = 3 }
 	
 	public NvItemInfo mItemGotten;
 	

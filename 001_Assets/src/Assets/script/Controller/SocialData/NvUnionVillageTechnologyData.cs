@@ -117,7 +117,7 @@ public class TabBtnItem
 		iTween.ScaleTo(m_Btn,stable);	
 	}
 	
-	public void ResetBackground(bool isMiddle)
+	public void ResetBackground(bool isMiddle = false)
 	{
 		if(m_Btn == null)
 		{

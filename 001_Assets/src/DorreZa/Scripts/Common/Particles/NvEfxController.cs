@@ -626,7 +626,7 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
             modelRoot.SendMessage("DoHit", SendMessageOptions.DontRequireReceiver);
 
             if (efx.m_Obj != null && IsDelet)
-                efx.DeletEfx();
+                efx.DeletEfx(null);
         }
       
     }

@@ -465,13 +465,13 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 					mPetDescPanel.SetDesc(slot.mChara, true);
 					mMainDesc.setVisible(false);
 				}
-				else if (slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+				else if (slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 				{
 					mMainDesc.setVisible(true);
 					mMainDesc.SetDesc(slot.mChara, true);
 					mPetDescPanel.setVisible(false);
 				}
-				else if (slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+				else if (slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
 				{
 					mPetDescPanel.setVisible(true);
 					mPetDescPanel.SetDesc(slot.mChara, true);
@@ -498,7 +498,7 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			{
 				mReceiverDesc.setVisible(false);
 			}
-			if (slot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+			if (slot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 			{
 				mMainDesc.setVisible(true);
 				mMainDesc.SetDesc(slot.mChara, true);
@@ -506,7 +506,7 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			}
 			else
 			{
-				if (slot.mChara.charaType != NvFormingProxy.FormingCharacterType.Pet)
+				if (slot.mChara.charaType != (int)NvFormingProxy.FormingCharacterType.Pet)
 				{
 					return;
 				}
@@ -541,26 +541,26 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			}
 			else if (slot == mLineageCharas[1])
 			{
-				if (chara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+				if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 				{
 					mMainDesc.setVisible(true);
 					mMainDesc.SetDesc(chara, true);
 					mPetDescPanel.setVisible(false);
 				}
-				else if (chara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+				else if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
 				{
 					mPetDescPanel.setVisible(true);
 					mPetDescPanel.SetDesc(chara, true);
 					mMainDesc.setVisible(false);
 				}
 			}
-			else if (chara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+			else if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 			{
 				mMainDesc.setVisible(true);
 				mMainDesc.SetDesc(chara, true);
 				mPetDescPanel.setVisible(false);
 			}
-			else if (chara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+			else if (chara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
 			{
 				mPetDescPanel.setVisible(true);
 				mPetDescPanel.SetDesc(chara, true);
@@ -591,7 +591,7 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			}
 			else if (targetSlot == mLineageCharas[1])
 			{
-				if (targetSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+				if (targetSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 				{
 					mMainDesc.setVisible(true);
 					mMainDesc.SetDesc(targetSlot.mChara, true);
@@ -616,13 +616,13 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 					mReceiverDesc.setVisible(true);
 					mReceiverDesc.SetDesc(sourceSlot.mChara, false);
 				}
-				if (targetSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+				if (targetSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 				{
 					mMainDesc.setVisible(true);
 					mMainDesc.SetDesc(targetSlot.mChara, true);
 					mPetDescPanel.setVisible(false);
 				}
-				else if (targetSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+				else if (targetSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
 				{
 					mPetDescPanel.setVisible(true);
 					mPetDescPanel.SetDesc(targetSlot.mChara, true);
@@ -643,13 +643,13 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			{
 				mLastSelectedSlot = slot;
 				mLastSelectedSlot.ShowHighlightenBox(true);
-				if (mLastSelectedSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+				if (mLastSelectedSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 				{
 					mMainDesc.setVisible(true);
 					mMainDesc.SetDesc(mLastSelectedSlot.mChara, true);
 					mPetDescPanel.setVisible(false);
 				}
-				else if (mLastSelectedSlot.mChara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+				else if (mLastSelectedSlot.mChara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
 				{
 					mPetDescPanel.setVisible(true);
 					mPetDescPanel.SetDesc(mLastSelectedSlot.mChara, true);
@@ -671,13 +671,13 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			int slotCount = 0;
 			if (shouldhightlightchara != null)
 			{
-				if (shouldhightlightchara.charaType == NvFormingProxy.FormingCharacterType.Chara)
+				if (shouldhightlightchara.charaType == (int)NvFormingProxy.FormingCharacterType.Chara)
 				{
 					isNinjaTab = true;
 					NvGlobalFunc.SetCheckSpriteList(mButtonNinjaSprite, true);
 					NvGlobalFunc.SetCheckSpriteList(mButtonPetSprite, false);
 				}
-				else if (shouldhightlightchara.charaType == NvFormingProxy.FormingCharacterType.Pet)
+				else if (shouldhightlightchara.charaType == (int)NvFormingProxy.FormingCharacterType.Pet)
 				{
 					isNinjaTab = false;
 					NvGlobalFunc.SetCheckSpriteList(mButtonNinjaSprite, false);

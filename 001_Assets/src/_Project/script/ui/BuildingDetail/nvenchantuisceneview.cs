@@ -615,7 +615,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
             if (mCharaScrollUseProxy != null)
             {
 			    IsinEnchant=true;
-			    uint curScrollId = mCurrentScrollData.scroll_id;
+			    int curScrollId = mCurrentScrollData.scroll_id;
 			    int scrollType = mCurrentScrollData.scroll_type;
 			
 			    mCharaScrollUseProxy.RequestCharaScrollUse(curScrollId, scrollType);
@@ -1344,8 +1344,8 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 }
 
                 atom = new MaterialAtom();
-                atom.material_id = (uint)mInventoryProxy.FindMaterial((uint)mCurrentScrollData.m1_id).itemId;
-                atom.material_type = (uint)mInventoryProxy.FindMaterial((uint)mCurrentScrollData.m1_id).itemType;
+                atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m1_id).itemId;
+                atom.material_type = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m1_id).itemType;
 				atom.amount = -(int)data.m1_amount;
 				mInventoryProxy.AddOrUpdateOverlappedItem(atom, "10100", string.Empty, string.Empty);
 				break;
@@ -1357,8 +1357,8 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                     return;
                 }
                 atom = new MaterialAtom();
-                atom.material_id = (uint)mInventoryProxy.FindMaterial((uint)mCurrentScrollData.m2_id).itemId;
-                atom.material_type = (uint)mInventoryProxy.FindMaterial((uint)mCurrentScrollData.m2_id).itemType;
+                atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m2_id).itemId;
+                atom.material_type = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m2_id).itemType;
 				atom.amount = -(int)data.m2_amount;
 				mInventoryProxy.AddOrUpdateOverlappedItem(atom, "10100", string.Empty, string.Empty);
 				break;
@@ -1371,8 +1371,8 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 }
 
                 atom = new MaterialAtom();
-                atom.material_id = (uint)mInventoryProxy.FindMaterial((uint)mCurrentScrollData.m3_id).itemId;
-                atom.material_type = (uint)mInventoryProxy.FindMaterial((uint)mCurrentScrollData.m3_id).itemType;
+                atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m3_id).itemId;
+                atom.material_type = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m3_id).itemType;
 				atom.amount = -(int)data.m3_amount;
 				mInventoryProxy.AddOrUpdateOverlappedItem(atom, "10100", string.Empty, string.Empty);
 				break;

@@ -238,7 +238,7 @@ public class NvUIFormingNinjaTabPage2 : NvUIFormTabBase, IPlayerDataListener
                 if (slot != null)
                 {
                     mLastDroppedSlot = slot;
-                    mFormingProxy.RequestChangePosition(chr, null, chr.position);
+                    mFormingProxy.RequestChangePosition(chr, null, chr.position, 0);
                     mOffField = true;
                     Lock();
                 }
@@ -264,7 +264,7 @@ public class NvUIFormingNinjaTabPage2 : NvUIFormTabBase, IPlayerDataListener
         NvCharaSlotBase slot = sender as NvCharaSlotBase;
 
 		// 忍者スロットを解放する処理
-        if (sender is NvCharaSlot && slot.SlotAvailable == false && slot.HasChara == false)
+        if (sender is NvCharaSlot && ((NvCharaSlot)slot).SlotAvailable == false && slot.HasChara == false)
         {
             if (mCurrentPlayer.chara_slot < mCurrentPlayer.max_chara_slot)
             {
@@ -647,7 +647,7 @@ public class NvUIFormingNinjaTabPage2 : NvUIFormTabBase, IPlayerDataListener
             {
                 if (context is NvCharaFormingSlot)
                 {
-                    mFormingProxy.RequestChangePosition(dragChara, (sender as NvCharaSlotBase).mChara, dragTo);
+                    mFormingProxy.RequestChangePosition(dragChara, (sender as NvCharaSlotBase).mChara, dragTo, 0);
                     Lock();
                     LockTab(true);
                 }

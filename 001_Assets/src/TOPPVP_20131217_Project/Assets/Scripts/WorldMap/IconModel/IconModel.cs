@@ -6,6 +6,7 @@ public class IconModel : MonoBehaviour
     public enum E_STATE
     {
         E_OPEN,
+        E_UNLOCK = E_OPEN,
         E_CLEAR,
         E_LOCK,
     }

@@ -18,11 +18,14 @@ public enum BattleMode
     FriendPk,
     ChanllegeInRaidBoss,
     HuntBattle,
+    DemoBattle,
+    NormalBattle = TestBattle,
 }
 
 public enum BuffState
 {
 	    BF_BEFORE,
+	    BF_NONE = BF_BEFORE,
 	    BF_WAIT,
 	    BF_ACTION,
 	    BF_OVER,
