@@ -52,15 +52,31 @@ public static class Program
 				Engine.Step();
 				break;
 			case "frames":
-				Engine.Step(int.Parse(w[1]));
+				Frames(int.Parse(w[1]));
 				break;
 			case "tree":
 				if (w.Length > 1) { GameObject go = Target(w[1]); if (go != null) Print(go.transform, 0); }
-				else foreach (GameObject go in Engine.Roots()) Print(go.transform, 0);
+				else
+				{
+					Console.WriteLine("scene: " + Application.loadedLevelName);
+					foreach (GameObject go in Engine.Roots()) Print(go.transform, 0);
+				}
 				break;
 			default:
 				Console.WriteLine("unknown command " + w[0]);
 				break;
+		}
+	}
+
+	// Frames run at the engine's pace (30 a second), as on a device: replies from the server arrive meanwhile.
+	static void Frames(int n)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 1; i <= n; i++)
+		{
+			Engine.Step();
+			int wait = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
+			if (wait > 0) System.Threading.Thread.Sleep(wait);
 		}
 	}
 

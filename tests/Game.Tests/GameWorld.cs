@@ -1,0 +1,59 @@
+// The game as the Player starts it: a fresh engine world holding the root object NvGame, and the game server
+// stand-in on a free loopback port answering from the replies a test writes.
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+sealed class GameWorld : IDisposable
+{
+	public readonly string DataDir = Directory.CreateTempSubdirectory("game-data").FullName;
+	public readonly StringWriter ServerLog = new StringWriter();
+	public readonly GameServer.Server Server;
+
+	public GameWorld(params string[] replies)
+	{
+		Engine.Reset();
+		NetworkUtils.NvNetworkUtilsInitializer.s_bDone = false;
+		for (int i = 0; i + 1 < replies.Length; i += 2) Reply(replies[i], replies[i + 1]);
+		Server = new GameServer.Server(DataDir, 0, ServerLog);
+		NvConst.kUrlRelease = Server.Url;   // what the setting GAME_SERVER_URL gives the Player
+		Engine.PlaceInScene(typeof(NvGame), "NvGame");
+		Engine.Step();
+	}
+
+	// The reply to /_slg_<command>.
+	public void Reply(string command, string json) { File.WriteAllText(Path.Combine(DataDir, "_slg_" + command + ".json"), json); }
+
+	public static T Manager<T>() where T : Component { return Singlton.getInstance(typeof(T).Name) as T; }
+
+	// Runs frames until the condition holds, giving the server time to answer between them.
+	public static bool RunUntil(Func<bool> done, int frames = 200)
+	{
+		for (int i = 0; i < frames && !done(); i++)
+		{
+			Engine.Step();
+			Thread.Sleep(2);
+		}
+		return done();
+	}
+
+	// The PC path of the title screen: NvPlayerManager.Login with a player id, no server round trip.
+	public static NvPlayer LogIn(int playerId)
+	{
+		NvPlayerManager.getInstance().Login(playerId.ToString(), string.Empty, null, false);
+		return NvPlayerManager.getInstance().CurrentPlayer;
+	}
+
+	public void Dispose() { Server.Dispose(); }
+}
+
+// Records what a proxy notifies.
+sealed class Listener : IPlayerDataListener
+{
+	public uint OkId, FailedId;
+	public object Msg;
+	public string Error;
+	public void OnPlayerDataOk(NvPlayer player, uint msgId, object msgObj, object userObj) { OkId = msgId; Msg = msgObj; }
+	public void OnPlayerDataFailed(NvPlayer player, uint msgId, string errMessage, object userObj) { FailedId = msgId; Error = errMessage; }
+}

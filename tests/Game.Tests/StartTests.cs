@@ -1,0 +1,92 @@
+// Starting the game, posting a command and using its reply, logging in: NvGame, NvNetworkHandler,
+// NvNetworkMsgRoutine and NvPlayerManager against the game server stand-in.
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":1001,\"lv\":12,\"gold\":300,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1}";
+
+	[Fact]
+	public void Start_CreatesManagersLoadsLocalizationAndRegistersCommands()
+	{
+		using (new GameWorld())
+		{
+			foreach (string name in new[] { "NvCommonUIManager", "NvLocalizationManager", "NvSoundController", "NvGameUIManager", "SceneManager" })
+				Assert.NotNull(Engine.FindByPath("Singlton/" + name));
+			Assert.Equal("网络连接失败，请检查网络后重试", GameWorld.Manager<NvLocalizationManager>().GetValue("ConnectionFailed"));
+			Assert.Equal("NoSuchKey", GameWorld.Manager<NvLocalizationManager>().GetValue("NoSuchKey"));
+			Assert.Equal("MsgWorldPlayerLogin", NvNetworkHandler.getInstance().queryRuntimeClass(11005));
+		}
+	}
+
+	[Fact]
+	public void PostCommand_ReplyReachesCallbackAndOwnerUpdatesPlayer()
+	{
+		using (GameWorld world = new GameWorld("getUserStatus", "{\"success\":1," + Owner.Replace("300", "450") + "}"))
+		{
+			NvPlayer player = GameWorld.LogIn(1001);
+			object reply = null;
+			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => reply = obj, (id, err, user) => { });
+			Assert.True(GameWorld.RunUntil(() => reply != null));
+			Assert.Equal(450, Assert.IsType<MsgUserStatus>(reply).owner.gold);
+			Assert.Equal(450, player.money);
+			Assert.Contains("player_id = 1001", world.ServerLog.ToString());
+		}
+	}
+
+	[Fact]
+	public void ErrorReply_GoesToCallbackAsMsgErrorAndShowsTheMessage()
+	{
+		using (new GameWorld("getUserStatus", "{\"success\":0,\"err\":{\"code\":720100,\"message\":{\"title\":\"T\",\"message\":\"Not now\"}}}"))
+		{
+			GameWorld.LogIn(1001);
+			object reply = null;
+			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => reply = obj, (id, err, user) => { });
+			Assert.True(GameWorld.RunUntil(() => reply != null));
+			Assert.Equal(720100, Assert.IsType<MsgError>(reply).err.code);
+			Assert.True(GameWorld.Manager<NvCommonUIManager>().IsMessageBoxOpen);
+		}
+	}
+
+	[Fact]
+	public void UnreachableServer_ShowsConnectionFailedAndOkGoesBackToTitle()
+	{
+		using (GameWorld world = new GameWorld())
+		{
+			world.Server.Dispose();
+			string error = null;
+			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => error = err);
+			NvMessageBox box = null;
+			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
+			Assert.NotNull(error);
+			Assert.Equal("网络连接失败，请检查网络后重试", box.m_LblText.text);
+			box.SendMessage("OnOkClicked");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "TitleScene"));
+		}
+	}
+
+	[Fact]
+	public void LogIn_FromPlayerList_CreatesPlayerAndGoesToVillage()
+	{
+		string list = "{\"success\":1,\"player_list\":[{\"nickname\":\"Kage\",\"lv\":12,\"chara_id\":500001,\"player_id\":1001,\"school\":1}],"
+			+ "\"resource\":{\"500001\":{\"0\":{\"res_filename\":\"crow_face\"}}}}";
+		using (GameWorld world = new GameWorld("getPlayerList", list, "playerLogin", "{\"success\":1,\"player_session_id\":\"ps-1\"," + Owner + "}"))
+		{
+			object roles = null;
+			NvNetworkHandler.getInstance().postCommandSafe(11010u, new NetworkUtils.NetworkArgument(), (id, obj, user) => roles = obj, (id, err, user) => { });
+			Assert.True(GameWorld.RunUntil(() => roles != null));
+			NvPlayerManager.getInstance().mPlayerRoleMsg = (MsgPlayerList)roles;
+			Component roleList = Engine.PlaceInScene(typeof(UIPlayerList), "PlayerList");
+			Engine.Step();   // Start lists the roles and selects the first
+			roleList.SendMessage("on_Btn_Enter");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene - ConstructionSite"));
+			NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
+			Assert.Equal(1001, player.playerId);
+			Assert.Equal(300, player.money);
+			Assert.IsType<NvShopProxy>(player.GetProxy(23));
+			Assert.Equal("ps-1", NvGame.gPlayerSessionId);
+			Assert.Contains("player_id = 1001", world.ServerLog.ToString());
+		}
+	}
+}
