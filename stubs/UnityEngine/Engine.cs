@@ -238,16 +238,44 @@ namespace UnityEngine
 		// standing in for what the missing prefab would have held.
 		static void FillPlaceholderFields(Component c)
 		{
-			GameObject go = c.gameObject;
-			if (go.m_PlaceholderDepth >= MaxPlaceholderDepth || c.GetType().Assembly == typeof(Engine).Assembly) return;
-			foreach (FieldInfo f in SerializedFields(c.GetType()))
+			if (c.GetType().Assembly != typeof(Engine).Assembly) FillFields(c, c.gameObject, c.gameObject.m_PlaceholderDepth);
+		}
+
+		// Object references become placeholders; a [Serializable] class field is never null after Unity loads it,
+		// so it gets an instance whose references are filled in turn.
+		static void FillFields(object target, GameObject go, int depth)
+		{
+			if (depth >= MaxPlaceholderDepth) return;
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
-				Type ft = f.FieldType;
-				if (f.GetValue(c) != null || NullByDefault(f)) continue;
-				if (ft == typeof(GameObject)) f.SetValue(c, CreatePlaceholderChild(go, f.Name));
-				else if (ft == typeof(Transform)) f.SetValue(c, CreatePlaceholderChild(go, f.Name).transform);
-				else if (CanAdd(ft)) f.SetValue(c, AddComponent(CreatePlaceholderChild(go, f.Name), ft, true));
+				object value = f.GetValue(target);
+				if (value is Array arr && arr.GetType().GetElementType() is Type et)
+				{
+					// an array the script sized itself: its empty elements are the prefab's too
+					for (int i = 0; i < arr.Length; i++)
+						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+				}
+				else if (SerializableClass(f.FieldType))
+				{
+					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
+					FillFields(value, go, depth + 1);
+				}
+				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
+		}
+
+		static bool SerializableClass(Type t)
+		{
+			return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && t != typeof(string)
+				&& !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
+		}
+
+		static object Placeholder(GameObject parent, string name, Type type)
+		{
+			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			if (CanAdd(type)) return AddComponent(CreatePlaceholderChild(parent, name), type, true);
+			return null;
 		}
 
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.

@@ -69,7 +69,7 @@ public class Singlton : MonoBehaviour
 		inst = (go != null) ? ComponentOn(go, type) : null;
 		if (inst == null)
 		{
-			if (m_IsDestroying)
+			if (m_IsDestroying && m_Container != null)
 			{
 				return null;
 			}
