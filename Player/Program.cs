@@ -1,4 +1,5 @@
-// The Player: what Unity does with the game's first scene. It creates the game's root object (NvGame), runs frames,
+// The Player: what Unity does with the game's first scene. It creates the game's root object (NvGame) and the boot
+// script (PlatformRegister, which takes the game to the title scene), runs frames,
 // and takes commands on standard input, one a line:
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
@@ -15,20 +16,30 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Console.OutputEncoding = Encoding.UTF8;
-		System.Reflection.Assembly.Load("Game");
-		Type root = Engine.FindType("NvGame");
-		if (root != null) Engine.PlaceInScene(root, "NvGame");
-		Engine.Step();
+		Start();
 		string line;
-		while ((line = Console.ReadLine()) != null)
-		{
-			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length == 0 || words[0].StartsWith("#")) continue;
-			if (words[0] == "quit") break;
-			try { Run(words); }
-			catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-		}
+		while ((line = Console.ReadLine()) != null && Command(line)) { }
 		return 0;
+	}
+
+	// The first scene: the game's root object and the boot script that takes the game to its title.
+	public static void Start()
+	{
+		System.Reflection.Assembly.Load("Game");
+		Engine.PlaceInScene(typeof(NvGame), "NvGame");
+		Engine.PlaceInScene(typeof(PlatformRegister), "PlatformRegister");
+		Engine.Step();
+	}
+
+	// Runs one command line; false for quit.
+	public static bool Command(string line)
+	{
+		string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return true;
+		if (words[0] == "quit") return false;
+		try { Run(words); }
+		catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+		return true;
 	}
 
 	static void Run(string[] w)

@@ -274,8 +274,12 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
-			if (CanAdd(type)) return AddComponent(CreatePlaceholderChild(parent, name), type, true);
-			return null;
+			if (!CanAdd(type)) return null;
+			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
+			for (Transform t = parent.transform; t != null; t = t.m_Parent)
+				foreach (Component c in t.m_GameObject.m_Components)
+					if (c.GetType() == type && !c.m_Destroyed) return c;
+			return AddComponent(CreatePlaceholderChild(parent, name), type, true);
 		}
 
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.

@@ -90,3 +90,28 @@ public class StartTests
 		}
 	}
 }
+
+public class PlayerTests
+{
+	[Fact]
+	public void Player_StartsTheGameToTheTitleAndShowsTheTree()
+	{
+		Engine.Reset();
+		NetworkUtils.NvNetworkUtilsInitializer.s_bDone = false;
+		System.IO.TextWriter stdout = System.Console.Out;
+		System.IO.StringWriter output = new System.IO.StringWriter();
+		System.Console.SetOut(output);
+		try
+		{
+			Program.Start();
+			GameWorld.RunUntil(() => Application.loadedLevelName == "TitleScene");
+			Program.Command("add UIPlayerItem Role");
+			Program.Command("tree");
+		}
+		finally { System.Console.SetOut(stdout); }
+		string tree = output.ToString().Replace("\r", "");
+		Assert.Contains("scene: TitleScene", tree);
+		Assert.Contains("  NvCommonUIManager", tree);
+		Assert.Contains("Role\n  Level", tree);
+	}
+}
