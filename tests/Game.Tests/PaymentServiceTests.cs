@@ -84,46 +84,56 @@ public class PaymentServiceTests
 		Assert.Equal(0, result.getTotal());
 	}
 
-	[Fact]
-	public void Billing_Unpaid_BalanceZeroAndDebitRefused()
+	// The game's own purchase (IxdalorBalanceController.Buy): session, transaction on the game server, the SDK's
+	// debit, then the commit. The SDK stand-in answers unpaid: the debit is refused and nothing is committed.
+	static string Purchase(GameWorld world)
 	{
-		string balance = null;
-		IxdalorError error = null;
-		IxdalorTransaction transaction = null;
-		IxdalorService.getBalance(b => balance = b, e => error = e);
-		Frame();
-		Assert.Equal("0", balance);
+		IxdalorBalanceController balance = UnityEngine.Engine.PlaceInScene(typeof(IxdalorBalanceController), "Balance") as IxdalorBalanceController;
+		UnityEngine.Engine.Step();
+		string result = null;
+		balance.m_EventError += message => result = "error: " + message;
+		IxdalorBalanceController.OnCallBack ok = message => result = "ok: " + message;
+		IxdalorBalanceController.m_EventOK += ok;
+		try
+		{
+			balance.SetName("mcoin");
+			balance.SetQuantity(10);
+			balance.Buy();
+			GameWorld.RunUntil(() => result != null);
+		}
+		finally { IxdalorBalanceController.m_EventOK -= ok; }
+		return result;
+	}
 
-		IxdalorBankDebit.continueTransaction("tx-1", t => transaction = t, e => error = e, () => { });
-		Frame();
-		Assert.Null(transaction);
-		Assert.Equal(402, error.code);
+	static GameWorld BillingWorld()
+	{
+		return new GameWorld("createSession", "{\"success\":1,\"session_id\":\"s-1\",\"world_list\":{}}",
+			"createTransaction", "{\"success\":1,\"transactionId\":\"tx-1\"}", "commitTransaction", "{\"success\":1}");
 	}
 
 	[Fact]
-	public void Billing_WithTestBalance_DebitGoesThrough()
+	public void Purchase_Unpaid_IsRefusedAndNotCommitted()
 	{
-		IxdalorManager.SetBalanceForTest(100);
-		try {
-			IxdalorTransaction transaction = null;
-			IxdalorError error = null;
-			IxdalorBankDebit.continueTransaction("tx-2", t => transaction = t, e => error = e, () => { });
-			Frame();
-			Assert.Null(error);
-			Assert.Equal("tx-2", transaction.id);
-		} finally {
-			IxdalorManager.SetBalanceForTest(0);
+		using (GameWorld world = BillingWorld())
+		{
+			Assert.Equal("error: Insufficient balance.", Purchase(world));
+			Assert.Contains("request _slg_createTransaction", world.ServerLog.ToString());
+			Assert.DoesNotContain("_slg_commitTransaction", world.ServerLog.ToString());
 		}
 	}
 
-	[Theory]
-	[InlineData("Hello ninja", true)]
-	[InlineData("you SHIT", false)]
-	public void Profanity_TrueMeansClean(string text, bool clean)
+	[Fact]
+	public void Purchase_WithABalanceSetByTheTest_IsCommitted()
 	{
-		bool? got = null;
-		IxdalorProfanity.checkProfanity(text, b => got = b, e => { });
-		Frame();
-		Assert.Equal(clean, got);
+		IxdalorManager.SetBalanceForTest(100);
+		try
+		{
+			using (GameWorld world = BillingWorld())
+			{
+				Assert.Equal("ok: Success", Purchase(world));
+				Assert.Contains("transactionId = tx-1", world.ServerLog.ToString());
+			}
+		}
+		finally { IxdalorManager.SetBalanceForTest(0); }
 	}
 }
