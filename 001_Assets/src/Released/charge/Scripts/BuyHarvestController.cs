@@ -90,7 +90,7 @@ public class BuyHarvestController : ChargeSceneBaseController
 		}
 		else
 		{
-			OnRefused();
+			OnRefused(MSG_ERR_CODE.E_ERR_MAX_EXCEED, MSG_ERR_CODE.E_ERR_NO_NEED_CD, MSG_ERR_CODE.E_ERR_HARVEST_FULL);
 		}
 	}
 
@@ -148,46 +148,7 @@ public class BuyHarvestController : ChargeSceneBaseController
 		}
 		else
 		{
-			OnRefused();
-		}
-	}
-
-	// the server refused: not enough coins, nothing to clear, storage full, or another error it explains
-	void OnRefused()
-	{
-		ChargeSceneModel model = m_SceneController.m_Model;
-
-		(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).EnableBaffle(false);
-
-		if (m_Status != E_BASIC_STAT.STAT_OUT && m_Status != E_BASIC_STAT.STAT_OUT_ING)
-		{
-			SetStatus(E_BASIC_STAT.STAT_END);
-		}
-
-		switch (model.m_ErrorCode)
-		{
-			case MSG_ERR_CODE.E_ERR_INSUFFICIENT_NCOIN:
-				{
-					m_SceneController.InsuffientNCoin();
-					break;
-				}
-			case MSG_ERR_CODE.E_ERR_MAX_EXCEED:
-			case MSG_ERR_CODE.E_ERR_NO_NEED_CD:
-			case MSG_ERR_CODE.E_ERR_HARVEST_FULL:
-				{
-					m_SceneController.ShowWarning(model.m_ErrorCode);
-					break;
-				}
-			default:
-				{
-					m_SceneController.CloseCollider();
-					if (model.m_LastError != null && model.m_LastError.err != null && model.m_LastError.err.message != null)
-					{
-						(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).showMessageBox(model.m_LastError.err.message.message,
-							model.m_LastError.err.message.title, NvMessageBox.EMessageBoxStyle.eStyle_OkayOnly, null);
-					}
-					break;
-				}
+			OnRefused(MSG_ERR_CODE.E_ERR_MAX_EXCEED, MSG_ERR_CODE.E_ERR_NO_NEED_CD, MSG_ERR_CODE.E_ERR_HARVEST_FULL);
 		}
 	}
 }

@@ -141,4 +141,35 @@ public class ChargeSceneBaseController : MonoBehaviour
         }
     }
 
+    // The server refused a purchase: not enough coins, one of the warnings this panel shows, or an error it explains.
+    protected void OnRefused(params MSG_ERR_CODE[] warnings)
+    {
+        ChargeSceneModel model = m_SceneController.m_Model;
+        NvCommonUIManager uiMgr = Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager;
+        uiMgr.ShowLoadingIndicator(false, false);
+        uiMgr.EnableBaffle(false);
+
+        if (m_Status != E_BASIC_STAT.STAT_OUT && m_Status != E_BASIC_STAT.STAT_OUT_ING)
+        {
+            SetStatus(E_BASIC_STAT.STAT_END);
+        }
+
+        if (model.m_ErrorCode == MSG_ERR_CODE.E_ERR_INSUFFICIENT_NCOIN)
+        {
+            m_SceneController.InsuffientNCoin();
+        }
+        else if (System.Array.IndexOf(warnings, model.m_ErrorCode) >= 0)
+        {
+            m_SceneController.ShowWarning(model.m_ErrorCode);
+        }
+        else
+        {
+            m_SceneController.CloseCollider();
+            if (model.m_LastError != null && model.m_LastError.err != null && model.m_LastError.err.message != null)
+            {
+                uiMgr.showMessageBox(model.m_LastError.err.message.message, model.m_LastError.err.message.title,
+                    NvMessageBox.EMessageBoxStyle.eStyle_OkayOnly, null);
+            }
+        }
+    }
 }

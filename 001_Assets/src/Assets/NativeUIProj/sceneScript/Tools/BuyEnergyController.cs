@@ -86,7 +86,7 @@ public class BuyEnergyController : ChargeSceneBaseController
 		}
 		else
 		{
-			OnRefused();
+			OnRefused(MSG_ERR_CODE.E_ERR_MAX_EXCEED);
 		}
 	}
 
@@ -137,45 +137,7 @@ public class BuyEnergyController : ChargeSceneBaseController
 		}
 		else
 		{
-			OnRefused();
-		}
-	}
-
-	// the server refused: not enough coins, a limit, or another error it explains
-	void OnRefused()
-	{
-		ChargeSceneModel model = m_SceneController.m_Model;
-
-		(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).ShowLoadingIndicator(false, false);
-		(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).EnableBaffle(false);
-
-		if (m_Status != E_BASIC_STAT.STAT_OUT && m_Status != E_BASIC_STAT.STAT_OUT_ING)
-		{
-			SetStatus(E_BASIC_STAT.STAT_END);
-		}
-
-		switch (model.m_ErrorCode)
-		{
-			case MSG_ERR_CODE.E_ERR_INSUFFICIENT_NCOIN:
-				{
-					m_SceneController.InsuffientNCoin();
-					break;
-				}
-			case MSG_ERR_CODE.E_ERR_MAX_EXCEED:
-				{
-					m_SceneController.ShowWarning(model.m_ErrorCode);
-					break;
-				}
-			default:
-				{
-					m_SceneController.CloseCollider();
-					if (model.m_LastError != null && model.m_LastError.err != null && model.m_LastError.err.message != null)
-					{
-						(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).showMessageBox(model.m_LastError.err.message.message,
-							model.m_LastError.err.message.title, NvMessageBox.EMessageBoxStyle.eStyle_OkayOnly, null);
-					}
-					break;
-				}
+			OnRefused(MSG_ERR_CODE.E_ERR_MAX_EXCEED);
 		}
 	}
 }
