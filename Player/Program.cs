@@ -2,6 +2,7 @@
 // script (PlatformRegister, which takes the game to the title scene), runs frames,
 // and takes commands on standard input, one a line:
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
+//   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
 //   frames <n>                     run n frames
@@ -22,13 +23,13 @@ public static class Program
 		return 0;
 	}
 
-	// The first scene: the game's root object and the boot script that takes the game to its title.
+	// The first scene: the game's root object and the boot script that takes the game to its title. Its first frame runs
+	// with the first command that runs frames, so `place` lines at the top of the input hold from the start.
 	public static void Start()
 	{
 		System.Reflection.Assembly.Load("Game");
 		Engine.PlaceInScene(typeof(NvGame), "NvGame");
 		Engine.PlaceInScene(typeof(PlatformRegister), "PlatformRegister");
-		Engine.Step();
 	}
 
 	// Runs one command line; false for quit.
@@ -51,6 +52,13 @@ public static class Program
 				if (type == null || !typeof(Component).IsAssignableFrom(type)) { Console.WriteLine("no script " + w[1]); return; }
 				Engine.PlaceInScene(type, w.Length > 2 ? w[2] : w[1]);
 				Engine.Step();
+				break;
+			case "place":
+				string[] where = w.Length > 2 ? w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+				Type script = Engine.FindType(w[1]);
+				if (where.Length < 2) { Console.WriteLine("usage: place <Component> <object name> <scene name>"); return; }
+				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }
+				Engine.PlaceOnLoad(where[1], script, where[0]);
 				break;
 			case "click":
 				Target(w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

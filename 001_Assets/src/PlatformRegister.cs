@@ -77,7 +77,7 @@ public class PlatformRegister : NvTimerListener
             IxdalorPlatform.addDashBoardListener(DashBoardCompOnDismiss);
         }
 
-        WWW www = new WWW("http://version.example/static/game_version");
+        WWW www = new WWW(NvConst.kUrlAssets + "/static/game_version");
         yield return www;
 
         if (www.error == null)
@@ -106,7 +106,7 @@ public class PlatformRegister : NvTimerListener
             if (stMsg.goto_test_prod == 1)
             {
                 Utility.DebugLog("=======> DO goto_test_prod ");
-                NvConst.kUrlRelease = "http://test-server.example";
+                NvConst.kUrlRelease = NvConst.kUrlSandbox;
                 mCanStart = true;
             }
             else if (stMsg.goto_test_prod == 0)
@@ -356,7 +356,7 @@ public class PlatformRegister : NvTimerListener
                 }
                 if (versionIntDetail < curVersionIntDetail)
                 {
-                    NvConst.kUrlRelease = "http://test-server.example";
+                    NvConst.kUrlRelease = NvConst.kUrlSandbox;
                     break;
                 }
             }

@@ -1,6 +1,7 @@
 // Stand-in for the game's HTTP server (not rebuilt): listens on 127.0.0.1 and answers POST/GET /_slg_<name>
 // with the file <data folder>/_slg_<name>.json, gzip-compressed as the client's Utility.UnzipString reads it.
-// A command with no file answers 404. Each request's form fields are printed to standard output.
+// Any other path is answered with that file of the data folder as it is (the version file, the version record,
+// downloaded assets). A path with no file answers 404. Each request's form fields are printed to standard output.
 // Usage: dotnet run --project stubs/GameServer -- <data folder> [port]
 using System;
 using System.IO;
@@ -68,13 +69,14 @@ namespace GameServer
 				}
 				m_Log.Flush();
 			}
-			string file = Path.Combine(m_DataDir, name + ".json");
-			if (!name.StartsWith("_slg_") || name.Contains("..") || !File.Exists(file))
+			bool command = name.StartsWith("_slg_");
+			string file = Path.Combine(m_DataDir, command ? name + ".json" : name);
+			if (name.Contains("..") || !File.Exists(file))
 			{
 				ctx.Response.StatusCode = 404;
 				return;
 			}
-			byte[] body = Gzip(File.ReadAllBytes(file));
+			byte[] body = command ? Gzip(File.ReadAllBytes(file)) : File.ReadAllBytes(file);
 			ctx.Response.ContentType = "application/octet-stream";
 			ctx.Response.ContentLength64 = body.Length;
 			ctx.Response.OutputStream.Write(body, 0, body.Length);

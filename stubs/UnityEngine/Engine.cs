@@ -23,6 +23,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 		static string s_PendingLevel;
 		static bool s_PendingAdditive;
+		static readonly List<Tuple<string, Type, string>> s_ScenePlacements = new List<Tuple<string, Type, string>>();
 
 		/// <summary>Exceptions thrown by game code that the engine caught and logged, as Unity does.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -68,6 +69,7 @@ namespace UnityEngine
 			s_Invokes.Clear();
 			s_PendingDestroy.Clear();
 			s_PendingLevel = null;
+			s_ScenePlacements.Clear();
 			Exceptions.Clear();
 			FrameCount = 0;
 			Time.Reset();
@@ -94,6 +96,12 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
 			return go.AddComponent(script);
+		}
+
+		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it.</summary>
+		public static void PlaceOnLoad(string scene, Type script, string name)
+		{
+			s_ScenePlacements.Add(Tuple.Create(scene, script, name));
 		}
 
 		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
@@ -439,10 +447,14 @@ namespace UnityEngine
 			string name = s_PendingLevel;
 			bool additive = s_PendingAdditive;
 			s_PendingLevel = null;
-			if (additive) return;
-			foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
-			Application.m_LoadedLevelName = name;
-			foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
+			if (!additive)
+			{
+				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
+				Application.m_LoadedLevelName = name;
+			}
+			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
+				if (p.Item1 == name) PlaceInScene(p.Item2, p.Item3);
+			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 
 		// ---- finding ---------------------------------------------------------------------------------

@@ -2,10 +2,12 @@
 public static class NvConst
 {
 	// The game server's address comes from the setting GAME_SERVER_URL (e.g. http://127.0.0.1:8080);
-	// PlatformRegister may switch kUrlRelease to a test server.
-	public static string kUrlRelease = ServerUrl();
-	public static string kUrlDevelop = ServerUrl();
-	public static string kUrlSandbox = ServerUrl();
+	// PlatformRegister may switch kUrlRelease to the test server (kUrlSandbox).
+	public static string kUrlRelease = ServerUrl("GAME_SERVER_URL");
+	public static string kUrlDevelop = ServerUrl("GAME_SERVER_URL");
+	public static string kUrlSandbox = ServerUrl("GAME_SERVER_URL");
+	// The version file, the asset root and the activity pictures: the setting GAME_ASSET_URL, else the game server.
+	public static string kUrlAssets = ServerUrl("GAME_ASSET_URL") != string.Empty ? ServerUrl("GAME_ASSET_URL") : kUrlRelease;
 
 	public static bool kIsDebugBuild = false;		// saves the battle scripts it receives (Assets/TmpJSON)
 	public static bool kIsWriteMsg = false;			// with kIsDebugBuild, NvGlobalFunc.SaveJson writes its files
@@ -82,9 +84,9 @@ public static class NvConst
 		m_RunType = type;
 	}
 
-	private static string ServerUrl()
+	private static string ServerUrl(string setting)
 	{
-		string url = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		string url = System.Environment.GetEnvironmentVariable(setting);
 		return string.IsNullOrEmpty(url) ? string.Empty : url.TrimEnd('/');
 	}
 }

@@ -20,7 +20,7 @@ public class AssetConst {
     public static string UI_SCENE_PATH = "UIScene/";
 
     //资源根地址
-    private static string LOCALIZE_ROOT_URL = "http://assets.example/game";
+    private static string LOCALIZE_ROOT_URL = NvConst.kUrlAssets + "/game";
     //官方地址
     private static string DOWNLOAD_ROOT_URL = LOCALIZE_ROOT_URL;
     //资源顶级下载地址

@@ -50,7 +50,7 @@ public class ActivityDlg : MonoBehaviour
     public UILabel m_reqVersionLabel;
     
     private static Dictionary<string, int> og;
-    public static readonly string s_PicUrlBase = "http://activity-images.example";
+    public static readonly string s_PicUrlBase = NvConst.kUrlAssets + "/activity";
     public Object m_ItemObj;
     public Object m_ItemBonusObj;
     public Object mItemUseMsgPrefab;
