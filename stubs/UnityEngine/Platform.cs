@@ -33,7 +33,11 @@ namespace UnityEngine
 		internal static string m_LoadedLevelName = "";
 		static string s_DataPath;
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		// The setting GAME_PLATFORM (e.g. Android) picks the device the game runs on; WindowsPlayer when unset.
+		public static RuntimePlatform platform
+		{
+			get { return Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.WindowsPlayer; }
+		}
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; }
 		public static string loadedLevelName { get { return m_LoadedLevelName; } }

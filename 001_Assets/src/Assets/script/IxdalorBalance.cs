@@ -84,6 +84,8 @@ public class IxdalorBalanceController : MonoBehaviour
 			mbGetBalance = true;
 			Utility.DebugLog("====>Balance is :"+mValBalance, null);
 		}
+		// the balance is got also when the button shows what the balance call already gave
+		mbGetBalance = mbGetBalance || IxdalorBalanceControl.valBalance != "--";
 	}
 
 	void OnGetBalanceCompleteError(string str)

@@ -1,0 +1,76 @@
+// The device paths the setting GAME_PLATFORM opens: the title's device login and buying currency on the charge screen.
+using Action = System.Action;
+using Environment = System.Environment;
+using UnityEngine;
+using Xunit;
+
+public class DeviceTests
+{
+	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":1001,\"lv\":12,\"gold\":300,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1}";
+
+	static void OnAndroid(Action run)
+	{
+		Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");
+		try { run(); }
+		finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
+	}
+
+	[Fact]
+	public void DeviceLogin_SessionPlayerListChooseAndEnter()
+	{
+		OnAndroid(() =>
+		{
+			using (GameWorld world = new GameWorld(
+				"createSession", "{\"success\":1,\"session_id\":\"s-9\",\"world_list\":{\"1\":{\"id\":1,\"name\":\"One\",\"status\":1}}}",
+				"getPlayerList", "{\"success\":1,\"player_list\":[{\"nickname\":\"Kage\",\"lv\":12,\"chara_id\":500001,\"player_id\":1001,\"school\":1}],\"resource\":{\"500001\":{\"0\":{\"res_filename\":\"crow_face\"}}}}",
+				"playerLogin", "{\"success\":1,\"player_session_id\":\"ps-1\"," + Owner + "}"))
+			{
+				Engine.PlaceOnLoad("TitleScene", typeof(NvTitleSceneUIView), "Title");
+				Engine.PlaceOnLoad("Scene - PlayerList", typeof(UIPlayerList), "UIPlayerList");
+				GameWorld.Manager<SceneManager>().ChangeScene("TitleScene");
+				NvTitleSceneUIView title = null;
+				Assert.True(GameWorld.RunUntil(() => (title = Object.FindObjectOfType(typeof(NvTitleSceneUIView)) as NvTitleSceneUIView) != null
+					&& title.meState == NvTitleSceneUIView.E_STATE.E_CAN_ENTER));
+				Assert.Equal("s-9", NvGame.gSessionToken);
+				Assert.Equal("start", title.m_btnStart.GetComponentInChildren<UISprite>().spriteName);
+
+				title.SendMessage("OnBtnStartClick");
+				Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().current_player_id == "1001"));   // the list selects the first role
+				GameObject.Find("UIPlayerList").SendMessage("on_Btn_Enter");
+				Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene - ConstructionSite"));
+				Assert.Equal(1001, NvPlayerManager.getInstance().CurrentPlayer.playerId);
+				Assert.Equal("ps-1", NvGame.gPlayerSessionId);
+				string log = world.ServerLog.ToString();
+				Assert.Contains("request _slg_playerLogin\n  world_id = 1\n  device_id = 1\n  player_id = 1001", log.Replace("\r", ""));
+			}
+		});
+	}
+
+	[Fact]
+	public void BuyCurrency_OnTheChargeScreen_ReachesTheBalanceSceneAndIsRefusedUnpaid()
+	{
+		OnAndroid(() =>
+		{
+			using (GameWorld world = new GameWorld(
+				"createSession", "{\"success\":1,\"session_id\":\"s-9\",\"world_list\":{}}",
+				"createTransaction", "{\"success\":1,\"transactionId\":\"tx-1\"}", "commitTransaction", "{\"success\":1}"))
+			{
+				GameWorld.LogIn(1001);
+				Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
+				Engine.PlaceOnLoad("IxdalorBalanceScene", typeof(IxdalorBalanceController), "IxdalorBalance");
+				ChargeSceneController charge = null;
+				Assert.True(GameWorld.RunUntil(() => (charge = NvPlayerManager.getInstance().ChargeController) != null && charge.CanInput));
+				Assert.NotNull(charge.m_IxdalorBalanceCtrl);
+
+				charge.BuyNCoin();
+				Engine.Step();
+				charge.m_AndroidBuyCtrl.SendMessage("OnPressConfirmBuyNCoin");
+				NvMessageBox box = null;
+				Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
+				Assert.Equal("Insufficient balance.", box.m_LblText.text);
+				Assert.Contains("request _slg_createTransaction", world.ServerLog.ToString());
+				Assert.DoesNotContain("_slg_commitTransaction", world.ServerLog.ToString());
+			}
+		});
+	}
+}
