@@ -84,7 +84,7 @@ public class PlatformRegister : NvTimerListener
         {
             ChooseServer(www.text);
         }
-        mCanStart = true;
+        mCanStart = mPreState != PlatformRegister.E_PRE_STATE.E_PROD_CHK;
     }
 
     void ProductionCheck()
@@ -352,6 +352,7 @@ public class PlatformRegister : NvTimerListener
                 }
                 if (versionIntDetail > curVersionIntDetail)
                 {
+                    ProductionCheck();
                     break;
                 }
                 if (versionIntDetail < curVersionIntDetail)

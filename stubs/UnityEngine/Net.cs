@@ -79,7 +79,17 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
-		public AssetBundle assetBundle { get { return new AssetBundle { mainAsset = new GameObject(Path.GetFileNameWithoutExtension(url), true) { m_Placeholder = true } }; } }
+		// A bundle's content is engine data the project does not have: a bundle file that holds text (a version record,
+		// a table) has it as its main asset, any other gives a placeholder.
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				string name = Path.GetFileNameWithoutExtension(url);
+				Object main = bytes.Length > 0 && Array.IndexOf(bytes, (byte)0) < 0 ? new TextAsset(bytes) { name = name } : new GameObject(name, true) { m_Placeholder = true };
+				return new AssetBundle { mainAsset = main };
+			}
+		}
 		public void Dispose() { }
 	}
 }

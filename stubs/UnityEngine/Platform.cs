@@ -38,15 +38,13 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static string loadedLevelName { get { return m_LoadedLevelName; } }
 
+		// the setting GAME_DATA_PATH, read each time (a test gives its run a folder of its own)
 		public static string persistentDataPath
 		{
 			get
 			{
-				if (s_DataPath == null)
-				{
-					s_DataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "game-persistent");
-					Directory.CreateDirectory(s_DataPath);
-				}
+				s_DataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "game-persistent");
+				Directory.CreateDirectory(s_DataPath);
 				return s_DataPath;
 			}
 		}

@@ -20,16 +20,16 @@ public class AssetConst {
     public static string UI_SCENE_PATH = "UIScene/";
 
     //资源根地址
-    private static string LOCALIZE_ROOT_URL = NvConst.kUrlAssets + "/game";
+    private static string LOCALIZE_ROOT_URL { get { return NvConst.kUrlAssets + "/game"; } }
     //官方地址
-    private static string DOWNLOAD_ROOT_URL = LOCALIZE_ROOT_URL;
+    private static string DOWNLOAD_ROOT_URL { get { return LOCALIZE_ROOT_URL; } }
     //资源顶级下载地址
     private static string DOWNLOAD_URL_SUFFIX = "_V107";
 	public static string DOWNLOAD_TOP_PATH = "android_" + E_LOCALIZATION_REV.CN.ToString ().ToLower () + DOWNLOAD_URL_SUFFIX;
 
-    public static readonly string NET_FILE_PATH = DOWNLOAD_ROOT_URL + "/" + DOWNLOAD_TOP_PATH + "/";
+    public static string NET_FILE_PATH { get { return DOWNLOAD_ROOT_URL + "/" + DOWNLOAD_TOP_PATH + "/"; } }
 
-    public static readonly string LOCAL_FILE_PATH = Application.persistentDataPath + "/TESTA/";
+    public static string LOCAL_FILE_PATH { get { return Application.persistentDataPath + "/TESTA/"; } }
 
     public static string GetRandowParams()
     {
