@@ -268,6 +268,7 @@ namespace UnityEngine
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
+				else if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));	// Unity loads an unset array empty
 				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
 		}
