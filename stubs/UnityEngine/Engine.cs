@@ -91,10 +91,13 @@ namespace UnityEngine
 			return s_Objects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
 		}
 
-		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
+		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder);
+		/// a path ("Camera/Dialog") places it on a child of a new placeholder root.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
+			GameObject go = new GameObject(path[0], false) { m_Placeholder = true };
+			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			return go.AddComponent(script);
 		}
 

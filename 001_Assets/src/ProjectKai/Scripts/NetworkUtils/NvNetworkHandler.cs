@@ -71,14 +71,14 @@ public class NvNetworkHandler : MonoBehaviour
 					if(arg != null)
 	                {
 	                    arg.addField("player_id", NvPlayerManager.getInstance().current_player_id);
-	                    arg.addField("world_id", "1");
+	                    arg.addField("world_id", NvPlayerManager.getInstance().current_world_id);
 	                    router.m_arg = arg;
 	                }
 					else
 					{
 						arg = new NetworkUtils.NetworkArgument();
 	                    arg.addField("player_id", NvPlayerManager.getInstance().current_player_id);
-	                    arg.addField("world_id", "1");
+	                    arg.addField("world_id", NvPlayerManager.getInstance().current_world_id);
 	                    router.m_arg = arg;
 					}
 				}	
