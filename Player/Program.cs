@@ -5,10 +5,13 @@
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
+//   set <object path> <field> <value>   a value the scene holds in a script's field (a list field gets it added)
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state, each label's text and sprite name
 //   quit
 using System;
+using System.Collections;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -67,8 +70,15 @@ public static class Program
 			case "send":
 				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
-				Target(w[1])?.SendMessage(rest[0], rest.Length > 1 ? rest[1] : null, SendMessageOptions.DontRequireReceiver);
+				// an argument naming an object passes that object, as NGUI's UIButtonMessage passes its button
+				object arg = rest.Length > 1 ? (object)Engine.FindByPath(rest[1]) ?? rest[1] : null;
+				Target(w[1])?.SendMessage(rest[0], arg, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
+				break;
+			case "set":
+				string[] fv = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
+				GameObject holder = fv.Length > 1 ? Target(w[1]) : null;
+				if (holder != null) Set(holder, fv[0], fv[1]);
 				break;
 			case "frames":
 				Frames(int.Parse(w[1]));
@@ -97,6 +107,28 @@ public static class Program
 			int wait = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
 			if (wait > 0) System.Threading.Thread.Sleep(wait);
 		}
+	}
+
+	// A value the scene holds in a field of a script of that object: a number, a text or true/false, or the path of an
+	// object for a reference (its component of the field's type); a list field gets the value added.
+	static void Set(GameObject go, string field, string value)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) continue;
+			bool list = f.FieldType.IsGenericType && typeof(IList).IsAssignableFrom(f.FieldType);
+			Type type = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			object v = type == typeof(GameObject) ? Target(value)
+				: typeof(Component).IsAssignableFrom(type) ? Target(value)?.GetComponent(type)
+				: Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+			if (!list) { f.SetValue(c, v); return; }
+			IList items = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType);
+			items.Add(v);
+			f.SetValue(c, items);
+			return;
+		}
+		Console.WriteLine("no field " + field + " on " + go.name);
 	}
 
 	static GameObject Target(string path)

@@ -157,7 +157,7 @@ public class UIPlayerList : MonoBehaviour
         
 		MsgWorldPlayerLogin message = obj as MsgWorldPlayerLogin;
         
-        if( message.isSuccess )
+        if( (obj as MsgBase).isSuccess )
 		{
 			NvGame.gWorldId 		 = NvPlayerManager.getInstance().current_world_id;
 			NvGame.gPlayerSessionId = message.player_session_id;

@@ -72,6 +72,7 @@ public class RegisterSceneModel : MonoBehaviour
 
     void OnOk(uint msgId, object obj, object userObj)
     {
+        if (obj is MsgError) { OnError(msgId, obj, userObj); return; }	// a refused reply comes here too
 		m_SndCtrl.PlaySe("se_enter", false);
         switch (msgId)
         {

@@ -78,6 +78,7 @@ public class SelectCharacterController : MonoBehaviour
         meState = E_STATE.E_START;
 
         mRegisterController.SetOnPressCharacter(this.OnPressCharaterBtn);
+        mRegisterController.SetOnPressStart(this.OnPressStartGame);
         mRegisterController.SetCharaDesc(mModel.miSchool, mModel.mbMale);
     }
 
@@ -111,6 +112,11 @@ public class SelectCharacterController : MonoBehaviour
             mCharacter = LoadCharacter(mModel.miSchool, mModel.mbMale, null);
             mCharacter.transform.position = mPosition.position;
         }
+    }
+
+    private void OnPressStartGame()
+    {
+        meState = E_STATE.E_QUIT;
     }
 
     void OnDestroy()
