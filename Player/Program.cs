@@ -3,6 +3,7 @@
 // and takes commands on standard input, one a line:
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
+//                                  (a name with spaces in quotes)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
 //   set <object path> <field> <value>   a value the scene holds in a script's field (a list field gets it added)
@@ -57,7 +58,10 @@ public static class Program
 				Engine.Step();
 				break;
 			case "place":
-				string[] where = w.Length > 2 ? w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+				// an object name with spaces is quoted: place QuestFinishEffect "Quest Finish Node" QuestFinishScene
+				string[] where = w.Length < 3 ? new string[0] : w[2].StartsWith("\"") ? w[2].Substring(1).Split('"', 2)
+					: w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+				if (where.Length > 1) where[1] = where[1].Trim();
 				Type script = Engine.FindType(w[1]);
 				if (where.Length < 2) { Console.WriteLine("usage: place <Component> <object name> <scene name>"); return; }
 				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }

@@ -81,8 +81,8 @@ namespace UnityEngine
 		public static void Save() { }
 	}
 
-	// Text assets come from 001_Assets/Resources (or GAME_RESOURCES_DIR); prefabs and art the project does not
-	// have are blank placeholders.
+	// Text assets come from 001_Assets/Resources (or GAME_RESOURCES_DIR), a sound file there is a blank clip; prefabs
+	// and art the project does not have are blank placeholders.
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -115,6 +115,8 @@ namespace UnityEngine
 			string file = FindFile(path);
 			if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+			else if (systemTypeInstance.IsAssignableFrom(typeof(AudioClip)) && AudioFile(path))
+				result = new AudioClip { name = Path.GetFileName(path) };
 			else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
 				result = new GameObject(Path.GetFileName(path), true) { m_Placeholder = true };
 			else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !typeof(Component).IsAssignableFrom(systemTypeInstance)
@@ -125,6 +127,12 @@ namespace UnityEngine
 			}
 			if (result != null) s_Cache[key] = result;
 			return result;
+		}
+
+		// a sound file (its samples are art the project does not have: the clip is blank)
+		static bool AudioFile(string path)
+		{
+			return Root != "" && Array.Exists(new[] { ".ogg", ".wav", ".mp3" }, ext => File.Exists(Path.Combine(Root, path + ext)));
 		}
 
 		static string FindFile(string path)

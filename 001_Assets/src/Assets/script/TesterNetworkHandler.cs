@@ -58,6 +58,10 @@ public class TesterNetworkSchedular : MonoBehaviour, NetworkUtils.INetworkListen
     private IEnumerator Start()
     {
         yield return NvNetworkSchedular.getInstance();
+        // the task OnDestroy removes: the player's status, polled every 5 seconds, its replies handed to this tester
+        NetworkTask task = NvNetworkSchedular.getInstance().appendTask("testTask", 40000u);
+        task.schedularGapSec = 5f;
+        task.recevier = this;
     }
 
     private void OnDestroy()
