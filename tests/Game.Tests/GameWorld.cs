@@ -17,7 +17,10 @@ sealed class GameWorld : IDisposable
 		NetworkUtils.NvNetworkUtilsInitializer.s_bDone = false;
 		for (int i = 0; i + 1 < replies.Length; i += 2) Reply(replies[i], replies[i + 1]);
 		Server = new GameServer.Server(DataDir, 0, ServerLog);
-		NvConst.kUrlRelease = Server.Url;   // what the setting GAME_SERVER_URL gives the Player
+		NvConst.kUrlRelease = NvConst.kUrlAssets = Server.Url;   // what the setting GAME_SERVER_URL gives the Player
+		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("game-device").FullName);   // a fresh device
+		Engine.PlaceOnLoad("FadeUIScene", typeof(FadeController), "FadeController");   // the fade scene NvGame's FadeManage adds
+		Engine.PlaceOnLoad("Scene_Tutorial", typeof(NvTutorial), "TutorialBase");   // the tutorial scene a login adds
 		Engine.PlaceInScene(typeof(NvGame), "NvGame");
 		Engine.Step();
 	}
@@ -25,10 +28,17 @@ sealed class GameWorld : IDisposable
 	// The reply to /_slg_<command>.
 	public void Reply(string command, string json) { File.WriteAllText(Path.Combine(DataDir, "_slg_" + command + ".json"), json); }
 
+	// A plain file the server gives at that path (the version file, the asset root's files).
+	public void Serve(string path, string text)
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(DataDir, path)));
+		File.WriteAllText(Path.Combine(DataDir, path), text);
+	}
+
 	public static T Manager<T>() where T : Component { return Singlton.getInstance(typeof(T).Name) as T; }
 
 	// Runs frames until the condition holds, giving the server time to answer between them.
-	public static bool RunUntil(Func<bool> done, int frames = 200)
+	public static bool RunUntil(Func<bool> done, int frames = 600)
 	{
 		for (int i = 0; i < frames && !done(); i++)
 		{

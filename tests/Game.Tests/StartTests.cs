@@ -66,27 +66,53 @@ public class StartTests
 		}
 	}
 
+	const string Roles = "{\"success\":1,\"player_list\":[{\"nickname\":\"Kage\",\"lv\":12,\"chara_id\":500001,\"player_id\":1001,\"school\":1},"
+		+ "{\"nickname\":\"Mizu\",\"lv\":3,\"chara_id\":500001,\"player_id\":1002,\"school\":2}],\"resource\":{\"500001\":{\"0\":{\"res_filename\":\"crow_face\"}}}}";
+
+	// The roles of getPlayerList in the player list as its scene places it: Start lists them and selects the first.
+	static UIPlayerList RoleList()
+	{
+		object roles = null;
+		NvNetworkHandler.getInstance().postCommandSafe(11010u, new NetworkUtils.NetworkArgument(), (id, obj, user) => roles = obj, (id, err, user) => { });
+		Assert.True(GameWorld.RunUntil(() => roles != null));
+		NvPlayerManager.getInstance().mPlayerRoleMsg = (MsgPlayerList)roles;
+		UIPlayerList roleList = (UIPlayerList)Engine.PlaceInScene(typeof(UIPlayerList), "PlayerList");
+		Engine.Step();
+		return roleList;
+	}
+
 	[Fact]
 	public void LogIn_FromPlayerList_CreatesPlayerAndGoesToVillage()
 	{
-		string list = "{\"success\":1,\"player_list\":[{\"nickname\":\"Kage\",\"lv\":12,\"chara_id\":500001,\"player_id\":1001,\"school\":1}],"
-			+ "\"resource\":{\"500001\":{\"0\":{\"res_filename\":\"crow_face\"}}}}";
-		using (GameWorld world = new GameWorld("getPlayerList", list, "playerLogin", "{\"success\":1,\"player_session_id\":\"ps-1\"," + Owner + "}"))
+		using (GameWorld world = new GameWorld("getPlayerList", Roles, "playerLogin", "{\"success\":1,\"player_session_id\":\"ps-1\"," + Owner + "}"))
 		{
-			object roles = null;
-			NvNetworkHandler.getInstance().postCommandSafe(11010u, new NetworkUtils.NetworkArgument(), (id, obj, user) => roles = obj, (id, err, user) => { });
-			Assert.True(GameWorld.RunUntil(() => roles != null));
-			NvPlayerManager.getInstance().mPlayerRoleMsg = (MsgPlayerList)roles;
-			Component roleList = Engine.PlaceInScene(typeof(UIPlayerList), "PlayerList");
-			Engine.Step();   // Start lists the roles and selects the first
+			UIPlayerList roleList = RoleList();
+			UIPlayerItem[] items = roleList.TableTrans.GetComponentsInChildren<UIPlayerItem>();
+			Assert.Equal("Mizu", items[1].NickName.text);
+			roleList.SendMessage("on_Click", items[1].light);   // the second role's button, under its row
 			roleList.SendMessage("on_Btn_Enter");
 			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene - ConstructionSite"));
+			Assert.Contains("player_id = 1002", world.ServerLog.ToString());
 			NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
 			Assert.Equal(1001, player.playerId);
 			Assert.Equal(300, player.money);
 			Assert.IsType<NvShopProxy>(player.GetProxy(23));
 			Assert.Equal("ps-1", NvGame.gPlayerSessionId);
-			Assert.Contains("player_id = 1001", world.ServerLog.ToString());
+		}
+	}
+
+	[Fact]
+	public void LogIn_RefusedByTheServer_ShowsItsMessageAndStaysOnTheList()
+	{
+		string refused = "{\"success\":0,\"err\":{\"code\":720101,\"message\":{\"title\":\"\",\"message\":\"Role locked\"}}}";
+		using (new GameWorld("getPlayerList", Roles, "playerLogin", refused))
+		{
+			RoleList().SendMessage("on_Btn_Enter");
+			NvMessageBox box = null;
+			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
+			Assert.Equal("Role locked", box.m_LblText.text);
+			Assert.False(GameWorld.RunUntil(() => Application.loadedLevelName != "", 30));
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }

@@ -5,8 +5,9 @@ using System.Collections.Generic;
 // (a dialog or an effect) to it. The engine loads a level at the end of the frame it is asked for, so a load is
 // finished on the next frame: then the switch listeners hear OnSceneSwitch and the caller's callback gets the
 // scene name. Listeners hear OnPreSceneSwitch just before a level is replaced.
-// The loading progress bar is shown while a scene asked with bShowPgBar loads; it fades out when the load ends,
-// unless the loaded scene said it fades it out itself (SetShouldFadeOutPgBar(false) ... SetFadeOutPgBar()).
+// The loading progress bar (the common UI's loading screen) is shown while a scene asked with bShowPgBar loads; it
+// fades out when the load ends, unless the loaded scene said it fades it out itself (SetShouldFadeOutPgBar(false) ...
+// SetFadeOutPgBar()).
 public class SceneManager : MonoBehaviour
 {
 	const float PGBAR_FADE_TIME = 0.5f;
@@ -108,6 +109,7 @@ public class SceneManager : MonoBehaviour
 				m_PgBarAlpha = 0f;
 				m_PgBarShow = false;
 				m_PgBarFading = false;
+				(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).ShowLoadingIndicator(false, true);
 			}
 		}
 	}
@@ -152,6 +154,10 @@ public class SceneManager : MonoBehaviour
 			}
 			m_AddedScenes.Clear();
 			Application.LoadLevel(item.m_SceneName);
+		}
+		if (m_PgBarShow)
+		{
+			(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).ShowLoadingIndicator(true, true);
 		}
 	}
 
