@@ -12,10 +12,12 @@ public class NvRaidBossController : ControllerBase
 	/// <summary>
 	/// The raid area view.
 	/// </summary>
+	[System.ComponentModel.DefaultValue(null)]
 	public NvRaidBossView m_RaidAreaView;
 	/// <summary>
 	/// The raid area model.
 	/// </summary>
+	[System.ComponentModel.DefaultValue(null)]
 	public NvRaidBossModel m_RaidAreaModel;
 	
 	/// <summary>
