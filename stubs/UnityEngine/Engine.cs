@@ -167,6 +167,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
+			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = go.name, length = 0.5f };	// the prefab's clip, blank
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}
@@ -257,6 +258,10 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
+				Type listOf = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
+				if (value is IList items && listOf != null && SerializableClass(listOf))
+					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
 				if (value is Array arr && arr.GetType().GetElementType() is Type et)
 				{
 					// an array the script sized itself: its empty elements are the prefab's too

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class NvRaidBossUnionRank  : NvUIDialogBase 
 {
 		
-		public Transform[] mTrans;
+		public Transform[] mTrans = new Transform[LIST_DISP_MAX];
 		public Transform mTransContent;
 		public UILabel mLblPage;
 		public List<GameObject> personalUIList; //个人ui

@@ -40,7 +40,7 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
 
     public NvAvatarShow mAvatarShow = null; //BBCard形象展示的点
 
-    public List<BtnArg> mCanDisableBtnList = new List<BtnArg>();
+    public List<BtnArg> mCanDisableBtnList = new List<BtnArg>(new BtnArg[(int)BtnType.Max]);
 
     public enum PlayerType
     {
