@@ -122,7 +122,7 @@ namespace UnityEngine
 			else if (systemTypeInstance.IsAssignableFrom(typeof(AudioClip)) && AudioFile(path))
 				result = new AudioClip { name = Path.GetFileName(path) };
 			else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
-				result = new GameObject(Path.GetFileName(path), true) { m_Placeholder = true };
+				result = new GameObject(Path.GetFileName(path) ?? "", true) { m_Placeholder = true };
 			else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !typeof(Component).IsAssignableFrom(systemTypeInstance)
 				&& systemTypeInstance != typeof(TextAsset) && !systemTypeInstance.IsAbstract)
 			{
