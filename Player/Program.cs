@@ -3,6 +3,7 @@
 // and takes commands on standard input, one a line:
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
+//                                  (an object name with spaces in quotes)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
 //   frames <n>                     run n frames
@@ -54,7 +55,10 @@ public static class Program
 				Engine.Step();
 				break;
 			case "place":
-				string[] where = w.Length > 2 ? w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+				// an object name with spaces is written in quotes: place NvConstructionController "Construction Controller" Scene - ConstructionSite
+				string[] where = w.Length < 3 ? new string[0] : w[2].StartsWith("\"") && w[2].IndexOf('"', 1) > 0
+					? new[] { w[2].Substring(1, w[2].IndexOf('"', 1) - 1), w[2].Substring(w[2].IndexOf('"', 1) + 1).Trim() }
+					: w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
 				Type script = Engine.FindType(w[1]);
 				if (where.Length < 2) { Console.WriteLine("usage: place <Component> <object name> <scene name>"); return; }
 				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }

@@ -191,11 +191,16 @@ public class NvConstructionView : ViewBase, IPlayerDataListener
 			}
 		}
 
+		// the other structures of the site take the next locations, in the order the scene holds them, unless set
 		foreach (Object obj in FindObjectsOfType(typeof(NvStructure)))
 		{
 			NvStructure s = obj as NvStructure;
 			if (s != null && !m_Structures.Contains(s))
 			{
+				if (s.location < 0)
+				{
+					s.location = m_Structures.Count;
+				}
 				m_Structures.Add(s);
 			}
 		}
@@ -497,7 +502,7 @@ public class NvConstructionView : ViewBase, IPlayerDataListener
 	private void ApplyQuestNum()
 	{
 		NvMainMenuSceneUIView mainView = GetMainUIView();
-		if (mainView == null)
+		if (mainView == null || !mainView.isInited)
 		{
 			return;
 		}

@@ -501,6 +501,7 @@ public class NvMainMenuSceneUIView : NvUIDialogBase,IPlayerFieldValueListener
         ApplyEventNum();		
 		ApplyRaidBossState();
 		isInited=true;
+		mPause = false;
 
 		if(!bFirstOpened)
 		{

@@ -3,6 +3,7 @@ using System.Collections;
 
 public class NvBillboard: MonoBehaviour
 {
+    [System.ComponentModel.DefaultValue(null)]
     public GameObject	m_billboardEntity = null;
 	public GameObject	m_billboardPrefab = null;
     public Camera       m_billboardCamera = null;

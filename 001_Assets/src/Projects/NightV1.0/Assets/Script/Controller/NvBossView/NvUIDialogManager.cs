@@ -67,6 +67,12 @@ public class NvUIDialogManager : MonoBehaviour
 		new DialogContext("RaidReward_7", "NvRaidBossRewardGiftDlg"),
 	};
 
+	// the main view each UI root's scene opens when the root starts (the scenes' tables mark it openOnStart)
+	private static readonly Dictionary<string, string> MainViews = new Dictionary<string, string>
+	{
+		{ "MainMenuUIRoot", "MainMenuSceneView" },
+	};
+
 	public DialogContext[] mContextTable;
 
 	private Dictionary<string, NvUIDialogBase> m_Dialogs = new Dictionary<string, NvUIDialogBase>();
@@ -84,6 +90,11 @@ public class NvUIDialogManager : MonoBehaviour
 	{
 		if (mContextTable == null)
 		{
+			string mainView;
+			if (MainViews.TryGetValue(name, out mainView))
+			{
+				OpenDialog(mainView);
+			}
 			return;
 		}
 		foreach (DialogContext context in mContextTable)
