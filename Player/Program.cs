@@ -65,7 +65,7 @@ public static class Program
 				Engine.PlaceOnLoad(where[1], script, where[0]);
 				break;
 			case "click":
-				Target(w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Target(w.Length > 2 ? w[1] + " " + w[2] : w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;
 			case "send":

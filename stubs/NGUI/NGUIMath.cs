@@ -3,6 +3,8 @@ using UnityEngine;
 
 public static class NGUIMath
 {
+	const float BlankSize = 16f;
+
 	// Bounds of all active widgets under the transform, in its own space.
 	public static Bounds CalculateRelativeWidgetBounds(Transform trans)
 	{
@@ -10,10 +12,16 @@ public static class NGUIMath
 	}
 
 	// Bounds of all active widgets under child, in root's space (each widget: local scale x relativeSize,
-	// placed by its pivot). No widgets: empty bounds at the origin.
+	// placed by its pivot). No widgets: empty bounds at the origin; a blank placeholder (prefab art the project
+	// does not have, of unknown size) measures BlankSize around its position, so lists of its copies can be laid out.
 	public static Bounds CalculateRelativeWidgetBounds(Transform root, Transform child)
 	{
 		UIWidget[] widgets = child.GetComponentsInChildren<UIWidget>();
+		if (widgets.Length == 0 && Engine.IsPlaceholder(child.gameObject))
+		{
+			Vector3 at = root.InverseTransformPoint(child.position), half = new Vector3(BlankSize, BlankSize, 0f) * 0.5f;
+			return MakeBounds(at - half, at + half);
+		}
 		if (widgets.Length == 0) return MakeBounds(Vector3.zero, Vector3.zero);
 
 		Vector3 vMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);

@@ -104,6 +104,9 @@ namespace UnityEngine
 			s_ScenePlacements.Add(Tuple.Create(scene, script, name));
 		}
 
+		/// <summary>True for a blank placeholder: prefab or scene content the project does not have.</summary>
+		public static bool IsPlaceholder(GameObject go) { return go != null && go.m_Placeholder; }
+
 		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
 		public static GameObject FindByPath(string path)
 		{
@@ -257,11 +260,11 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				if (value is Array arr && arr.GetType().GetElementType() is Type et)
+				if (value is IList arr && (arr is Array ? arr.GetType().GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type et)
 				{
-					// an array the script sized itself: its empty elements are the prefab's too
-					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+					// an array or list the script sized itself: its empty elements are the prefab's too
+					for (int i = 0; i < arr.Count; i++)
+						if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
@@ -542,6 +545,8 @@ namespace UnityEngine
 		{
 			if (arg == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t.IsInstanceOfType(arg)) return arg;
+			// the Player's send names the object a UIButtonMessage would pass (its own button)
+			if (t == typeof(GameObject) && arg is string path) return FindGameObject(path);
 			return System.Convert.ChangeType(arg, t);
 		}
 

@@ -100,8 +100,8 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 	
 	// gather recourses
 	public GameObject m_GatherFrame;
-	public List<UILabel> m_GatherLabel;
-	public List<UIImageButton> m_GatherMets;
+	public List<UILabel> m_GatherLabel = new List<UILabel>(new UILabel[4]);
+	public List<UIImageButton> m_GatherMets = new List<UIImageButton>(new UIImageButton[2]);
 	
 	public bool m_BtnChged = false;
 	public bool m_CanChg = false;
@@ -111,7 +111,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 	public GameObject m_ConsBtns;
 	public GameObject m_QuestBtns;
 	public GameObject m_FinishQuestBtns;
-	public List<GameObject> m_QuestList;
+	public List<GameObject> m_QuestList = new List<GameObject>(new GameObject[3]);
 	public UILabel m_GatherCntDwn;
 	
 	private bool m_InitIsShowQuest = true;
@@ -130,7 +130,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 	// Tutorial
 	private NvTutorial mTutorial;
     // 按鍵位置
-    public List<Transform> BtnTrs;
+    public List<Transform> BtnTrs = new List<Transform>(new Transform[4]);
 	
 	public FlyObjEft m_FlyObj;
 		
