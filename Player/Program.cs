@@ -7,7 +7,7 @@
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
 //   frames <n>                     run n frames
-//   tree [object path]             the hierarchy with active state, each label's text and sprite name
+//   tree [object path]             the hierarchy with active state, local position, each label's text and sprite name
 //   quit
 using System;
 using System.Text;
@@ -115,6 +115,7 @@ public static class Program
 		GameObject go = t.gameObject;
 		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
 		if (!go.activeSelf) sb.Append(" (inactive)");
+		if (t.localPosition != Vector3.zero) sb.Append(" @").Append(t.localPosition.ToString());
 		// GetComponents, not GetComponent: a placeholder would add a blank one.
 		UILabel label = go.GetComponents<UILabel>().Length > 0 ? go.GetComponents<UILabel>()[0] : null;
 		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');

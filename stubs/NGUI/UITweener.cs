@@ -17,6 +17,7 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 	public bool steeperCurves = false;
 	public int tweenGroup = 0;
+	[System.ComponentModel.DefaultValue(null)]
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	[System.NonSerialized] public OnFinished onFinished;

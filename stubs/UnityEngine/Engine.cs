@@ -94,11 +94,20 @@ namespace UnityEngine
 		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			// a path ("UIRoot/Dialog") places the script on a child, under blank parents of those names
+			string[] path = (name ?? script.Name).Split('/');
+			GameObject go = null;
+			foreach (string part in path)
+			{
+				GameObject child = new GameObject(part, false) { m_Placeholder = true };
+				if (go != null) child.transform.parent = go.transform;
+				go = child;
+			}
 			return go.AddComponent(script);
 		}
 
-		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it.</summary>
+		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it
+		/// (scripts placed under one name share the object).</summary>
 		public static void PlaceOnLoad(string scene, Type script, string name)
 		{
 			s_ScenePlacements.Add(Tuple.Create(scene, script, name));
@@ -283,7 +292,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // a prefab reference
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
@@ -455,8 +464,14 @@ namespace UnityEngine
 				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
 				Application.m_LoadedLevelName = name;
 			}
+			// scripts placed under the same object name in a scene are on one object, as the scene holds them
+			Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
 			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
-				if (p.Item1 == name) PlaceInScene(p.Item2, p.Item3);
+			{
+				if (p.Item1 != name) continue;
+				if (placed.TryGetValue(p.Item3, out GameObject holder)) holder.AddComponent(p.Item2);
+				else placed[p.Item3] = PlaceInScene(p.Item2, p.Item3).gameObject;
+			}
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 
