@@ -532,7 +532,7 @@ namespace UnityEngine
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length == 0) none = none ?? m;
 				else if (arg != null && ps[0].ParameterType.IsInstanceOfType(arg)) exact = exact ?? m;
-				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg)) converted = converted ?? m;
+				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg) || (arg is string && ps[0].ParameterType == typeof(GameObject))) converted = converted ?? m;
 			}
 			return exact ?? none ?? converted;
 		}

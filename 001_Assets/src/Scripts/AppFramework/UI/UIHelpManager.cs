@@ -338,7 +338,8 @@ public class UIHelpManager : MonoBehaviour
 		{
 			if (this.ContentList.children.Count < list.Count)
 			{
-				for (int i = 0; i < list.Count - this.ContentList.children.Count; i++)
+				int missing = list.Count - this.ContentList.children.Count;
+				for (int i = 0; i < missing; i++)
 				{
 					GameObject gameObject = (GameObject)Utility.Instantiate(this.TempleForContent);
 					gameObject.transform.parent = this.ContentList.gameObject.transform;
