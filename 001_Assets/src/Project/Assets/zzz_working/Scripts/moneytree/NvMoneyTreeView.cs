@@ -5,7 +5,7 @@ public class NvMoneyTreeView : MonoBehaviour
 	#region Fields
 	public Transform ModeNodeLink;
 	public UIViewport Viewport;
-	public NvMoneyTreeObjController[] MTObjPerfabList;
+	public NvMoneyTreeObjController[] MTObjPerfabList = new NvMoneyTreeObjController[1];
 
 	private NvMoneyTreeObjController.CallBack mOnWateringEndHandler;
 	private NvMoneyTreeShow mMTShow;
