@@ -89,6 +89,7 @@ public class NvMapSceneModel : ModelBase
     {
         MsgEnterBattleScene scene = _obj as MsgEnterBattleScene;
         Utility.DebugLog("Next Scene: " + scene.scene.res_filename);
+        PlayerPrefs.SetInt("WorldMap_RegionId", GetCurrentRegionId());
 
         AreaSceneSingltonControler lAreaSceneSingltonControler = Singlton.getInstance("AreaSceneSingltonControler") as AreaSceneSingltonControler;
         lAreaSceneSingltonControler.Open(false);
