@@ -73,8 +73,10 @@ namespace UnityEngine
 
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
 
+		// an animation on an inactive object does not play (Unity: Play returns false)
 		public bool Play(string animation)
 		{
+			if (!gameObject.activeInHierarchy) return false;
 			foreach (AnimationState s in m_States) s.m_Playing = false;
 			AnimationState state = State(animation);
 			state.time = 0f;

@@ -62,7 +62,9 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears time, coroutines and preferences: a fresh start for tests.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
+			// what an OnDestroy creates while the world goes (a manager asked for again) goes too
+			for (int pass = 0; pass < 4 && s_Objects.Count > 0; pass++)
+				foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
 			s_Objects.Clear();
 			s_Ticked.Clear();
 			s_Coroutines.Clear();
