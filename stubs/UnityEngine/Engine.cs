@@ -62,7 +62,9 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears time, coroutines and preferences: a fresh start for tests.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
+			// what an OnDestroy creates while the world goes (a manager asked for again) goes too
+			for (int pass = 0; pass < 4 && s_Objects.Count > 0; pass++)
+				foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
 			s_Objects.Clear();
 			s_Ticked.Clear();
 			s_Coroutines.Clear();
@@ -95,17 +97,27 @@ namespace UnityEngine
 		/// a path ("Camera/Dialog") places it on a child of a new placeholder root.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
-			GameObject go = new GameObject(path[0], false) { m_Placeholder = true };
-			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
+			// a path ("UIRoot/Dialog") places the script on a child, under blank parents of those names
+			string[] path = (name ?? script.Name).Split('/');
+			GameObject go = null;
+			foreach (string part in path)
+			{
+				GameObject child = new GameObject(part, false) { m_Placeholder = true };
+				if (go != null) child.transform.parent = go.transform;
+				go = child;
+			}
 			return go.AddComponent(script);
 		}
 
-		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it.</summary>
+		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it
+		/// (scripts placed under one name share the object).</summary>
 		public static void PlaceOnLoad(string scene, Type script, string name)
 		{
 			s_ScenePlacements.Add(Tuple.Create(scene, script, name));
 		}
+
+		/// <summary>True for a blank placeholder: prefab or scene content the project does not have.</summary>
+		public static bool IsPlaceholder(GameObject go) { return go != null && go.m_Placeholder; }
 
 		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
 		public static GameObject FindByPath(string path)
@@ -265,11 +277,11 @@ namespace UnityEngine
 				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
 				if (value is IList items && listOf != null && SerializableClass(listOf))
 					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
-				if (value is Array arr && arr.GetType().GetElementType() is Type et)
+				if (value is IList arr && (arr is Array ? arr.GetType().GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type et)
 				{
-					// an array the script sized itself: its empty elements are the prefab's too
-					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+					// an array or list the script sized itself: its empty elements are the prefab's too
+					for (int i = 0; i < arr.Count; i++)
+						if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
@@ -289,7 +301,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // a prefab reference
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
@@ -461,8 +473,14 @@ namespace UnityEngine
 				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
 				Application.m_LoadedLevelName = name;
 			}
+			// scripts placed under the same object name in a scene are on one object, as the scene holds them
+			Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
 			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
-				if (p.Item1 == name) PlaceInScene(p.Item2, p.Item3);
+			{
+				if (p.Item1 != name) continue;
+				if (placed.TryGetValue(p.Item3, out GameObject holder)) holder.AddComponent(p.Item2);
+				else placed[p.Item3] = PlaceInScene(p.Item2, p.Item3).gameObject;
+			}
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 
@@ -523,7 +541,7 @@ namespace UnityEngine
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length == 0) none = none ?? m;
 				else if (arg != null && ps[0].ParameterType.IsInstanceOfType(arg)) exact = exact ?? m;
-				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg)) converted = converted ?? m;
+				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg) || (arg is string && ps[0].ParameterType == typeof(GameObject))) converted = converted ?? m;
 			}
 			return exact ?? none ?? converted;
 		}
@@ -551,6 +569,8 @@ namespace UnityEngine
 		{
 			if (arg == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t.IsInstanceOfType(arg)) return arg;
+			// the Player's send names the object a UIButtonMessage would pass (its own button)
+			if (t == typeof(GameObject) && arg is string path) return FindGameObject(path);
 			return System.Convert.ChangeType(arg, t);
 		}
 
