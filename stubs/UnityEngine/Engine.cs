@@ -94,7 +94,10 @@ namespace UnityEngine
 		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it
+			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
+			GameObject go = new GameObject(path[0], false) { m_Placeholder = true };
+			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			return go.AddComponent(script);
 		}
 

@@ -749,6 +749,10 @@ public class NvUIListClipCreateHelper : NvTimerListener
             Vector3 tvRatio = Utility.GetScreenRatio();
             m_Bound.extents = new Vector3(tvRatio.x * m_Bound.extents.x, tvRatio.y * m_Bound.extents.y, m_Bound.extents.z);
         }
+        else
+        {
+            SetFullBound();
+        }
 
         m_Panel.transform.position = trFrom.position;
         m_Panel.clipRange = new Vector4(0, 0, m_Panel.clipRange.z, m_Panel.clipRange.w);
