@@ -94,9 +94,10 @@ namespace UnityEngine
 		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it
+			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it; a placed
+			// object of that name gets the script too, as a scene's object holds several
 			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
-			GameObject go = new GameObject(path[0], false) { m_Placeholder = true };
+			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
 			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			return go.AddComponent(script);
 		}
@@ -283,7 +284,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)

@@ -11,7 +11,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 	public NvUIItemDialog m_ItemDlg;
     public NvUIListClipCreateHelper m_BagList;
     public GameObject mScrollBagSlotPrefab;
-    public int mScrollSlotNumber = 0;
+    public int mScrollSlotNumber = 12;
 	
 	private int mScrollListRow = 3;
 	

@@ -22,7 +22,7 @@ public class NvItemUISceneView : MonoBehaviour, IPlayerDataListener
 
     public NvUIListClipCreateHelper m_BagList;
     public GameObject mItemBagSlotPrefab;
-    public int mItemSlotNumber;
+    public int mItemSlotNumber = 12;
     private List<NvInventoryProxy.NvOverlappableItem> mInventoryGroup = new List<NvInventoryProxy.NvOverlappableItem>();
 
     public UIAtlas itemIconAtlas;
