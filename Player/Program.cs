@@ -3,12 +3,13 @@
 // and takes commands on standard input, one a line:
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
-//   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
+//   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap  (Name#1: the second of that name)
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does (an argument with a / names an object)
 //   frames <n>                     run n frames
-//   tree [object path]             the hierarchy with active state, each label's text and sprite name
+//   tree [object path]             the hierarchy with active state (hidden: a widget turned off), each label's text and sprite name
 //   quit
 using System;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -68,7 +69,7 @@ public static class Program
 				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
 				// an argument naming an object by its path passes that object, as UIButtonMessage passes its button
-				object arg = rest.Length > 1 && rest[1].Contains('/') ? Engine.FindByPath(rest[1]) : null;
+				object arg = rest.Length > 1 && rest[1].Contains('/') ? Find(rest[1]) : null;
 				Target(w[1])?.SendMessage(rest[0], arg ?? (rest.Length > 1 ? rest[1] : null), SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;
@@ -103,9 +104,24 @@ public static class Program
 
 	static GameObject Target(string path)
 	{
-		GameObject go = Engine.FindByPath(path) ?? GameObject.Find(path);
+		GameObject go = Find(path);
 		if (go == null) Console.WriteLine("no object " + path);
 		return go;
+	}
+
+	// A part "Name#1" of a path is the second object of that name there (dialogs made from one prefab share its name).
+	static GameObject Find(string path)
+	{
+		if (!path.Contains('#')) return Engine.FindByPath(path) ?? GameObject.Find(path);
+		Transform found = null;
+		foreach (string part in path.Split('/'))
+		{
+			string[] p = part.Split('#');
+			System.Collections.Generic.IEnumerable<Transform> level = found == null ? Engine.Roots().Select(r => r.transform) : found.Cast<Transform>();
+			found = level.Where(t => t.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) : 0).FirstOrDefault();
+			if (found == null) return null;
+		}
+		return found.gameObject;
 	}
 
 	static void Print(Transform t, int depth)
@@ -113,6 +129,7 @@ public static class Program
 		GameObject go = t.gameObject;
 		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
 		if (!go.activeSelf) sb.Append(" (inactive)");
+		if (go.GetComponents<UIWidget>().Any(w => !w.enabled)) sb.Append(" (hidden)");
 		// GetComponents, not GetComponent: a placeholder would add a blank one.
 		UILabel label = go.GetComponents<UILabel>().Length > 0 ? go.GetComponents<UILabel>()[0] : null;
 		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');

@@ -265,7 +265,12 @@ namespace UnityEngine
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+					{
+						if (arr.GetValue(i) != null) continue;
+						if (!SerializableClass(et)) { arr.SetValue(Placeholder(go, f.Name + i, et), i); continue; }
+						arr.SetValue(Activator.CreateInstance(et), i);   // a [Serializable] element, its parts under a child of its own
+						FillFields(arr.GetValue(i), CreatePlaceholderChild(go, f.Name + i), depth + 1);
+					}
 				}
 				else if (SerializableClass(f.FieldType))
 				{

@@ -19,11 +19,11 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
     public UIAtlas itemIconAtlas;
 	
     public NvUIButton[] m_btnFunctionGroup = new NvUIButton[(int)EFunction._eFunc_Number_];
-    public NvMaterialDisplayGroup[] mMaterialDisplayGroup;
-    public NvEquipBaseDisplayGroup[] mEquipBaseDisplayGroup;
-    public NvScrollDisplayGroup[] mScrollDisplayGroup;
+    public NvMaterialDisplayGroup[] mMaterialDisplayGroup = new NvMaterialDisplayGroup[3];
+    public NvEquipBaseDisplayGroup[] mEquipBaseDisplayGroup = new NvEquipBaseDisplayGroup[1];
+    public NvScrollDisplayGroup[] mScrollDisplayGroup = new NvScrollDisplayGroup[1];
 	
-    public NvUIImage[] mMaterialAniImg;
+    public NvUIImage[] mMaterialAniImg = new NvUIImage[3];
 	
     private Vector3 itemIconScale = new Vector3(64, 64, 0);
     public static bool isCache = false;
@@ -163,6 +163,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 				foreach (NvMaterialDisplayGroup material in mMaterialDisplayGroup)
 				{
 					material.mMaterialItem.dlgControllr = gameObject;
+					material.mMaterialItem.index = Array.IndexOf(mMaterialDisplayGroup, material);
 				}
 				
             }
@@ -1286,6 +1287,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
     {
         mCommonUIManager.EnableBaffle(false);
         m_BagList.Lock(false);
+        getFuseItemData(mCharaScrollUseProxy.FuseTargetItem);
     }
 
 
