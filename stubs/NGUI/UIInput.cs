@@ -28,6 +28,9 @@ public class UIInput : MonoBehaviour
 
 	void Awake() { Init(); }
 
+	// Typed text, as UICamera hands it to the selected input (the Player's send … OnInput <text>).
+	void OnInput(string input) { text = text + input; }
+
 	void Init()
 	{
 		if (!mDoInit) return;

@@ -261,15 +261,17 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				if (value is Array arr && arr.GetType().GetElementType() is Type et)
+				Type et = f.FieldType.IsArray ? f.FieldType.GetElementType()
+					: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+				if (value is IList arr && et != null)
 				{
-					// an array the script sized itself: its empty elements are the prefab's too
-					for (int i = 0; i < arr.Length; i++)
+					// an array or list the script sized itself: its empty elements are the prefab's too
+					for (int i = 0; i < arr.Count; i++)
 					{
-						if (arr.GetValue(i) != null) continue;
-						if (!SerializableClass(et)) { arr.SetValue(Placeholder(go, f.Name + i, et), i); continue; }
-						arr.SetValue(Activator.CreateInstance(et), i);   // a [Serializable] element, its parts under a child of its own
-						FillFields(arr.GetValue(i), CreatePlaceholderChild(go, f.Name + i), depth + 1);
+						if (arr[i] != null) continue;
+						if (!SerializableClass(et)) { arr[i] = Placeholder(go, f.Name + i, et); continue; }
+						arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
+						FillFields(arr[i], CreatePlaceholderChild(go, f.Name + i), depth + 1);
 					}
 				}
 				else if (SerializableClass(f.FieldType))
@@ -277,6 +279,8 @@ namespace UnityEngine
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
+				else if (value == null && et != null)   // Unity loads an array or list empty, never null
+					f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(f.FieldType));
 				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
 		}

@@ -27,7 +27,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
     public UIInput mGiftCodeInput;
     public string mDefaultText;
     public UIDraggablePanel[] mPanelList;
-    public NvRewardBtnPopUp[] mBtnPopList;
+    public NvRewardBtnPopUp[] mBtnPopList = new NvRewardBtnPopUp[3];
     public UnityEngine.GameObject mInviteFriendPanel;
     public UnityEngine.GameObject mShadingPanel;
     public NvInviteFriendInfo mInviteFriendInfo;

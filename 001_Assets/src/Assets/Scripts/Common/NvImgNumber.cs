@@ -10,7 +10,7 @@ public class NvImgNumber : NvUIBase
 	private int _mNumber;
 	private Color _mColor;
 	public ANCHOR pivot = ANCHOR.Left;
-	public List<NvUIImage> mImgNumber;
+	public List<NvUIImage> mImgNumber = new List<NvUIImage>(new NvUIImage[7]);
 
 	public int mNumber
 	{
