@@ -225,11 +225,12 @@ namespace UnityEngine
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 
-	// The Java bridge of an Android device: on the desktop player there is no Java side, so calls do nothing.
+	// The Java bridge of an Android device: the engine has no Java side, so calls do nothing; a plugin's Java class is
+	// a stand-in of its own that overrides them.
 	public class AndroidJavaObject
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public void Call(string methodName, params object[] args) { }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public virtual void Call(string methodName, params object[] args) { }
+		public virtual T GetStatic<T>(string fieldName) { return default(T); }
 	}
 }

@@ -33,8 +33,8 @@ public static class Utility
 	// separates the parts of a dictionary description (seal rule | seal text, quest text | finished quest text)
 	private const string kCuterWords = "|";
 
-	// the Java side of the Android build; the desktop player has none
-	public static AndroidJavaObject m_JavaClass = null;
+	// the Java side of the Android build (the native plugin); only the Android path calls it
+	public static AndroidJavaObject m_JavaClass = new IxdalorNative();
 
 	public static bool AuthSinaForce = false;
 	public static bool AuthTencentForce = false;
