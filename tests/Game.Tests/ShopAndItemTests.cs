@@ -79,7 +79,7 @@ public class ShopAndItemTests
 			Assert.True(GameWorld.RunUntil(() => All<NvShopItemFrame>().Length == 3));
 			Choose(1, 1);   // 11 x 20 coins, 50 held
 			AndroidNCoinNotEnoughController topUp = All<ChargeSceneController>()[0].m_NCoinNotEnoughCtrl;
-			Assert.True(GameWorld.RunUntil(() => topUp.m_GORoot.activeSelf));
+			Assert.True(GameWorld.RunUntil(() => topUp.m_HintLbl.text != ""));
 			Assert.Equal("50", topUp.m_CoinLbl.text);
 			NvLocalizationManager text = GameWorld.Manager<NvLocalizationManager>();
 			foreach (int payType in new[] { 2, 3 })
@@ -167,6 +167,269 @@ public class ShopAndItemTests
 			fuse.m_btnFunctionGroup[1].SendMessage("OnClick");
 			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_UI_Area"));
 			Assert.Contains("dungeon_id = 610101", Log(world));
+		}
+	}
+
+	static string Gifts()
+	{
+		long end = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 86400;
+		return "{\"success\":1,\"fetched_gift\":[],\"gift_list\":[{\"gift_id\":203304}],\"gift_master\":{"
+			+ "\"203304\":{\"gift_id\":203304,\"start_date\":1400000000,\"end_date\":" + end + "},"
+			+ "\"203305\":{\"gift_id\":203305,\"gift_type\":1,\"start_date\":1400000000,\"end_date\":" + end + "}},"
+			+ "\"dict\":{\"203304\":{\"name\":\"Recharge gift\"},\"203305\":{\"name\":\"Code gift\"}}}";
+	}
+
+	// The reward box as the main menu's gift button opens it.
+	static NvRewardGetDlg OpenRewards()
+	{
+		Engine.PlaceOnLoad("Scene_RewardGet", typeof(NvRewardGetDlg), "RewardCamera/RewardDlg");
+		GameWorld.Manager<NvRewardGetListener>().Reset();
+		Assert.True(GameWorld.RunUntil(() => All<NvRewardGetDlg>().Length == 1 && All<NvRewardGetDlg>()[0].IsOpened));
+		return All<NvRewardGetDlg>()[0];
+	}
+
+	const string RewardList = "{\"success\":1,\"daily_reward_num\":1,\"event_reward\":[],\"daily_reward\":[{\"drop_id\":701001,"
+		+ "\"reg_date\":1400000000,\"expire\":86400}],\"dict\":{\"701001\":{\"name\":\"Daily chest\"}}}";
+
+	[Fact]
+	public void Rewards_DailyAndGiftTaken_AndAGiftCodeRedeemed()
+	{
+		using (GameWorld world = new GameWorld("getRewardList", RewardList, "useReward", "{\"success\":1,\"reward\":{\"gold\":100}}",
+			"getGiftList", Gifts(), "giftFetch", "{\"success\":1,\"gift\":{\"gift_id\":203304},\"item\":{\"item_id\":203304," + Owner + "}}",
+			"fetchCodeGift", "{\"success\":1,\"item\":{\"item_id\":203501,\"amount\":2}," + Dict + "}"))
+		{
+			GameWorld.LogIn(1001);
+			NvRewardGetDlg dlg = OpenRewards();
+			RewardFrame daily = All<RewardFrame>().Single();
+			Assert.Equal("Daily chest", daily.mRewardTitle.text);
+			daily.mBtnGet.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => Popup().mItemNumber.text == "+100"));
+			Assert.Contains("drop_id = 701001\n  reg_date = 1400000000", Log(world).Replace("\r", ""));
+
+			dlg.SendMessage("OnGiftClicked");
+			Assert.True(GameWorld.RunUntil(() => All<RewardFrame>().Length == 3));
+			Engine.Step();   // the frames see which gifts can be fetched now
+			All<RewardFrame>().First(f => f.mData.mRewardID == 203304).SendMessage("OnClick");
+			dlg.SendMessage("OnGiftRewerdBtnClick");
+			Assert.True(GameWorld.RunUntil(() => Popup().mItemName.text == "Recharge gift"));
+			All<RewardFrame>().First(f => f.mData.mRewardID == 203305).SendMessage("OnClick");
+			dlg.mGiftCodeInput.SendMessage("OnInput", "AB12");
+			dlg.SendMessage("OnGiftRewerdBtnClick");
+			Assert.True(GameWorld.RunUntil(() => Popup().mItemName.text == "Rice"));
+			Assert.Equal("+2", Popup().mItemNumber.text);
+			Assert.Contains("code = AB12", Log(world));
+			Assert.DoesNotContain("gift_id = 203305", Log(world));
+		}
+	}
+
+	[Fact]
+	public void Codes_BadlyTypedOrWrongCodeRefused_InviteCodeTaken_InviteGiftsListed()
+	{
+		string invite = "{\"success\":1,\"system_time\":1400000000,\"reward_info\":{\"reward_interval_gift\":{\"gift_id\":203410},"
+			+ "\"been_invite_reward\":{\"gift_id\":203400},\"reward_hash\":{\"1\":{\"gift_id\":203401},\"3\":{\"gift_id\":203403}}},"
+			+ "\"player_invite_info\":{\"invite_num\":2,\"invite_code\":\"KAGE01\"},\"share_info\":{\"android\":\"Join me\"},"
+			+ "\"dict\":{\"203400\":{\"name\":\"Welcome\"},\"203401\":{\"name\":\"First\"},\"203403\":{\"name\":\"Third\"},\"203410\":{\"name\":\"Fifth\"}}}";
+		using (GameWorld world = new GameWorld("getRewardList", RewardList, "getGiftList", Gifts(), "getInviteInfo", invite,
+			"fetchCodeGift", "{\"success\":0,\"err\":{\"code\":720300,\"message\":{\"title\":\"\",\"message\":\"No such code\"}}}",
+			"enterInviteCode", "{\"success\":1,\"invite_player_nickname\":\"Hanzo\"}"))
+		{
+			GameWorld.LogIn(1001);
+			NvRewardGetDlg dlg = OpenRewards();
+			dlg.SendMessage("OnGiftClicked");
+			Assert.True(GameWorld.RunUntil(() => All<RewardFrame>().Length == 3));
+			Engine.Step();   // the frames see which gifts can be fetched now
+			All<RewardFrame>().First(f => f.mData.mRewardID == 203305).SendMessage("OnClick");
+			foreach (string code in new[] { "ab-1", "ZZ99" })
+			{
+				dlg.mGiftCodeInput.text = code;
+				dlg.SendMessage("OnGiftRewerdBtnClick");
+				Assert.True(GameWorld.RunUntil(() => Box() != null));
+				string expected = code == "ab-1" ? GameWorld.Manager<NvLocalizationManager>().GetValue("GiftCodeInputErrorNotice") : "No such code";
+				Assert.Equal(expected, Box().m_LblText.text);
+				Box().SendMessage("OnOkClicked");
+				GameWorld.RunUntil(() => Box() == null);
+			}
+			Assert.DoesNotContain("code = ab-1", Log(world));
+
+			dlg.SendMessage("OnInviteFriendClicked");
+			Assert.True(GameWorld.RunUntil(() => All<InviteGiftFrame>().Length == 3));
+			Assert.Equal(new[] { "+1", "+3", "..." }, All<InviteGiftFrame>().Select(f => f.mLblInviteNumber.text).ToArray());
+			Assert.Equal("KAGE01", dlg.mInviteFriendInfo.mLblPlayerInviteCode.text);
+			dlg.mInviteFriendInfo.mInpInviteCodeInput.text = "HANZO7";
+			dlg.SendMessage("OnInviteCodeInputClicked");
+			Assert.True(GameWorld.RunUntil(() => dlg.mInviteFriendInfo.mLblInviteRequest.text.Contains("Hanzo")));
+			Assert.Contains("invite_code = HANZO7", Log(world));
+		}
+	}
+
+	[Fact]
+	public void YouGot_ListsSixAPageWithPaging_AndShowsACharacterWithItsSchoolAndRank()
+	{
+		string many = "{\"success\":1,\"reward\":{\"gold\":1,\"mcoin\":2,\"exp\":3,\"maturity\":4,\"energy_pve\":5,\"energy_pvp\":6,"
+			+ "\"material_list\":{\"200101\":{\"amount\":7}}}," + Dict + "}";
+		using (GameWorld world = new GameWorld("getMaterialList", Inventory, "getReward", many))
+		{
+			GameWorld.LogIn(1001);
+			NvItemUISceneView view = OpenItems().m_ItemUISceneView;
+			view.SendMessage("OnListItemSelected", All<NvScrollItem>().First(s => s.mItemId == 203501).gameObject);
+			view.m_btnFunctionGroup[1].SendMessage("OnClick");
+			NvItemUseMessage got = Popup();
+			System.Func<string[]> shown = () => got.GetComponentsInChildren<NvItemUseUnit>().Select(u => u.mNumber.text).Where(t => t != "").ToArray();
+			Assert.True(GameWorld.RunUntil(() => shown().Length == 6));
+			Assert.True(got.mBtnMultiPageUp.visible);
+			Assert.False(got.mBtnMultiPageDown.visible);
+			got.mBtnMultiPageUp.SendMessage("OnClick");
+			Assert.Equal(new[] { "+7" }, shown());
+			Assert.Equal("Iron", got.GetComponentsInChildren<NvItemUseUnit>().First(u => u.mNumber.text == "+7").mName.text);
+			got.mBtnMultiPageDown.SendMessage("OnClick");
+			Assert.Equal(6, shown().Length);
+
+			world.Reply("getReward", "{\"success\":1,\"reward\":{\"chara_list\":{\"551203\":{\"amount\":1}}},\"dict\":{\"551203\":{\"name\":\"Wolf\"}}}");
+			Engine.Step(40);   // the use button takes a tap again a second later
+			view.SendMessage("OnListItemSelected", All<NvScrollItem>().First(s => s.mItemId == 203501).gameObject);
+			view.m_btnFunctionGroup[1].SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => got.mCharaName.text.EndsWith("Wolf[-]")));
+			NvLocalizationManager text = GameWorld.Manager<NvLocalizationManager>();
+			Assert.Equal(text.GetValue(Utility.School2LocKey(103)) + "  " + text.GetValue(Utility.MonsterRank2LocKey(1)), got.mCharaSchool_Rank.text);
+		}
+	}
+
+	const string EnergyOwner = "\"owner\":{\"player_id\":1001,\"mcoin\":50,\"energy_pve\":40,\"energy_pvp\":3}";
+
+	static ChargeSceneController PlaceCharge()
+	{
+		Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
+		ChargeSceneController charge = null;
+		Assert.True(GameWorld.RunUntil(() => (charge = NvPlayerManager.getInstance().ChargeController) != null && charge.CanInput));
+		return charge;
+	}
+
+	[Fact]
+	public void StaminaItems_UseOneOrBuyEnergy_EnergyUpdatedAndTheOpenerRefreshed()
+	{
+		using (GameWorld world = new GameWorld("getMaterialList", Inventory, "getReward", "{\"success\":1,\"reward\":{\"energy_pve\":30},"
+			+ "\"item\":{\"item_id\":203501," + EnergyOwner.Replace("40", "30") + "}}", "recoverEnergy", "{\"success\":1,\"energy\":50,\"mcoin\":20," + EnergyOwner + "}"))
+		{
+			NvPlayer player = GameWorld.LogIn(1001);
+			PlaceCharge();
+			Engine.PlaceOnLoad("NotifyEnerge", typeof(NvEnergeItemBuy), "EnergeItemDlg");
+			int refreshed = 0;
+			NvEnergyItemBuyControler.Inst.Open(NvEnergeItemBuy.EnergyType.NOMAL_ENERGE, () => refreshed++);
+			NvEnergeItemBuy dlg = null;
+			Assert.True(GameWorld.RunUntil(() => (dlg = All<NvEnergeItemBuy>().FirstOrDefault()) != null && dlg.energy1.nameLabel.text.EndsWith("x3")));
+			Assert.False(dlg.energy0.confirmBtn.isEnabled);   // none of the small rice held
+			dlg.SendMessage("OnUseEnerge1");
+			Assert.True(GameWorld.RunUntil(() => refreshed == 1));
+			Assert.EndsWith("x2", dlg.energy1.nameLabel.text);
+			Assert.Equal(30, player.server_energy);
+
+			dlg.SendMessage("OnBuyEnerge");
+			BuyEnergyController buy = NvPlayerManager.getInstance().ChargeController.m_BuyEnergyCtrl;
+			Assert.True(GameWorld.RunUntil(() => buy.m_CostLbl.text == "20/50"));
+			Assert.Equal("+50", buy.m_EnergyNumLbl.text);
+			buy.SendMessage("OnPressConfirmBuyEnergy");
+			Assert.True(GameWorld.RunUntil(() => refreshed == 2));
+			Assert.Equal(40, player.server_energy);
+			Assert.Contains("type = 1\n  d = 0", Log(world).Replace("\r", ""));
+		}
+	}
+
+	[Fact]
+	public void ChargePanels_ShowThePriceFromTheReply_PostTheConfirmedPurchase_TooFewCoinsGoToTheTopUp()
+	{
+		string trap = "{\"success\":1,\"trap\":{\"trap_id\":201001,\"mcoin\":15},\"dict\":{\"201001\":{\"name\":\"Spikes\"}},"
+			+ "\"resource\":{\"201001\":{\"0\":{\"res_filename\":\"spikes\"}}}}";
+		using (GameWorld world = new GameWorld("buyTrap", trap, "extendSlot", "{\"success\":1,\"mcoin\":30," + Owner.Replace("40", "45") + "}",
+			"clearBldgCD", "{\"success\":1,\"mcoin\":12}"))
+		{
+			NvPlayer player = GameWorld.LogIn(1001);
+			player.mCoin = 50;
+			ChargeSceneController charge = PlaceCharge();
+
+			charge.ShowBuyTrap();
+			Assert.True(GameWorld.RunUntil(() => charge.m_BuyTrapCtrl.m_TrapCost.text == "15/50"));
+			Assert.Equal("Spikes", charge.m_BuyTrapCtrl.m_TrapName.text);
+			for (int i = 0; i < 3; i++) charge.m_BuyTrapCtrl.SendMessage("PlusTrap");   // 4 x 15
+			charge.m_BuyTrapCtrl.SendMessage("OnPressConfirmBuyTrap");
+			Assert.True(GameWorld.RunUntil(() => charge.m_NCoinNotEnoughCtrl.m_HintLbl.text != ""));
+			Assert.DoesNotContain("d = 0", Log(world));
+			charge.m_NCoinNotEnoughCtrl.SendMessage("OnPressCancelNCoin");
+
+			charge.ShowExtend(ExtendSlotController.E_EXTEND_TYPE.TYPE_GEARS);
+			Assert.True(GameWorld.RunUntil(() => charge.m_ExtendCtrl.m_CostLbl.text == "30/50"));
+			charge.m_ExtendCtrl.SendMessage("OnPressConfirmExtend");
+			Assert.True(GameWorld.RunUntil(() => player.equip_slot == 45));
+
+			charge.ShowHarvestCoolDown(new BuildingData { bldg_id = 600002, location = 3 }, 3600, "Farm");
+			Assert.True(GameWorld.RunUntil(() => charge.m_BuyHarvestCtrl.m_CostLbl.text == "12/50"));
+			Assert.Equal("Farm", charge.m_BuyHarvestCtrl.m_BldgNameLbl.text);
+			charge.m_BuyHarvestCtrl.SendMessage("OnPressConfirmBuyHarvest");
+			Assert.True(GameWorld.RunUntil(() => Log(world).Replace("\r", "").Contains("d = 0\n  bldg_id = 600002\n  location = 3")));
+		}
+	}
+
+	// The top-up as the "not enough coins" panel leads to it: the quantity chosen, the platform's billing.
+	static string TopUp(ChargeSceneController charge, int balance)
+	{
+		IxdalorManager.SetBalanceForTest(balance);
+		charge.InsuffientNCoin();
+		Assert.True(GameWorld.RunUntil(() => charge.m_NCoinNotEnoughCtrl.m_HintLbl.text != ""));
+		charge.m_NCoinNotEnoughCtrl.SendMessage("OnPressBuyNCoin");
+		AndroidBuyNCoinController buy = charge.m_AndroidBuyCtrl;
+		Assert.True(GameWorld.RunUntil(() => buy.m_NumLbl.text == "1"));
+		buy.SendMessage("PlusTenNum");
+		buy.SendMessage("OnPressConfirmBuyNCoin");
+		return buy.m_NumLbl.text;
+	}
+
+	[Fact]
+	public void TopUp_UnpaidIsRefusedAndShown_WithABalanceTheCoinsArePosted()
+	{
+		using (GameWorld world = new GameWorld("createSession", "{\"success\":1,\"session_id\":\"s-1\",\"world_list\":{}}",
+			"createTransaction", "{\"success\":1,\"transactionId\":\"tx-1\"}", "commitTransaction", "{\"success\":1," + Owner.Replace("\"mcoin\":50", "\"mcoin\":61") + "}"))
+		{
+			NvPlayer player = GameWorld.LogIn(1001);
+			ChargeSceneController charge = PlaceCharge();
+			try
+			{
+				Assert.Equal("11", TopUp(charge, 0));
+				Assert.True(GameWorld.RunUntil(() => Box() != null));
+				Assert.Equal("Insufficient balance.", Box().m_LblText.text);
+				Assert.Contains("\"quantity\":11", Log(world));
+				Assert.DoesNotContain("_slg_commitTransaction", Log(world));
+				Box().SendMessage("OnOkClicked");
+
+				TopUp(charge, 100);
+				Assert.True(GameWorld.RunUntil(() => player.mCoin == 61));
+				Assert.Contains("transactionId = tx-1", Log(world));
+			}
+			finally { IxdalorManager.SetBalanceForTest(0); }
+		}
+	}
+
+	[Fact]
+	public void Weibo_ShareTextConfirmed_ThePluginsAnswerShown()
+	{
+		string invite = "{\"success\":1,\"reward_info\":{\"reward_interval_gift\":{\"gift_id\":203410},\"been_invite_reward\":{\"gift_id\":203400},"
+			+ "\"reward_hash\":{}},\"player_invite_info\":{\"invite_code\":\"KAGE01\"},\"share_info\":{\"android\":\"Join me: KAGE01\"},"
+			+ "\"dict\":{\"203400\":{\"name\":\"Welcome\"},\"203410\":{\"name\":\"Fifth\"}}}";
+		using (GameWorld world = new GameWorld("getRewardList", RewardList, "getInviteInfo", invite))
+		{
+			GameWorld.LogIn(1001);
+			NvRewardGetDlg dlg = OpenRewards();
+			dlg.SendMessage("OnInviteFriendClicked");
+			Assert.True(GameWorld.RunUntil(() => dlg.mInviteFriendInfo.mLblPlayerInviteCode.text == "KAGE01"));
+			dlg.SendMessage("OnShareInvateCodeClicked");
+			dlg.mWeibo.SendMessage("WeiboShareSina");
+			Assert.True(GameWorld.RunUntil(() => Box() != null));
+			Assert.Equal("Join me: KAGE01", Box().m_LblText.text);
+			Assert.False(dlg.mWeibo.mBtnSina.collider.enabled);
+			Box().SendMessage("OnYesClicked");
+			Assert.True(GameWorld.RunUntil(() => dlg.mWeibo.mBtnSina.collider.enabled));
+			GameWorld.RunUntil(() => Box() == null);
+			Engine.FindByPath("EventManager").SendMessage("OnWeiboShare", "0,7");   // the plugin reports the post sent
+			Assert.True(GameWorld.RunUntil(() => Box() != null));
+			Assert.Equal(GameWorld.Manager<NvLocalizationManager>().GetValue("WeiboSuccessSina"), Box().m_LblText.text);
 		}
 	}
 }
