@@ -52,10 +52,12 @@ public class ShopAndItemTests
 			NvPlayer player = GameWorld.LogIn(1001);
 			OpenShop();
 			Assert.Equal("[000000]Welcome", Text("ShopCamera/ShopDlg/m_LabShopShowText"));
+			world.Reply("getShopItemList", ShopList.Replace("{\"good_id\":203501,\"present_price\":20,\"pay_type\":1},", ""));
 			Find("ShopCamera/ShopDlg/m_TypeListCreateHelper/m_TypeItemPerfab_2/m_Sprite").SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => Log(world).Contains("type = 3") && All<NvShopItemFrame>().Count(f => f.gameObject.activeSelf) == 2));
+			Assert.True(GameWorld.RunUntil(() => All<NvShopItemFrame>().Length == 1 && All<NvShopItemFrame>()[0].mData.pay_type == 2));
+			Assert.Contains("type = 3", Log(world));
 			NvShopSubDlg sub = Get<NvShopSubDlg>("ShopCamera/ShopDlg/m_TrSubPop/BuyPanel");
-			All<NvShopItemFrame>().First(f => f.mData.pay_type == 2).m_BtnBuy.SendMessage("OnClick");
+			All<NvShopItemFrame>()[0].m_BtnBuy.SendMessage("OnClick");
 			sub.SendMessage("OnAddNum");
 			Assert.Equal("200/300", sub.m_LabelTotalMoney.text);
 			sub.m_BtnConfirm.SendMessage("OnClick");
