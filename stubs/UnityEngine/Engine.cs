@@ -97,15 +97,11 @@ namespace UnityEngine
 		/// a path ("Camera/Dialog") places it on a child of a new placeholder root.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			// a path ("UIRoot/Dialog") places the script on a child, under blank parents of those names
-			string[] path = (name ?? script.Name).Split('/');
-			GameObject go = null;
-			foreach (string part in path)
-			{
-				GameObject child = new GameObject(part, false) { m_Placeholder = true };
-				if (go != null) child.transform.parent = go.transform;
-				go = child;
-			}
+			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it; a placed
+			// object of that name gets the script too, as a scene's object holds several
+			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
+			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
+			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			return go.AddComponent(script);
 		}
 
@@ -273,22 +269,26 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				Type listOf = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
-				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
-				if (value is IList items && listOf != null && SerializableClass(listOf))
-					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
-				if (value is IList arr && (arr is Array ? arr.GetType().GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type et)
+				Type et = f.FieldType.IsArray ? f.FieldType.GetElementType()
+					: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+				if (value is IList arr && et != null)
 				{
 					// an array or list the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Count; i++)
-						if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et);
+					{
+						if (arr[i] != null) continue;
+						if (!SerializableClass(et)) { arr[i] = Placeholder(go, f.Name + i, et); continue; }
+						arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
+						FillFields(arr[i], CreatePlaceholderChild(go, f.Name + i), depth + 1);
+					}
 				}
 				else if (SerializableClass(f.FieldType))
 				{
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
-				else if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));	// Unity loads an unset array empty
+				else if (value == null && et != null)   // Unity loads an array or list empty, never null
+					f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(f.FieldType));
 				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
 		}
@@ -301,7 +301,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // a prefab reference
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
