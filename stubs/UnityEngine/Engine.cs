@@ -95,6 +95,7 @@ namespace UnityEngine
 		public static Component PlaceInScene(Type script, string name)
 		{
 			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			if (script == typeof(Camera) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
 			return go.AddComponent(script);
 		}
 
@@ -261,7 +262,8 @@ namespace UnityEngine
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+						if (SerializableClass(et)) { if (arr.GetValue(i) == null) arr.SetValue(Activator.CreateInstance(et), i); FillFields(arr.GetValue(i), go, depth + 1); }
+						else if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
@@ -282,6 +284,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)

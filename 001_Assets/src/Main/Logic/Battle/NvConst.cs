@@ -52,10 +52,10 @@ public static class NvConst
 	// the billboard (hp bar, damage numbers) over a fighter
 	public const string FIGHT_BB_RESNAME = "Combat Prefabs/FightBB2";
 
-	// appearance parts: the keys of Appearance.m_allItems are the AppearanceItemType numbers
+	// appearance parts: keys of Appearance.m_allItems
 	public static class EAppearPartType
 	{
-		public const int BODY = (int)AppearanceItemType.appitem_Body;
+		public const int BODY = 2;		// the item NvAvatar.ResetAvatar builds the character's model from
 		public const int LEFT_WEAPON = (int)AppearanceItemType.appitem_Weapon1;
 		public const int RIGHT_WEAPON = (int)AppearanceItemType.appitem_Weapon2;
 	}

@@ -7,8 +7,11 @@ using UnityEngine;
 public class NvFightSceneController : MonoBehaviour
 {
     bool m_IsInit = false;
+    [System.ComponentModel.DefaultValue(null)]
     public NvSkillController skill;
+    [System.ComponentModel.DefaultValue(null)]
     public NvFightController fight;
+    [System.ComponentModel.DefaultValue(null)]
     public NvFightPostionController fightpos;
 
     SceneManager scenemgr;

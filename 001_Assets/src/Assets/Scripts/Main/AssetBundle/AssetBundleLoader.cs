@@ -65,9 +65,15 @@ public class AssetBundleLoader : MonoBehaviour, SceneSwitchListener
         }
     }
 
+    // a scene started on its own (no boot before it): the loader works from the record shipped with the game
     public void FakeInit()
     {
+        if (bInit)
+            return;
 
+        versionCtr = new VersionControl();
+        versionCtr.FakeInit(this);
+        bInit = true;
     }
 
     int Sum(List<AssetLoadHandle> list)

@@ -211,7 +211,8 @@ public class NvFightController : ControllerBase {
 		bool IsOneWin = false;
 		bool isNeedCamAnim = IsNeedCamAnim();
 
-		PlayCamAnim(5,null);	
+		if (isNeedCamAnim) PlayCamAnim(5,null);	
+		else StartCoroutine(WaitToPlayOverWinMotion());
 	}
 
 
@@ -1051,8 +1052,7 @@ public class NvFightController : ControllerBase {
 			sceneMan.ChangeScene("Scene_Train", null, true);
 
 		}
-		
-		if (battlemgr.GetBattleType() == BattleMode.PkBattle || battlemgr.GetBattleType() == BattleMode.TreasureHunt)
+		else if (battlemgr.GetBattleType() == BattleMode.PkBattle || battlemgr.GetBattleType() == BattleMode.TreasureHunt)
 		{
 			sceneMan.ChangeScene("Scene_DailyChallenge", null, true);
 		}

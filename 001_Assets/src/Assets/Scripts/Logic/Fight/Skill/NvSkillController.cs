@@ -64,7 +64,7 @@ public class SkillDesc
     //get hit Animation speed
     public float[] GetHitSpeed()
     {
-        return new float[2] { ((float)m_PreMotionSpeed / 1000.0f), ((float)m_HitMotionSpeed / 1000.0f) };
+        return new float[2] { ((float)m_HitMotionSpeed / 1000.0f), ((float)m_HitEfxSpeed / 1000.0f) };
     }
 
     //get attacker skill move speed
