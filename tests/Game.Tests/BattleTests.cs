@@ -1,51 +1,94 @@
-// Battles: a battle type set by its caller, the battle scene's NvFightSceneController, the script played round by round.
+// Battles: a caller sets the battle type and loads a battle scene; the scene's NvFightSceneController starts the fight
+// (NvFightController/Model/View), which gets its script (or takes the one the caller handed over), creates the
+// fighters, plays every action to the end and shows the result, the reward and the way back.
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BattleTests
 {
-	readonly ITestOutputHelper m_Out;
-	public BattleTests(ITestOutputHelper output) { m_Out = output; }
-
-	const string Actor = "{{\"chara_id\":500001,\"side\":{0},\"position\":{1},\"hp\":100,\"hp_max\":100,\"mp\":0,\"mp_max\":100}}";
-	static string Dungeon()
+	// A fighter of the script: chara 500001 (Combat Prefabs tables) on a side (1 ours, 2 theirs) at a box.
+	static string Actor(int side, int pos, int hp = 100)
 	{
-		string p1 = "{\"1\":" + string.Format(Actor, 1, 1) + "}";
-		string p2 = "{\"1\":" + string.Format(Actor, 2, 1) + "}";
-		string hit = "{\"action_type\":\"attack\",\"action_id\":5100010,\"actor\":{\"chara_id\":500001,\"side\":1,\"position\":1,\"hp_delta\":0,\"mp_delta\":10},"
-			+ "\"others\":[{\"chara_id\":500001,\"side\":2,\"position\":1,\"hp_delta\":-100,\"mp_delta\":0,\"result\":\"hit\",\"battle_status\":{\"-1\":1}}]}";
-		return "{\"success\":1,\"dungeon_battle\":{\"p1\":" + p1 + ",\"p2\":" + p2 + ",\"round\":{\"Round\":[{\"round_num\":1,\"action\":[" + hit + "]}]},\"result\":\"win\"},"
-			+ "\"dict\":{\"500001\":{\"name\":\"Kage\"}}}";
+		return "\"" + pos + "\":{\"chara_id\":500001,\"side\":" + side + ",\"position\":" + pos + ",\"hp\":" + hp + ",\"hp_max\":100,\"mp\":0,\"mp_max\":100}";
 	}
 
-	[Fact]
-	public void Scratch()
+	// An action: the actor (side, box) uses the skill on the target (side, box) with that result; dead: the target falls.
+	static string Act(string type, int skill, int side, int pos, int tside, int tpos, int hp, string result, bool dead = false, string buffs = "")
 	{
-		System.IO.StringWriter log = new System.IO.StringWriter();
-		System.IO.TextWriter stdout = Console.Out;
-		Console.SetOut(log);
-		try
+		return "{\"action_type\":\"" + type + "\",\"action_id\":" + skill + ",\"actor\":{\"chara_id\":500001,\"side\":" + side + ",\"position\":" + pos
+			+ ",\"mp_delta\":10" + buffs + "},\"others\":[{\"chara_id\":500001,\"side\":" + tside + ",\"position\":" + tpos + ",\"hp_delta\":" + hp
+			+ ",\"result\":\"" + result + "\"" + (dead ? ",\"battle_status\":{\"-1\":1}" : "") + "}]}";
+	}
+
+	// The battle part of a reply: one fighter a side, the rounds (each a list of actions) and the result.
+	static string Fight(string result, params string[] rounds)
+	{
+		string r = string.Join(",", rounds.Select((a, i) => "{\"round_num\":" + (i + 1) + ",\"action\":[" + a + "]}"));
+		return "\"p1\":{" + Actor(1, 1) + "},\"p2\":{" + Actor(2, 1) + "},\"round\":{\"Round\":[" + r + "]},\"result\":\"" + result + "\"";
+	}
+
+	const string Win = "\"reward\":{\"exp\":10,\"gold\":50},\"owner\":{\"player_id\":1001,\"gold\":150},\"dict\":{\"500001\":{\"name\":\"Kage\"}}";
+	const string Rival = ",\"tgt_owner\":{\"player_id\":2002,\"nickname\":\"Rival\"}";
+
+	// The game logged in, the battle scenes placing their scripts as the scenes hold them.
+	static GameWorld World(params string[] replies)
+	{
+		GameWorld world = new GameWorld(replies);
+		GameWorld.LogIn(1001);
+		NvTutorialManager.getInstance().mPlayerLevel = 30;   // past the tutorial, as the login sets it
+		foreach (string scene in new[] { "BattleScene - Arena", "BattleScene - Arena2" })
 		{
-			using (GameWorld world = new GameWorld("dungeonExplore", Dungeon()))
-			{
-				GameWorld.LogIn(1001);
-				NvTutorialManager.getInstance().mPlayerLevel = 30;
-				Engine.PlaceOnLoad("BattleScene - Arena", typeof(NvFightSceneController), "NvFightSceneControllerObj");
-				Engine.PlaceOnLoad("BattleScene - Arena", typeof(Camera), "SceneCamera");
-				Engine.PlaceOnLoad("BattleScene - Arena", typeof(FightCamAnimCtr), "FightCamera");
-				Engine.PlaceOnLoad("Scene_UI_Fight", typeof(NvUIDialogManager), "FightUIRoot");
-				GameWorld.Manager<NvBattleManager>().SetBattleType(BattleMode.DungeonBattle);
-				GameWorld.Manager<SceneManager>().ChangeScene("BattleScene - Arena");
-				GameWorld.RunUntil(() => false, 1500);
-				Program.Command("tree");
-				m_Out.WriteLine(world.ServerLog.ToString());
-				NvUIBattleHudDlg hud = UnityEngine.Object.FindObjectOfType(typeof(NvUIBattleHudDlg)) as NvUIBattleHudDlg;
-				m_Out.WriteLine("HUD " + (hud == null) + " " + (hud != null ? (hud.m_SkillIconGroup[0] == null) + " icon " + (hud.m_SkillIconGroup[0]?.m_Icon == null) + " go " + hud.gameObject.name + "/" + hud.transform.parent?.name : ""));
-			}
+			Engine.PlaceOnLoad(scene, typeof(NvFightSceneController), "NvFightSceneControllerObj");
+			Engine.PlaceOnLoad(scene, typeof(Camera), "SceneCamera");
+			Engine.PlaceOnLoad(scene, typeof(ShakeCamera), "SceneCamera");
+			Engine.PlaceOnLoad(scene, typeof(FightCamAnimCtr), "FightCamera");
 		}
-		catch (Exception e) { m_Out.WriteLine(e.ToString()); }
-		finally { Console.SetOut(stdout); string s = log.ToString(); System.IO.File.WriteAllText("/tmp/b11/log.txt", s); }
+		Engine.PlaceOnLoad("Scene_UI_Fight", typeof(NvUIDialogManager), "FightUIRoot");
+		return world;
+	}
+
+	// What a caller does: the battle type (and the script it already has), then the battle scene.
+	static void Enter(BattleMode mode, MsgBase msg = null, string scene = "BattleScene - Arena")
+	{
+		GameWorld.Manager<NvBattleManager>().SetBattleType(mode, msg);
+		GameWorld.Manager<SceneManager>().ChangeScene(scene);
+	}
+
+	static T Open<T>(int frames = 2000) where T : NvUIDialogBase
+	{
+		T dlg = null;
+		Assert.True(GameWorld.RunUntil(() => (dlg = UnityEngine.Object.FindObjectOfType(typeof(T)) as T) != null && dlg.isRun, frames), typeof(T).Name + " not open");
+		return dlg;
+	}
+
+	static NvFightView View() { return UnityEngine.Object.FindObjectOfType(typeof(NvFightView)) as NvFightView; }
+
+	[Fact]
+	public void DungeonBattle_PlaysEveryActionShowsResultAndRewardAndOkGoesBackToTheArea()
+	{
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", Act("attack", 0, 1, 1, 2, 1, -60, "critical") + "," + Act("attack", 0, 2, 1, 1, 1, 0, "dodge"),
+			Act("attack", 0, 1, 1, 2, 1, -40, "hit", true)) + "}," + Win + "}";
+		using (GameWorld world = World("dungeonExplore", reply))
+		{
+			GameWorld.Manager<SceneManager>().ChangeScene("Scene_UI_Area");   // the area map, where the dungeon is chosen
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_UI_Area"));
+			PlayerPrefs.SetInt("current_dungeon_id", 610101);
+			PlayerPrefs.SetInt("current_maxbattle_id", 1);
+			Enter(BattleMode.DungeonBattle);
+			NvUIBattleReward reward = Open<NvUIBattleReward>();
+			Assert.Contains("dungeon_id = 610101", world.ServerLog.ToString().Replace("  ", " "));
+			Assert.Equal("win", View().m_BattleEndDlg.m_ResultSprite.spriteName);
+			NvUIBattlePetShow teams = View().m_BattlePetShow;
+			Assert.Equal("0/100", teams.m_OtherCharaDescs[0].mLabelHP.text);
+			Assert.Equal("100/100", teams.m_OurCharaDescs[0].mLabelHP.text);
+			Assert.Equal("10", reward.m_ExpLabel.text);
+			Assert.Equal("50", reward.m_GoldLabel.text);
+			Assert.Equal(150, NvPlayerManager.getInstance().CurrentPlayer.money);
+			reward.SendMessage("OnOk");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_UI_Area"));
+			Assert.False(GameWorld.Manager<NvBattleManager>().IsFighting());
+		}
 	}
 }
