@@ -91,4 +91,32 @@ public class BattleTests
 			Assert.False(GameWorld.Manager<NvBattleManager>().IsFighting());
 		}
 	}
+
+	// Each caller's battle type asks for its own script (or plays the one handed over) and OK leads back to its scene;
+	// a train battle goes to the train scene only (not on to the scene before the battle).
+	[Theory]
+	[InlineData(BattleMode.FriendPk, "challengeBattle", "friend_pk = 1", "FriendsScene")]
+	[InlineData(BattleMode.PkBattle, "challengeBattle", "tgt_player_id = 2002", "Scene_DailyChallenge")]
+	[InlineData(BattleMode.TrainBattle, "rankupBattle", "dungeon_id = 619003", "Scene_Train")]
+	[InlineData(BattleMode.HuntBattle, "hunteryardBattle", "phye_id = 7", "Scene - ConstructionSite")]
+	[InlineData(BattleMode.TreasureHunt, null, null, "Scene_DailyChallenge")]
+	public void EachBattleType_GetsItsScriptAndOkGoesBackToItsCaller(BattleMode mode, string command, string argument, string back)
+	{
+		string battle = Fight("win", Act("attack", 0, 1, 1, 2, 1, -100, "hit", true));
+		string reply = "{\"success\":1," + (mode == BattleMode.TrainBattle ? "\"dungeon_battle\":{" + battle + "}" : mode == BattleMode.HuntBattle ? "\"hy_battle\":{" + battle + "}" : battle + Rival) + "," + Win + "}";
+		using (GameWorld world = World(command ?? "none", reply))
+		{
+			NvBattleManager battles = GameWorld.Manager<NvBattleManager>();
+			battles.SetPkTargetPlayerId(2002);
+			battles.SetTrainDungeonId(619003);
+			battles.SetHuntId(7);
+			Enter(mode, command == null ? NvLitJson.JsonMapper.ToObject<MsgPKRound>(reply) : null, "BattleScene - Arena2");
+			Open<NvUIBattleReward>().SendMessage("OnOk");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == back));
+			GameWorld.RunUntil(() => false, 5);
+			Assert.Equal(back, Application.loadedLevelName);
+			if (argument != null) Assert.Contains(argument, world.ServerLog.ToString());
+			else Assert.DoesNotContain("request", world.ServerLog.ToString());
+		}
+	}
 }
