@@ -119,4 +119,38 @@ public class BattleTests
 			else Assert.DoesNotContain("request", world.ServerLog.ToString());
 		}
 	}
+
+	// One attack and a buff: a skill's name goes up over its user, the hit or critical damage over its target (its HP
+	// follows), a dodge shows the dodge word, the buff it adds shows its name and takes effect in a later round (a
+	// buff hit), then goes; the next action starts only when the last one is over.
+	[Fact]
+	public void Attack_ShowsSkillNameDamageDodgeAndBuffAsTheScriptSays()
+	{
+		string poison = ",\"buff_delta\":[{\"buff_id\":1,\"buff_ins\":5,\"status\":\"{0}\"}]";
+		string craft = Act("craft", 5000011, 1, 1, 2, 1, -30, "critical").Replace("\"result\"", poison.Replace("{0}", "add").Substring(1) + ",\"result\"");
+		string effect = "{\"action_type\":\"buff\",\"action_id\":1,\"actor\":{\"chara_id\":500001,\"side\":2,\"position\":1,\"hp_delta\":-10"
+			+ poison.Replace("{0}", "action") + "}}";
+		string over = "{\"action_type\":\"buff\",\"action_id\":1,\"actor\":{\"chara_id\":500001,\"side\":2,\"position\":1" + poison.Replace("{0}", "remove") + "}}";
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", craft + "," + Act("attack", 0, 2, 1, 1, 1, 0, "dodge"), effect + "," + over) + "}," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			Enter(BattleMode.DungeonBattle);
+			NvUIBattlePetShow teams = null;
+			Assert.True(GameWorld.RunUntil(() => (teams = View()?.m_BattlePetShow) != null && teams.isRun, 1000));
+			Func<int, string, Transform> board = (gid, path) => GameObject.Find("Character_id(500001) gid(" + gid + ")").transform.Find("FightBB2/hurtboardnode/" + path + "/m_billboardEntity");
+			Func<int, string, string> label = (gid, path) => board(gid, path).GetComponentInChildren<UILabel>().text;
+			Func<int, string, int> damage = (gid, path) => board(gid, path).GetComponentInChildren<NvUINumLabel>().Value;
+			Assert.True(GameWorld.RunUntil(() => teams.m_OtherCharaDescs[0].mLabelHP.text == "70/100", 1000));
+			Assert.Equal("火遁", label(1, "SkillName"));
+			Assert.Equal(-30, damage(-1, "damage_hint_cri"));
+			Assert.True(teams.m_OtherCharaDescs[0].mImgStatus[0].gameObject.activeSelf);   // the buff's mark
+			Assert.True(GameWorld.RunUntil(() => label(1, "SkillName") == "闪避", 1000));
+			Assert.Equal("100/100", teams.m_OurCharaDescs[0].mLabelHP.text);
+			Assert.True(GameWorld.RunUntil(() => teams.m_OtherCharaDescs[0].mLabelHP.text == "60/100", 1000));
+			Assert.Equal(-10, damage(-1, "damage_hint"));
+			Assert.Contains("中毒", label(-1, "BuffCreateprafb"));
+			Open<NvUIBattleReward>();
+			Assert.False(teams.m_OtherCharaDescs[0].mImgStatus[0].gameObject.activeSelf);
+		}
+	}
 }

@@ -660,6 +660,7 @@ public class NvPlayerBattle : NvTimerListener
         foreach (BuffInstance buffins in m_tempbuff)
         {
             buffins.m_Buffstate = BuffState.BF_WAIT;
+            buffins.m_FinishTagGroup.m_IsMoveReturnOver = buffins.m_FinishTagGroup.m_IsEfxBinGo = true;   // created: no move or hit to wait for
             if (buffins == maxweightins)
             {
 	             NvEfxController ctr = Singlton.getInstance("NvEfxController") as NvEfxController;
@@ -1313,6 +1314,7 @@ public class NvPlayerBattle : NvTimerListener
             {
                 DeleteBuffFromBuffMap(Ins, buffins);
             }
+            TryToDoNextAction();
         }
         else if (Ins.m_Buffstate == BuffState.BF_ACTION)
         {
