@@ -153,4 +153,29 @@ public class BattleTests
 			Assert.False(teams.m_OtherCharaDescs[0].mImgStatus[0].gameObject.activeSelf);
 		}
 	}
+
+	// Skip and help: the skip button tells the server and jumps to the result; a raid boss that still stands lets the
+	// player ask friends for help, and the helpers who answered are shown; OK goes back to the raid boss scene.
+	[Fact]
+	public void SkipJumpsToTheResultAndAskingForHelpShowsTheHelpers()
+	{
+		string boss = "{\"success\":1,\"instance_id\":33,\"raidboss_battle\":{" + Fight("lose", Act("attack", 0, 1, 1, 2, 1, -30, "hit"), Act("attack", 0, 2, 1, 1, 1, -30, "hit")) + "}}";
+		string helpers = "{\"success\":1,\"player_list\":[{\"nickname\":\"Ally\",\"lv\":30}]}";
+		using (GameWorld world = World("skipBattle", "{\"success\":1}", "askAssistance", helpers))
+		{
+			Enter(BattleMode.BossBattle, NvLitJson.JsonMapper.ToObject<MsgBossBattle>(boss));
+			NvUIBattleSkip skip = Open<NvUIBattleSkip>();
+			skip.SendMessage("OnSkip");
+			NvUIBattleBossFightEnd end = Open<NvUIBattleBossFightEnd>();
+			Assert.Contains("request _slg_skipBattle", world.ServerLog.ToString());
+			Assert.Equal("lose", end.m_ResultSprite.spriteName);
+			Assert.Empty(GameWorld.Manager<NvCharacterController>().m_CharactersViewMap);
+			end.SendMessage("OnAskFriendHelp");
+			NvUIBattleBossHelperShowDlg shown = Open<NvUIBattleBossHelperShowDlg>();
+			Assert.Contains("instance_id = 33", world.ServerLog.ToString());
+			Assert.Contains("Ally", shown.GetComponentInChildren<NvRaidBossHelperItem>().m_NameLabel.text);
+			shown.SendMessage("OnOk");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_RaidBoss"));
+		}
+	}
 }
