@@ -44,6 +44,7 @@ public class BattleTests
 			Engine.PlaceOnLoad(scene, typeof(Camera), "SceneCamera");
 			Engine.PlaceOnLoad(scene, typeof(ShakeCamera), "SceneCamera");
 			Engine.PlaceOnLoad(scene, typeof(FightCamAnimCtr), "FightCamera");
+			Engine.PlaceOnLoad(scene, typeof(NvSpeedLineController), "SpeedLine");
 		}
 		Engine.PlaceOnLoad("Scene_UI_Fight", typeof(NvUIDialogManager), "FightUIRoot");
 		return world;
@@ -176,6 +177,29 @@ public class BattleTests
 			Assert.Contains("Ally", shown.GetComponentInChildren<NvRaidBossHelperItem>().m_NameLabel.text);
 			shown.SendMessage("OnOk");
 			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_RaidBoss"));
+		}
+	}
+
+	// A friend's help: the friend of the script (rf_ours) is shown coming, runs in from the side and attacks the other
+	// team before the script's actions play; the reward names the friend.
+	[Fact]
+	public void FriendHelp_ComesInAndAttacksBeforeTheRounds()
+	{
+		string reply = "{\"success\":1," + Fight("win", Act("attack", 0, 1, 1, 2, 1, -100, "hit", true)) + Rival
+			+ ",\"rf_ours\":{\"nickname\":\"Friend\",\"lv\":25,\"school\":1,\"gender\":0,\"chara_id\":500001}," + Win + "}";
+		using (World("challengeBattle", reply))
+		{
+			Enter(BattleMode.PkBattle, null, "BattleScene - Arena2");
+			NvUIHelpAttackDlg banner = Open<NvUIHelpAttackDlg>();
+			Assert.Equal("Friend", banner.m_LeftNameLabel.text);
+			Assert.Equal("yaren11M", banner.m_LeftHeadSprite.spriteName);
+			NvFightController fight = NvGlobalFunc.GetFightController();
+			Transform helper = fight.m_MyTeam[10].transform;
+			Assert.True(GameWorld.RunUntil(() => helper.position == NvGlobalFunc.GetFightPostionController().GetPostion(8), 1000));
+			Transform name = helper.Find("FightBB2/hurtboardnode/SkillName/m_billboardEntity");
+			Assert.True(GameWorld.RunUntil(() => name.GetComponentInChildren<UILabel>().text == "援护", 1000));
+			Assert.Equal("100/100", View().m_BattlePetShow.m_OtherCharaDescs[0].mLabelHP.text);   // the script's actions have not begun
+			Assert.Equal("Friend", Open<NvUIBattleReward>().m_FriendNameLabel.text);
 		}
 	}
 }
