@@ -202,4 +202,29 @@ public class BattleTests
 			Assert.Equal("Friend", Open<NvUIBattleReward>().m_FriendNameLabel.text);
 		}
 	}
+
+	// A skill's effects: its go effect is created at the go event of the motion, aimed at the target, and hits it (its
+	// art is blank, so it hits at once: the damage comes with it), then goes; the hit effect plays on the target and goes.
+	[Fact]
+	public void SkillEffects_AreCreatedHitAndAreDeletedInOrder()
+	{
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", Act("craft", 5000012, 1, 1, 2, 1, -100, "hit", true)) + "}," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			Enter(BattleMode.DungeonBattle);
+			GameObject efxNode = GameWorld.Manager<NvEfxController>().GetEfxNode();
+			Func<string, NvParticleListener> efx = name => efxNode.GetComponentsInChildren<NvParticleListener>().FirstOrDefault(l => l.name.StartsWith(name));
+			NvParticleListener blade = null;
+			Assert.True(GameWorld.RunUntil(() => (blade = efx("wind_blade")) != null, 1000));
+			NvUIBattlePetShow teams = View().m_BattlePetShow;
+			Assert.Equal("100/100", teams.m_OtherCharaDescs[0].mLabelHP.text);
+			Assert.Equal("Character_id(500001) gid(-1)", blade.m_Hunt.transform.root.name);   // aimed at the target
+			NvParticleListener hit = null;
+			Assert.True(GameWorld.RunUntil(() => (hit = efx("wind_hit")) != null, 100));
+			Assert.False(blade.gameObject.activeSelf);
+			Assert.True(GameWorld.RunUntil(() => teams.m_OtherCharaDescs[0].mLabelHP.text == "0/100", 100));
+			Assert.True(GameWorld.RunUntil(() => !hit.gameObject.activeSelf, 100));
+			Open<NvUIBattleReward>();
+		}
+	}
 }

@@ -15,7 +15,7 @@ public class NvParticleListener : MonoBehaviour
     public List<NvEfxEvent> m_EfxEventList = new List<NvEfxEvent>();
     private NvEfxController efxctr;
     private List<NvParticle> m_ChildrenEfx = new List<NvParticle>();
-    public NvCamerEfxHandleGroup m_CameraEfxHandle = null;
+    public NvCamerEfxHandleGroup m_CameraEfxHandle = new NvCamerEfxHandleGroup();
     public float m_CurTimePos;
     public bool m_IsAlreadyHit;
     public SpriteBase m_Sprite = null;

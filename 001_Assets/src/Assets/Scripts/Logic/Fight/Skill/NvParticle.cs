@@ -225,7 +225,7 @@ public class NvParticle
         else
         {
             //clear memory!!! if not  clear, will cause camera shake some time
-            m_Listener.m_CameraEfxHandle.ClearHandle();
+            listen.m_CameraEfxHandle.ClearHandle();
         }
 
         if (listen != null)
