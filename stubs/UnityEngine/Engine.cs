@@ -168,6 +168,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
+			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = "Take 001" };   // the prefab's clip: blank art
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}

@@ -227,4 +227,36 @@ public class BattleTests
 			Open<NvUIBattleReward>();
 		}
 	}
+
+	// Camera effects: a skill's camera effect tints the scene and hides the fighters it does not involve until the
+	// skill hits, its camera shock shakes the scene camera; a won battle with the scene's team places plays the win
+	// camera: the standing fighters go to their places and take the win pose before the result shows.
+	[Fact]
+	public void CameraEffects_HideOthersUntilTheHitShakeAndTheWinCameraPlacesTheWinners()
+	{
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", Act("craft", 5000013, 1, 1, 2, 1, -100, "hit", true)) + "}," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			Enter(BattleMode.DungeonBattle);
+			FightCamAnimCtr cam = null;
+			Assert.True(GameWorld.RunUntil(() => (cam = UnityEngine.Object.FindObjectOfType(typeof(FightCamAnimCtr)) as FightCamAnimCtr) != null));
+			for (int i = 0; i < 9; i++)   // the scene's places of the teams for the win camera
+			{
+				cam.m_MyTeamPos.Add(new GameObject("MyPos" + i) { transform = { position = new Vector3(-30 - i, 0, 5) } }.transform);
+				cam.m_OtherTeamPos.Add(new GameObject("OtherPos" + i) { transform = { position = new Vector3(30 + i, 0, 5) } }.transform);
+			}
+			NvCameraEfxController efx = GameWorld.Manager<NvCameraEfxController>();
+			Assert.True(GameWorld.RunUntil(efx.IsInCameraEfx, 1000));
+			NvCharacterController characters = GameWorld.Manager<NvCharacterController>();
+			Assert.True(characters.GetCharacterView(1).m_IsVisable);
+			Assert.False(characters.GetCharacterView(-1).m_IsVisable);
+			ShakeCamera shake = UnityEngine.Object.FindObjectOfType(typeof(ShakeCamera)) as ShakeCamera;
+			Assert.True(GameWorld.RunUntil(shake.IsShaking, 100));
+			Assert.False(efx.IsInCameraEfx());
+			NvCharacterView winner = characters.GetCharacterView(1);
+			Assert.True(GameWorld.RunUntil(() => winner.m_CurMotion.m_MotionId == 1009, 300));
+			Assert.Equal(new Vector3(-30, 0, 5), winner.transform.position);
+			Open<NvUIBattleReward>();
+		}
+	}
 }
