@@ -259,4 +259,31 @@ public class BattleTests
 			Open<NvUIBattleReward>();
 		}
 	}
+
+	// The overlays follow the battle: the banner shows which battle of the dungeon this is, the first-attack banner
+	// who begins, the HUD the acting fighter and his skill queue; a lost dungeon battle offers to fight again, which
+	// asks the server for the same battle once more (cont 1).
+	[Fact]
+	public void Overlays_FollowTheBattleAndALostDungeonBattleIsFoughtAgain()
+	{
+		string fight = Fight("lose", Act("attack", 0, 2, 1, 1, 1, -50, "hit") + "," + Act("craft", 5000011, 1, 1, 2, 1, -10, "hit") + ","
+			+ Act("attack", 0, 2, 1, 1, 1, -50, "hit", true)).Replace("\"mp_max\":100}", "\"mp_max\":100,\"craft_list\":{\"1_id\":5000011}}");
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + fight + "},\"resource\":{\"5000011\":{\"0\":{\"res_filename\":\"skill_fire\"}}}," + Win + "}";
+		using (GameWorld world = World("dungeonExplore", reply))
+		{
+			PlayerPrefs.SetInt("current_maxbattle_id", 3);
+			GameWorld.Manager<NvBattleManager>().SetCurStep(2);
+			Enter(BattleMode.DungeonBattle);
+			Assert.Equal("2/3", Open<NvUIBattleBegin>().m_StepLabel.text);
+			Assert.Equal("adversary", Open<NvUIBattleFirstAttackShow>().m_ShowSprite.spriteName);
+			Assert.True(GameWorld.RunUntil(() => View().m_BattleHudDlg.isRun && View().m_BattleHudDlg.m_SkillIconGroup[0].m_Icon.spriteName == "skill_fire", 1000));
+			Assert.True(View().m_BattleHudDlg.m_SideNodePair[0].activeSelf);
+			Assert.False(View().m_BattleHudDlg.m_SideNodePair[1].activeSelf);
+			Assert.Equal("lose", Open<NvUIBattleEnd>().m_ResultSprite.spriteName);
+			Open<NvUIBattleResurrection>().SendMessage("OnContinue");
+			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Contains("cont = 1"), 600));
+			Assert.Contains("step = 2", world.ServerLog.ToString());
+			Open<NvUIBattleBegin>();
+		}
+	}
 }
