@@ -286,4 +286,30 @@ public class BattleTests
 			Open<NvUIBattleBegin>();
 		}
 	}
+
+	// A fighter is built from its appearance (its model, shadow and fade), runs in to its place and waits; the motion
+	// of its skill plays on its model and the motion's events drive the action; a fallen fighter fades out and is gone.
+	[Fact]
+	public void Fighters_AreBuiltFromTheirAppearancePlayTheirMotionsAndFadeWhenTheyFall()
+	{
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", Act("attack", 0, 1, 1, 2, 1, -100, "hit", true)) + "}," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			Enter(BattleMode.DungeonBattle);
+			NvCharacterController characters = GameWorld.Manager<NvCharacterController>();
+			Assert.True(GameWorld.RunUntil(() => View()?.m_BattleFirstAtkShowDlg != null, 1000));   // all in place
+			NvCharacterView ours = characters.GetCharacterView(1), theirs = characters.GetCharacterView(-1);
+			Assert.Equal("yaksha_playerM", ours.GetResObj().name);   // Combat Prefabs/Appearance
+			Assert.NotNull(ours.transform.Find("shadowperfab(Clone)"));
+			Assert.NotNull(ours.GetComponent<NvCharacterFade>());
+			Assert.Equal(NvGlobalFunc.GetFightPostionController().GetPostion(-1), theirs.transform.position);   // Combat Prefabs/FightPos
+			Assert.Equal("fight_wait_01", ours.m_CurMotion.m_ClipName);   // Combat Prefabs/Motion 1000
+			Assert.NotNull(ours.GetResObj().animation.GetClip("fight_wait_01"));
+			Assert.True(GameWorld.RunUntil(() => ours.m_CurMotion.m_ClipName == "fight_attack_01", 500));
+			Assert.True(GameWorld.RunUntil(() => theirs.m_CurMotion.m_ClipName == "fight_dead_01", 200));
+			Assert.True(GameWorld.RunUntil(() => theirs == null, 300));   // faded out and gone
+			Assert.False(NvGlobalFunc.GetFightController().m_OtherTeam.ContainsKey(-1));
+			Open<NvUIBattleReward>();
+		}
+	}
 }
