@@ -312,4 +312,22 @@ public class BattleTests
 			Open<NvUIBattleReward>();
 		}
 	}
+
+	// Dungeon availability: the proxy asks whether a dungeon may be entered and keeps the answer on the player for
+	// the screen that asked (which then opens the area to enter it).
+	[Fact]
+	public void DungeonAvail_AsksTheServerAndKeepsTheAnswer()
+	{
+		using (GameWorld world = World("isDungeonAvail", "{\"success\":1,\"dungeon_avail\":1}"))
+		{
+			NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
+			NvDungeonAvailProxy proxy = player.GetProxy(22) as NvDungeonAvailProxy;
+			Listener listener = new Listener();
+			proxy.RegisterPlayerDataListener(50004u, listener);
+			proxy.RequestDungeonAvail(610105);
+			Assert.True(GameWorld.RunUntil(() => listener.OkId == 50004u));
+			Assert.Equal(1, player.dungeon_avail);
+			Assert.Contains("dungeon_id = 610105", world.ServerLog.ToString());
+		}
+	}
 }
