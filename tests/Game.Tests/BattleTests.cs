@@ -330,4 +330,36 @@ public class BattleTests
 			Assert.Contains("dungeon_id = 610105", world.ServerLog.ToString());
 		}
 	}
+
+	// Story lines of a dungeon step: the lines before the battle play one after the other (a tap goes on) and the
+	// battle begins after the last; the lines after it play before the result.
+	[Fact]
+	public void ScenarioLines_PlayBeforeAndAfterTheBattleAndATapGoesOn()
+	{
+		string lines = "\"dialog\":[{\"after\":0,\"side\":1,\"type\":0,\"name\":\"Kakashi\",\"portrait\":\"kaka\",\"content\":\"Wolves ahead.\"},"
+			+ "{\"after\":0,\"type\":1,\"content\":\"The forest is quiet.\"},{\"after\":1,\"side\":2,\"name\":\"Wolf\",\"content\":\"Grr.\"}]";
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", Act("attack", 0, 1, 1, 2, 1, -100, "hit", true)) + "}," + lines + "," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			Engine.PlaceOnLoad("BattleScene - Arena", typeof(NvScenarioController), "NvScenarioController");
+			Enter(BattleMode.DungeonBattle);
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "BattleScene - Arena"));
+			NvScenarioController story = GameWorld.Manager<NvScenarioController>();
+			Assert.True(GameWorld.RunUntil(() => !story.IsShowScenarioOver(), 1000));
+			Assert.Equal("Kakashi", story.m_NameLabel.text);
+			Assert.Equal("Wolves ahead.", story.m_ContentLabel.text);
+			Assert.True(story.m_RightNode.activeSelf);
+			story.SendMessage("OnClick");
+			Assert.Equal("The forest is quiet.", story.m_ContentLabel.text);
+			Assert.True(story.m_AsideNode.activeSelf);
+			Assert.Null(View().m_BattleBeginDlg);
+			story.SendMessage("OnClick");
+			Assert.False(story.m_ScenarioRoot.activeSelf);
+			Open<NvUIBattleBegin>();
+			Assert.True(GameWorld.RunUntil(() => story.m_ContentLabel.text == "Grr.", 1000));
+			Assert.Null(View().m_BattleEndDlg);
+			story.SendMessage("OnClick");
+			Open<NvUIBattleEnd>();
+		}
+	}
 }
