@@ -98,6 +98,7 @@ public class BattleTests
 	[Theory]
 	[InlineData(BattleMode.FriendPk, "challengeBattle", "friend_pk = 1", "FriendsScene")]
 	[InlineData(BattleMode.PkBattle, "challengeBattle", "tgt_player_id = 2002", "Scene_DailyChallenge")]
+	[InlineData(BattleMode.ChanllegeInRaidBoss, "challengeBattle", "random_pk = 1", "Scene_RaidBoss")]
 	[InlineData(BattleMode.TrainBattle, "rankupBattle", "dungeon_id = 619003", "Scene_Train")]
 	[InlineData(BattleMode.HuntBattle, "hunteryardBattle", "phye_id = 7", "Scene - ConstructionSite")]
 	[InlineData(BattleMode.TreasureHunt, null, null, "Scene_DailyChallenge")]
