@@ -205,7 +205,8 @@ public class BattleTests
 	}
 
 	// A skill's effects: its go effect is created at the go event of the motion, aimed at the target, and hits it (its
-	// art is blank, so it hits at once: the damage comes with it), then goes; the hit effect plays on the target and goes.
+	// art is blank, so it hits at once: the damage comes with it), then goes; the hit effect plays on the target at the
+	// skill's hit effect speed and goes.
 	[Fact]
 	public void SkillEffects_AreCreatedHitAndAreDeletedInOrder()
 	{
@@ -222,6 +223,7 @@ public class BattleTests
 			Assert.Equal("Character_id(500001) gid(-1)", blade.m_Hunt.transform.root.name);   // aimed at the target
 			NvParticleListener hit = null;
 			Assert.True(GameWorld.RunUntil(() => (hit = efx("wind_hit")) != null, 100));
+			Assert.Equal(2f, hit.m_Efx.m_Speed);   // the skill's hit effect speed
 			Assert.False(blade.gameObject.activeSelf);
 			Assert.True(GameWorld.RunUntil(() => teams.m_OtherCharaDescs[0].mLabelHP.text == "0/100", 100));
 			Assert.True(GameWorld.RunUntil(() => !hit.gameObject.activeSelf, 100));
