@@ -13,9 +13,9 @@ public class TreasureHuntTab : MonoBehaviour
 	public bool m_IsAddSceneOpenType = false;
 
 	public NvUIDialogManager m_DlgMgr;
-	public NvUIButton[] m_TabButtons;
+	public NvUIButton[] m_TabButtons = new NvUIButton[4];
 	// the page (dialog name) of each tab
-	public string[] m_TabDialogs;
+	public string[] m_TabDialogs = { "DailyChallenge", "ReputeRanking", "TreasureList", "TreasureBattleList" };
 	// the screen's UI root
 	public GameObject m_UIRoot;
 

@@ -18,7 +18,7 @@ public class NvDailyChallBonusItem : NvUIBase
 
     public NvUILabel mBonus;
 
-    public NvUIImage[] mWinNum;
+    public NvUIImage[] mWinNum = new NvUIImage[2];
 
     private bool isBonus;
 

@@ -12,9 +12,9 @@ public class NvDailyChallengeUISceneView : NvUIDialogTabPage, IPlayerDataListene
 
     public NvChallengeCharaFrame[] mChallengeCharaFrame = new NvChallengeCharaFrame[6];
 
-    public NvUIImage[] mCutTimesImg;
+    public NvUIImage[] mCutTimesImg = new NvUIImage[3];
 
-    public NvDailyChallBonusItem[] mDailyChallItems;
+    public NvDailyChallBonusItem[] mDailyChallItems = new NvDailyChallBonusItem[5];
 
     private int mCurrentEnergyNum = -1;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class NvRankCharaItemController : MonoBehaviour
 {
-    public NvRankCharaItemView[] RankCharaList;
+    public NvRankCharaItemView[] RankCharaList = new NvRankCharaItemView[10];
 
     public void UpdateCharaItemList(List<ReputeInfo> info_list)
     {

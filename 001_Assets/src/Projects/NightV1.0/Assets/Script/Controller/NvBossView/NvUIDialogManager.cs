@@ -65,6 +65,10 @@ public class NvUIDialogManager : MonoBehaviour
 		new DialogContext("RaidReward_5", "NvRaidBossRewardPVPDlg"),
 		new DialogContext("RaidReward_6", "NvRaidBossRewardChiefDlg"),
 		new DialogContext("RaidReward_7", "NvRaidBossRewardGiftDlg"),
+		new DialogContext("DailyChallenge", "NvDailyChallengeUISceneView"),
+		new DialogContext("ReputeRanking", "NvArenaRankingUISceneView"),
+		new DialogContext("TreasureList", "TreasureListTabPage"),
+		new DialogContext("TreasureBattleList", "TreasureBattleListTabPage"),
 	};
 
 	public DialogContext[] mContextTable;
