@@ -75,7 +75,7 @@ public static class Program
 				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
 				// an argument naming an object passes that object, as NGUI's UIButtonMessage passes its button
-				object arg = rest.Length > 1 ? (object)Engine.FindByPath(rest[1]) ?? rest[1] : null;
+				object arg = rest.Length > 1 ? (object)Engine.FindByPath(rest[1]) ?? GameObject.Find(rest[1]) ?? (object)rest[1] : null;
 				Target(w[1])?.SendMessage(rest[0], arg, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;

@@ -267,9 +267,10 @@ namespace UnityEngine
 					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
 				if (value is Array arr && arr.GetType().GetElementType() is Type et)
 				{
-					// an array the script sized itself: its empty elements are the prefab's too
+					// an array the script sized itself: its empty elements are the prefab's too ([Serializable] ones with their parts under a child)
 					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+						if (SerializableClass(et)) FillFields(arr.GetValue(i) ?? (((IList)arr)[i] = Activator.CreateInstance(et)), CreatePlaceholderChild(go, f.Name + i), depth + 1);
+						else if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
@@ -289,7 +290,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);	// an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)

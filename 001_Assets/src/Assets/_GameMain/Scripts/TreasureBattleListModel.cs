@@ -6,7 +6,9 @@ public class TreasureBattleListModel : MonoBehaviour, IPlayerDataListener
 {
 	private CollectionProxy mProxy;
 	private MsgBattleHistory mMsgHis;
+	[System.ComponentModel.DefaultValue(null)]
 	public TreasureBattleListTabPage m_HistoryController;
+	[System.ComponentModel.DefaultValue(null)]
 	public TreasureHoldersFrameController m_HoldersController;
 	
 	public enum MODEL_STAT

@@ -7,6 +7,7 @@ using UnityEngine;
 // end asks the next page.
 public class TreasureBattleListTabPage : NvUIDialogTabPage
 {
+	[System.ComponentModel.DefaultValue(null)]
 	public TreasureBattleListModel m_Model;
 	public UIDraggablePanel m_DragPanel;
 	public UIGrid m_Grid;
@@ -21,11 +22,11 @@ public class TreasureBattleListTabPage : NvUIDialogTabPage
 		base.OnDlgCreate();
 		if (m_Model == null)
 		{
-			m_Model = GetComponentInChildren<TreasureBattleListModel>();
+			m_Model = FindObjectOfType(typeof(TreasureBattleListModel)) as TreasureBattleListModel;
 		}
 		if (m_Model == null)
 		{
-			m_Model = FindObjectOfType(typeof(TreasureBattleListModel)) as TreasureBattleListModel;
+			m_Model = GetComponentInChildren<TreasureBattleListModel>();
 		}
 		m_Model.m_HistoryController = this;
 		m_DragPanel.onDragFinished += OnDragFinished;
@@ -43,6 +44,13 @@ public class TreasureBattleListTabPage : NvUIDialogTabPage
 		{
 			IsDirty = true;
 		}
+	}
+
+	// the model's revenge is this page's only while it is open
+	protected override void OnDlgClose()
+	{
+		base.OnDlgClose();
+		m_Model.m_HistoryController = null;
 	}
 
 	protected override void OnDlgRun()

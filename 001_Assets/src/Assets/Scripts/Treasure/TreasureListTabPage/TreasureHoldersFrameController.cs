@@ -7,6 +7,7 @@ using UnityEngine;
 // list then shows a FighterFrame (rob mode) for each holder. Dragging the list to its end asks the next page.
 public class TreasureHoldersFrameController : NvUIDialogBase
 {
+	[System.ComponentModel.DefaultValue(null)]
 	public TreasureBattleListModel m_Model;
 	public UIDraggablePanel m_DragPanel;
 	public UIGrid m_Grid;
@@ -22,11 +23,11 @@ public class TreasureHoldersFrameController : NvUIDialogBase
 		base.OnDlgCreate();
 		if (m_Model == null)
 		{
-			m_Model = GetComponentInChildren<TreasureBattleListModel>();
+			m_Model = FindObjectOfType(typeof(TreasureBattleListModel)) as TreasureBattleListModel;
 		}
 		if (m_Model == null)
 		{
-			m_Model = FindObjectOfType(typeof(TreasureBattleListModel)) as TreasureBattleListModel;
+			m_Model = GetComponentInChildren<TreasureBattleListModel>();
 		}
 		m_Model.m_HoldersController = this;
 		m_DragPanel.onDragFinished += OnDragFinished;
@@ -62,6 +63,13 @@ public class TreasureHoldersFrameController : NvUIDialogBase
 			IsDirty = false;
 			ApplyHolders();
 		}
+	}
+
+	// the model's battle is this dialog's only while it is open
+	protected override void OnDlgClose()
+	{
+		base.OnDlgClose();
+		m_Model.m_HoldersController = null;
 	}
 
 	// a frame for each holder the model has
