@@ -6,7 +6,7 @@
 //                                  (a name with spaces in quotes)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
-//   set <object path> <field> <value>   a value the scene holds in a script's field (a list field gets it added)
+//   set <object path> <field> <value>   a value the scene holds in a script's field (a list or array field gets it added)
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state, each label's text and sprite name
 //   quit
@@ -114,21 +114,22 @@ public static class Program
 	}
 
 	// A value the scene holds in a field of a script of that object: a number, a text or true/false, or the path of an
-	// object for a reference (its component of the field's type); a list field gets the value added.
+	// object for a reference (its component of the field's type); a list or array field gets the value added.
 	static void Set(GameObject go, string field, string value)
 	{
 		foreach (Component c in go.GetComponents<Component>())
 		{
 			FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (f == null) continue;
-			bool list = f.FieldType.IsGenericType && typeof(IList).IsAssignableFrom(f.FieldType);
-			Type type = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			bool list = f.FieldType.IsGenericType && typeof(IList).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray;
+			Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
 			object v = type == typeof(GameObject) ? Target(value)
 				: typeof(Component).IsAssignableFrom(type) ? Target(value)?.GetComponent(type)
 				: Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
 			if (!list) { f.SetValue(c, v); return; }
-			IList items = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType);
-			items.Add(v);
+			IList items = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType, 0);
+			if (f.FieldType.IsArray) { Array grown = Array.CreateInstance(type, items.Count + 1); items.CopyTo(grown, 0); grown.SetValue(v, items.Count); items = grown; }
+			else items.Add(v);
 			f.SetValue(c, items);
 			return;
 		}

@@ -55,6 +55,18 @@ sealed class GameWorld : IDisposable
 		return NvPlayerManager.getInstance().CurrentPlayer;
 	}
 
+	// Logged in with the status of that owner and the village's costs (the building list's const_value), as the village leaves them.
+	public NvPlayer LogInWithCosts(string owner, string costs)
+	{
+		Reply("getUserStatus", "{\"success\":1,\"owner\":" + owner + "}");
+		Reply("getBldgList", "{\"success\":1,\"building_list\":[],\"const_value\":{" + costs + "}}");
+		NvPlayer player = LogIn(2014);
+		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
+		(player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy).RequestBuildinglist();
+		RunUntil(() => player.CostSettings != null);
+		return player;
+	}
+
 	public void Dispose() { Server.Dispose(); }
 }
 

@@ -6,7 +6,7 @@ using Xunit;
 
 public class RaidBossTests
 {
-	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":2014,\"lv\":30,\"mcoin\":30,\"energy_pve\":50,\"energy_pvp\":3,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1}";
+	const string Owner = "{\"user_id\":7,\"player_id\":2014,\"lv\":30,\"mcoin\":30,\"energy_pve\":50,\"energy_pvp\":3,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1}";
 	const string Area = "{\"success\":1,\"trigger_progress\":40,\"trigger_cost_pve\":5,\"remain_normal_rb_num\":3}";
 	const string Bosses = "{\"success\":1,\"system_time\":1700000000,\"boss_list\":{"
 		+ "\"11\":{\"chara_id\":500001,\"boss_lv\":20,\"boss_status\":0,\"boss_type\":1,\"remain_hp\":600,\"origin_hp\":1000,\"expire_date\":1700007200},"
@@ -28,14 +28,10 @@ public class RaidBossTests
 	// Scene_UI_RaidBoss the UI root; the area opens with the reply of initBossWorldMap.
 	static NvUIRaidAreaDlg EnterRaidArea(GameWorld world)
 	{
-		world.Reply("getBldgList", "{\"success\":1,\"building_list\":[],\"const_value\":{\"pvp_energy_normal\":1,\"pvp_energy_strengthen\":5,\"boss_list_max\":20}}");
 		world.Reply("initBossWorldMap", Area);
-		world.Reply("getUserStatus", "{\"success\":1," + Owner + "}");
 		GameWorld.Manager<AssetBundleLoader>().Init();   // as the boot (PlatformRegister) starts it
-		NvPlayer player = GameWorld.LogIn(2014);
-		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
-		(player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy).RequestBuildinglist();
-		Assert.True(GameWorld.RunUntil(() => player.CostSettings != null && player.energy_pvp == 3));
+		NvPlayer player = world.LogInWithCosts(Owner, "\"pvp_energy_normal\":1,\"pvp_energy_strengthen\":5,\"boss_list_max\":20");
+		Assert.True(GameWorld.RunUntil(() => player.energy_pvp == 3));
 		Engine.PlaceOnLoad("Scene_RaidBoss", typeof(NvRaidBossController), "RaidBoss");
 		Engine.PlaceOnLoad("Scene_UI_RaidBoss", typeof(NvUIDialogManager), "RaidBossUIRoot");
 		Engine.PlaceOnLoad("NotifyEnerge", typeof(NvEnergeItemBuy), "EnergeItemDlg");

@@ -323,6 +323,7 @@ public class NvDailyChallengeUISceneView : NvUIDialogTabPage, IPlayerDataListene
         while (chargeCtrl == null)
         {
             yield return null;
+            chargeCtrl = NvPlayerManager.getInstance().ChargeController;
         }
         chargeCtrl.ShowBuy(BuyEnergyController.E_BUYTYPE.TYPE_PVP, UpdateEnergyStatus);
     }
