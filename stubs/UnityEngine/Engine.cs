@@ -277,9 +277,8 @@ namespace UnityEngine
 					// an array or list the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Count; i++)
 					{
-						if (arr[i] != null) continue;
-						if (!SerializableClass(et)) { arr[i] = Placeholder(go, f.Name + i, et); continue; }
-						arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
+						if (!SerializableClass(et)) { if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et); continue; }
+						if (arr[i] == null) arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
 						FillFields(arr[i], CreatePlaceholderChild(go, f.Name + i), depth + 1);
 					}
 				}
