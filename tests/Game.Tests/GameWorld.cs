@@ -8,6 +8,7 @@ using UnityEngine;
 sealed class GameWorld : IDisposable
 {
 	public readonly string DataDir = Directory.CreateTempSubdirectory("game-data").FullName;
+	readonly string DeviceDir = Directory.CreateTempSubdirectory("game-device").FullName;
 	public readonly StringWriter ServerLog = new StringWriter();
 	public readonly GameServer.Server Server;
 
@@ -18,7 +19,7 @@ sealed class GameWorld : IDisposable
 		for (int i = 0; i + 1 < replies.Length; i += 2) Reply(replies[i], replies[i + 1]);
 		Server = new GameServer.Server(DataDir, 0, ServerLog);
 		NvConst.kUrlRelease = NvConst.kUrlAssets = Server.Url;   // what the setting GAME_SERVER_URL gives the Player
-		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("game-device").FullName);   // a fresh device
+		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", DeviceDir);   // a fresh device
 		Engine.PlaceOnLoad("FadeUIScene", typeof(FadeController), "FadeController");   // the fade scene NvGame's FadeManage adds
 		Engine.PlaceOnLoad("Scene_Tutorial", typeof(NvTutorial), "TutorialBase");   // the tutorial scene a login adds
 		Engine.PlaceInScene(typeof(NvGame), "NvGame");
@@ -67,7 +68,11 @@ sealed class GameWorld : IDisposable
 		return player;
 	}
 
-	public void Dispose() { Server.Dispose(); }
+	public void Dispose()
+	{
+		Server.Dispose();
+		foreach (string dir in new[] { DataDir, DeviceDir }) try { Directory.Delete(dir, true); } catch (IOException) { }
+	}
 }
 
 // Records what a proxy notifies.
