@@ -1,8 +1,11 @@
 // The Player: what Unity does with the game's first scene. It creates the game's root object (NvGame) and the boot
 // script (PlatformRegister, which takes the game to the title scene), runs frames,
 // and takes commands on standard input, one a line:
-//   add <Component> [name]         a GameObject holding that script, as a scene would place it
+//   add <Component> [name]         a GameObject holding that script, as a scene would place it; a path
+//                                  under a placed object ("Root/Part") is prefab content, made with its parent
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
+//   set <object path> <Component> <field> <value>   the scene's saved value of that script's field, given
+//                                  before its Awake when it is placed there (and now, if it is)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
 //   frames <n>                     run n frames
@@ -50,7 +53,8 @@ public static class Program
 			case "add":
 				Type type = Engine.FindType(w[1]);
 				if (type == null || !typeof(Component).IsAssignableFrom(type)) { Console.WriteLine("no script " + w[1]); return; }
-				Engine.PlaceInScene(type, w.Length > 2 ? w[2] : w[1]);
+				if (w.Length > 2 && w[2].Contains('/')) Engine.PlaceInPrefab(w[2], type);
+				else Engine.PlaceInScene(type, w.Length > 2 ? w[2] : w[1]);
 				Engine.Step();
 				break;
 			case "place":
@@ -60,6 +64,12 @@ public static class Program
 				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }
 				Engine.PlaceOnLoad(where[1], script, where[0]);
 				break;
+			case "set":
+				string[] f = w.Length > 2 ? w[2].Split(' ', 3) : new string[0];
+				Type part = f.Length == 3 ? Engine.FindType(f[0]) : null;
+				if (part == null) { Console.WriteLine("usage: set <object path> <Component> <field> <value>"); return; }
+				Engine.SetSerialized(w[1], part, f[1], f[2]);
+				break;
 			case "click":
 				Target(w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
@@ -67,7 +77,9 @@ public static class Program
 			case "send":
 				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
-				Target(w[1])?.SendMessage(rest[0], rest.Length > 1 ? rest[1] : null, SendMessageOptions.DontRequireReceiver);
+				// an argument naming an object hands that object, as NGUI hands the dragged one to OnDrop
+				object arg = rest.Length > 1 ? (object)Engine.FindByPath(rest[1]) ?? rest[1] : null;
+				Target(w[1])?.SendMessage(rest[0], arg, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;
 			case "frames":

@@ -24,6 +24,8 @@ namespace UnityEngine
 		static string s_PendingLevel;
 		static bool s_PendingAdditive;
 		static readonly List<Tuple<string, Type, string>> s_ScenePlacements = new List<Tuple<string, Type, string>>();
+		static readonly List<Tuple<string, Type, string, string>> s_Parts = new List<Tuple<string, Type, string, string>>();
+		static readonly List<GameObject> s_Given = new List<GameObject>();
 
 		/// <summary>Exceptions thrown by game code that the engine caught and logged, as Unity does.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -70,6 +72,8 @@ namespace UnityEngine
 			s_PendingDestroy.Clear();
 			s_PendingLevel = null;
 			s_ScenePlacements.Clear();
+			s_Parts.Clear();
+			s_Given.Clear();
 			Exceptions.Clear();
 			FrameCount = 0;
 			Time.Reset();
@@ -91,11 +95,93 @@ namespace UnityEngine
 			return s_Objects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
 		}
 
-		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
+		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder);
+		/// a placed object of that name gets the script beside the ones it holds, as a scene object holds several.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			name = name ?? script.Name;
+			GameObject go = Roots().FirstOrDefault(r => r.name == name && r.m_Placeholder) ?? new GameObject(name, false) { m_Placeholder = true };
 			return go.AddComponent(script);
+		}
+
+		/// <summary>Prefab content the run's input gives: the object at that path under a placed object ("Root/Part")
+		/// holds the script, placed now if its parent is there and whenever its parent is made.</summary>
+		public static void PlaceInPrefab(string path, Type script)
+		{
+			s_Parts.Add(Tuple.Create(path, script, (string)null, (string)null));
+			int cut = path.LastIndexOf('/');
+			GameObject parent = cut > 0 ? FindByPath(path.Substring(0, cut)) : null;
+			if (parent != null) ApplyParts(parent);
+		}
+
+		/// <summary>A serialized value the scene gives the script at that path (an array's is its length): set before
+		/// its Awake when it is placed, and now if it is there.</summary>
+		public static void SetSerialized(string path, Type script, string field, string value)
+		{
+			s_Parts.Add(Tuple.Create(path, script, field, value));
+			GameObject go = FindByPath(path);
+			Component c = go != null ? go.FindComponent(script) : null;
+			if (c != null) ApplyValues(c);
+		}
+
+		static string PathOf(GameObject go)
+		{
+			return go.transform.m_Parent == null ? go.name : PathOf(go.transform.m_Parent.m_GameObject) + "/" + go.name;
+		}
+
+		// The parts given under the object: the scripts it holds, the children that hold some (placeholders made with
+		// it, found by the fields that name them) and the plain objects a given part's path passes through.
+		static void ApplyParts(GameObject go)
+		{
+			string path = PathOf(go);
+			foreach (Tuple<string, Type, string, string> p in s_Parts.ToArray())
+			{
+				if (p.Item3 != null) continue;
+				if (p.Item1 == path) { if (go.FindComponent(p.Item2) == null) AddComponent(go, p.Item2, true); continue; }
+				if (!p.Item1.StartsWith(path + "/")) continue;
+				string seg = p.Item1.Substring(path.Length + 1).Split('/')[0];
+				Transform child = go.transform.m_Children.FirstOrDefault(t => t.m_GameObject.name == seg);   // Find would make a blank one
+				if (child != null) { ApplyParts(child.m_GameObject); continue; }
+				GameObject made;
+				if (s_Parts.Exists(q => q.Item3 == null && q.Item1 == path + "/" + seg)) s_Given.Add(made = CreatePlaceholderChild(go, seg, false));
+				else
+				{
+					s_Given.Add(made = new GameObject(seg, go.m_Asset));
+					made.transform.parent = go.transform;
+				}
+				made.m_Given = true;
+				ApplyParts(made);
+			}
+		}
+
+		static GameObject GivenPart(GameObject holder, string name)
+		{
+			foreach (GameObject g in s_Given)
+				if (!g.m_Destroyed && g.name == name)
+					for (Transform t = g.transform.m_Parent; t != null; t = t.m_Parent)
+						if (t.m_GameObject == holder) return g;
+			return null;
+		}
+
+		static void ApplyValues(Component c)
+		{
+			string path = PathOf(c.gameObject);
+			foreach (Tuple<string, Type, string, string> p in s_Parts)
+			{
+				if (p.Item3 == null || p.Item1 != path || !p.Item2.IsInstanceOfType(c)) continue;
+				FieldInfo f = null;
+				for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
+					f = t.GetField(p.Item3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				// an array's or list's value is its length: its elements are the prefab's
+				if (f != null && f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(p.Item4)));
+				else if (f != null && typeof(IList).IsAssignableFrom(f.FieldType))
+				{
+					IList list = (IList)Activator.CreateInstance(f.FieldType);
+					for (int i = int.Parse(p.Item4); i > 0; i--) list.Add(null);
+					f.SetValue(c, list);
+				}
+				else f?.SetValue(c, System.Convert.ChangeType(p.Item4, f.FieldType));
+			}
 		}
 
 		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it.</summary>
@@ -166,6 +252,7 @@ namespace UnityEngine
 			c.m_GameObject = go;
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
+			if (s_Parts.Count > 0) ApplyValues(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
@@ -219,7 +306,9 @@ namespace UnityEngine
 
 		// ---- placeholders ------------------------------------------------------------------------------
 
-		internal static GameObject CreatePlaceholderChild(GameObject parent, string name)
+		internal static GameObject CreatePlaceholderChild(GameObject parent, string name) { return CreatePlaceholderChild(parent, name, true); }
+
+		static GameObject CreatePlaceholderChild(GameObject parent, string name, bool parts)
 		{
 			GameObject child = new GameObject(name, parent.m_Asset);
 			child.m_Placeholder = true;
@@ -228,6 +317,7 @@ namespace UnityEngine
 			child.transform.localPosition = Vector3.zero;
 			child.transform.localRotation = Quaternion.identity;
 			child.transform.localScale = Vector3.one;
+			if (parts && s_Parts.Count > 0) ApplyParts(child);
 			return child;
 		}
 
@@ -257,11 +347,18 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				if (value is Array arr && arr.GetType().GetElementType() is Type et)
+				// Unity's loader never leaves a serialized array null: the prefab's is at least empty
+				if (value == null && f.FieldType.IsArray) f.SetValue(target, value = Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				Type et = value is Array ? value.GetType().GetElementType()
+					: value is IList && f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null;
+				if (et != null)
 				{
-					// an array the script sized itself: its empty elements are the prefab's too
-					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+					// an array or list the script sized itself: its empty elements are the prefab's too
+					IList arr = (IList)value;
+					for (int i = 0; i < arr.Count; i++)
+						if (arr[i] != null) continue;
+						else if (SerializableClass(et)) { arr[i] = Activator.CreateInstance(et); FillFields(arr[i], go, depth + 1); }
+						else arr[i] = Placeholder(go, f.Name + i, et);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
@@ -280,6 +377,10 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
+			GameObject given = s_Given.Count > 0 ? GivenPart(parent, name) : null;
+			if (given != null)
+				return type == typeof(GameObject) ? given : type == typeof(Transform) ? given.transform
+					: CanAdd(type) ? given.FindComponent(type) ?? AddComponent(given, type, true) : null;
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
@@ -287,7 +388,8 @@ namespace UnityEngine
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
 				foreach (Component c in t.m_GameObject.m_Components)
 					if (c.GetType() == type && !c.m_Destroyed) return c;
-			return AddComponent(CreatePlaceholderChild(parent, name), type, true);
+			GameObject part = CreatePlaceholderChild(parent, name);
+			return part.FindComponent(type) ?? AddComponent(part, type, true);
 		}
 
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
@@ -335,6 +437,7 @@ namespace UnityEngine
 			go.m_ActiveSelf = src.m_ActiveSelf;
 			go.m_Placeholder = src.m_Placeholder;
 			go.m_PlaceholderDepth = src.m_PlaceholderDepth;
+			go.m_Given = src.m_Given;
 			go.layer = src.layer;
 			go.tag = src.tag;
 			map[src] = go;

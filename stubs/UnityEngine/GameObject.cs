@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal bool m_Asset;         // a loaded prefab: not part of the scene
 		internal bool m_KeepOnLoad;
 		internal int m_PlaceholderDepth;
+		internal bool m_Given;         // prefab content the run's input gave: it holds what was given, nothing more
 		Transform m_Transform;
 		string m_Tag = "Untagged";
 
@@ -98,7 +99,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = FindComponent(type);
-			if (c == null && m_Placeholder && Engine.CanAdd(type)) c = AddComponent(type);
+			if (c == null && m_Placeholder && !m_Given && Engine.CanAdd(type)) c = AddComponent(type);
 			return c;
 		}
 
@@ -120,7 +121,7 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type)
 		{
 			Component found = FindInChildren(type);
-			if (found == null && m_Placeholder && Engine.CanAdd(type)) found = AddComponent(type);
+			if (found == null && m_Placeholder && !m_Given && Engine.CanAdd(type)) found = AddComponent(type);
 			return found;
 		}
 

@@ -84,7 +84,7 @@ namespace UnityEngine
 	}
 
 	// Text assets come from 001_Assets/Resources (or GAME_RESOURCES_DIR); prefabs and art the project does not
-	// have are blank placeholders.
+	// have are blank placeholders, holding the scripts a shipped view (<path>.prefab) names.
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -118,7 +118,14 @@ namespace UnityEngine
 			if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
 			else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
-				result = new GameObject(Path.GetFileName(path), true) { m_Placeholder = true };
+			{
+				GameObject prefab = new GameObject(Path.GetFileName(path), true) { m_Placeholder = true };
+				// a view the project ships, <path>.prefab: the scripts the prefab's root holds, one a line
+				string view = Root == "" ? null : Path.Combine(Root, path + ".prefab");
+				if (view != null && File.Exists(view))
+					foreach (string line in File.ReadAllLines(view)) if (line.Trim() != "") prefab.AddComponent(Engine.FindType(line.Trim()));
+				result = prefab;
+			}
 			else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !typeof(Component).IsAssignableFrom(systemTypeInstance)
 				&& systemTypeInstance != typeof(TextAsset) && !systemTypeInstance.IsAbstract)
 			{

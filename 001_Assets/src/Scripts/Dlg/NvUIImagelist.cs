@@ -12,6 +12,7 @@ public class NvUIImagelist : NvUIBase
 		{
 			if (m_Images == null || m_Images.Length == 0)
 			{
+				GetComponentInChildren<NvUIImage>();   // a list standing in for a prefab's holds its image
 				m_Images = GetComponentsInChildren<NvUIImage>(true);
 			}
 			return m_Images;

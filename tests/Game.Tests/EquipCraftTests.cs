@@ -1,0 +1,127 @@
+// Equipment, ninjutsu, forge, compound and training screens, placed as their scenes hold them (the Player's
+// add/set/place lines) against the server stand-in with the replies each test writes.
+using UnityEngine;
+using Xunit;
+
+public class EquipCraftTests
+{
+	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":2014,\"lv\":30,\"gold\":5000,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1,\"equip_slot\":5,\"craft_slot\":5}";
+	const string Chara = "{\"chara_id\":500001,\"reg_date\":100,\"chara_lv\":20,\"school\":1,\"rank\":2,\"position\":1,\"training\":{}%s}";
+	const string Kunai = "{\"equip_id\":100001,\"reg_date\":201,\"equip_type\":1,\"equip_lv\":3,\"rank\":2,\"cost\":50,\"sell_price\":30}";
+	const string Vest = "{\"equip_id\":100101,\"reg_date\":202,\"equip_type\":2,\"equip_lv\":1,\"rank\":1,\"cost\":40,\"sell_price\":20}";
+	const string Bag = "EquipCraft/m_EquipView/listPage/mStoreListItemPrefab(Clone)";
+
+	// Scene_Equipment: the tab with its animation, the equipment view's prefab values and parts.
+	static readonly string[] EquipScene =
+	{
+		"set EquipCraft/m_EquipView NvEquipmentUISceneView mCharaheadPrefabName UI Prefabs/Prefabs/CharaHead",
+		"set EquipCraft/m_EquipView NvEquipmentUISceneView mEquipSellDlgPrefabName UI Prefabs/Prefabs/EquipSellDlg",
+		"set EquipCraft/m_EquipView/mAvatarShow NvAvatarShow mAvatarConverPrefabName UI Prefabs/Prefabs/CardProtrait/CardConver",
+		"add NvEquipDeployingSlot EquipCraft/m_EquipView/Field/mEquipOnField0",
+		"set EquipCraft/m_EquipView/Field/mEquipOnField0 NvEquipDeployingSlot mEquipType 1",
+		"add NvEquipDeployingSlot EquipCraft/m_EquipView/Field/mEquipOnField1",
+		"set EquipCraft/m_EquipView/Field/mEquipOnField1 NvEquipDeployingSlot mEquipType 2",
+		"add NvUIStoreListItemBase EquipCraft/m_EquipView/mStoreListItemPrefab",
+		"add NvEquipSlot EquipCraft/m_EquipView/mStoreListItemPrefab/Slot",
+		"set EquipCraft/m_EquipView/mEquipmentStrengthenDialogPrefab NvEquipmentStrengthenDialog mImgCurLv 2",
+		"set EquipCraft/m_EquipView/mEquipmentStrengthenDialogPrefab NvEquipmentStrengthenDialog mImgNewLv 2",
+		"set EquipCraft/m_EquipView/mEquipmentStrengthenDialogPrefab NvEquipmentStrengthenDialog mImgMaxLv 3",
+		"add NvEquipmentStrengthenDialog EquipCraft/m_EquipView/mEquipmentStrengthenDialogPrefab",
+		"set Singlton/NvCommonUIManager/SystemUICamera/EquipSellDlg NvEquipCraftSellDialog mRankStar 3",
+		"place AutoDestroyAfterAnim EnchantAni EnchantScene",
+		"place ChargeSceneController ChargeUI_Root ChargeScene",
+		"add Animation EquipCraft",
+		"add NvAnimListenStop EquipCraft",
+		"add NvEquipCraftUITab2 EquipCraft",
+	};
+
+	static GameWorld World(params string[] replies)
+	{
+		GameWorld world = new GameWorld(replies);
+		world.Reply("getUserStatus", "{\"success\":1," + Owner + "}");
+		world.Reply("getScrollList", "{\"success\":1,\"slist\":[]}");
+		world.Reply("getMaterialList", "{\"success\":1,\"mlist\":[],\"ilist\":[],\"tlist\":[]}");
+		// the title's desktop path: the player's status, then the login
+		NvPlayerManager.getInstance().current_player_id = "2014";
+		NvPlayerManager.getInstance().CreateDefaultPlayer("2014");
+		bool status = false;
+		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => status = true, (id, err, user) => { });
+		Assert.True(GameWorld.RunUntil(() => status));
+		NvPlayer player = GameWorld.LogIn(2014);
+		NvTutorialManager.getInstance().mPlayerLevel = player.level;   // as the title's CreateTutorial sets it: no tutorial
+		player.CostSettings = new CostConst();   // as the village's building list gives it
+		return world;
+	}
+
+	static void Place(string[] lines)
+	{
+		foreach (string line in lines) Assert.True(Program.Command(line));
+	}
+
+	static T Part<T>(string path) where T : Component { return Engine.FindByPath(path).GetComponent<T>(); }
+
+	static void Send(string path, string method, object arg = null) { Engine.FindByPath(path).SendMessage(method, arg); }
+
+	static void Drag(string from, string to)
+	{
+		Send(from, "OnDrag", Vector2.zero);
+		Send(to, "OnDrop", Engine.FindByPath(from));
+	}
+
+	// a dialog the screen made from its prefab (not the prefab the screen holds)
+	static T Shown<T>() where T : Component
+	{
+		foreach (T c in Object.FindObjectsOfType(typeof(T))) if (c.transform.root.name != "EquipCraft") return c;
+		return null;
+	}
+
+	static bool Asked(GameWorld world, string text) { return GameWorld.RunUntil(() => world.ServerLog.ToString().Contains(text)); }
+
+	static GameWorld EquipWorld()
+	{
+		GameWorld world = World("getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", ",\"equip\":{\"1\":" + Kunai + "}")
+			+ "],\"pet_list\":[],\"craft_list\":{},\"equip_list\":{\"202\":" + Vest + "},\"dict\":{\"100001\":{\"name\":\"Kunai\"},\"100101\":{\"name\":\"Vest\"}},"
+			+ "\"resource\":{\"100001\":{\"0\":{\"res_filename\":\"kunai\"}},\"100101\":{\"0\":{\"res_filename\":\"vest\"}}}}");
+		Place(EquipScene);
+		Assert.True(GameWorld.RunUntil(() => Part<NvEquipmentUISceneView>("EquipCraft/m_EquipView").newEquipInBag[0].mData != null, 1000));
+		return world;
+	}
+
+	[Fact]
+	public void Equipment_ShowsBagAndPutsOnStrengthensAndSells()
+	{
+		using (GameWorld world = EquipWorld())
+		{
+			Assert.Equal("kunai", Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").ImgItemIcon.spriteName);
+			Assert.Equal(100101, Part<NvEquipSlot>(Bag + "0/Slot").mData.equip_id);
+
+			world.Reply("equipPutOn", "{\"success\":1,\"equip\":" + Vest + "}");
+			Drag(Bag + "0/Slot", "EquipCraft/m_EquipView/Field/mEquipOnField1");
+			Assert.True(Asked(world, "equip_id = 100101"));
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData != null));
+			Assert.Null(Part<NvEquipSlot>(Bag + "0/Slot").mData);
+
+			world.Reply("equipStrengthen", "{\"success\":1,\"rate\":1,\"chara\":{\"chara_id\":500001},\"equip\":" + Kunai.Replace("\"equip_lv\":3", "\"equip_lv\":4").Replace("}", ",\"owner\":{\"gold\":4950}}") + "}");
+			Send("EquipCraft/m_EquipView/Field/mEquipOnField0", "OnClick");
+			Send("EquipCraft/m_EquipView", "OnEnchant");
+			Assert.True(Asked(world, "type = 1"));
+			NvEquipmentStrengthenDialog strengthen = null;
+			Assert.True(GameWorld.RunUntil(() => (strengthen = Shown<NvEquipmentStrengthenDialog>()) != null && strengthen.isOpened));
+			Assert.Equal("4", strengthen.mImgNewLv[0].spriteName);
+			strengthen.mBtnOk.SendMessage("OnClick");
+			Assert.True(Asked(world, "type = 0"));
+			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.money == 4950));
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").mData.equip_lv == 4));
+
+			world.Reply("sell", "{\"success\":1}");
+			Send("EquipCraft/m_EquipView/Field/mEquipOnField1", "OnClick");
+			Send("EquipCraft/m_EquipView", "OnSell");
+			NvEquipCraftSellDialog sell = null;
+			Assert.True(GameWorld.RunUntil(() => (sell = Shown<NvEquipCraftSellDialog>()) != null));
+			Assert.Equal(20, sell.mItemPrice);
+			sell.mBtnOk.SendMessage("OnClick");
+			Assert.True(Asked(world, "item_id = 100101"));
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData == null));
+		}
+	}
+}
