@@ -35,6 +35,36 @@ public class EquipCraftTests
 		"add NvEquipCraftUITab2 EquipCraft",
 	};
 
+	const string Fireball = "{\"craft_id\":300010,\"reg_date\":301,\"chara_slot\":1,\"craft_lv\":2,\"mp_cost\":10,\"cost\":30,\"sell_price\":15}";
+	const string WaterWall = "{\"craft_id\":300020,\"reg_date\":302,\"craft_lv\":1,\"mp_cost\":20,\"cost\":20,\"sell_price\":10}";
+	const string Jutsu = "Ninjutsu/m_NinjutsuView";
+
+	// Scene_Ninjutsu: the ninjutsu dialog with its animation, the ninjutsu view's prefab values and parts.
+	static readonly string[] NinjutsuScene =
+	{
+		"set Ninjutsu/m_NinjutsuView NvNinjutsuUISceneView m_CharaHeadPrefabName UI Prefabs/Prefabs/CharaHead",
+		"set Ninjutsu/m_NinjutsuView/mAvatarShow NvAvatarShow mAvatarConverPrefabName UI Prefabs/Prefabs/CardProtrait/CardConver",
+		"add NvCraftDeployingSlot Ninjutsu/m_NinjutsuView/Field/mCraftOnField0",
+		"set Ninjutsu/m_NinjutsuView/Field/mCraftOnField0 NvCraftDeployingSlot mCharaSlot 1",
+		"add NvCraftDeployingSlot Ninjutsu/m_NinjutsuView/Field/mCraftOnField1",
+		"set Ninjutsu/m_NinjutsuView/Field/mCraftOnField1 NvCraftDeployingSlot mCharaSlot 2",
+		"add NvCraftDeployingSlot Ninjutsu/m_NinjutsuView/Field/mCraftOnField2",
+		"set Ninjutsu/m_NinjutsuView/Field/mCraftOnField2 NvCraftDeployingSlot mCharaSlot 3",
+		"add NvUIStoreListItemBase Ninjutsu/m_NinjutsuView/mStoreListItemPrefab",
+		"add NvCraftSlot Ninjutsu/m_NinjutsuView/mStoreListItemPrefab/Slot",
+		"set Ninjutsu/m_NinjutsuView/mNinjutsuStrengthDlgPrefab NvNinjutsuStrengthenDialog mImgCurLv 2",
+		"set Ninjutsu/m_NinjutsuView/mNinjutsuStrengthDlgPrefab NvNinjutsuStrengthenDialog mImgNewLv 2",
+		"set Ninjutsu/m_NinjutsuView/mNinjutsuStrengthDlgPrefab NvNinjutsuStrengthenDialog mImgMaxLv 3",
+		"set Ninjutsu/m_NinjutsuView/mNinjutsuStrengthDlgPrefab NvNinjutsuStrengthenDialog mRankStar 3",
+		"add NvNinjutsuStrengthenDialog Ninjutsu/m_NinjutsuView/mNinjutsuStrengthDlgPrefab",
+		"set Ninjutsu/m_NinjutsuView/mCraftSellDlgPrefab NvEquipCraftSellDialog mRankStar 3",
+		"add NvEquipCraftSellDialog Ninjutsu/m_NinjutsuView/mCraftSellDlgPrefab",
+		"place AutoDestroyAfterAnim EnchantAni EnchantScene",
+		"add Animation Ninjutsu",
+		"add NvAnimListenStop Ninjutsu",
+		"add NvNinjutsuUISceneDialog Ninjutsu",
+	};
+
 	static GameWorld World(params string[] replies)
 	{
 		GameWorld world = new GameWorld(replies);
@@ -71,7 +101,7 @@ public class EquipCraftTests
 	// a dialog the screen made from its prefab (not the prefab the screen holds)
 	static T Shown<T>() where T : Component
 	{
-		foreach (T c in Object.FindObjectsOfType(typeof(T))) if (c.transform.root.name != "EquipCraft") return c;
+		foreach (T c in Object.FindObjectsOfType(typeof(T))) if (c.transform.root.name == "Singlton") return c;
 		return null;
 	}
 
@@ -111,7 +141,8 @@ public class EquipCraftTests
 			strengthen.mBtnOk.SendMessage("OnClick");
 			Assert.True(Asked(world, "type = 0"));
 			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.money == 4950));
-			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").mData.equip_lv == 4));
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").mData.equip_lv == 4 && strengthen.isOpened));
+			strengthen.mBtnCancel.SendMessage("OnClick");
 
 			world.Reply("sell", "{\"success\":1}");
 			Send("EquipCraft/m_EquipView/Field/mEquipOnField1", "OnClick");
@@ -122,6 +153,48 @@ public class EquipCraftTests
 			sell.mBtnOk.SendMessage("OnClick");
 			Assert.True(Asked(world, "item_id = 100101"));
 			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData == null));
+		}
+	}
+
+	[Fact]
+	public void Ninjutsu_ArrangesStrengthensAndSells()
+	{
+		using (GameWorld world = World("getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", ",\"mp\":50,\"craft\":{\"1\":" + Fireball + "}")
+			+ "],\"pet_list\":[],\"equip_list\":{},\"craft_list\":{\"302\":" + WaterWall + "},\"dict\":{\"300010\":{\"name\":\"Fireball\"},\"300020\":{\"name\":\"Water Wall\"}},"
+			+ "\"resource\":{\"300010\":{\"0\":{\"res_filename\":\"fireball\"}},\"300020\":{\"0\":{\"res_filename\":\"waterwall\"}}}}"))
+		{
+			Place(NinjutsuScene);
+			string bag0 = Jutsu + "/listPage/mStoreListItemPrefab(Clone)0/Slot", field = Jutsu + "/Field/mCraftOnField";
+			Assert.True(GameWorld.RunUntil(() => Part<NvNinjutsuUISceneView>(Jutsu).newCraftInBag[0].mData != null && Part<NvCraftDeployingSlot>(field + "0").mData.craft_id > 0, 1000));
+			Assert.Equal("fireball", Part<NvCraftDeployingSlot>(field + "0").ImgItemIcon.spriteName);
+
+			world.Reply("craftPutOn", "{\"success\":1,\"craft\":" + WaterWall.Replace("}", ",\"chara_slot\":2}") + "}");
+			Drag(bag0, field + "1");
+			Assert.True(Asked(world, "slot = 2"));
+			world.Reply("craftChangeSlot", "{\"success\":1,\"craft\":" + WaterWall.Replace("}", ",\"chara_slot\":3}") + "}");
+			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "1").mData.craft_id > 0));
+			Drag(field + "1", field + "2");
+			Assert.True(Asked(world, "slot = 3"));
+			world.Reply("craftExchange", "{\"success\":1,\"craft\":" + WaterWall.Replace("}", ",\"chara_slot\":1}") + ",\"t_craft\":" + Fireball.Replace("\"chara_slot\":1", "\"chara_slot\":3") + "}");
+			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "2").mData.craft_id > 0));
+			Drag(field + "0", field + "2");
+			Assert.True(Asked(world, "t_craft_id = 300010"));
+			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "0").mData.craft_id == 300020));
+
+			world.Reply("craftStrengthen", "{\"success\":1,\"rate\":1,\"craft\":" + WaterWall.Replace("\"craft_lv\":1", "\"craft_lv\":2").Replace("}", ",\"owner\":{\"gold\":4980}}") + "}");
+			Send(field + "0", "OnClick");
+			Send(Jutsu, "OnEnchant");
+			NvNinjutsuStrengthenDialog strengthen = null;
+			Assert.True(GameWorld.RunUntil(() => (strengthen = Shown<NvNinjutsuStrengthenDialog>()) != null && strengthen.isOpened));
+			strengthen.mBtnOk.SendMessage("OnClick");
+			Assert.True(Asked(world, "type = 0"));
+			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.money == 4980 && Part<NvCraftDeployingSlot>(field + "0").mData.craft_lv == 2));
+
+			world.Reply("sell", "{\"success\":1}");
+			Send(Jutsu, "OnSell");
+			Shown<NvEquipCraftSellDialog>().mBtnOk.SendMessage("OnClick");
+			Assert.True(Asked(world, "item_id = 300020"));
+			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "0").mData == null));
 		}
 	}
 }
