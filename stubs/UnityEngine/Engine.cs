@@ -341,7 +341,7 @@ namespace UnityEngine
 
 		// Object references become placeholders; a [Serializable] class field is never null after Unity loads it,
 		// so it gets an instance whose references are filled in turn.
-		static void FillFields(object target, GameObject go, int depth)
+		static void FillFields(object target, GameObject go, int depth, string suffix = "")
 		{
 			if (depth >= MaxPlaceholderDepth) return;
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
@@ -357,15 +357,16 @@ namespace UnityEngine
 					IList arr = (IList)value;
 					for (int i = 0; i < arr.Count; i++)
 						if (arr[i] != null) continue;
-						else if (SerializableClass(et)) { arr[i] = Activator.CreateInstance(et); FillFields(arr[i], go, depth + 1); }
+						// the parts of an element are named with its index, as the element's own objects in the prefab
+						else if (SerializableClass(et)) { arr[i] = Activator.CreateInstance(et); FillFields(arr[i], go, depth + 1, suffix + i); }
 						else arr[i] = Placeholder(go, f.Name + i, et);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
-					FillFields(value, go, depth + 1);
+					FillFields(value, go, depth + 1, suffix);
 				}
-				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
+				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name + suffix, f.FieldType));
 			}
 		}
 
@@ -477,6 +478,13 @@ namespace UnityEngine
 			{
 				IList copy = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object item in list) copy.Add(MapValue(item, map));
+				return copy;
+			}
+			// a [Serializable] class is serialized by value: the copy holds its own, pointing into the copy
+			if (v != null && SerializableClass(v.GetType()))
+			{
+				object copy = Activator.CreateInstance(v.GetType());
+				foreach (FieldInfo f in SerializedFields(v.GetType())) f.SetValue(copy, MapValue(f.GetValue(v), map));
 				return copy;
 			}
 			return v;

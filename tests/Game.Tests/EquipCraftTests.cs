@@ -30,6 +30,18 @@ public class EquipCraftTests
 		"set Singlton/NvCommonUIManager/SystemUICamera/EquipSellDlg NvEquipCraftSellDialog mRankStar 3",
 		"place AutoDestroyAfterAnim EnchantAni EnchantScene",
 		"place ChargeSceneController ChargeUI_Root ChargeScene",
+		"set EquipCraft/m_EnchantUIview NvEnchantUISceneView mScrollSlotNumber 9",
+		"set EquipCraft/m_EnchantUIview NvEnchantUISceneView mMaterialDisplayGroup 3",
+		"set EquipCraft/m_EnchantUIview NvEnchantUISceneView mEquipBaseDisplayGroup 1",
+		"set EquipCraft/m_EnchantUIview NvEnchantUISceneView mScrollDisplayGroup 1",
+		"set EquipCraft/m_EnchantUIview NvEnchantUISceneView mMaterialAniImg 3",
+		"set EquipCraft/m_EnchantUIview/mMaterialItem0 NvUIMaterialItem index 0",
+		"add NvScrollItem EquipCraft/m_EnchantUIview/mScrollBagSlotPrefab",
+		"set EquipCraft/m_EnchantUIview/mEquipSmithDialogPrefab NvEquipSmithDialog mItemBaseInfo 3",
+		"set EquipCraft/m_EnchantUIview/mEquipSmithDialogPrefab NvEquipSmithDialog mAttrShowList 8",
+		"add NvEquipSmithDialog EquipCraft/m_EnchantUIview/mEquipSmithDialogPrefab",
+		"place AutoDestroyAfterAnim ForgeAni ForgeScene",
+		"place NvAreaController AreaRoot Scene_UI_Area",
 		"add Animation EquipCraft",
 		"add NvAnimListenStop EquipCraft",
 		"add NvEquipCraftUITab2 EquipCraft",
@@ -131,7 +143,7 @@ public class EquipCraftTests
 			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData != null));
 			Assert.Null(Part<NvEquipSlot>(Bag + "0/Slot").mData);
 
-			world.Reply("equipStrengthen", "{\"success\":1,\"rate\":1,\"chara\":{\"chara_id\":500001},\"equip\":" + Kunai.Replace("\"equip_lv\":3", "\"equip_lv\":4").Replace("}", ",\"owner\":{\"gold\":4950}}") + "}");
+			world.Reply("equipStrengthen", "{\"success\":1,\"rate\":1,\"chara\":{\"chara_id\":500001},\"equip\":" + Kunai.Replace("\"equip_lv\":3", "\"equip_lv\":4").Replace("\"cost\":50", "\"cost\":60").Replace("}", "," + Owner.Replace("\"gold\":5000", "\"gold\":4950") + "}") + "}");
 			Send("EquipCraft/m_EquipView/Field/mEquipOnField0", "OnClick");
 			Send("EquipCraft/m_EquipView", "OnEnchant");
 			Assert.True(Asked(world, "type = 1"));
@@ -141,7 +153,9 @@ public class EquipCraftTests
 			strengthen.mBtnOk.SendMessage("OnClick");
 			Assert.True(Asked(world, "type = 0"));
 			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.money == 4950));
-			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").mData.equip_lv == 4 && strengthen.isOpened));
+			// after the forge animation the dialog asks the next level's cost
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").mData.equip_lv == 4
+				&& strengthen.mLblCoinName.text.EndsWith("60"), 400));
 			strengthen.mBtnCancel.SendMessage("OnClick");
 
 			world.Reply("sell", "{\"success\":1}");
@@ -181,7 +195,7 @@ public class EquipCraftTests
 			Assert.True(Asked(world, "t_craft_id = 300010"));
 			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "0").mData.craft_id == 300020));
 
-			world.Reply("craftStrengthen", "{\"success\":1,\"rate\":1,\"craft\":" + WaterWall.Replace("\"craft_lv\":1", "\"craft_lv\":2").Replace("}", ",\"owner\":{\"gold\":4980}}") + "}");
+			world.Reply("craftStrengthen", "{\"success\":1,\"rate\":1,\"craft\":" + WaterWall.Replace("\"craft_lv\":1", "\"craft_lv\":2").Replace("}", "," + Owner.Replace("\"gold\":5000", "\"gold\":4980") + "}") + "}");
 			Send(field + "0", "OnClick");
 			Send(Jutsu, "OnEnchant");
 			NvNinjutsuStrengthenDialog strengthen = null;
@@ -195,6 +209,46 @@ public class EquipCraftTests
 			Shown<NvEquipCraftSellDialog>().mBtnOk.SendMessage("OnClick");
 			Assert.True(Asked(world, "item_id = 300020"));
 			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "0").mData == null));
+		}
+	}
+
+	[Fact]
+	public void Forge_ShowsMaterialsEnchantsSellsAndGoesToTheMaterialsDungeon()
+	{
+		string scrolls = "{\"success\":1,\"slist\":[{\"scroll_id\":201001,\"scroll_type\":0,\"target_id\":100201,\"m1_id\":200101,\"m1_amount\":2,"
+			+ "\"m1_dungeon\":610101,\"cost\":100,\"amount\":3,\"price\":60,\"reg_date\":401}],\"dict\":{\"201001\":{\"name\":\"Blade Scroll\"},"
+			+ "\"100201\":{\"name\":\"Blade\"},\"200101\":{\"name\":\"Iron Ore\"}},\"resource\":{\"100201\":{\"0\":{\"res_filename\":\"blade\"}},\"200101\":{\"0\":{\"res_filename\":\"ore\"}}}}";
+		using (GameWorld world = World("getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", "") + "]}"))
+		{
+			world.Reply("getScrollList", scrolls);
+			world.Reply("getMaterialList", "{\"success\":1,\"mlist\":[{\"material_id\":200101,\"material_type\":1,\"amount\":3}]}");
+			Place(EquipScene);
+			NvEnchantUISceneView forge = Part<NvEnchantUISceneView>("EquipCraft/m_EnchantUIview");
+			GameWorld.RunUntil(() => false, 70);   // the tabs take no tap in their first two seconds
+			Send("EquipCraft", "OnEnchantOk");
+			Assert.True(GameWorld.RunUntil(() => forge.mMaterialDisplayGroup[0].mMaterialItem.mMaterialNum.text == "3/2"));
+			Assert.Equal("100", forge.mEquipBaseDisplayGroup[0].mGoldNumber.text);
+			Assert.True(forge.m_btnFunctionGroup[2].enable);
+
+			world.Reply("useScroll", "{\"success\":1,\"target_item\":{\"equip_id\":100201,\"equip_lv\":1,\"str\":30," + Owner.Replace("\"gold\":5000", "\"gold\":4900") + "}}");
+			forge.m_btnFunctionGroup[2].SendMessage("OnClick");
+			Assert.True(Asked(world, "scroll_id = 201001"));
+			NvEquipSmithDialog smith = null;
+			Assert.True(GameWorld.RunUntil(() => (smith = Shown<NvEquipSmithDialog>()) != null && smith.mAttrShowList[1].m_Valuelb.text == "30", 400));
+			Assert.Equal("blade", smith.mItemIcon.spriteName);
+			Assert.Equal("1/2", forge.mMaterialDisplayGroup[0].mMaterialItem.mMaterialNum.text.Replace("[ff0000]", "").Replace("[-]", ""));
+			smith.mBtnOk.SendMessage("OnClick");
+
+			world.Reply("sell", "{\"success\":1}");
+			forge.m_btnFunctionGroup[0].SendMessage("OnClick");
+			Shown<NvItemSellDlg>().mBtnOk.SendMessage("OnClick");
+			Assert.True(Asked(world, "item_id = 201001"));
+
+			world.Reply("isDungeonAvail", "{\"success\":1,\"dungeon_avail\":1}");
+			Send("EquipCraft/m_EnchantUIview/mMaterialItem0", "OnPress", true);
+			forge.m_btnFunctionGroup[1].SendMessage("OnClick");
+			Assert.True(Asked(world, "dungeon_id = 610101"));
+			Assert.True(Asked(world, "region_id = 610100"));   // the area map of the material's dungeon starts
 		}
 	}
 }
