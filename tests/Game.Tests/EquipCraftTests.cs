@@ -72,6 +72,20 @@ public class EquipCraftTests
 		"set Ninjutsu/m_NinjutsuView/mCraftSellDlgPrefab NvEquipCraftSellDialog mRankStar 3",
 		"add NvEquipCraftSellDialog Ninjutsu/m_NinjutsuView/mCraftSellDlgPrefab",
 		"place AutoDestroyAfterAnim EnchantAni EnchantScene",
+		"set Ninjutsu/m_CompoundUIview NvCompoundUISceneView mScrollSlotNumber 9",
+		"set Ninjutsu/m_CompoundUIview NvCompoundUISceneView mMaterialDisplayGroup 3",
+		"set Ninjutsu/m_CompoundUIview NvCompoundUISceneView mCraftBaseDisplayGroup 1",
+		"set Ninjutsu/m_CompoundUIview NvCompoundUISceneView mScrollDisplayGroup 1",
+		"set Ninjutsu/m_CompoundUIview NvCompoundUISceneView mMaterAniBase 3",
+		"set Ninjutsu/m_CompoundUIview NvCompoundUISceneView mRankStar 3",
+		"set Ninjutsu/m_CompoundUIview/mMaterAniBase0 NvMaterialAniBase mRankStar 3",
+		"set Ninjutsu/m_CompoundUIview/mMaterialItem0 NvUIMaterialItem index 0",
+		"add NvScrollItem Ninjutsu/m_CompoundUIview/mScrollBagSlotPrefab",
+		"set Ninjutsu/m_CompoundUIview/mCraftCompoundDlgPrefab NvCraftCompoundDialog mRankStar 3",
+		"set Ninjutsu/m_CompoundUIview/mCraftCompoundDlgPrefab NvCraftCompoundDialog mItemBaseInfo 5",
+		"add NvCraftCompoundDialog Ninjutsu/m_CompoundUIview/mCraftCompoundDlgPrefab",
+		"place AutoDestroyAfterAnim MergeAni MergeScene",
+		"place NvAreaController AreaRoot Scene_UI_Area",
 		"add Animation Ninjutsu",
 		"add NvAnimListenStop Ninjutsu",
 		"add NvNinjutsuUISceneDialog Ninjutsu",
@@ -249,6 +263,45 @@ public class EquipCraftTests
 			forge.m_btnFunctionGroup[1].SendMessage("OnClick");
 			Assert.True(Asked(world, "dungeon_id = 610101"));
 			Assert.True(Asked(world, "region_id = 610100"));   // the area map of the material's dungeon starts
+		}
+	}
+
+	[Fact]
+	public void Compound_MakesACraftFromAScrollSellsAScrollAndGoesToTheMaterialsDungeon()
+	{
+		string scrolls = "{\"success\":1,\"slist\":[{\"scroll_id\":202001,\"scroll_type\":1,\"target_id\":300030,\"m1_id\":200101,\"m1_amount\":1,"
+			+ "\"m1_dungeon\":610101,\"cost\":80,\"amount\":3,\"price\":40,\"reg_date\":402}],\"dict\":{\"202001\":{\"name\":\"Thunder Scroll\"},"
+			+ "\"300030\":{\"name\":\"Thunder\",\"description\":\"A bolt\"},\"200101\":{\"name\":\"Iron Ore\"}},"
+			+ "\"resource\":{\"300030\":{\"0\":{\"res_filename\":\"thunder\"}},\"200101\":{\"0\":{\"res_filename\":\"ore\"}}}}";
+		using (GameWorld world = World("getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", "") + "]}"))
+		{
+			world.Reply("getScrollList", scrolls);
+			world.Reply("getMaterialList", "{\"success\":1,\"mlist\":[{\"material_id\":200101,\"material_type\":1,\"amount\":3}]}");
+			Place(NinjutsuScene);
+			NvCompoundUISceneView compound = Part<NvCompoundUISceneView>("Ninjutsu/m_CompoundUIview");
+			GameWorld.RunUntil(() => false, 70);   // the tabs take no tap in their first two seconds
+			Send("Ninjutsu", "OnCompoundOk");
+			Assert.True(GameWorld.RunUntil(() => compound.mMaterialDisplayGroup[0].mMaterialItem.mMaterialNum.text == "3/1"));
+			Assert.Equal("thunder", compound.mCraftImg.spriteName);
+
+			world.Reply("useScroll", "{\"success\":1,\"target_item\":{\"craft_id\":300030,\"req_lv\":8," + Owner.Replace("\"gold\":5000", "\"gold\":4920") + "}}");
+			compound.m_btnFunctionGroup[2].SendMessage("OnClick");
+			Assert.True(Asked(world, "scroll_id = 202001"));
+			NvCraftCompoundDialog made = null;
+			Assert.True(GameWorld.RunUntil(() => (made = Shown<NvCraftCompoundDialog>()) != null && made.mItemBaseInfo[4].text == "A bolt", 400));
+			Assert.Equal("thunder", made.mItemIcon.spriteName);
+			Assert.Equal(4920, NvPlayerManager.getInstance().CurrentPlayer.money);
+			made.mBtnOk.SendMessage("OnClick");
+
+			world.Reply("sell", "{\"success\":1}");
+			compound.m_btnFunctionGroup[0].SendMessage("OnClick");
+			Shown<NvItemSellDlg>().mBtnOk.SendMessage("OnClick");
+			Assert.True(Asked(world, "item_id = 202001"));
+
+			world.Reply("isDungeonAvail", "{\"success\":1,\"dungeon_avail\":1}");
+			Send("Ninjutsu/m_CompoundUIview/mMaterialItem0", "OnPress", true);
+			compound.m_btnFunctionGroup[1].SendMessage("OnClick");
+			Assert.True(Asked(world, "region_id = 610100"));   // the material's dungeon on the area map
 		}
 	}
 }
