@@ -1,7 +1,7 @@
 // The Player: what Unity does with the game's first scene. It creates the game's root object (NvGame) and the boot
 // script (PlatformRegister, which takes the game to the title scene), runs frames,
 // and takes commands on standard input, one a line:
-//   add <Component> [name]         a GameObject holding that script, as a scene would place it; a path
+//   add <Component>[,<Component>…] [name]   a GameObject holding those scripts, as a scene would place it; a path
 //                                  under a placed object ("Root/Part") is prefab content, made with its parent
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
 //   set <object path> <Component> <field> <value>   the scene's saved value of that script's field, given
@@ -12,6 +12,7 @@
 //   tree [object path]             the hierarchy with active state, each label's text and sprite name
 //   quit
 using System;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -51,10 +52,10 @@ public static class Program
 		switch (w[0])
 		{
 			case "add":
-				Type type = Engine.FindType(w[1]);
-				if (type == null || !typeof(Component).IsAssignableFrom(type)) { Console.WriteLine("no script " + w[1]); return; }
-				if (w.Length > 2 && w[2].Contains('/')) Engine.PlaceInPrefab(w[2], type);
-				else Engine.PlaceInScene(type, w.Length > 2 ? w[2] : w[1]);
+				Type[] types = w[1].Split(',').Select(Engine.FindType).ToArray();
+				if (types.Any(t => t == null || !typeof(Component).IsAssignableFrom(t))) { Console.WriteLine("no script " + w[1]); return; }
+				if (w.Length > 2 && w[2].Contains('/')) foreach (Type t in types) Engine.PlaceInPrefab(w[2], t);
+				else Engine.PlaceInScene(w.Length > 2 ? w[2] : w[1], types);
 				Engine.Step();
 				break;
 			case "place":

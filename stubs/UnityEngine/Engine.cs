@@ -99,9 +99,25 @@ namespace UnityEngine
 		/// a placed object of that name gets the script beside the ones it holds, as a scene object holds several.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			name = name ?? script.Name;
-			GameObject go = Roots().FirstOrDefault(r => r.name == name && r.m_Placeholder) ?? new GameObject(name, false) { m_Placeholder = true };
-			return go.AddComponent(script);
+			return PlaceInScene(name ?? script.Name, script)[0];
+		}
+
+		/// <summary>Several scripts on one object, as a scene loads them: all are there before their references are
+		/// filled and before the first Awake.</summary>
+		public static Component[] PlaceInScene(string name, params Type[] scripts)
+		{
+			return AddTogether(Roots().FirstOrDefault(r => r.name == name && r.m_Placeholder) ?? new GameObject(name, false) { m_Placeholder = true }, scripts);
+		}
+
+		static Component[] AddTogether(GameObject go, Type[] scripts)
+		{
+			bool placeholder = go.m_Placeholder;
+			go.m_Placeholder = false;
+			Component[] placed = scripts.Select(t => AddComponent(go, t, false)).ToArray();
+			go.m_Placeholder = placeholder;
+			if (placeholder) foreach (Component c in placed) FillPlaceholderFields(c);
+			foreach (Component c in placed) if (!c.m_Destroyed && !c.m_Awoken && !go.m_Asset && go.activeInHierarchy) Awaken(c);
+			return placed;
 		}
 
 		/// <summary>Prefab content the run's input gives: the object at that path under a placed object ("Root/Part")
@@ -134,10 +150,10 @@ namespace UnityEngine
 		static void ApplyParts(GameObject go)
 		{
 			string path = PathOf(go);
-			foreach (Tuple<string, Type, string, string> p in s_Parts.ToArray())
+			Tuple<string, Type, string, string>[] parts = s_Parts.Where(p => p.Item3 == null).ToArray();
+			// its children first: the scripts it holds find the parts their fields name
+			foreach (Tuple<string, Type, string, string> p in parts)
 			{
-				if (p.Item3 != null) continue;
-				if (p.Item1 == path) { if (go.FindComponent(p.Item2) == null) AddComponent(go, p.Item2, true); continue; }
 				if (!p.Item1.StartsWith(path + "/")) continue;
 				string seg = p.Item1.Substring(path.Length + 1).Split('/')[0];
 				Transform child = go.transform.m_Children.FirstOrDefault(t => t.m_GameObject.name == seg);   // Find would make a blank one
@@ -152,6 +168,8 @@ namespace UnityEngine
 				made.m_Given = true;
 				ApplyParts(made);
 			}
+			Type[] scripts = parts.Where(p => p.Item1 == path && go.FindComponent(p.Item2) == null).Select(p => p.Item2).ToArray();
+			AddTogether(go, scripts);
 		}
 
 		static GameObject GivenPart(GameObject holder, string name)
@@ -379,6 +397,9 @@ namespace UnityEngine
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
 			GameObject given = s_Given.Count > 0 ? GivenPart(parent, name) : null;
+			// the scripts of one object that name a part alike (m_TrainDlg …) share it
+			given = given ?? parent.transform.m_Children.Select(t => t.m_GameObject).FirstOrDefault(g => g.name == name && g.m_Placeholder
+				&& (type == typeof(GameObject) || type == typeof(Transform) || g.FindComponent(type) != null));
 			if (given != null)
 				return type == typeof(GameObject) ? given : type == typeof(Transform) ? given.transform
 					: CanAdd(type) ? given.FindComponent(type) ?? AddComponent(given, type, true) : null;
@@ -563,8 +584,8 @@ namespace UnityEngine
 				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
 				Application.m_LoadedLevelName = name;
 			}
-			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
-				if (p.Item1 == name) PlaceInScene(p.Item2, p.Item3);
+			foreach (IGrouping<string, Tuple<string, Type, string>> g in s_ScenePlacements.Where(p => p.Item1 == name).GroupBy(p => p.Item3).ToArray())
+				PlaceInScene(g.Key, g.Select(p => p.Item2).ToArray());
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 

@@ -304,4 +304,69 @@ public class EquipCraftTests
 			Assert.True(Asked(world, "region_id = 610100"));   // the material's dungeon on the area map
 		}
 	}
+
+	// Scene_Train: the training controller with its model and view, the seals' buttons (the third one's background
+	// under "Seal_2", whose number the screen reads back) and the auto rank-up effect's scene.
+	static readonly string[] TrainScene =
+	{
+		"set Train/m_TrainDlg NvUITrainDlg m_SealUILiList 5",
+		"add SealUIItem Train/m_TrainDlg/m_SealUILiList2",
+		"add UISprite Train/m_TrainDlg/m_SealUILiList2/Seal_2/m_BackGroudSprite",
+		"place AutoDestroyAfterAnim TrainingComp TrainingComp2",
+		"add NvTrainModel,NvTrainView,NvTrainController Train",
+	};
+
+	// A rank's five seals (regions 619x01..619x05), the first `finished` of them won, `opened` of them opened.
+	static string Seals(int rank, int finished, int opened)
+	{
+		string map = "", done = "", log = "", dict = "";
+		for (int i = 0; i < 5; i++)
+		{
+			string id = (619001 + rank * 100 + i).ToString();
+			map += ",\"" + id + "\":{\"pos\":" + (i + 1) + ",\"item_id\":" + (200301 + i) + ",\"max_battle\":3}";
+			dict += ",\"" + id + "\":{\"name\":\"Seal " + (i + 1) + "\",\"description\":\"Rule|Defeat the guard\"}";
+			if (i < opened) done += ",\"" + id + "\":{\"status\":" + (i < finished ? 1 : 0) + "}";
+			if (i < opened) log += ",\"" + id + "\":" + (i < finished ? 3 : 1);
+		}
+		return "{\"success\":1,\"cur_require_lv\":10,\"can_auto_rankup\":1,\"auto_rankup_num\":2,\"auto_rankup_cost\":500,\"region_map\":{" + map.Substring(1)
+			+ "},\"player_dungeon\":{" + (done == "" ? "" : done.Substring(1)) + "},\"battle_log\":{" + (log == "" ? "" : log.Substring(1))
+			+ "},\"dict\":{\"200301\":{\"name\":\"Pill\"}" + dict + "},\"resource\":{\"200301\":{\"0\":{\"res_filename\":\"pill\"}},\""
+			+ (619001 + rank * 100) + "\":{\"0\":{\"res_filename\":\"Forest\"}}}}";
+	}
+
+	[Fact]
+	public void Training_ShowsSealsAutoRanksUpRanksUpAndBeginsASealBattle()
+	{
+		using (GameWorld world = World("initDungeonRankup", Seals(0, 2, 3)))
+		{
+			Place(TrainScene);
+			NvUITrainDlg train = Part<NvUITrainDlg>("Train/m_TrainDlg");
+			Assert.True(GameWorld.RunUntil(() => train.m_SealPanel.m_SealNameLab.text == "[000000]Seal 1"));
+			Assert.Equal("fig_2", train.m_SealUILiList[2].m_IconSprite.spriteName);
+			Assert.False(train.m_RankUpBtn.gameObject.activeSelf);   // two of five seals won: the auto rank-up only
+			Assert.True(train.m_AutoRankBtn.gameObject.activeSelf);
+			train.SendMessage("OnSeal", Engine.FindByPath("Train/m_TrainDlg/m_SealUILiList2/Seal_2/m_BackGroudSprite"));
+			Assert.Equal("[000000]Seal 3", train.m_SealPanel.m_SealNameLab.text);
+
+			world.Reply("autoRankupBattle", "{\"success\":1,\"item_id\":200301,\"num\":2,\"dict\":{\"200301\":{\"name\":\"Pill\"}}}");
+			world.Reply("initDungeonRankup", Seals(0, 5, 5));
+			train.SendMessage("OnChooseAutoRank");
+			Assert.Equal("500", Part<NvUITrainAutoShowDlg>("Train/m_TrainAutoDlg").m_CostLbl.text);
+			Engine.FindByPath("Train/m_TrainAutoDlg").SendMessage("OnAutoShowOk");
+			Assert.True(Asked(world, "request _slg_autoRankupBattle"));
+			NvItemUseMessage reward = null;
+			Assert.True(GameWorld.RunUntil(() => (reward = Shown<NvItemUseMessage>()) != null && reward.mItemNumber.text == "+2"));
+			Assert.True(GameWorld.RunUntil(() => train.m_RankUpBtn.spriteName == "up"));   // the refreshed list: all five won
+
+			world.Reply("heroRankUp", Seals(1, 0, 0));
+			train.SendMessage("OnRankUp");
+			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.rank == 1 && train.m_NewRankNameSprite.spriteName == "shang"));
+
+			train.SendMessage("OnBeginSeal");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "BattleScene - Forest"));
+			NvBattleManager battle = GameWorld.Manager<NvBattleManager>();
+			Assert.Equal(BattleMode.TrainBattle, battle.GetBattleType());
+			Assert.Equal(619101, battle.GetTrainDungeonId());
+		}
+	}
 }
