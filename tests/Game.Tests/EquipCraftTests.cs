@@ -91,10 +91,12 @@ public class EquipCraftTests
 		"add NvNinjutsuUISceneDialog Ninjutsu",
 	};
 
-	static GameWorld World(params string[] replies)
+	static GameWorld World(params string[] replies) { return OwnedWorld(Owner, replies); }
+
+	static GameWorld OwnedWorld(string owner, params string[] replies)
 	{
 		GameWorld world = new GameWorld(replies);
-		world.Reply("getUserStatus", "{\"success\":1," + Owner + "}");
+		world.Reply("getUserStatus", "{\"success\":1," + owner + "}");
 		world.Reply("getScrollList", "{\"success\":1,\"slist\":[]}");
 		world.Reply("getMaterialList", "{\"success\":1,\"mlist\":[],\"ilist\":[],\"tlist\":[]}");
 		// the title's desktop path: the player's status, then the login
@@ -131,11 +133,14 @@ public class EquipCraftTests
 		return null;
 	}
 
-	static bool Asked(GameWorld world, string text) { return GameWorld.RunUntil(() => world.ServerLog.ToString().Contains(text)); }
-
-	static GameWorld EquipWorld()
+	static bool Asked(GameWorld world, string text, int times = 1)
 	{
-		GameWorld world = World("getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", ",\"equip\":{\"1\":" + Kunai + "}")
+		return GameWorld.RunUntil(() => world.ServerLog.ToString().Split(text).Length > times, 400);
+	}
+
+	static GameWorld EquipWorld(string owner = Owner)
+	{
+		GameWorld world = OwnedWorld(owner, "getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", ",\"equip\":{\"1\":" + Kunai + "}")
 			+ "],\"pet_list\":[],\"craft_list\":{},\"equip_list\":{\"202\":" + Vest + "},\"dict\":{\"100001\":{\"name\":\"Kunai\"},\"100101\":{\"name\":\"Vest\"}},"
 			+ "\"resource\":{\"100001\":{\"0\":{\"res_filename\":\"kunai\"}},\"100101\":{\"0\":{\"res_filename\":\"vest\"}}}}");
 		Place(EquipScene);
@@ -160,12 +165,12 @@ public class EquipCraftTests
 			world.Reply("equipStrengthen", "{\"success\":1,\"rate\":1,\"chara\":{\"chara_id\":500001},\"equip\":" + Kunai.Replace("\"equip_lv\":3", "\"equip_lv\":4").Replace("\"cost\":50", "\"cost\":60").Replace("}", "," + Owner.Replace("\"gold\":5000", "\"gold\":4950") + "}") + "}");
 			Send("EquipCraft/m_EquipView/Field/mEquipOnField0", "OnClick");
 			Send("EquipCraft/m_EquipView", "OnEnchant");
-			Assert.True(Asked(world, "type = 1"));
+			Assert.True(Asked(world, " type = 1"));
 			NvEquipmentStrengthenDialog strengthen = null;
 			Assert.True(GameWorld.RunUntil(() => (strengthen = Shown<NvEquipmentStrengthenDialog>()) != null && strengthen.isOpened));
 			Assert.Equal("4", strengthen.mImgNewLv[0].spriteName);
 			strengthen.mBtnOk.SendMessage("OnClick");
-			Assert.True(Asked(world, "type = 0"));
+			Assert.True(Asked(world, " type = 0"));
 			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.money == 4950));
 			// after the forge animation the dialog asks the next level's cost
 			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField0").mData.equip_lv == 4
@@ -209,14 +214,17 @@ public class EquipCraftTests
 			Assert.True(Asked(world, "t_craft_id = 300010"));
 			Assert.True(GameWorld.RunUntil(() => Part<NvCraftDeployingSlot>(field + "0").mData.craft_id == 300020));
 
-			world.Reply("craftStrengthen", "{\"success\":1,\"rate\":1,\"craft\":" + WaterWall.Replace("\"craft_lv\":1", "\"craft_lv\":2").Replace("}", "," + Owner.Replace("\"gold\":5000", "\"gold\":4980") + "}") + "}");
+			world.Reply("craftStrengthen", "{\"success\":1,\"rate\":1,\"craft\":" + WaterWall.Replace("\"craft_lv\":1", "\"craft_lv\":2,\"chara_slot\":1").Replace("}", "," + Owner.Replace("\"gold\":5000", "\"gold\":4980") + "}") + "}");
 			Send(field + "0", "OnClick");
 			Send(Jutsu, "OnEnchant");
 			NvNinjutsuStrengthenDialog strengthen = null;
 			Assert.True(GameWorld.RunUntil(() => (strengthen = Shown<NvNinjutsuStrengthenDialog>()) != null && strengthen.isOpened));
 			strengthen.mBtnOk.SendMessage("OnClick");
-			Assert.True(Asked(world, "type = 0"));
+			Assert.True(Asked(world, " type = 0"));
 			Assert.True(GameWorld.RunUntil(() => NvPlayerManager.getInstance().CurrentPlayer.money == 4980 && Part<NvCraftDeployingSlot>(field + "0").mData.craft_lv == 2));
+			Assert.True(Asked(world, " type = 1", 2));   // after the forge animation: the next level's cost
+			Assert.True(GameWorld.RunUntil(() => strengthen.isOpened && !Part<NvNinjutsuUISceneView>(Jutsu).IsLock()));
+			strengthen.mBtnCancel.SendMessage("OnClick");
 
 			world.Reply("sell", "{\"success\":1}");
 			Send(Jutsu, "OnSell");
@@ -368,5 +376,104 @@ public class EquipCraftTests
 			Assert.Equal(BattleMode.TrainBattle, battle.GetBattleType());
 			Assert.Equal(619101, battle.GetTrainDungeonId());
 		}
+	}
+
+	// the text of the message box the screen opened, which is then closed with its OK
+	static string MessageBox()
+	{
+		NvMessageBox box = null;
+		GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null && GameWorld.Manager<NvCommonUIManager>().IsMessageBoxOpen);
+		if (box == null) return null;
+		string text = box.m_LblText.text;
+		box.SendMessage("OnOkClicked");
+		GameWorld.RunUntil(() => !GameWorld.Manager<NvCommonUIManager>().IsMessageBoxOpen);
+		return text;
+	}
+
+	[Fact]
+	public void Slots_TakeOnlyWhatTheCharacterMayWear()
+	{
+		using (new GameWorld())
+		{
+			GameWorld.LogIn(2014);
+			NvEquipDeployingSlot field = Engine.PlaceInScene(typeof(NvEquipDeployingSlot), "Field") as NvEquipDeployingSlot;
+			NvEquipSlot bag = Engine.PlaceInScene(typeof(NvEquipSlot), "Bag") as NvEquipSlot;
+			field.mEquipType = 2; field.mCharaLv = 20; field.mCharaSchool = 1;
+			bag.SlotAvailable = true;
+			bag.mData = new NvPlayerData.NvEquipAttrData { equip_type = 2, req_lv = 20, req_school = 1 };
+			Assert.True(field.DropTest(bag));
+			bag.mData.equip_type = 1;
+			Assert.False(field.DropTest(bag));   // a weapon in the armour's slot
+			bag.mData.equip_type = 2; bag.mData.req_lv = 21;
+			Assert.False(field.DropTest(bag));   // above the character's level
+			bag.mData.req_lv = 0; bag.mData.req_school = 2;
+			Assert.False(field.DropTest(bag));   // another school's
+			bag.mData.req_school = 0; bag.SlotAvailable = false;
+			Assert.False(field.DropTest(bag));   // from a locked bag slot
+
+			NvCraftDeployingSlot craftField = Engine.PlaceInScene(typeof(NvCraftDeployingSlot), "CraftField") as NvCraftDeployingSlot;
+			NvCraftSlot craftBag = Engine.PlaceInScene(typeof(NvCraftSlot), "CraftBag") as NvCraftSlot;
+			craftField.mData = null; craftField.mCharaLv = 20; craftField.mCharaMP = 15;
+			craftBag.SlotAvailable = true;
+			craftBag.mData = new NvPlayerData.NvCraftAttrData { mp_cost = 15 };
+			Assert.True(craftField.DropTest(craftBag));
+			craftBag.mData.mp_cost = 16;
+			Assert.False(craftField.DropTest(craftBag));
+			Assert.Equal("查克拉不足", MessageBox());
+		}
+	}
+
+	[Fact]
+	public void Strengthen_WithTooLittleGoldOrRefused_TellsThePlayer()
+	{
+		using (GameWorld world = EquipWorld(Owner.Replace("\"gold\":5000", "\"gold\":40")))
+		{
+			Send("EquipCraft/m_EquipView/Field/mEquipOnField0", "OnClick");
+			Send("EquipCraft/m_EquipView", "OnEnchant");
+			Assert.Equal("金币不足，需要金币:50", MessageBox());
+			Assert.DoesNotContain("_slg_equipStrengthen", world.ServerLog.ToString());
+
+			NvPlayerManager.getInstance().CurrentPlayer.money = 5000;
+			world.Reply("equipStrengthen", "{\"success\":0,\"err\":{\"code\":720033,\"message\":{\"title\":\"T\",\"message\":\"No gold\"}}}");
+			Send("EquipCraft/m_EquipView", "OnEnchant");
+			Assert.True(Asked(world, " type = 1"));
+			Assert.Equal("No gold", MessageBox());   // the server's refusal, then the screen's own word on it
+			Assert.Equal("金币不足，需要金币:50", MessageBox());
+			Assert.False(Shown<NvEquipmentStrengthenDialog>().isOpened);
+		}
+	}
+
+	[Fact]
+	public void ExtendBag_ShowsThePriceAndIsRefusedWithoutCoins()
+	{
+		using (GameWorld world = EquipWorld())
+		{
+			world.Reply("extendSlot", "{\"success\":1,\"mcoin\":20}");
+			Send(Bag + "5/Slot", "OnClick");   // beyond the player's five slots
+			Assert.True(Asked(world, "  d = 1"));
+			ExtendSlotController extend = null;
+			Assert.True(GameWorld.RunUntil(() => (extend = Object.FindObjectOfType(typeof(ExtendSlotController)) as ExtendSlotController) != null
+				&& extend.m_CostLbl.text == "[ff0000]20[-]/0"));
+			extend.SendMessage("OnPressConfirmExtend");
+			AndroidNCoinNotEnoughController notEnough = Object.FindObjectOfType(typeof(AndroidNCoinNotEnoughController)) as AndroidNCoinNotEnoughController;
+			Assert.True(GameWorld.RunUntil(() => notEnough.m_HintLbl.text == "元宝不足"));
+			Assert.DoesNotContain("  d = 0", world.ServerLog.ToString());
+			Assert.Equal(5, NvPlayerManager.getInstance().CurrentPlayer.equip_slot);
+		}
+	}
+
+	[Fact]
+	public void SealBattle_BelowTheLevelOrAlreadyWon_IsRefused()
+	{
+		foreach (string[] seals in new[] { new[] { "40", "等级不足，无法修炼" }, new[] { "10", "该封印已经修炼完成" } })
+			using (World("initDungeonRankup", Seals(0, 1, 2).Replace("\"cur_require_lv\":10", "\"cur_require_lv\":" + seals[0])))
+			{
+				Place(TrainScene);
+				NvUITrainDlg train = Part<NvUITrainDlg>("Train/m_TrainDlg");
+				Assert.True(GameWorld.RunUntil(() => train.m_SealPanel.m_SealNameLab.text == "[000000]Seal 1"));
+				train.SendMessage("OnBeginSeal");   // the first seal, won already; the player is at level 30
+				Assert.Equal(seals[1], MessageBox());
+				Assert.False(GameWorld.RunUntil(() => Application.loadedLevelName == "BattleScene - Forest", 10));
+			}
 	}
 }
