@@ -585,7 +585,7 @@ namespace UnityEngine
 				Application.m_LoadedLevelName = name;
 			}
 			foreach (IGrouping<string, Tuple<string, Type, string>> g in s_ScenePlacements.Where(p => p.Item1 == name).GroupBy(p => p.Item3).ToArray())
-				PlaceInScene(g.Key, g.Select(p => p.Item2).ToArray());
+				AddTogether(new GameObject(g.Key, false) { m_Placeholder = true }, g.Select(p => p.Item2).ToArray());
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 

@@ -149,7 +149,7 @@ public class EquipCraftTests
 	}
 
 	[Fact]
-	public void Equipment_ShowsBagAndPutsOnStrengthensAndSells()
+	public void Equipment_ShowsBagPutsOnTakesOffStrengthensAndSells()
 	{
 		using (GameWorld world = EquipWorld())
 		{
@@ -161,6 +161,10 @@ public class EquipCraftTests
 			Assert.True(Asked(world, "equip_id = 100101"));
 			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData != null));
 			Assert.Null(Part<NvEquipSlot>(Bag + "0/Slot").mData);
+			world.Reply("equipTakeOff", "{\"success\":1,\"equip\":" + Vest + "}");
+			Drag("EquipCraft/m_EquipView/Field/mEquipOnField1", Bag + "0/Slot");
+			Assert.True(Asked(world, "request _slg_equipTakeOff"));
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipSlot>(Bag + "0/Slot").mData != null && Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData == null));
 
 			world.Reply("equipStrengthen", "{\"success\":1,\"rate\":1,\"chara\":{\"chara_id\":500001},\"equip\":" + Kunai.Replace("\"equip_lv\":3", "\"equip_lv\":4").Replace("\"cost\":50", "\"cost\":60").Replace("}", "," + Owner.Replace("\"gold\":5000", "\"gold\":4950") + "}") + "}");
 			Send("EquipCraft/m_EquipView/Field/mEquipOnField0", "OnClick");
@@ -178,14 +182,14 @@ public class EquipCraftTests
 			strengthen.mBtnCancel.SendMessage("OnClick");
 
 			world.Reply("sell", "{\"success\":1}");
-			Send("EquipCraft/m_EquipView/Field/mEquipOnField1", "OnClick");
+			Send(Bag + "0/Slot", "OnClick");
 			Send("EquipCraft/m_EquipView", "OnSell");
 			NvEquipCraftSellDialog sell = null;
 			Assert.True(GameWorld.RunUntil(() => (sell = Shown<NvEquipCraftSellDialog>()) != null));
 			Assert.Equal(20, sell.mItemPrice);
 			sell.mBtnOk.SendMessage("OnClick");
 			Assert.True(Asked(world, "item_id = 100101"));
-			Assert.True(GameWorld.RunUntil(() => Part<NvEquipDeployingSlot>("EquipCraft/m_EquipView/Field/mEquipOnField1").mData == null));
+			Assert.True(GameWorld.RunUntil(() => Part<NvEquipSlot>(Bag + "0/Slot").mData == null));
 		}
 	}
 
