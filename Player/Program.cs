@@ -1,12 +1,15 @@
 // The Player: what Unity does with the game's first scene. It creates the game's root object (NvGame) and the boot
 // script (PlatformRegister, which takes the game to the title scene), runs frames,
 // and takes commands on standard input, one a line:
-//   add <Component> [name]         a GameObject holding that script, as a scene would place it
+//   add <Component>[,<Component>…] [name]   a GameObject holding those scripts, as a scene would place it; a path
+//                                  under a placed object ("Root/Part") is prefab content, made with its parent
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
 //                                  (a name with spaces in quotes)
+//   set <object path> [<Component>] <field> <value>   a value the scene holds in a script's field: without the script's
+//                                  name, set now in the first script that has the field (a list or array gets it added);
+//                                  with it, the scene's saved value, given before its Awake when placed (an array's is its length)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap  (Name#1: the second of that name)
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does (an argument naming an object passes it)
-//   set <object path> <field> <value>   a value the scene holds in a script's field (a list or array field gets it added)
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state (hidden: a widget turned off), local position,
 //                                  each label's text and sprite name
@@ -54,9 +57,10 @@ public static class Program
 		switch (w[0])
 		{
 			case "add":
-				Type type = Engine.FindType(w[1]);
-				if (type == null || !typeof(Component).IsAssignableFrom(type)) { Console.WriteLine("no script " + w[1]); return; }
-				Engine.PlaceInScene(type, w.Length > 2 ? w[2] : w[1]);
+				Type[] types = w[1].Split(',').Select(Engine.FindType).ToArray();
+				if (types.Any(t => t == null || !typeof(Component).IsAssignableFrom(t))) { Console.WriteLine("no script " + w[1]); return; }
+				if (w.Length > 2 && w[2].Contains('/')) foreach (Type t in types) Engine.PlaceInPrefab(w[2], t);
+				else Engine.PlaceInScene(w.Length > 2 ? w[2] : w[1], types);
 				Engine.Step();
 				break;
 			case "place":
@@ -82,7 +86,10 @@ public static class Program
 				Engine.Step();
 				break;
 			case "set":
-				string[] fv = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
+				string[] fv = w.Length > 2 ? w[2].Split(' ', 3) : new string[0];
+				Type part = fv.Length == 3 ? Engine.FindType(fv[0]) : null;
+				if (part != null && typeof(Component).IsAssignableFrom(part)) { Engine.SetSerialized(w[1], part, fv[1], fv[2]); return; }
+				fv = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
 				GameObject holder = fv.Length > 1 ? Target(w[1]) : null;
 				if (holder != null) Set(holder, fv[0], fv[1]);
 				break;

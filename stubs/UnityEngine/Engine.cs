@@ -24,6 +24,8 @@ namespace UnityEngine
 		static string s_PendingLevel;
 		static bool s_PendingAdditive;
 		static readonly List<Tuple<string, Type, string>> s_ScenePlacements = new List<Tuple<string, Type, string>>();
+		static readonly List<Tuple<string, Type, string, string>> s_Parts = new List<Tuple<string, Type, string, string>>();
+		static readonly List<GameObject> s_Given = new List<GameObject>();
 
 		/// <summary>Exceptions thrown by game code that the engine caught and logged, as Unity does.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -72,6 +74,8 @@ namespace UnityEngine
 			s_PendingDestroy.Clear();
 			s_PendingLevel = null;
 			s_ScenePlacements.Clear();
+			s_Parts.Clear();
+			s_Given.Clear();
 			Exceptions.Clear();
 			FrameCount = 0;
 			Time.Reset();
@@ -94,16 +98,115 @@ namespace UnityEngine
 		}
 
 		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder);
-		/// a path ("Camera/Dialog") places it on a child of a new placeholder root.</summary>
+		/// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it; a placed object of
+		/// that name gets the script beside the ones it holds, as a scene object holds several.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it; a placed
-			// object of that name gets the script too, as a scene's object holds several
-			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
-			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
+			return PlaceInScene(name ?? script.Name, script)[0];
+		}
+
+		/// <summary>Several scripts on one object, as a scene loads them: all are there before their references are
+		/// filled and before the first Awake.</summary>
+		public static Component[] PlaceInScene(string name, params Type[] scripts)
+		{
+			string[] path = name.Split(new[] { '/' }, 2);
+			GameObject go = Roots().FirstOrDefault(r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
 			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
-			if (script == typeof(Camera) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
-			return go.AddComponent(script);
+			if (scripts.Contains(typeof(Camera)) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
+			return AddTogether(go, scripts);
+		}
+
+		static Component[] AddTogether(GameObject go, Type[] scripts)
+		{
+			bool placeholder = go.m_Placeholder;
+			go.m_Placeholder = false;
+			Component[] placed = scripts.Select(t => AddComponent(go, t, false)).ToArray();
+			go.m_Placeholder = placeholder;
+			if (placeholder) foreach (Component c in placed) FillPlaceholderFields(c);
+			foreach (Component c in placed) if (!c.m_Destroyed && !c.m_Awoken && !go.m_Asset && go.activeInHierarchy) Awaken(c);
+			return placed;
+		}
+
+		/// <summary>Prefab content the run's input gives: the object at that path under a placed object ("Root/Part")
+		/// holds the script, placed now if its parent is there and whenever its parent is made.</summary>
+		public static void PlaceInPrefab(string path, Type script)
+		{
+			s_Parts.Add(Tuple.Create(path, script, (string)null, (string)null));
+			int cut = path.LastIndexOf('/');
+			GameObject parent = cut > 0 ? FindByPath(path.Substring(0, cut)) : null;
+			if (parent != null) ApplyParts(parent);
+		}
+
+		/// <summary>A serialized value the scene gives the script at that path (an array's is its length): set before
+		/// its Awake when it is placed, and now if it is there.</summary>
+		public static void SetSerialized(string path, Type script, string field, string value)
+		{
+			s_Parts.Add(Tuple.Create(path, script, field, value));
+			GameObject go = FindByPath(path);
+			Component c = go != null ? go.FindComponent(script) : null;
+			if (c != null) ApplyValues(c);
+		}
+
+		static string PathOf(GameObject go)
+		{
+			return go.transform.m_Parent == null ? go.name : PathOf(go.transform.m_Parent.m_GameObject) + "/" + go.name;
+		}
+
+		// The parts given under the object: the scripts it holds, the children that hold some (placeholders made with
+		// it, found by the fields that name them) and the plain objects a given part's path passes through.
+		static void ApplyParts(GameObject go)
+		{
+			string path = PathOf(go);
+			Tuple<string, Type, string, string>[] parts = s_Parts.Where(p => p.Item3 == null).ToArray();
+			// its children first: the scripts it holds find the parts their fields name
+			foreach (Tuple<string, Type, string, string> p in parts)
+			{
+				if (!p.Item1.StartsWith(path + "/")) continue;
+				string seg = p.Item1.Substring(path.Length + 1).Split('/')[0];
+				Transform child = go.transform.m_Children.FirstOrDefault(t => t.m_GameObject.name == seg);   // Find would make a blank one
+				if (child != null) { ApplyParts(child.m_GameObject); continue; }
+				GameObject made;
+				if (s_Parts.Exists(q => q.Item3 == null && q.Item1 == path + "/" + seg)) s_Given.Add(made = CreatePlaceholderChild(go, seg, false));
+				else
+				{
+					s_Given.Add(made = new GameObject(seg, go.m_Asset));
+					made.transform.parent = go.transform;
+				}
+				made.m_Given = true;
+				ApplyParts(made);
+			}
+			Type[] scripts = parts.Where(p => p.Item1 == path && go.FindComponent(p.Item2) == null).Select(p => p.Item2).ToArray();
+			AddTogether(go, scripts);
+		}
+
+		static GameObject GivenPart(GameObject holder, string name)
+		{
+			foreach (GameObject g in s_Given)
+				if (!g.m_Destroyed && g.name == name)
+					for (Transform t = g.transform.m_Parent; t != null; t = t.m_Parent)
+						if (t.m_GameObject == holder) return g;
+			return null;
+		}
+
+		static void ApplyValues(Component c)
+		{
+			string path = PathOf(c.gameObject);
+			foreach (Tuple<string, Type, string, string> p in s_Parts)
+			{
+				if (p.Item3 == null || p.Item1 != path || !p.Item2.IsInstanceOfType(c)) continue;
+				FieldInfo f = null;
+				for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
+					f = t.GetField(p.Item3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				// an array's or list's value is its length: its elements are the prefab's
+				if (f != null && f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(p.Item4)));
+				else if (f != null && typeof(IList).IsAssignableFrom(f.FieldType))
+				{
+					IList list = (IList)Activator.CreateInstance(f.FieldType);
+					for (int i = int.Parse(p.Item4); i > 0; i--) list.Add(null);
+					f.SetValue(c, list);
+				}
+				else f?.SetValue(c, System.Convert.ChangeType(p.Item4, f.FieldType));
+			}
 		}
 
 		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it
@@ -178,8 +281,8 @@ namespace UnityEngine
 			c.m_GameObject = go;
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
+			if (s_Parts.Count > 0) ApplyValues(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
-			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = "Take 001", length = 0.5f };	// the prefab's clip, blank
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}
@@ -232,7 +335,9 @@ namespace UnityEngine
 
 		// ---- placeholders ------------------------------------------------------------------------------
 
-		internal static GameObject CreatePlaceholderChild(GameObject parent, string name)
+		internal static GameObject CreatePlaceholderChild(GameObject parent, string name) { return CreatePlaceholderChild(parent, name, true); }
+
+		static GameObject CreatePlaceholderChild(GameObject parent, string name, bool parts)
 		{
 			GameObject child = new GameObject(name, parent.m_Asset);
 			child.m_Placeholder = true;
@@ -241,6 +346,7 @@ namespace UnityEngine
 			child.transform.localPosition = Vector3.zero;
 			child.transform.localRotation = Quaternion.identity;
 			child.transform.localScale = Vector3.one;
+			if (parts && s_Parts.Count > 0) ApplyParts(child);
 			return child;
 		}
 
@@ -259,6 +365,7 @@ namespace UnityEngine
 		// standing in for what the missing prefab would have held.
 		static void FillPlaceholderFields(Component c)
 		{
+			if (c is Animation anim) anim.clip = new AnimationClip { name = "Take 001", length = 0.5f };	// the prefab's clip, blank
 			if (c.GetType().Assembly != typeof(Engine).Assembly) FillFields(c, c.gameObject, c.gameObject.m_PlaceholderDepth);
 		}
 
@@ -289,7 +396,7 @@ namespace UnityEngine
 				}
 				else if (value == null && et != null)   // Unity loads an array or list empty, never null
 					f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(f.FieldType));
-				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
+				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType, target is Component));
 			}
 		}
 
@@ -299,8 +406,15 @@ namespace UnityEngine
 				&& !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
 		}
 
-		static object Placeholder(GameObject parent, string name, Type type)
+		static object Placeholder(GameObject parent, string name, Type type, bool shared = false)
 		{
+			GameObject given = s_Given.Count > 0 ? GivenPart(parent, name) : null;
+			// the scripts of one object that name a part alike (m_TrainDlg …) share it
+			if (shared) given = given ?? parent.transform.m_Children.Select(t => t.m_GameObject).FirstOrDefault(g => g.name == name && g.m_Placeholder
+				&& (type == typeof(GameObject) || type == typeof(Object) || type == typeof(Transform) || g.FindComponent(type) != null));
+			if (given != null)
+				return type == typeof(GameObject) || type == typeof(Object) ? given : type == typeof(Transform) ? given.transform
+					: CanAdd(type) ? given.FindComponent(type) ?? AddComponent(given, type, true) : null;
 			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
@@ -309,7 +423,8 @@ namespace UnityEngine
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
 				foreach (Component c in t.m_GameObject.m_Components)
 					if (c.GetType() == type && !c.m_Destroyed) return c;
-			return AddComponent(CreatePlaceholderChild(parent, name), type, true);
+			GameObject part = CreatePlaceholderChild(parent, name);
+			return part.FindComponent(type) ?? AddComponent(part, type, true);
 		}
 
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
@@ -357,6 +472,7 @@ namespace UnityEngine
 			go.m_ActiveSelf = src.m_ActiveSelf;
 			go.m_Placeholder = src.m_Placeholder;
 			go.m_PlaceholderDepth = src.m_PlaceholderDepth;
+			go.m_Given = src.m_Given;
 			go.layer = src.layer;
 			go.tag = src.tag;
 			map[src] = go;
@@ -396,6 +512,13 @@ namespace UnityEngine
 			{
 				IList copy = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object item in list) copy.Add(MapValue(item, map));
+				return copy;
+			}
+			// a [Serializable] class is serialized by value: the copy holds its own, pointing into the copy
+			if (v != null && SerializableClass(v.GetType()))
+			{
+				object copy = Activator.CreateInstance(v.GetType());
+				foreach (FieldInfo f in SerializedFields(v.GetType())) f.SetValue(copy, MapValue(f.GetValue(v), map));
 				return copy;
 			}
 			return v;
@@ -475,13 +598,8 @@ namespace UnityEngine
 				Application.m_LoadedLevelName = name;
 			}
 			// scripts placed under the same object name in a scene are on one object, as the scene holds them
-			Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
-			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
-			{
-				if (p.Item1 != name) continue;
-				if (placed.TryGetValue(p.Item3, out GameObject holder)) holder.AddComponent(p.Item2);
-				else placed[p.Item3] = PlaceInScene(p.Item2, p.Item3).gameObject;
-			}
+			foreach (IGrouping<string, Tuple<string, Type, string>> g in s_ScenePlacements.Where(p => p.Item1 == name).GroupBy(p => p.Item3).ToArray())
+				PlaceInScene(g.Key, g.Select(p => p.Item2).ToArray());
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 

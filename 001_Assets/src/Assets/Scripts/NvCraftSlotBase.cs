@@ -5,7 +5,7 @@ public class NvCraftSlotBase : NvDraggableItemBase
 {
 	public NvUIImage	ImgItemIcon;
 	public NvUIImage	ImgHighLightBox;
-	public List<NvUIImage> ImgRankStar;
+	public List<NvUIImage> ImgRankStar = new List<NvUIImage>(new NvUIImage[3]);   // the prefab's three rank stars
 	
 	public NvPlayerData.NvCraftAttrData mData = null;
 	public Vector3 itemScale = new Vector3(80,80,0);
