@@ -257,6 +257,8 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
+				// Unity's loader never leaves a serialized array null: one the prefab does not fill is empty
+				if (value == null && f.FieldType.IsArray) f.SetValue(target, value = Array.CreateInstance(f.FieldType.GetElementType(), 0));
 				if (value is Array arr && arr.GetType().GetElementType() is Type et)
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
@@ -282,6 +284,8 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			// a field of type Object holds a prefab: a blank placeholder asset, as Resources.Load gives
+			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)

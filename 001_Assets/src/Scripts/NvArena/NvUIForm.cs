@@ -18,6 +18,7 @@ public class TeamTab
     public TeamTabBtnItem m_TabBtn = null;
     public TeamTabType m_TabType = TeamTabType.MAX;
     public string m_TabPerfabName = null;
+    public string m_TabScript = null;       // the page's script on the tab prefab
     public UnityEngine.Object m_TabPrefab = null;
     [HideInInspector]
     public NvUIFormTabBase m_TabObj = null;
@@ -121,7 +122,7 @@ public class TeamTab
     }
     void RealInit(GameObject tabobj, NvUIForm form) {
         tabobj.SetActiveRecursively(true);
-        NvUIFormTabBase tabBase = tabobj.GetComponent<NvUIFormTabBase>();
+        NvUIFormTabBase tabBase = tabobj.GetComponent(m_TabScript) as NvUIFormTabBase;
         if (tabBase == null)
         {
             Utility.DebugLogWarning("======>tabobj: " + tabobj);
@@ -148,12 +149,25 @@ public class TeamTab
         SetVisable(false);
         m_IsInit = true;
     }
+
+    // the forming screen's tabs, one a TeamTabType, each a prefab under "UI Prefabs/Forming/" holding its page script
+    static readonly string[] TabScripts = { "NvUIRecruitTabPage2", "NvUIFormingNinjaTabPage2", "NvUIFormingPetTabPage2", "NvUILineageTabPage2",
+        "NvUIRetrainingTabPage2", "NvUIFormingNinjaEvolutionPage", "NvUIPetStrengthenTabPage2", "NvUIPetAdvanceTabPage2" };
+    public static TeamTab[] FormTabs()
+    {
+        TeamTab[] tabs = new TeamTab[TabScripts.Length];
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            tabs[i] = new TeamTab { m_TabType = (TeamTabType)i, m_TabPerfabName = "UI Prefabs/Forming/" + TabScripts[i], m_TabScript = TabScripts[i] };
+        }
+        return tabs;
+    }
 }
 
 [Serializable] //标记此类可以序列化
 public class NvUIForm : NvFormTabPage
 {
-    public TeamTab[] m_Tabs = null;
+    public TeamTab[] m_Tabs = TeamTab.FormTabs();
     public Transform m_TabsParent = null;
     public Transform m_AnimNode = null;
     TeamTabType m_CurChoosedTab = TeamTabType.RECURIT;

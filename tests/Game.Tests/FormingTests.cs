@@ -1,0 +1,86 @@
+// The forming window (Scene_Forming: NvFormingSceneController, the FormingTab dialog NvUIForm and its tab pages)
+// against the server stand-in, opened by the game's own openers, the user's taps sent as NGUI sends them.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class FormingTests
+{
+	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":2014,\"lv\":32,\"gold\":30000,\"mcoin\":50,\"maturity\":500,\"chara_id\":500001,"
+		+ "\"school\":1,\"chara_slot\":20,\"pet_slot\":20,\"max_chara_slot\":40,\"max_pet_slot\":40}";
+
+	static string Chara(int id, int reg, int pos, int rank, int school, string extra = "")
+	{
+		return "{\"chara_id\":" + id + ",\"reg_date\":" + reg + ",\"position\":" + pos + ",\"rank\":" + rank + ",\"school\":" + school
+			+ ",\"chara_lv\":10,\"exp\":50,\"max_exp\":100,\"pts\":5,\"str\":30,\"wiz\":20,\"def\":25,\"res\":15,\"dex\":18,\"hp\":300,"
+			+ "\"training\":{\"str\":2,\"wiz\":1,\"def\":3,\"res\":0,\"dex\":1}" + extra + "}";
+	}
+
+	static string Pet(int id, int reg, int pos, int rank, int school)
+	{
+		return "{\"pet_id\":" + id + ",\"reg_date\":" + reg + ",\"position\":" + pos + ",\"rank\":" + rank + ",\"school\":" + school
+			+ ",\"pet_lv\":5,\"exp\":20,\"max_exp\":100,\"pts\":3,\"str\":10,\"wiz\":8,\"def\":9,\"res\":5,\"dex\":7,\"hp\":100,\"training\":{}}";
+	}
+
+	// The chara list (60001): the main chara on field 5, Hayate on field 2, Kaze and Mizu (equipped) in the bag; three pets.
+	static readonly string CharaList = "{\"success\":1,\"max_battle_chara\":3,\"chara_list\":["
+		+ Chara(500001, 100, 5, 2, 1) + "," + Chara(500010, 101, 2, 3, 1) + "," + Chara(500011, 102, 0, 3, 1) + ","
+		+ Chara(500012, 103, 0, 1, 2, ",\"equip\":{\"1\":{}}") + "],\"pet_list\":["
+		+ Pet(550001, 201, 1, 1, 101) + "," + Pet(550001, 202, 0, 1, 101) + "," + Pet(550002, 203, 0, 2, 102) + "],"
+		+ "\"hire_params\":[{\"location\":1,\"gacha_type\":0,\"consec_num\":1,\"price\":100,\"desc_id\":900001},"
+		+ "{\"location\":2,\"gacha_type\":1,\"consec_num\":10,\"price\":30,\"desc_id\":900002}],"
+		+ "\"star_up_param\":{\"gold_cost\":{\"A3\":400,\"A4\":500},\"gold_factor\":2}," + Owner + ","
+		+ "\"dict\":{\"500010\":{\"name\":\"Hayate\"},\"500011\":{\"name\":\"Kaze\"},\"500012\":{\"name\":\"Mizu\"},\"550001\":{\"name\":\"Fox\"},"
+		+ "\"900001\":{\"name\":\"Search\",\"description\":\"One ninja\"}},\"resource\":{\"500010\":{\"0\":{\"res_filename\":\"hayate_face\"}}}}";
+
+	// A logged-in player in the village with the costs the village's building list (10002) gives.
+	static NvPlayer InVillage()
+	{
+		NvPlayer player = GameWorld.LogIn(2014);
+		player.CostSettings = new CostConst { storage_ninja_page = 3, storage_pet_page = 2, gold_training = 1.5, gold_training_pet = 1.2, gold_retrain = 1.5 };
+		Application.LoadLevel("Scene - ConstructionSite");
+		Engine.PlaceOnLoad("Scene_Forming", typeof(NvFormingSceneController), "FormingSceneControllerObj");
+		Engine.Step();
+		return player;
+	}
+
+	static T Page<T>() where T : NvUIFormTabBase { return Object.FindObjectOfType(typeof(T)) as T; }
+
+	// The forming window opened by its opener (the construction dialog's way), switched to the tab of that message.
+	static T OpenTab<T>(string tabMessage) where T : NvUIFormTabBase
+	{
+		InVillage();
+		(Singlton.getInstance("FormingSceneSingltonControler") as FormingSceneSingltonControler).Open();
+		Assert.True(GameWorld.RunUntil(() => Page<NvUIRecruitTabPage2>() != null));
+		if (tabMessage != null) GameObject.Find("FormingTab").SendMessage(tabMessage);
+		Assert.True(GameWorld.RunUntil(() => Page<T>() != null && Page<T>().gameObject.activeInHierarchy));
+		return Page<T>();
+	}
+
+	[Fact]
+	public void FormingWindow_OpensFromTheMainMenuSwitchesTabsAndQuitsBack()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "getBldgList", "{\"success\":1,\"building_list\":[],\"player_notice\":[]}"))
+		{
+			InVillage();
+			Engine.PlaceInScene(typeof(NvConstructionController), "Construction Controller");
+			Component menu = Engine.PlaceInScene(typeof(NvMainMenuSceneUIView), "MainMenuSceneView");
+			Engine.Step();
+			menu.transform.Find("m_btnFunctionGroup4").SendMessage("OnClick");   // the forming button
+			Assert.True(GameWorld.RunUntil(() => Page<NvUIRecruitTabPage2>() != null && Page<NvUIRecruitTabPage2>().mCharaInventory[3].HasChara));
+			Assert.Equal("Scene - ConstructionSite", Application.loadedLevelName);   // added over the village, not changed to
+			NvUIRecruitTabPage2 recruit = Page<NvUIRecruitTabPage2>();
+			Assert.Equal("Kaze", recruit.mCharaInventory[2].mChara.name);
+
+			GameObject form = GameObject.Find("FormingTab");
+			form.SendMessage("OnFormNinja");
+			Assert.True(GameWorld.RunUntil(() => Page<NvUIFormingNinjaTabPage2>() != null && Page<NvUIFormingNinjaTabPage2>().mCharasOnField[1].HasChara));
+			Assert.False(recruit.gameObject.activeSelf);
+
+			int requests = world.ServerLog.ToString().Split("_slg_getBldgList").Length;
+			form.SendMessage("OnPressQuit");
+			Assert.True(GameWorld.RunUntil(() => GameObject.Find("FormingSceneControllerObj") == null && !form.activeSelf));
+			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Split("_slg_getBldgList").Length > requests));   // the menu's callback
+		}
+	}
+}
