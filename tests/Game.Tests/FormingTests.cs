@@ -83,4 +83,36 @@ public class FormingTests
 			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Split("_slg_getBldgList").Length > requests));   // the menu's callback
 		}
 	}
+
+	static void Drag(Component from, Component to)
+	{
+		from.SendMessage("OnDrag", Vector2.zero);
+		to.SendMessage("OnDrop", from.gameObject);
+		from.SendMessage("OnPress", false);
+		Engine.Step();
+	}
+
+	[Fact]
+	public void Formation_ListsTheTeamOnAndOffTheFieldAndChangesPositionsByDrag()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "changePosition", "{\"success\":1}"))
+		{
+			NvUIFormingNinjaTabPage2 page = OpenTab<NvUIFormingNinjaTabPage2>("OnFormNinja");
+			Assert.True(GameWorld.RunUntil(() => page.mCharasOnField[1].HasChara));
+			Assert.Equal(500001, page.mCharasOnField[4].mChara.characterId);
+			Assert.Equal(new[] { "Kaze", "Mizu" }, page.mCharasInventory.Where(s => s.HasChara).Select(s => s.mChara.name));   // higher rank first
+			Assert.Equal("Num2", page.mNinjaCountInField.spriteName);
+
+			Drag(page.mCharasInventory[0], page.mCharasOnField[0]);   // Kaze to the field's first place
+			Assert.True(GameWorld.RunUntil(() => page.mNinjaCountInField.spriteName == "Num3"));
+			Assert.Contains("chara_id = 500011\n  reg_date = 102\n  position = 1", world.ServerLog.ToString().Replace("\r", ""));
+			Assert.Equal("Kaze", page.mCharasOnField[0].mChara.name);
+
+			page.mCharasOnField[0].SendMessage("OnClick");   // Kaze back to the bag
+			page.mButtonOffField.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => !page.mCharasOnField[0].HasChara));
+			Assert.Contains("position = 0", world.ServerLog.ToString());
+			Assert.Equal("Num2", page.mNinjaCountInField.spriteName);
+		}
+	}
 }

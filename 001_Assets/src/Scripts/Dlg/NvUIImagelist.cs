@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // A list of images shown together, such as a button's background and its badge; getImage(i) gives the i-th
-// (null when there is none). Without images set in the inspector it takes the NvUIImages below it, in order.
+// (else its child "Image<i>", null when there is none). Without images set in the inspector it takes the NvUIImages
+// below it, in order.
 public class NvUIImagelist : NvUIBase
 {
 	public NvUIImage[] m_Images;
@@ -23,7 +24,8 @@ public class NvUIImagelist : NvUIBase
 		NvUIImage[] images = Images;
 		if (index < 0 || index >= images.Length)
 		{
-			return null;
+			Transform child = index < 0 ? null : transform.Find("Image" + index);
+			return child != null ? child.GetComponent<NvUIImage>() : null;
 		}
 		return images[index];
 	}
