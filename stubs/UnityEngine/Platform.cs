@@ -118,7 +118,7 @@ namespace UnityEngine
 			if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
 			else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
-				result = new GameObject(Path.GetFileName(path), true) { m_Placeholder = true };
+				result = new GameObject(Path.GetFileName(path) ?? "", true) { m_Placeholder = true };
 			else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !typeof(Component).IsAssignableFrom(systemTypeInstance)
 				&& systemTypeInstance != typeof(TextAsset) && !systemTypeInstance.IsAbstract)
 			{

@@ -27,8 +27,8 @@ public class FormingTests
 		+ Chara(500001, 100, 5, 2, 1) + "," + Chara(500010, 101, 2, 3, 1) + "," + Chara(500011, 102, 0, 3, 1) + ","
 		+ Chara(500012, 103, 0, 1, 2, ",\"equip\":{\"1\":{}}") + "],\"pet_list\":["
 		+ Pet(550001, 201, 1, 1, 101) + "," + Pet(550001, 202, 0, 1, 101) + "," + Pet(550002, 203, 0, 2, 102) + "],"
-		+ "\"hire_params\":[{\"location\":1,\"gacha_type\":0,\"consec_num\":1,\"price\":100,\"desc_id\":900001},"
-		+ "{\"location\":2,\"gacha_type\":1,\"consec_num\":10,\"price\":30,\"desc_id\":900002}],"
+		+ "\"hire_params\":[{\"location\":1,\"gacha_type\":0,\"consec_num\":1,\"base_price\":100,\"discount_rate\":1,\"desc_id\":900001},"
+		+ "{\"location\":2,\"gacha_type\":1,\"consec_num\":10,\"base_price\":30,\"discount_rate\":1,\"desc_id\":900002}],"
 		+ "\"star_up_param\":{\"gold_cost\":{\"A3\":400,\"A4\":500},\"gold_factor\":2}," + Owner + ","
 		+ "\"dict\":{\"500010\":{\"name\":\"Hayate\"},\"500011\":{\"name\":\"Kaze\"},\"500012\":{\"name\":\"Mizu\"},\"550001\":{\"name\":\"Fox\"},"
 		+ "\"900001\":{\"name\":\"Search\",\"description\":\"One ninja\"}},\"resource\":{\"500010\":{\"0\":{\"res_filename\":\"hayate_face\"}}}}";
@@ -43,6 +43,8 @@ public class FormingTests
 		Engine.Step();
 		return player;
 	}
+
+	static NvFormingProxy Forming() { return NvPlayerManager.getInstance().CurrentPlayer.GetProxy(24) as NvFormingProxy; }
 
 	static T Page<T>() where T : NvUIFormTabBase { return Object.FindObjectOfType(typeof(T)) as T; }
 
@@ -113,6 +115,58 @@ public class FormingTests
 			Assert.True(GameWorld.RunUntil(() => !page.mCharasOnField[0].HasChara));
 			Assert.Contains("position = 0", world.ServerLog.ToString());
 			Assert.Equal("Num2", page.mNinjaCountInField.spriteName);
+		}
+	}
+
+	static NvMessageBox MessageBox() { return Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox; }
+
+	[Fact]
+	public void Recruit_TenAtOnce_ShowsTheResultAndPutsThemInTheBag()
+	{
+		string hired = "{\"success\":1,\"chara_list\":[" + Chara(500021, 301, 0, 2, 1) + "," + Chara(500022, 302, 0, 4, 1) + "],\"pet_list\":["
+			+ Pet(550003, 303, 0, 1, 103) + "],\"reward\":{\"item_list\":{\"200302\":{\"amount\":2}}},\"owner\":{\"player_id\":2014,\"mcoin\":20,\"maturity\":500},"
+			+ "\"dict\":{\"500021\":{\"name\":\"Tsuchi\"},\"500022\":{\"name\":\"Hi\"},\"550003\":{\"name\":\"Crow\"},\"200302\":{\"name\":\"Medicine\"}}}";
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "getRandomNinjaEx", hired))
+		{
+			NvUIRecruitTabPage2 page = OpenTab<NvUIRecruitTabPage2>(null);
+			NvSearchButton ten = null;
+			Assert.True(GameWorld.RunUntil(() => (ten = Object.FindObjectsOfType(typeof(NvSearchButton)).Cast<NvSearchButton>().FirstOrDefault(b => b.Consec_num == 10)) != null));
+			Assert.Equal("[000000]30/10次", ten.mButtonDetail.text);
+			ten.mButton.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => page.mButtonContinuousOK.visible && page.mContinuousResult.mSearchCharas[0].HasChara));
+			Assert.Contains("type = 1\n  c = 10", world.ServerLog.ToString().Replace("\r", ""));
+			Assert.Equal(new[] { "Crow", "Hi", "Tsuchi" }, page.mContinuousResult.mSearchCharas.Where(s => s.HasChara).Select(s => s.mChara.name));   // pets first, then by rank
+			Assert.Equal("Medicine+2", page.mContinuousResult.mRewardItem.text);
+
+			page.mButtonContinuousOK.SendMessage("OnClick");
+			Assert.Equal(6, page.mCharaInventory.Count(s => s.HasChara));   // the bag: four ninjas and the two hired
+			Assert.Equal("[FFFFFF]20", page.mcoinValue.text);
+		}
+	}
+
+	[Fact]
+	public void Dismiss_AfterConfirmationFiresTheNinja_ButNotOneWithEquipment()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "fire", "{\"success\":1}"))
+		{
+			NvUIRecruitTabPage2 page = OpenTab<NvUIRecruitTabPage2>(null);
+			Assert.True(GameWorld.RunUntil(() => page.mCharaInventory[3].HasChara));
+			page.mCharaInventory[3].SendMessage("OnClick");   // Mizu wears equipment
+			page.mButtonDismiss.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));
+			Assert.Contains("装备", MessageBox().m_LblText.text);
+			MessageBox().SendMessage("OnOkClicked");
+			Assert.True(GameWorld.RunUntil(() => MessageBox() == null));
+
+			page.mCharaInventory[2].SendMessage("OnClick");   // Kaze
+			page.mButtonDismiss.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));
+			Assert.Contains("Kaze", MessageBox().m_LblText.text);
+			Assert.DoesNotContain("_slg_fire", world.ServerLog.ToString());
+			MessageBox().SendMessage("OnOkClicked");
+			Assert.True(GameWorld.RunUntil(() => !page.mCharaInventory[2].HasChara));
+			Assert.Contains("id = 500011", world.ServerLog.ToString());
+			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500011);
 		}
 	}
 }

@@ -1091,14 +1091,14 @@ public class NvUIRecruitTabPage2 : NvUIFormTabBase, IPlayerDataListener
 		{
 			if( mCardProtrait == null )
 			{		
-				mCardProtrait = mGachaAvatar.AvatarConverScript as NvCardProtrait;
+				mCardProtrait = mGachaAvatar.AvatarConverScript.GetComponent<NvCardProtrait>();
 			}
 		}
 		else
 		{
 			if(mCardPetProtrait == null)
 			{
-				mCardPetProtrait = mGachaAvatar.AvatarConverScript as NvCardPetProtrait;
+				mCardPetProtrait = mGachaAvatar.AvatarConverScript.GetComponent<NvCardPetProtrait>();
 			}
 		}
 		
