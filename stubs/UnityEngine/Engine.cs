@@ -247,6 +247,7 @@ namespace UnityEngine
 		static void FillPlaceholderFields(Component c)
 		{
 			if (c.GetType().Assembly != typeof(Engine).Assembly) FillFields(c, c.gameObject, c.gameObject.m_PlaceholderDepth);
+			else if (c is Animation a) a.clip = new AnimationClip { name = "Default" };   // the prefab's clip: blank art
 		}
 
 		// Object references become placeholders; a [Serializable] class field is never null after Unity loads it,

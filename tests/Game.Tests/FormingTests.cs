@@ -24,7 +24,7 @@ public class FormingTests
 
 	// The chara list (60001): the main chara on field 5, Hayate on field 2, Kaze and Mizu (equipped) in the bag; three pets.
 	static readonly string CharaList = "{\"success\":1,\"max_battle_chara\":3,\"chara_list\":["
-		+ Chara(500001, 100, 5, 2, 1) + "," + Chara(500010, 101, 2, 3, 1) + "," + Chara(500011, 102, 0, 3, 1) + ","
+		+ Chara(500001, 100, 5, 2, 1) + "," + Chara(500010, 101, 2, 3, 1, ",\"star_exp\":1") + "," + Chara(500011, 102, 0, 3, 1, ",\"star_exp\":1") + ","
 		+ Chara(500012, 103, 0, 1, 2, ",\"equip\":{\"1\":{}}") + "],\"pet_list\":["
 		+ Pet(550001, 201, 1, 1, 101) + "," + Pet(550001, 202, 0, 1, 101) + "," + Pet(550002, 203, 0, 2, 102) + "],"
 		+ "\"hire_params\":[{\"location\":1,\"gacha_type\":0,\"consec_num\":1,\"base_price\":100,\"discount_rate\":1,\"desc_id\":900001},"
@@ -167,6 +167,32 @@ public class FormingTests
 			Assert.True(GameWorld.RunUntil(() => !page.mCharaInventory[2].HasChara));
 			Assert.Contains("id = 500011", world.ServerLog.ToString());
 			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500011);
+		}
+	}
+
+	[Fact]
+	public void Evolve_TwoSameRankSameSchoolNinjas_CostsGoldAsksAndShowsTheNewValues()
+	{
+		string evolved = "{\"success\":1,\"chara\":" + Chara(500011, 102, 0, 3, 1, ",\"star\":1,\"star_exp_max\":20,\"hp\":360,\"owner\":{\"player_id\":2014,\"gold\":29600}") + "}";
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "starUp", evolved))
+		{
+			NvUIFormingNinjaEvolutionPage page = OpenTab<NvUIFormingNinjaEvolutionPage>("OnNinjaEvolution");
+			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Drag(page.mCharasInventory[2], page.mLineageCharas[0]);   // Kaze evolves
+			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // Hayate, on the field, is the material
+			Assert.Equal("400", page.mLblConsumeGold.text);   // A3 x min(gold_factor 2, 1 x 1)
+
+			page.SendMessage("ButtonBeginEvolutiontOnClick");
+			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));   // the material is on the field: sure?
+			MessageBox().SendMessage("OnOkClicked");
+			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.m_AttrList[0].gameObject.activeInHierarchy, 300));
+			Assert.Contains("s1_id = 500010", world.ServerLog.ToString());
+			Assert.Equal("[0a5024]360", page.mSuccessPopup.m_AttrList[0].m_CurNum.text);
+
+			page.SendMessage("OnCloseSuccess");
+			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500010);
+			Assert.Equal(1, Forming().AllCharas.Single(c => c.characterId == 500011).starNum);
 		}
 	}
 }

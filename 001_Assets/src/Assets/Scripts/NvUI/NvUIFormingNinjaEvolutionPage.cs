@@ -13,7 +13,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
     }
    
 
-    public NvCharaSlot[] mCharasInventory;
+    public NvCharaSlot[] mCharasInventory = new NvCharaSlot[12];
     public NvUILineageDesc mMainDesc;
 
     public NvUIEvolutionSuccess mSuccessPopup;
@@ -81,6 +81,8 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
             for (int i = 0; i < 2; i++)
             {
                 mOriginPos[i] = mLineageCharas[i].transform.localPosition;
+                mPasserFader[i] = mLineageCharas[i].GetComponent<NvUIFader>();   // each fader sits on its slot and reports here
+                mPasserFader[i].eventReceiver = gameObject;
                 mLineageCharas[i].eventOnSelected += OnSlotSelect;
                 mLineageCharas[i].eventOnBeginDrag += OnSlotBeginDrag;
                 mLineageCharas[i].eventOnDrop += OnSlotOnDrop;
