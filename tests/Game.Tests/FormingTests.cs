@@ -12,7 +12,7 @@ public class FormingTests
 	static string Chara(int id, int reg, int pos, int rank, int school, string extra = "")
 	{
 		return "{\"chara_id\":" + id + ",\"reg_date\":" + reg + ",\"position\":" + pos + ",\"rank\":" + rank + ",\"school\":" + school
-			+ ",\"chara_lv\":10,\"exp\":50,\"max_exp\":100,\"pts\":5,\"str\":30,\"wiz\":20,\"def\":25,\"res\":15,\"dex\":18,\"hp\":300,"
+			+ ",\"chara_lv\":10,\"exp\":50,\"max_exp\":100,\"pts\":5,\"total_max_pts\":100,\"str\":30,\"wiz\":20,\"def\":25,\"res\":15,\"dex\":18,\"hp\":300,"
 			+ "\"training\":{\"str\":2,\"wiz\":1,\"def\":3,\"res\":0,\"dex\":1}" + extra + "}";
 	}
 
@@ -173,7 +173,7 @@ public class FormingTests
 	[Fact]
 	public void Evolve_TwoSameRankSameSchoolNinjas_CostsGoldAsksAndShowsTheNewValues()
 	{
-		string evolved = "{\"success\":1,\"chara\":" + Chara(500011, 102, 0, 3, 1, ",\"star\":1,\"star_exp_max\":20,\"hp\":360,\"owner\":{\"player_id\":2014,\"gold\":29600}") + "}";
+		string evolved = "{\"success\":1,\"chara\":" + Chara(500011, 102, 0, 3, 1, ",\"star\":1,\"star_exp_max\":20,\"hp\":360,\"owner\":{\"player_id\":2014,\"lv\":32,\"gold\":29600}") + "}";
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "starUp", evolved))
 		{
 			NvUIFormingNinjaEvolutionPage page = OpenTab<NvUIFormingNinjaEvolutionPage>("OnNinjaEvolution");
@@ -193,6 +193,48 @@ public class FormingTests
 			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
 			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500010);
 			Assert.Equal(1, Forming().AllCharas.Single(c => c.characterId == 500011).starNum);
+		}
+	}
+
+	static void ConfirmAll(int boxes)
+	{
+		for (int i = 0; i < boxes; i++)
+		{
+			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));
+			MessageBox().SendMessage("OnOkClicked");
+			Assert.True(GameWorld.RunUntil(() => MessageBox() == null));
+		}
+	}
+
+	[Fact]
+	public void Lineage_FeedsANinjaAndAPet_ForGoldAndShowsTheGrowth()
+	{
+		string trained = "{\"success\":1,\"t_chara\":" + Chara(500011, 102, 0, 3, 1, ",\"chara_lv\":12,\"pts\":13,\"hp\":320,\"owner\":{\"player_id\":2014,\"lv\":32,\"gold\":29995}")
+			+ ",\"t_chara_orig_training\":{\"str\":2}}";
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "training", trained))
+		{
+			NvUILineageTabPage2 page = OpenTab<NvUILineageTabPage2>("OnNinjaLineage");
+			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Drag(page.mCharasInventory[2], page.mLineageCharas[0]);   // Kaze takes it in
+			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // Hayate (5 seal points) gives
+			page.SendMessage("OnLittlePetTab");
+			Drag(page.mCharasInventory[2], page.mLineageCharas[2]);   // a Fox (20 exp) gives
+			Engine.Step();
+			Assert.Equal("5", page.mLblConsumeGold.text);   // (5 + 20) x 5^1.5 / 47.5
+
+			page.SendMessage("HandleMButtonBeginLineageeventOnClick");
+			ConfirmAll(2);   // a giver is on the field; the givers are of high rank
+			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.mLblLevelTo.text == "[00ff00]12", 300));
+			string log = world.ServerLog.ToString();
+			Assert.Contains("s1_id = 500010", log);
+			Assert.Contains("s2_id = 550001", log);
+			Assert.Equal("[00ff00]13", page.mSuccessPopup.mLblPtsTo.text);
+			Assert.Equal("[00ff00]320", page.mSuccessPopup.mAttrLines[0].m_ToLbl.text);
+			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500010);
+			Assert.Equal(2, Forming().AllPets.Length);
+
+			page.mSuccessCloseBtn.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
 		}
 	}
 }

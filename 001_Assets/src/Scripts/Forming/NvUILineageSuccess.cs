@@ -15,7 +15,7 @@ public class NvUILineageSuccess : NvUIBase
 	public NvUILabel mLblPtsFrom;
 	public NvUILabel mLblPtsTo;
 	public NvUIProgressBar mPBPts;
-	public ShowAttrsLine[] mAttrLines;
+	public ShowAttrsLine[] mAttrLines = new ShowAttrsLine[11];	// one for each attribute a character may have
 
 	private bool mPlaying = false;
 

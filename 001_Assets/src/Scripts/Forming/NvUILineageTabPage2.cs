@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener 
 {
 	private bool isNinjaTab = true; // if it's ninja tab.
-    public NvCharaSlot[] mCharasInventory = null;
+    public NvCharaSlot[] mCharasInventory = new NvCharaSlot[12];
     public NvCharaSlot[] mLineageCharas = new NvCharaSlot[4];
 
     public NvUIFader[] mPasserFader = new NvUIFader[3];
@@ -67,6 +67,11 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
             for (int i = 0; i < 4; i++)
             {
                 mOriginPos[i] = mLineageCharas[i].transform.localPosition;
+            }
+            for (int i = 0; i < mPasserFader.Length; ++i)
+            {
+                mPasserFader[i] = mLineageCharas[i + 1].GetComponent<NvUIFader>();   // each giver's fader sits on its slot and reports here
+                mPasserFader[i].eventReceiver = gameObject;
             }
 
             for (int i = 0; i < mLineageCharas.Length; ++i)
