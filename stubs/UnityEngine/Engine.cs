@@ -264,7 +264,13 @@ namespace UnityEngine
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+						if (arr.GetValue(i) == null && SerializableClass(et))
+						{
+							object item = Activator.CreateInstance(et);
+							FillFields(item, CreatePlaceholderChild(go, f.Name + i), depth + 1);
+							arr.SetValue(item, i);
+						}
+						else if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
 				}
 				else if (SerializableClass(f.FieldType))
 				{

@@ -24,7 +24,7 @@ public class FormingTests
 
 	// The chara list (60001): the main chara on field 5, Hayate on field 2, Kaze and Mizu (equipped) in the bag; three pets.
 	static readonly string CharaList = "{\"success\":1,\"max_battle_chara\":3,\"chara_list\":["
-		+ Chara(500001, 100, 5, 2, 1) + "," + Chara(500010, 101, 2, 3, 1, ",\"star_exp\":1") + "," + Chara(500011, 102, 0, 3, 1, ",\"star_exp\":1") + ","
+		+ Chara(500001, 100, 5, 2, 1) + "," + Chara(500010, 101, 2, 3, 1, ",\"star_exp\":1") + "," + Chara(500011, 102, 0, 3, 1, ",\"star_exp\":1,\"single_max_pts\":40,\"training\":{\"str\":20,\"wiz\":10,\"def\":30,\"res\":0,\"dex\":10}") + ","
 		+ Chara(500012, 103, 0, 1, 2, ",\"equip\":{\"1\":{}}") + "],\"pet_list\":["
 		+ Pet(550001, 201, 1, 1, 101) + "," + Pet(550001, 202, 0, 1, 101) + "," + Pet(550002, 203, 0, 2, 102) + "],"
 		+ "\"hire_params\":[{\"location\":1,\"gacha_type\":0,\"consec_num\":1,\"base_price\":100,\"discount_rate\":1,\"desc_id\":900001},"
@@ -235,6 +235,37 @@ public class FormingTests
 
 			page.mSuccessCloseBtn.SendMessage("OnClick");
 			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+		}
+	}
+
+	[Fact]
+	public void Retrain_WithALockedAttribute_PaysMedicineAndShowsTheNewValues()
+	{
+		string retrained = "{\"success\":1,\"chara\":" + Chara(500011, 102, 0, 3, 1, ",\"training\":{\"str\":25,\"wiz\":10,\"def\":22,\"res\":8,\"dex\":10},\"owner\":{\"player_id\":2014,\"lv\":32,\"gold\":29988}")
+			+ ",\"retrain_materials_count\":{\"200302\":4}}";
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "retrain", retrained,
+			"getMaterialList", "{\"success\":1,\"mlist\":[{\"material_id\":200302,\"amount\":5}]}"))
+		{
+			NvUIRetrainingTabPage2 page = OpenTab<NvUIRetrainingTabPage2>("OnNinjaRetrain");
+			NvInventoryProxy inventory = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(2) as NvInventoryProxy;
+			Assert.True(GameWorld.RunUntil(() => page.m_CharaInventory[2].HasChara && inventory.FindMaterial(200302) != null));
+			page.m_CharaInventory[2].SendMessage("OnClick");   // Kaze
+			Assert.EndsWith("0/5", page.m_LblMedicine.text);
+			Assert.EndsWith("12", page.m_LblGold.text);   // (20 + 10 + 30 + 0 + 10) ^ 1.5 / 47.5
+
+			page.m_ButtonAttrLock.SendMessage("OnClick");
+			page.m_AttributeLockView.m_AttrLock[1].SendMessage("OnClick");   // keep wisdom
+			page.m_AttributeLockView.m_Confirm.SendMessage("OnClick");
+			Assert.EndsWith("1/5", page.m_LblMedicine.text);
+			Assert.True(page.m_RetrainAttributeView.m_Attrs[1].m_ImgLocker.visible);
+
+			page.m_ButtonRetrain.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => page.m_RetrainAttributeView.m_Attrs[4].m_LblTo.text != "", 200));
+			Assert.Contains("locked_attrs = wiz", world.ServerLog.ToString());
+			Assert.Equal("[00ff00]25", page.m_RetrainAttributeView.m_Attrs[0].m_LblTo.text);
+			Assert.Equal("[ff0000]22", page.m_RetrainAttributeView.m_Attrs[2].m_LblTo.text);
+			Assert.EndsWith("1/4", page.m_LblMedicine.text);
+			Assert.Equal(25, Forming().AllCharas.Single(c => c.characterId == 500011).t_str);
 		}
 	}
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public class NvUIRetrainingTabPage2 : NvUIFormTabBase , IPlayerDataListener
 {
     private bool m_GrabItems = true;
-    public NvCharaSlot[] m_CharaInventory;
+    public NvCharaSlot[] m_CharaInventory = new NvCharaSlot[12];
     private NvCharaSlot m_SelectedChara;
 
     public NvCharaSlot m_RetrainChara;
@@ -62,6 +62,8 @@ public class NvUIRetrainingTabPage2 : NvUIFormTabBase , IPlayerDataListener
             mInventoryProxy = mCurrentPlayer.GetProxy(NvPlayer.EPlayerProxy.eInventoryProxy) as NvInventoryProxy;
             m_ButtonAttrLock.eventOnClick += new OnElementTriggered(OnAttrLockClicked);
             m_ButtonRetrain.eventOnClick += new OnElementTriggered(OnRetrainClicked);
+            m_AttributeLockView.m_RetrainAttributeView = m_RetrainAttributeView;   // the lock view and the bars show each other's state
+            m_RetrainAttributeView.m_AttributeLockView = m_AttributeLockView;
             m_AttributeLockView.eventOnClose += new EventHandler(OnAttrLockViewClose);
             m_RetrainAttributeView.eventOnFinished += new EventHandler(OnAttrAnimateFinished);
             m_LblHint.text = m_LocalizationMgr.GetValue("RETRAIN_Hint_Need_Target");
