@@ -268,4 +268,30 @@ public class FormingTests
 			Assert.Equal(25, Forming().AllCharas.Single(c => c.characterId == 500011).t_str);
 		}
 	}
+
+	[Fact]
+	public void PetStrengthen_FeedsAPetForGoldAndShowsItsGrowth()
+	{
+		string strengthened = "{\"success\":1,\"t_pet\":{\"pet_id\":550002,\"reg_date\":203,\"rank\":2,\"school\":102,\"pet_lv\":7,\"exp\":60,"
+			+ "\"max_exp\":100,\"hp\":120,\"str\":13,\"owner\":{\"player_id\":2014,\"lv\":32,\"gold\":29976}}}";
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "petTraining", strengthened))
+		{
+			NvUIPetStrengthenTabPage2 page = OpenTab<NvUIPetStrengthenTabPage2>("OnPetStrengthen");
+			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Drag(page.mCharasInventory[1], page.mLineageCharas[0]);   // the Hawk takes it in
+			Drag(page.mCharasInventory[2], page.mLineageCharas[1]);   // a Fox (20 exp) gives
+			Engine.Step();
+			Assert.Equal("24", page.mLblConsumeGold.text);   // 20 x 1.2
+
+			page.mButtonBeginLineage.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.mLblPtsTo.text == "[00ff00]60", 300));
+			Assert.Contains("pet_id = 550002\n  reg_date = 203\n  s1_id = 550001\n  s1_reg_date = 202", world.ServerLog.ToString().Replace("\r", ""));
+			Assert.Equal("[00ff00]7", page.mSuccessPopup.mLblLevelTo.text);
+			Assert.Equal("[00ff00]120", page.mSuccessPopup.mAttrLines[0].m_ToLbl.text);
+			Assert.Equal(new[] { 201, 203 }, Forming().AllPets.Select(p => p.reg_date).OrderBy(r => r));
+
+			page.mSuccessCloseBtn.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+		}
+	}
 }

@@ -5,7 +5,7 @@ public class NvUIPetStrengthenSuccess : NvUIBase
 {
 #region components
 
-        public ShowAttrsLine[] mAttrLines;
+        public ShowAttrsLine[] mAttrLines = new ShowAttrsLine[11];
         private NvFormingProxy.FormingCharacter mFromChr;
 
 #endregion

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 {
-		public NvCharaSlot[] mCharasInventory;
+		public NvCharaSlot[] mCharasInventory = new NvCharaSlot[12];
 
 		public UISprite mButtonNinjaSprite;
 
@@ -80,6 +80,11 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 				for (int i = 0; i < 4; i++)
 				{
 					mOriginPos[i] = mLineageCharas[i].transform.localPosition;
+				}
+				for (int i = 0; i < mPasserFader.Length; i++)
+				{
+					mPasserFader[i] = mLineageCharas[i + 1].GetComponent<NvUIFader>();	// each giver's fader sits on its slot and reports here
+					mPasserFader[i].eventReceiver = base.gameObject;
 				}
 				for (int j = 0; j < mLineageCharas.Length; j++)
 				{
