@@ -294,4 +294,31 @@ public class FormingTests
 			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
 		}
 	}
+
+	[Fact]
+	public void PetAdvance_MergesTwoSamePetsIntoOneOfHigherRank()
+	{
+		string advanced = "{\"success\":1,\"pet\":{\"pet_id\":550001,\"reg_date\":301,\"rank\":2,\"school\":101,\"pet_lv\":1,\"hp\":180,"
+			+ "\"owner\":{\"player_id\":2014,\"lv\":32,\"gold\":21000}},\"dict\":{\"550001\":{\"name\":\"Fox\"}}}";
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "petRankUp", advanced))
+		{
+			NvUIPetAdvanceTabPage2 page = OpenTab<NvUIPetAdvanceTabPage2>("OnPetAdvance");
+			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // the two Foxes
+			Drag(page.mCharasInventory[2], page.mLineageCharas[2]);
+			Engine.Step();
+			Assert.Equal("9000", page.mLblConsumeGold.text);   // 1000 x (rank 1 + 2)^2
+
+			page.mButtonBeginLineage.SendMessage("OnClick");
+			ConfirmAll(1);   // one of them is on the field
+			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.mLblName.text == "[0000ff]Fox", 300));
+			Assert.Contains("pet_a_id = 550001", world.ServerLog.ToString());
+			Assert.Equal("[000000]生命:+[00ff00]180[-]", page.mSuccessPopup.mLblAttrs.text);
+			Assert.Equal(new[] { 203, 301 }, Forming().AllPets.Select(p => p.reg_date).OrderBy(r => r));
+			Assert.DoesNotContain(Forming().PetsOnField, p => p != null);
+
+			page.mSuccessCloseBtn.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+		}
+	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class NvUIPetAdvanceTabPage2 : NvUIFormTabBase, IPlayerDataListener
 {
-	public NvCharaSlot[] mCharasInventory;
+	public NvCharaSlot[] mCharasInventory = new NvCharaSlot[12];
 
 	public NvCharaSlot[] mLineageCharas = new NvCharaSlot[3];	
 	
@@ -60,6 +60,11 @@ public class NvUIPetAdvanceTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			for( int i = 0; i < 3; i++ )
 			{
 				mOriginPos[ i ] = mLineageCharas[ i ].transform.localPosition;	
+			}
+			for( int i = 0; i < mPasserFader.Length; i++ )
+			{
+				mPasserFader[ i ] = mLineageCharas[ i + 1 ].GetComponent<NvUIFader>();	// each pet's fader sits on its slot and reports here
+				mPasserFader[ i ].eventReceiver = gameObject;
 			}
 			
 			foreach( NvCharaSlot slot in mLineageCharas )	
