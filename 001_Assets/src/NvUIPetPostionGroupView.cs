@@ -8,7 +8,7 @@ using UnityEngine;
 // (ApplyAddAttrs); SelectedSlot highlights one slot.
 public class NvUIPetPostionGroupView : MonoBehaviour
 {
-	public NvPetFormingSlot[] mCharasOnField;
+	public NvPetFormingSlot[] mCharasOnField = new NvPetFormingSlot[8];	// as many as NvFormingProxy.PetsOnField
 	// the player level each slot opens at (none or 0: open)
 	public int[] mSlotOpenLevels;
 	// the attributes the pets on the field add, one a line

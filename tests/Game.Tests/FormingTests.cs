@@ -46,6 +46,9 @@ public class FormingTests
 
 	static NvFormingProxy Forming() { return NvPlayerManager.getInstance().CurrentPlayer.GetProxy(24) as NvFormingProxy; }
 
+	// frames until the condition holds; the first replies of a run may take a while
+	static bool Until(System.Func<bool> done) { return GameWorld.RunUntil(done, 1500); }
+
 	static T Page<T>() where T : NvUIFormTabBase { return Object.FindObjectOfType(typeof(T)) as T; }
 
 	// The forming window opened by its opener (the construction dialog's way), switched to the tab of that message.
@@ -53,9 +56,9 @@ public class FormingTests
 	{
 		InVillage();
 		(Singlton.getInstance("FormingSceneSingltonControler") as FormingSceneSingltonControler).Open();
-		Assert.True(GameWorld.RunUntil(() => Page<NvUIRecruitTabPage2>() != null));
+		Assert.True(Until(() => Page<NvUIRecruitTabPage2>() != null));
 		if (tabMessage != null) GameObject.Find("FormingTab").SendMessage(tabMessage);
-		Assert.True(GameWorld.RunUntil(() => Page<T>() != null && Page<T>().gameObject.activeInHierarchy));
+		Assert.True(Until(() => Page<T>() != null && Page<T>().gameObject.activeInHierarchy));
 		return Page<T>();
 	}
 
@@ -69,20 +72,20 @@ public class FormingTests
 			Component menu = Engine.PlaceInScene(typeof(NvMainMenuSceneUIView), "MainMenuSceneView");
 			Engine.Step();
 			menu.transform.Find("m_btnFunctionGroup4").SendMessage("OnClick");   // the forming button
-			Assert.True(GameWorld.RunUntil(() => Page<NvUIRecruitTabPage2>() != null && Page<NvUIRecruitTabPage2>().mCharaInventory[3].HasChara));
+			Assert.True(Until(() => Page<NvUIRecruitTabPage2>() != null && Page<NvUIRecruitTabPage2>().mCharaInventory[3].HasChara));
 			Assert.Equal("Scene - ConstructionSite", Application.loadedLevelName);   // added over the village, not changed to
 			NvUIRecruitTabPage2 recruit = Page<NvUIRecruitTabPage2>();
 			Assert.Equal("Kaze", recruit.mCharaInventory[2].mChara.name);
 
 			GameObject form = GameObject.Find("FormingTab");
 			form.SendMessage("OnFormNinja");
-			Assert.True(GameWorld.RunUntil(() => Page<NvUIFormingNinjaTabPage2>() != null && Page<NvUIFormingNinjaTabPage2>().mCharasOnField[1].HasChara));
+			Assert.True(Until(() => Page<NvUIFormingNinjaTabPage2>() != null && Page<NvUIFormingNinjaTabPage2>().mCharasOnField[1].HasChara));
 			Assert.False(recruit.gameObject.activeSelf);
 
 			int requests = world.ServerLog.ToString().Split("_slg_getBldgList").Length;
 			form.SendMessage("OnPressQuit");
-			Assert.True(GameWorld.RunUntil(() => GameObject.Find("FormingSceneControllerObj") == null && !form.activeSelf));
-			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Split("_slg_getBldgList").Length > requests));   // the menu's callback
+			Assert.True(Until(() => GameObject.Find("FormingSceneControllerObj") == null && !form.activeSelf));
+			Assert.True(Until(() => world.ServerLog.ToString().Split("_slg_getBldgList").Length > requests));   // the menu's callback
 		}
 	}
 
@@ -100,19 +103,19 @@ public class FormingTests
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "changePosition", "{\"success\":1}"))
 		{
 			NvUIFormingNinjaTabPage2 page = OpenTab<NvUIFormingNinjaTabPage2>("OnFormNinja");
-			Assert.True(GameWorld.RunUntil(() => page.mCharasOnField[1].HasChara));
+			Assert.True(Until(() => page.mCharasOnField[1].HasChara));
 			Assert.Equal(500001, page.mCharasOnField[4].mChara.characterId);
 			Assert.Equal(new[] { "Kaze", "Mizu" }, page.mCharasInventory.Where(s => s.HasChara).Select(s => s.mChara.name));   // higher rank first
 			Assert.Equal("Num2", page.mNinjaCountInField.spriteName);
 
 			Drag(page.mCharasInventory[0], page.mCharasOnField[0]);   // Kaze to the field's first place
-			Assert.True(GameWorld.RunUntil(() => page.mNinjaCountInField.spriteName == "Num3"));
+			Assert.True(Until(() => page.mNinjaCountInField.spriteName == "Num3"));
 			Assert.Contains("chara_id = 500011\n  reg_date = 102\n  position = 1", world.ServerLog.ToString().Replace("\r", ""));
 			Assert.Equal("Kaze", page.mCharasOnField[0].mChara.name);
 
 			page.mCharasOnField[0].SendMessage("OnClick");   // Kaze back to the bag
 			page.mButtonOffField.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => !page.mCharasOnField[0].HasChara));
+			Assert.True(Until(() => !page.mCharasOnField[0].HasChara));
 			Assert.Contains("position = 0", world.ServerLog.ToString());
 			Assert.Equal("Num2", page.mNinjaCountInField.spriteName);
 		}
@@ -130,10 +133,10 @@ public class FormingTests
 		{
 			NvUIRecruitTabPage2 page = OpenTab<NvUIRecruitTabPage2>(null);
 			NvSearchButton ten = null;
-			Assert.True(GameWorld.RunUntil(() => (ten = Object.FindObjectsOfType(typeof(NvSearchButton)).Cast<NvSearchButton>().FirstOrDefault(b => b.Consec_num == 10)) != null));
+			Assert.True(Until(() => (ten = Object.FindObjectsOfType(typeof(NvSearchButton)).Cast<NvSearchButton>().FirstOrDefault(b => b.Consec_num == 10)) != null));
 			Assert.Equal("[000000]30/10次", ten.mButtonDetail.text);
 			ten.mButton.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => page.mButtonContinuousOK.visible && page.mContinuousResult.mSearchCharas[0].HasChara));
+			Assert.True(Until(() => page.mButtonContinuousOK.visible && page.mContinuousResult.mSearchCharas[0].HasChara));
 			Assert.Contains("type = 1\n  c = 10", world.ServerLog.ToString().Replace("\r", ""));
 			Assert.Equal(new[] { "Crow", "Hi", "Tsuchi" }, page.mContinuousResult.mSearchCharas.Where(s => s.HasChara).Select(s => s.mChara.name));   // pets first, then by rank
 			Assert.Equal("Medicine+2", page.mContinuousResult.mRewardItem.text);
@@ -150,21 +153,21 @@ public class FormingTests
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "fire", "{\"success\":1}"))
 		{
 			NvUIRecruitTabPage2 page = OpenTab<NvUIRecruitTabPage2>(null);
-			Assert.True(GameWorld.RunUntil(() => page.mCharaInventory[3].HasChara));
+			Assert.True(Until(() => page.mCharaInventory[3].HasChara));
 			page.mCharaInventory[3].SendMessage("OnClick");   // Mizu wears equipment
 			page.mButtonDismiss.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));
+			Assert.True(Until(() => MessageBox() != null && MessageBox().isOpened));
 			Assert.Contains("装备", MessageBox().m_LblText.text);
 			MessageBox().SendMessage("OnOkClicked");
-			Assert.True(GameWorld.RunUntil(() => MessageBox() == null));
+			Assert.True(Until(() => MessageBox() == null));
 
 			page.mCharaInventory[2].SendMessage("OnClick");   // Kaze
 			page.mButtonDismiss.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));
+			Assert.True(Until(() => MessageBox() != null && MessageBox().isOpened));
 			Assert.Contains("Kaze", MessageBox().m_LblText.text);
 			Assert.DoesNotContain("_slg_fire", world.ServerLog.ToString());
 			MessageBox().SendMessage("OnOkClicked");
-			Assert.True(GameWorld.RunUntil(() => !page.mCharaInventory[2].HasChara));
+			Assert.True(Until(() => !page.mCharaInventory[2].HasChara));
 			Assert.Contains("id = 500011", world.ServerLog.ToString());
 			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500011);
 		}
@@ -177,20 +180,20 @@ public class FormingTests
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "starUp", evolved))
 		{
 			NvUIFormingNinjaEvolutionPage page = OpenTab<NvUIFormingNinjaEvolutionPage>("OnNinjaEvolution");
-			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Assert.True(Until(() => page.mCharasInventory[2].HasChara));
 			Drag(page.mCharasInventory[2], page.mLineageCharas[0]);   // Kaze evolves
 			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // Hayate, on the field, is the material
 			Assert.Equal("400", page.mLblConsumeGold.text);   // A3 x min(gold_factor 2, 1 x 1)
 
 			page.SendMessage("ButtonBeginEvolutiontOnClick");
-			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));   // the material is on the field: sure?
+			Assert.True(Until(() => MessageBox() != null && MessageBox().isOpened));   // the material is on the field: sure?
 			MessageBox().SendMessage("OnOkClicked");
-			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.m_AttrList[0].gameObject.activeInHierarchy, 300));
+			Assert.True(Until(() => page.mSuccessPopup.m_AttrList[0].gameObject.activeInHierarchy));
 			Assert.Contains("s1_id = 500010", world.ServerLog.ToString());
 			Assert.Equal("[0a5024]360", page.mSuccessPopup.m_AttrList[0].m_CurNum.text);
 
 			page.SendMessage("OnCloseSuccess");
-			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+			Assert.True(Until(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
 			Assert.DoesNotContain(Forming().AllCharas, c => c.characterId == 500010);
 			Assert.Equal(1, Forming().AllCharas.Single(c => c.characterId == 500011).starNum);
 		}
@@ -200,9 +203,9 @@ public class FormingTests
 	{
 		for (int i = 0; i < boxes; i++)
 		{
-			Assert.True(GameWorld.RunUntil(() => MessageBox() != null && MessageBox().isOpened));
+			Assert.True(Until(() => MessageBox() != null && MessageBox().isOpened));
 			MessageBox().SendMessage("OnOkClicked");
-			Assert.True(GameWorld.RunUntil(() => MessageBox() == null));
+			Assert.True(Until(() => MessageBox() == null));
 		}
 	}
 
@@ -214,7 +217,7 @@ public class FormingTests
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "training", trained))
 		{
 			NvUILineageTabPage2 page = OpenTab<NvUILineageTabPage2>("OnNinjaLineage");
-			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Assert.True(Until(() => page.mCharasInventory[2].HasChara));
 			Drag(page.mCharasInventory[2], page.mLineageCharas[0]);   // Kaze takes it in
 			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // Hayate (5 seal points) gives
 			page.SendMessage("OnLittlePetTab");
@@ -224,7 +227,7 @@ public class FormingTests
 
 			page.SendMessage("HandleMButtonBeginLineageeventOnClick");
 			ConfirmAll(2);   // a giver is on the field; the givers are of high rank
-			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.mLblLevelTo.text == "[00ff00]12", 300));
+			Assert.True(Until(() => page.mSuccessPopup.mLblLevelTo.text == "[00ff00]12"));
 			string log = world.ServerLog.ToString();
 			Assert.Contains("s1_id = 500010", log);
 			Assert.Contains("s2_id = 550001", log);
@@ -234,7 +237,7 @@ public class FormingTests
 			Assert.Equal(2, Forming().AllPets.Length);
 
 			page.mSuccessCloseBtn.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+			Assert.True(Until(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
 		}
 	}
 
@@ -248,7 +251,7 @@ public class FormingTests
 		{
 			NvUIRetrainingTabPage2 page = OpenTab<NvUIRetrainingTabPage2>("OnNinjaRetrain");
 			NvInventoryProxy inventory = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(2) as NvInventoryProxy;
-			Assert.True(GameWorld.RunUntil(() => page.m_CharaInventory[2].HasChara && inventory.FindMaterial(200302) != null));
+			Assert.True(Until(() => page.m_CharaInventory[2].HasChara && inventory.FindMaterial(200302) != null));
 			page.m_CharaInventory[2].SendMessage("OnClick");   // Kaze
 			Assert.EndsWith("0/5", page.m_LblMedicine.text);
 			Assert.EndsWith("12", page.m_LblGold.text);   // (20 + 10 + 30 + 0 + 10) ^ 1.5 / 47.5
@@ -260,7 +263,7 @@ public class FormingTests
 			Assert.True(page.m_RetrainAttributeView.m_Attrs[1].m_ImgLocker.visible);
 
 			page.m_ButtonRetrain.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => page.m_RetrainAttributeView.m_Attrs[4].m_LblTo.text != "", 200));
+			Assert.True(Until(() => page.m_RetrainAttributeView.m_Attrs[4].m_LblTo.text != ""));
 			Assert.Contains("locked_attrs = wiz", world.ServerLog.ToString());
 			Assert.Equal("[00ff00]25", page.m_RetrainAttributeView.m_Attrs[0].m_LblTo.text);
 			Assert.Equal("[ff0000]22", page.m_RetrainAttributeView.m_Attrs[2].m_LblTo.text);
@@ -277,21 +280,21 @@ public class FormingTests
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "petTraining", strengthened))
 		{
 			NvUIPetStrengthenTabPage2 page = OpenTab<NvUIPetStrengthenTabPage2>("OnPetStrengthen");
-			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Assert.True(Until(() => page.mCharasInventory[2].HasChara));
 			Drag(page.mCharasInventory[1], page.mLineageCharas[0]);   // the Hawk takes it in
 			Drag(page.mCharasInventory[2], page.mLineageCharas[1]);   // a Fox (20 exp) gives
 			Engine.Step();
 			Assert.Equal("24", page.mLblConsumeGold.text);   // 20 x 1.2
 
 			page.mButtonBeginLineage.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.mLblPtsTo.text == "[00ff00]60", 300));
+			Assert.True(Until(() => page.mSuccessPopup.mLblPtsTo.text == "[00ff00]60"));
 			Assert.Contains("pet_id = 550002\n  reg_date = 203\n  s1_id = 550001\n  s1_reg_date = 202", world.ServerLog.ToString().Replace("\r", ""));
 			Assert.Equal("[00ff00]7", page.mSuccessPopup.mLblLevelTo.text);
 			Assert.Equal("[00ff00]120", page.mSuccessPopup.mAttrLines[0].m_ToLbl.text);
 			Assert.Equal(new[] { 201, 203 }, Forming().AllPets.Select(p => p.reg_date).OrderBy(r => r));
 
 			page.mSuccessCloseBtn.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+			Assert.True(Until(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
 		}
 	}
 
@@ -303,7 +306,7 @@ public class FormingTests
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "petRankUp", advanced))
 		{
 			NvUIPetAdvanceTabPage2 page = OpenTab<NvUIPetAdvanceTabPage2>("OnPetAdvance");
-			Assert.True(GameWorld.RunUntil(() => page.mCharasInventory[2].HasChara));
+			Assert.True(Until(() => page.mCharasInventory[2].HasChara));
 			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // the two Foxes
 			Drag(page.mCharasInventory[2], page.mLineageCharas[2]);
 			Engine.Step();
@@ -311,14 +314,45 @@ public class FormingTests
 
 			page.mButtonBeginLineage.SendMessage("OnClick");
 			ConfirmAll(1);   // one of them is on the field
-			Assert.True(GameWorld.RunUntil(() => page.mSuccessPopup.mLblName.text == "[0000ff]Fox", 300));
+			Assert.True(Until(() => page.mSuccessPopup.mLblName.text == "[0000ff]Fox"));
 			Assert.Contains("pet_a_id = 550001", world.ServerLog.ToString());
 			Assert.Equal("[000000]生命:+[00ff00]180[-]", page.mSuccessPopup.mLblAttrs.text);
 			Assert.Equal(new[] { 203, 301 }, Forming().AllPets.Select(p => p.reg_date).OrderBy(r => r));
 			Assert.DoesNotContain(Forming().PetsOnField, p => p != null);
 
 			page.mSuccessCloseBtn.SendMessage("OnClick");
-			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+			Assert.True(Until(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("FormSuccessScene")));
+		}
+	}
+
+	[Fact]
+	public void PetForming_PlacesAndRemovesPets_ShowsOne_AndUnlocksABagSlot()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList.Replace("\"pet_slot\":20", "\"pet_slot\":3"), "petChangePosition", "{\"success\":1}"))
+		{
+			Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
+			NvUIFormingPetTabPage2 page = OpenTab<NvUIFormingPetTabPage2>("OnFormPet");
+			NvPetFormingSlot[] field = page.mPetPostionView.mCharasOnField;
+			Assert.True(Until(() => field[0].HasChara && page.mCharasInventory[1].HasChara));
+			Assert.StartsWith("生命:+100\n", page.mPetPostionView.mLblAddAttrs.text);
+
+			Drag(page.mCharasInventory[0], field[1]);   // the Hawk to the field's second place
+			Assert.True(Until(() => page.mPetPostionView.mLblAddAttrs.text.StartsWith("生命:+200")));
+			Assert.Contains("pet_id = 550002\n  reg_date = 203\n  position = 2", world.ServerLog.ToString().Replace("\r", ""));
+
+			field[0].SendMessage("OnClick");   // the Fox off the field
+			page.SendMessage("OnBtnOffFormClicked");
+			Assert.True(Until(() => !field[0].HasChara));
+			Assert.StartsWith("生命:+100\n", page.mPetPostionView.mLblAddAttrs.text);
+			Assert.Equal(new[] { 550002 }, Forming().PetsOnField.Where(p => p != null).Select(p => p.characterId));
+
+			field[1].SendMessage("OnClick");
+			page.SendMessage("OnBtnShowClicked");
+			NvUIFormPetShow show = null;
+			Assert.True(Until(() => (show = Object.FindObjectOfType(typeof(NvUIFormPetShow)) as NvUIFormPetShow) != null && show.isOpened));
+
+			page.mCharasInventory[5].SendMessage("OnClick");   // past the 3 slots the player has
+			Assert.True(Until(() => world.ServerLog.ToString().Contains("_slg_extendSlot")));
 		}
 	}
 }

@@ -321,7 +321,6 @@ public class NvUIFormingPetTabPage2 : NvUIFormTabBase, IPlayerDataListener {
 
 				#region Change Position
 			case (uint)NetworkUtils.ENetworkCmd.eNC_MSG_PET_CHANGE_POSITION:
-				mPetPostionView.ApplyAddAttrs();
 				object[] arrCtx = userObj as object[];
 				NvCharaSlotBase dropTarget = mLastDroppedSlot;
 					
@@ -337,6 +336,7 @@ public class NvUIFormingPetTabPage2 : NvUIFormTabBase, IPlayerDataListener {
 					}
 					dropTarget.Show(chr);
 				}
+				mPetPostionView.ApplyAddAttrs();	// after the pet taken off the field left its slot
 				if(this.mLastSelectedFormingSlot != null) {
 					this.mLastSelectedFormingSlot.SendMessage("ShowHighlightenBox", false);
 				}

@@ -41,6 +41,7 @@ public class NvUIDialogManager : MonoBehaviour
 		new DialogContext("MainMenuSceneView", "NvMainMenuSceneUIView"),
 		new DialogContext("ConstructionUI", "NvUIConstructionDialog"),
 		new DialogContext("FormingTab", "NvUIForm"),
+		new DialogContext("ShowPet", "NvUIFormPetShow"),
 		new DialogContext("BattleHud", "NvUIBattleHudDlg"),
 		new DialogContext("BattleFirstAttackShow", "NvUIBattleFirstAttackShow"),
 		new DialogContext("BattleSkip", "NvUIBattleSkip"),
