@@ -71,6 +71,7 @@ public class NvRivalSceneDialog : NvTimerListener, IPlayerDataListener
         ((NvSoundController)Singlton.getInstance("NvSoundController")).PlaySe("se_enter", false);
         mSceneMgr = Singlton.getInstance("SceneManager") as SceneManager;
         m_TimerCtr = (NvTimerController)Singlton.getInstance("NvTimerController");
+        m_AnimlistenStop = m_Animation.GetComponent<NvAnimListenStop>();   // it listens to the dialog's animation
         m_AnimlistenStop.evtAnimStop += AnimStop;
         m_ChooseType = ChooseType.chararival;
         mCharaAttrList.Clear();

@@ -152,7 +152,7 @@ public class NvRivalScenePetView : MonoBehaviour
             }
             postion++;
         }
-        resource = GetRivalSceneDialog().mCharaRes;
+        resource = new Dictionary<string, Dictionary<string, CommonRes>>(GetRivalSceneDialog().mCharaRes);   // a copy: WaitForInit clears it
         Unlock();
         ApplyMy();
     }
@@ -353,7 +353,7 @@ public class NvRivalScenePetView : MonoBehaviour
         }
         if (mCardProtrait == null)
         {
-            mCardProtrait = mAvatarShow.AvatarConverScript as NvCardPetProtrait;
+            mCardProtrait = mAvatarShow.AvatarConverScript.GetComponent<NvCardPetProtrait>();
         }
         if (mCardBG == null)
         {

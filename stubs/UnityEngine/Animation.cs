@@ -31,6 +31,7 @@ namespace UnityEngine
 	public sealed class AnimationState : TrackedReference
 	{
 		internal bool m_Playing;
+		internal int m_StartFrame;	// a state played in a frame runs from the next one, as Unity samples it
 		public string name { get; internal set; }
 		public AnimationClip clip { get; internal set; }
 		public float time { get; set; }
@@ -79,6 +80,7 @@ namespace UnityEngine
 			AnimationState state = State(animation);
 			state.time = 0f;
 			state.m_Playing = true;
+			state.m_StartFrame = Engine.FrameCount;
 			return true;
 		}
 
@@ -100,7 +102,7 @@ namespace UnityEngine
 		{
 			foreach (AnimationState s in m_States.ToArray())
 			{
-				if (!s.m_Playing) continue;
+				if (!s.m_Playing || s.m_StartFrame == Engine.FrameCount) continue;
 				float from = s.time;
 				s.time += dt * s.speed;
 				foreach (AnimationEvent e in s.clip.m_Events.ToArray())

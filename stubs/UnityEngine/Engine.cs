@@ -254,12 +254,12 @@ namespace UnityEngine
 		// so it gets an instance whose references are filled in turn.
 		static void FillFields(object target, GameObject go, int depth)
 		{
-			if (depth >= MaxPlaceholderDepth) return;
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
 				// Unity's loader never leaves a serialized array null: one the prefab does not fill is empty
 				if (value == null && f.FieldType.IsArray) f.SetValue(target, value = Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				if (depth >= MaxPlaceholderDepth) continue;
 				if (value is Array arr && arr.GetType().GetElementType() is Type et)
 				{
 					// an array the script sized itself: its empty elements are the prefab's too

@@ -355,4 +355,44 @@ public class FormingTests
 			Assert.True(Until(() => world.ServerLog.ToString().Contains("_slg_extendSlot")));
 		}
 	}
+
+	// Another player's team as the friends list opens it (FriendFrame.ShowDetail) on Scene_Rival; its card.
+	static NvRivalSceneDialog OpenRival()
+	{
+		InVillage();
+		Engine.PlaceOnLoad("Scene_Rival", typeof(NvRivalSceneDialog), "RivalDlg");
+		Engine.PlaceInScene(typeof(FriendsSceneController), "Friends");
+		FriendFrame frame = null;
+		Assert.True(Until(() => (frame = Object.FindObjectsOfType(typeof(FriendFrame)).Cast<FriendFrame>().FirstOrDefault(f => f.GetData() != null)) != null));
+		frame.SendMessage("ShowDetail");   // the detail button of the friend's pop-up
+		NvRivalSceneDialog dlg = null;
+		Assert.True(Until(() => (dlg = Object.FindObjectOfType(typeof(NvRivalSceneDialog)) as NvRivalSceneDialog) != null && dlg.m_IsGetData));
+		return dlg;
+	}
+
+	const string Friends = "{\"success\":1,\"friend_list\":{\"1\":[],\"2\":[],\"3\":[{\"player_id\":3001,\"nickname\":\"Rival\",\"lv\":20,\"school\":1}]}}";
+
+	[Fact]
+	public void RivalTeam_ShowsAnotherPlayersNinjasAndPets()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "friendListAll", Friends))
+		{
+			NvRivalSceneDialog dlg = OpenRival();
+			Assert.Contains("tgt_player_id = 3001", world.ServerLog.ToString());
+			Assert.Equal(4, dlg.mCharaAttrList.Count);
+			NvCardProtrait card = null;
+			Assert.True(Until(() => (card = Object.FindObjectOfType(typeof(NvCardProtrait)) as NvCardProtrait) != null && card.mAvatarName.text != ""));
+			Assert.Equal("[0000ff]Rival", card.mAvatarName.text);   // the main ninja's card bears the owner's name
+			Assert.Equal(400, card.mAvatarHP.Value);   // 300 and the 100 of the pet on the field
+			Assert.Equal(2, dlg.m_RivalView.mCharaheadList.m_AllItemDict.Count);   // the heads of the ninjas on the field
+
+			Engine.Step(70);   // the tabs answer after two seconds
+			dlg.SendMessage("OnPet");
+			NvUIPetPostionGroupView pets = dlg.m_RivalPetView.mPetPostionView;
+			Assert.True(Until(() => pets.mCharasOnField[0].HasChara));
+			Assert.Equal(550001, pets.mCharasOnField[0].mChara.characterId);
+			Assert.StartsWith("生命:+100", pets.mLblAddAttrs.text);
+			Assert.False(dlg.m_RivalView.gameObject.activeSelf);
+		}
+	}
 }

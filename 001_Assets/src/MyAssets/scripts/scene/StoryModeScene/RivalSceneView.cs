@@ -431,7 +431,7 @@ public class NvRivalSceneView : MonoBehaviour
         }
         if (this.mCardProtrait == null)
         {
-            this.mCardProtrait = this.mAvatarShow.AvatarConverScript as NvCardProtrait;
+            this.mCardProtrait = this.mAvatarShow.AvatarConverScript.GetComponent<NvCardProtrait>();
         }
         if (this.mCardBG == null)
         {
