@@ -35,7 +35,11 @@ public static class Program
 	// Runs one command line; false for quit.
 	public static bool Command(string line)
 	{
-		string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		// the first argument in quotes may hold spaces (an object path such as "Root/Camera (Avatar)/Panel")
+		System.Text.RegularExpressions.Match q = System.Text.RegularExpressions.Regex.Match(line.Trim(), "^(\\S+) \"([^\"]*)\" *(.*)$");
+		string[] words = q.Success ? new[] { q.Groups[1].Value, q.Groups[2].Value, q.Groups[3].Value }
+			: line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (q.Success && words[2].Length == 0) words = new[] { words[0], words[1] };
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;
 		if (words[0] == "quit") return false;
 		try { Run(words); }

@@ -395,4 +395,27 @@ public class FormingTests
 			Assert.False(dlg.m_RivalView.gameObject.activeSelf);
 		}
 	}
+
+	[Fact]
+	public void NinjaCard_ShowsTheStats_TurnsOver_AndOpensAChatWithTheOwner()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "friendListAll", Friends))
+		{
+			OpenRival();
+			NvCardProtrait card = null;
+			Assert.True(Until(() => (card = Object.FindObjectOfType(typeof(NvCardProtrait)) as NvCardProtrait) != null && card.mAvatarName.text != ""));
+			Assert.Equal(10, card.mAvatarLV.Value);
+			Assert.Equal("2", card.mPlayerBackAttr.mPlayerSTR.text);   // trained strength, on the back
+			Assert.True(card.playerChatBt.activeSelf);   // another player's ninja
+
+			card.SendMessage("OnTurnBtn");
+			Assert.True(card.mPlayerBackAttr.mCardBackOffset.activeSelf);
+			Assert.False(card.mCardFrontOffset.activeSelf);
+			card.SendMessage("OnTurnBtn");
+			Assert.True(card.mCardFrontOffset.activeSelf);
+
+			card.SendMessage("OnPlayerChatClicked");
+			Assert.True(Until(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("Scene - Chat")));
+		}
+	}
 }
