@@ -95,6 +95,7 @@ namespace UnityEngine
 		public static Component PlaceInScene(Type script, string name)
 		{
 			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			if (script == typeof(Camera) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
 			return go.AddComponent(script);
 		}
 
@@ -167,6 +168,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
+			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = "Take 001" };   // the prefab's clip: blank art
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}
@@ -247,7 +249,6 @@ namespace UnityEngine
 		static void FillPlaceholderFields(Component c)
 		{
 			if (c.GetType().Assembly != typeof(Engine).Assembly) FillFields(c, c.gameObject, c.gameObject.m_PlaceholderDepth);
-			else if (c is Animation a) a.clip = new AnimationClip { name = "Default" };   // the prefab's clip: blank art
 		}
 
 		// Object references become placeholders; a [Serializable] class field is never null after Unity loads it,
@@ -257,19 +258,13 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				// Unity's loader never leaves a serialized array null: one the prefab does not fill is empty
-				if (value == null && f.FieldType.IsArray) f.SetValue(target, value = Array.CreateInstance(f.FieldType.GetElementType(), 0));
-				if (depth >= MaxPlaceholderDepth) continue;
+				// past the depth the prefab is left blank, but its serialized arrays are not null either
+				if (depth >= MaxPlaceholderDepth) { if (value == null && f.FieldType.IsArray) f.SetValue(target, Placeholder(go, f.Name, f.FieldType)); continue; }
 				if (value is Array arr && arr.GetType().GetElementType() is Type et)
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null && SerializableClass(et))
-						{
-							object item = Activator.CreateInstance(et);
-							FillFields(item, CreatePlaceholderChild(go, f.Name + i), depth + 1);
-							arr.SetValue(item, i);
-						}
+						if (SerializableClass(et)) { if (arr.GetValue(i) == null) arr.SetValue(Activator.CreateInstance(et), i); FillFields(arr.GetValue(i), go, depth + 1); }
 						else if (arr.GetValue(i) == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
 				}
 				else if (SerializableClass(f.FieldType))
@@ -289,10 +284,11 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
-			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			// a field of type Object holds a prefab: a blank placeholder asset, as Resources.Load gives
 			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
+			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
@@ -304,6 +300,8 @@ namespace UnityEngine
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
 		static bool NullByDefault(FieldInfo f)
 		{
+			// a field hidden from the inspector holds nothing the prefab could have set
+			if (f.IsDefined(typeof(HideInInspector), false)) return true;
 			return f.GetCustomAttribute<System.ComponentModel.DefaultValueAttribute>() is System.ComponentModel.DefaultValueAttribute d && d.Value == null;
 		}
 

@@ -36,6 +36,7 @@ public class FormingTests
 	// A logged-in player in the village with the costs the village's building list (10002) gives.
 	static NvPlayer InVillage()
 	{
+		GameWorld.Manager<AssetBundleLoader>().Init();   // as the boot does: the loader of the characters' models
 		NvPlayer player = GameWorld.LogIn(2014);
 		player.CostSettings = new CostConst { storage_ninja_page = 3, storage_pet_page = 2, gold_training = 1.5, gold_training_pet = 1.2, gold_retrain = 1.5 };
 		Application.LoadLevel("Scene - ConstructionSite");
@@ -124,10 +125,10 @@ public class FormingTests
 	static NvMessageBox MessageBox() { return Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox; }
 
 	[Fact]
-	public void Recruit_TenAtOnce_ShowsTheResultAndPutsThemInTheBag()
+	public void Recruit_TenAtOnceAndOne_ShowTheResultAndPutThemInTheBag()
 	{
 		string hired = "{\"success\":1,\"chara_list\":[" + Chara(500021, 301, 0, 2, 1) + "," + Chara(500022, 302, 0, 4, 1) + "],\"pet_list\":["
-			+ Pet(550003, 303, 0, 1, 103) + "],\"reward\":{\"item_list\":{\"200302\":{\"amount\":2}}},\"owner\":{\"player_id\":2014,\"mcoin\":20,\"maturity\":500},"
+			+ Pet(550003, 303, 0, 1, 103) + "],\"reward\":{\"item_list\":{\"200302\":{\"amount\":2}}}," + Owner.Replace("\"mcoin\":50", "\"mcoin\":20") + ","
 			+ "\"dict\":{\"500021\":{\"name\":\"Tsuchi\"},\"500022\":{\"name\":\"Hi\"},\"550003\":{\"name\":\"Crow\"},\"200302\":{\"name\":\"Medicine\"}}}";
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "getRandomNinjaEx", hired))
 		{
@@ -144,6 +145,16 @@ public class FormingTests
 			page.mButtonContinuousOK.SendMessage("OnClick");
 			Assert.Equal(6, page.mCharaInventory.Count(s => s.HasChara));   // the bag: four ninjas and the two hired
 			Assert.Equal("[FFFFFF]20", page.mcoinValue.text);
+
+			world.Reply("getRandomNinjaEx", "{\"success\":1,\"chara_list\":[" + Chara(500020, 304, 0, 4, 1) + "],\"pet_list\":[]," + Owner + ","
+				+ "\"dict\":{\"500020\":{\"name\":\"Raiden\"}}}");
+			Object.FindObjectsOfType(typeof(NvSearchButton)).Cast<NvSearchButton>().First(b => b.Consec_num == 1).mButton.SendMessage("OnClick");
+			NvCardProtrait card = null;
+			Assert.True(Until(() => page.mButtonHire.visible && (card = Object.FindObjectOfType(typeof(NvCardProtrait)) as NvCardProtrait) != null));
+			Assert.Equal("[ffa500]Raiden", card.mAvatarName.text);   // the one hired, on its card
+			page.mButtonHire.SendMessage("OnClick");
+			Assert.Equal("[ffa500]Raiden", page.mNinjaName.text);
+			Assert.Contains(page.mCharaInventory, s => s.HasChara && s.mChara.name == "Raiden");
 		}
 	}
 
@@ -350,6 +361,11 @@ public class FormingTests
 			page.SendMessage("OnBtnShowClicked");
 			NvUIFormPetShow show = null;
 			Assert.True(Until(() => (show = Object.FindObjectOfType(typeof(NvUIFormPetShow)) as NvUIFormPetShow) != null && show.isOpened));
+			NvCardPetProtrait petCard = null;
+			Assert.True(Until(() => (petCard = Object.FindObjectOfType(typeof(NvCardPetProtrait)) as NvCardPetProtrait) != null && petCard.mAvatarName.text != ""));
+			Assert.Equal(100, petCard.mAvatarHP.Value);   // the Hawk's card
+			show.SendMessage("OnOk");
+			Assert.True(Until(() => !show.isOpened));
 
 			page.mCharasInventory[5].SendMessage("OnClick");   // past the 3 slots the player has
 			Assert.True(Until(() => world.ServerLog.ToString().Contains("_slg_extendSlot")));

@@ -19,6 +19,7 @@ public class TeamTab
     public TeamTabType m_TabType = TeamTabType.MAX;
     public string m_TabPerfabName = null;
     public string m_TabScript = null;       // the page's script on the tab prefab
+    [System.ComponentModel.DefaultValue(null)]     // none: the tab's prefab is loaded by its name
     public UnityEngine.Object m_TabPrefab = null;
     [HideInInspector]
     public NvUIFormTabBase m_TabObj = null;

@@ -52,12 +52,13 @@ public static class NvConst
 	// the billboard (hp bar, damage numbers) over a fighter
 	public const string FIGHT_BB_RESNAME = "Combat Prefabs/FightBB2";
 
-	// appearance parts: the keys of Appearance.m_allItems are the AppearanceItemType numbers
+	// appearance parts, the keys of Appearance.m_allItems as NvAvatar uses them: the model (2), the weapons in the
+	// left (4) and right (5) hand
 	public static class EAppearPartType
 	{
-		public const int BODY = (int)AppearanceItemType.appitem_Body;
-		public const int LEFT_WEAPON = (int)AppearanceItemType.appitem_Weapon1;
-		public const int RIGHT_WEAPON = (int)AppearanceItemType.appitem_Weapon2;
+		public const int BODY = 2;
+		public const int LEFT_WEAPON = 4;
+		public const int RIGHT_WEAPON = 5;
 	}
 
 	// proxy slots of NvPlayer.GetProxy

@@ -124,7 +124,7 @@ using UnityEngine;
 			mAvatarShow.setVisible(false);
 			if (mCardProtrait == null)
 			{
-				mCardProtrait = mAvatarShow.AvatarConverScript as NvCardPetProtrait;
+				mCardProtrait = mAvatarShow.AvatarConverScript.GetComponent<NvCardPetProtrait>();
 			}
 			if (mCardBG == null)
 			{
