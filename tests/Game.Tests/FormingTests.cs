@@ -434,4 +434,66 @@ public class FormingTests
 			Assert.True(Until(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("Scene - Chat")));
 		}
 	}
+
+	// A message box with that text; answered with that button.
+	static void Refused(string text, string button = "OnOkClicked")
+	{
+		Assert.True(Until(() => MessageBox() != null && MessageBox().isOpened));
+		Assert.Contains(text, MessageBox().m_LblText.text);
+		MessageBox().SendMessage(button);
+		Assert.True(Until(() => MessageBox() == null));
+	}
+
+	[Fact]
+	public void Checks_RefuseWithAMessageAndSendNothing()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList.Replace("\"maturity\":500", "\"maturity\":50"), "changePosition", "{\"success\":1}",
+			"getMaterialList", "{\"success\":1,\"mlist\":[]}"))
+		{
+			NvUIRecruitTabPage2 recruit = OpenTab<NvUIRecruitTabPage2>(null);
+			NvSearchButton one = null;
+			Assert.True(Until(() => (one = Object.FindObjectsOfType(typeof(NvSearchButton)).Cast<NvSearchButton>().FirstOrDefault(b => b.Consec_num == 1)) != null));
+			one.mButton.SendMessage("OnClick");
+			Refused("声望不足");   // 50 maturity for a search of 100
+
+			GameObject form = GameObject.Find("FormingTab");
+			form.SendMessage("OnFormNinja");
+			NvUIFormingNinjaTabPage2 field = null;
+			Assert.True(Until(() => (field = Page<NvUIFormingNinjaTabPage2>()) != null && field.mCharasInventory[1].HasChara));
+			Drag(field.mCharasInventory[0], field.mCharasOnField[0]);
+			Assert.True(Until(() => field.mNinjaCountInField.spriteName == "Num3"));
+			Drag(field.mCharasInventory[0], field.mCharasOnField[2]);   // a fourth on the field: three may fight
+			Assert.False(field.mCharasOnField[2].HasChara);
+			Assert.Single(world.ServerLog.ToString().Split("_slg_changePosition").Skip(1));
+
+			form.SendMessage("OnNinjaEvolution");
+			NvUIFormingNinjaEvolutionPage evolve = null;
+			Assert.True(Until(() => (evolve = Page<NvUIFormingNinjaEvolutionPage>()) != null && evolve.mCharasInventory[3].HasChara));
+			Drag(evolve.mCharasInventory[3], evolve.mLineageCharas[0]);   // Mizu is below SR
+			Refused("升阶材料不足");
+			Assert.False(evolve.mLineageCharas[0].HasChara);
+
+			form.SendMessage("OnPetAdvance");
+			NvUIPetAdvanceTabPage2 advance = null;
+			Assert.True(Until(() => (advance = Page<NvUIPetAdvanceTabPage2>()) != null && advance.mCharasInventory[2].HasChara));
+			Drag(advance.mCharasInventory[0], advance.mLineageCharas[1]);   // the Hawk and a Fox
+			Drag(advance.mCharasInventory[1], advance.mLineageCharas[2]);
+			advance.mButtonBeginLineage.SendMessage("OnClick");
+			Refused("所选宠物不能用于进阶");
+
+			form.SendMessage("OnNinjaRetrain");
+			NvUIRetrainingTabPage2 retrain = null;
+			Assert.True(Until(() => (retrain = Page<NvUIRetrainingTabPage2>()) != null && retrain.m_CharaInventory[2].HasChara));
+			retrain.m_CharaInventory[2].SendMessage("OnClick");
+			retrain.m_ButtonAttrLock.SendMessage("OnClick");
+			retrain.m_AttributeLockView.m_AttrLock[0].SendMessage("OnClick");
+			retrain.m_AttributeLockView.m_Confirm.SendMessage("OnClick");
+			retrain.m_ButtonRetrain.SendMessage("OnClick");
+			Refused("洗髓丹不足", "OnCancelClicked");   // no medicine in the bag: buy some? no
+
+			string log = world.ServerLog.ToString();
+			foreach (string command in new[] { "getRandomNinjaEx", "starUp", "petRankUp", "retrain" })
+				Assert.DoesNotContain("_slg_" + command, log);
+		}
+	}
 }
