@@ -373,10 +373,11 @@ namespace UnityEngine
 		// so it gets an instance whose references are filled in turn.
 		static void FillFields(object target, GameObject go, int depth)
 		{
-			if (depth >= MaxPlaceholderDepth) return;
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
+				// past the depth the prefab is left blank, but its serialized arrays are not null either
+				if (depth >= MaxPlaceholderDepth) { if (value == null && f.FieldType.IsArray) f.SetValue(target, Placeholder(go, f.Name, f.FieldType)); continue; }
 				Type et = f.FieldType.IsArray ? f.FieldType.GetElementType()
 					: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
 				if (value is IList arr && et != null)
@@ -415,7 +416,9 @@ namespace UnityEngine
 			if (given != null)
 				return type == typeof(GameObject) || type == typeof(Object) ? given : type == typeof(Transform) ? given.transform
 					: CanAdd(type) ? given.FindComponent(type) ?? AddComponent(given, type, true) : null;
-			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
+			// a field of type Object holds a prefab: a blank placeholder asset, as Resources.Load gives
+			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
+			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
 			if (!CanAdd(type)) return null;
@@ -430,6 +433,8 @@ namespace UnityEngine
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
 		static bool NullByDefault(FieldInfo f)
 		{
+			// a field hidden from the inspector holds nothing the prefab could have set
+			if (f.IsDefined(typeof(HideInInspector), false)) return true;
 			return f.GetCustomAttribute<System.ComponentModel.DefaultValueAttribute>() is System.ComponentModel.DefaultValueAttribute d && d.Value == null;
 		}
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 // A list of images shown together, such as a button's background and its badge; getImage(i) gives the i-th
-// (null when there is none): the background (0) and the badge (1). Without images set in the inspector it takes the
-// NvUIImages below it, in order.
+// (else its child "Image<i>", null when there is none): the background (0) and the badge (1). Without images set in
+// the inspector it takes the NvUIImages below it, in order.
 public class NvUIImagelist : NvUIBase
 {
 	public NvUIImage[] m_Images = new NvUIImage[2];
@@ -25,7 +25,8 @@ public class NvUIImagelist : NvUIBase
 		NvUIImage[] images = Images;
 		if (index < 0 || index >= images.Length)
 		{
-			return null;
+			Transform child = index < 0 ? null : transform.Find("Image" + index);
+			return child != null ? child.GetComponent<NvUIImage>() : null;
 		}
 		return images[index];
 	}
