@@ -73,8 +73,10 @@ namespace UnityEngine
 
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
 
+		// As in Unity, an animation on an inactive object (or a disabled one) does not play: Play returns false.
 		public bool Play(string animation)
 		{
+			if (!enabled || !gameObject.activeInHierarchy) return false;
 			foreach (AnimationState s in m_States) s.m_Playing = false;
 			AnimationState state = State(animation);
 			state.time = 0f;

@@ -91,10 +91,14 @@ namespace UnityEngine
 			return s_Objects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
 		}
 
-		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).</summary>
+		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).
+		/// A path ("Root/Child") places it on that object of the scene's hierarchy, made where it is missing.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			GameObject go = new GameObject(name ?? script.Name, false) { m_Placeholder = true };
+			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
+			GameObject go = path.Length > 1 ? FindByPath(path[0]) : null;
+			if (go == null) go = new GameObject(path[0], false) { m_Placeholder = true };
+			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			return go.AddComponent(script);
 		}
 
@@ -282,6 +286,8 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			// an Object field names a prefab: a blank placeholder asset, as Resources.Load gives one
+			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
