@@ -883,7 +883,7 @@ public class NvUnionManageDlg : NvUIBase
 		
 		mPlayerPosition = (data.player_guild_position < 8) ? 
 							GuildPosition.Member : (data.player_guild_position < 9) ?
-							GuildPosition.Ceo : GuildPosition.VP;
+							GuildPosition.VP : GuildPosition.Ceo;
 		mManageInfo.member.Clear();
 		
 		mManageInfo.brief.id = data.guild_info.guild_id;
@@ -923,7 +923,7 @@ public class NvUnionManageDlg : NvUIBase
 		
 		mPlayerPosition = (data.player_guild_position < 8) ? 
 							GuildPosition.Member : (data.player_guild_position < 9) ?
-							GuildPosition.Ceo : GuildPosition.VP;
+							GuildPosition.VP : GuildPosition.Ceo;
 		
 		return NvUnionManageDataNetworkRet.eRetSuccess;
 	}
@@ -937,7 +937,7 @@ public class NvUnionManageDlg : NvUIBase
 
 		mPlayerPosition = (data.player_guild_position < 8) ? 
 							GuildPosition.Member : (data.player_guild_position < 9) ?
-							GuildPosition.Ceo : GuildPosition.VP;
+							GuildPosition.VP : GuildPosition.Ceo;
 		
 		mManageInfo.levelup.status = data.status;
 		mManageInfo.levelup.old_level = data.old_lv;
