@@ -6,7 +6,11 @@ using UnityEngine;
 // dialog hears through NvAnimListenStop (NvVillageMainDlg.OnLvUpAnimStop).
 public class NvVillageBuilding : MonoBehaviour
 {
-	public NvVillageMainDlg.BuildType m_BuildType;
+	// the building's type is its place in the main dialog's list
+	public NvVillageMainDlg.BuildType m_BuildType
+	{
+		get { return (NvVillageMainDlg.BuildType)System.Array.IndexOf(m_MainDlg.m_BuildingList, this); }
+	}
 	public UITexture m_BuildingSprite;
 	public GameObject m_Menu;
 	public GameObject m_LvUpEffect;

@@ -15,7 +15,7 @@ public class NvVillageMainDlg : NvVillageBaseDlg
 
     public GameObject[] m_AnimInitPosList = new GameObject[(int)BuildType.MAX];
 	
-	public NvVillageBuilding[] m_BuildingList;
+	public NvVillageBuilding[] m_BuildingList = new NvVillageBuilding[(int)BuildType.MAX];
 	public TweenColor m_BgTweenColor;
     
 	private BuildType m_SelectBuilding = BuildType.MAX;
