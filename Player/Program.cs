@@ -8,6 +8,7 @@
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state, each label's text and sprite name
 //   quit
+// A name or path with spaces is written in quotes ("Village Shop UI Root").
 using System;
 using System.Text;
 using UnityEngine;
@@ -35,7 +36,7 @@ public static class Program
 	// Runs one command line; false for quit.
 	public static bool Command(string line)
 	{
-		string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		string[] words = Words(line, 3);
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;
 		if (words[0] == "quit") return false;
 		try { Run(words); }
@@ -54,7 +55,7 @@ public static class Program
 				Engine.Step();
 				break;
 			case "place":
-				string[] where = w.Length > 2 ? w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+				string[] where = w.Length > 2 ? Words(w[2], 2) : new string[0];
 				Type script = Engine.FindType(w[1]);
 				if (where.Length < 2) { Console.WriteLine("usage: place <Component> <object name> <scene name>"); return; }
 				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }
@@ -65,7 +66,7 @@ public static class Program
 				Engine.Step();
 				break;
 			case "send":
-				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
+				string[] rest = w.Length > 2 ? Words(w[2], 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
 				Target(w[1])?.SendMessage(rest[0], rest.Length > 1 ? rest[1] : null, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
@@ -97,6 +98,22 @@ public static class Program
 			int wait = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);
 			if (wait > 0) System.Threading.Thread.Sleep(wait);
 		}
+	}
+
+	// At most n words split at spaces, the last taking the rest; a "quoted name" with spaces is one word.
+	static string[] Words(string line, int n)
+	{
+		System.Collections.Generic.List<string> words = new System.Collections.Generic.List<string>();
+		string rest = line.Trim();
+		while (rest.Length > 0 && words.Count < n - 1)
+		{
+			int end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
+			if (end < 0) break;
+			words.Add(rest.StartsWith("\"") ? rest.Substring(1, end - 1) : rest.Substring(0, end));
+			rest = rest.Substring(end + 1).Trim();
+		}
+		if (rest.Length > 0) words.Add(rest.Length > 1 && rest.StartsWith("\"") && rest.EndsWith("\"") ? rest.Substring(1, rest.Length - 2) : rest);
+		return words.ToArray();
 	}
 
 	static GameObject Target(string path)

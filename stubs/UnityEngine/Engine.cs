@@ -272,8 +272,16 @@ namespace UnityEngine
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
-				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
+				else if (value == null && !NullByDefault(f)) f.SetValue(target, EmptyList(f.FieldType) ?? Placeholder(go, f.Name, f.FieldType));
 			}
+		}
+
+		// Unity leaves no serialized array or List null: one the prefab does not fill is empty.
+		static object EmptyList(Type t)
+		{
+			Type e = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+			if (e == null || !(e.IsSerializable || typeof(Object).IsAssignableFrom(e))) return null;
+			return t.IsArray ? Array.CreateInstance(e, 0) : Activator.CreateInstance(t);
 		}
 
 		static bool SerializableClass(Type t)
