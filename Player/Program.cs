@@ -4,7 +4,7 @@
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
-//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
+//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does (an object's path passes the object)
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state, each label's text and sprite name
 //   quit
@@ -68,7 +68,9 @@ public static class Program
 			case "send":
 				string[] rest = w.Length > 2 ? Words(w[2], 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
-				Target(w[1])?.SendMessage(rest[0], rest.Length > 1 ? rest[1] : null, SendMessageOptions.DontRequireReceiver);
+				// an argument that is an object's path passes that object, as UICamera passes the dragged one with OnDrop
+				object arg = rest.Length > 1 ? (object)Engine.FindByPath(rest[1]) ?? rest[1] : null;
+				Target(w[1])?.SendMessage(rest[0], arg, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;
 			case "frames":

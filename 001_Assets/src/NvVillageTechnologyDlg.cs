@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class NvVillageTechnologyDlg : NvVillageBaseDlg
 {
-	public TabBtnItem[] 		m_TabBtnItem; 
+	public TabBtnItem[] 		m_TabBtnItem = new TabBtnItem[(int)TechnologyType.MAX + 1]; 
 	public GameObject 			m_DonateDlg;
 	public GameObject 			m_LevelNumberForOne;
 	public GameObject 			m_LevelNumberForTwo;

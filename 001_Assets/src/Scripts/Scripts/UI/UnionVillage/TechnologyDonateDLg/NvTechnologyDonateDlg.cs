@@ -767,9 +767,9 @@ public class NvTechnologyDonateDlg : MonoBehaviour
             }
 
             if (material_ids.Length > 1)
-                material_ids.Remove(material_ids.Length - 1);
+                material_ids = material_ids.Remove(material_ids.Length - 1);
             if (material_nums.Length > 1)
-                material_nums.Remove(material_nums.Length - 1);
+                material_nums = material_nums.Remove(material_nums.Length - 1);
 
             m_VillageCtr.RequestDonate(m_Player.guild_id, m_ScienceId, material_ids, material_nums);
         }
