@@ -265,7 +265,15 @@ namespace UnityEngine
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Length; i++)
-						if (arr.GetValue(i) == null) arr.SetValue(SerializableClass(et) ? Activator.CreateInstance(et) : Placeholder(go, f.Name + i, et), i);
+					{
+						object element = arr.GetValue(i);
+						if (SerializableClass(et))
+						{
+							if (element == null) arr.SetValue(element = Activator.CreateInstance(et), i);
+							FillFields(element, go, depth + 1);
+						}
+						else if (element == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
+					}
 				}
 				else if (SerializableClass(f.FieldType))
 				{
