@@ -43,7 +43,13 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		[System.NonSerialized] internal List<AnimationState> m_States = new List<AnimationState>();
-		public AnimationClip clip { get; set; }
+		AnimationClip m_Clip;
+		// a prefab's animation (one on a placeholder) has its default clip, blank as every clip here
+		public AnimationClip clip
+		{
+			get { if (m_Clip == null && gameObject.m_Placeholder) m_Clip = new AnimationClip { name = "Default" }; return m_Clip; }
+			set { m_Clip = value; }
+		}
 		public bool playAutomatically { get; set; } = true;
 		public AnimationCullingType cullingType { get; set; }
 		public WrapMode wrapMode { get; set; }
