@@ -95,7 +95,6 @@ public class NvVillageStatueDlg : NvVillageBaseDlg, IPlayerFieldValueListener
         moneyLabel.text = p.money.ToString();
         NvPlayerManager.getInstance().AddPlayerValueListener("mCoin", this);
         NvPlayerManager.getInstance().AddPlayerValueListener("money", this);
-        (Singlton.getInstance("NvUnionVillageStatueController") as NvUnionVillageStatueController).SendRequestStatue(p.guild_id);
 
     }
 
@@ -219,7 +218,7 @@ public class NvVillageStatueDlg : NvVillageBaseDlg, IPlayerFieldValueListener
         ncoin_cost_advanced = 0;
         ncoin_cost_normal = 0;
         ncoin_cost_extreme = 0;
-
+        (Singlton.getInstance("NvUnionVillageStatueController") as NvUnionVillageStatueController).SendRequestStatue(mPlayer.guild_id);
     }
 
     private bool Need_SlideEffect = false;
