@@ -1,0 +1,255 @@
+// The union and its village through the game's own screens: NvUnion's dialogs in Scene_Union and the village's
+// dialogs in their scenes, placed on each load as the Player's `place` does, against replies the tests write.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class UnionTests
+{
+	const string Base = "\"success\":1,\"player_guild_id\":77,\"player_guild_position\":";
+	const string List = "{\"success\":1,\"guild_num\":8,\"player_guild_id\":0,\"create_limit_lv\":10,\"guild_list\":["
+		+ "{\"guild_id\":31,\"guild_name\":\"Leaf\",\"guild_lv\":3,\"ceo_nick\":\"Hashi\",\"current_member\":12,\"max_member\":30}]}";
+	const string Members = "\"current_time\":1700000000,\"guild\":{\"guild_id\":77,\"guild_name\":\"Konoha\",\"guild_lv\":2,\"in_message\":\"In\",\"out_message\":\"Out\"},"
+		+ "\"members\":[{\"player_id\":1001,\"nickname\":\"Kage\",\"position\":9},{\"player_id\":2003,\"nickname\":\"Tobi\",\"position\":1}]}";
+
+	// A player of level 20 in the village; the union's and the charge dialog's scenes hold their scripts.
+	static NvPlayer Enter(int guild, int coins = 500)
+	{
+		foreach (Type t in new[] { typeof(NvUnionListDlg), typeof(NvUnionCreateDlg), typeof(NvUnionMainDlg), typeof(NvUnionConfirmDlg), typeof(NvUnionBuildDlg), typeof(NvUnionManageDlg) })
+			Engine.PlaceOnLoad("Scene_Union", t, "UnionCamera/" + t.Name);
+		Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
+		Engine.PlaceOnLoad("CongratulateScene", typeof(CongratulateController), "Congratulation");
+		Engine.PlaceOnLoad("LevelupScene", typeof(LevelUpLine), "LvNode/levelup/line");
+		NvPlayer player = GameWorld.LogIn(1001);
+		player.level = 20;
+		player.guild_id = guild;
+		player.mCoin = coins;
+		Application.LoadLevel("Scene - ConstructionSite");
+		Engine.Step();
+		return player;
+	}
+
+	// The union button of the main menu: the list, or the main page of the player's union.
+	static T OpenUnion<T>() where T : NvUIBase
+	{
+		GameWorld.Manager<NvUnion>().Open();
+		T dlg = null;
+		Assert.True(GameWorld.RunUntil(() => (dlg = Find<T>()) != null && (bool)typeof(T).GetMethod("isOpened").Invoke(dlg, null)));
+		Engine.Step();   // NvUnion sees it open
+		return dlg;
+	}
+
+	// runs frames until the condition holds, then one more for the union's own state to follow
+	static void Until(Func<bool> done)
+	{
+		Assert.True(GameWorld.RunUntil(done));
+		Engine.Step();
+	}
+
+	static int Count(GameWorld world, string command) { return world.ServerLog.ToString().Split("request _slg_" + command + "\n").Length - 1; }
+
+	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType(typeof(T)) as T; }
+
+	static string Text(string key) { return GameWorld.Manager<NvLocalizationManager>().GetValue(key); }
+
+	// The open message box's text, answered with OK (or Yes).
+	static string Answer(string button = "OnOkClicked")
+	{
+		NvMessageBox box = null;
+		Assert.True(GameWorld.RunUntil(() => (box = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(NvMessageBox)), b => ((NvMessageBox)b).isOpened) as NvMessageBox) != null));
+		string text = box.m_LblText.text;
+		box.SendMessage(button);
+		Assert.True(GameWorld.RunUntil(() => !box.isOpened));
+		return text;
+	}
+
+	// whether a request of that command carried that field
+	static bool Asked(GameWorld world, string command, string field)
+	{
+		foreach (string request in world.ServerLog.ToString().Split("request "))
+			if (request.StartsWith("_slg_" + command) && request.Contains(field)) return true;
+		return false;
+	}
+
+	static bool CoinDialogOpen() { ChargeSceneController c = Find<ChargeSceneController>(); return c != null && c.m_NCoinNotEnoughCtrl.m_GORoot.activeSelf; }
+
+	[Fact]
+	public void UnionList_ListsUnionsAppliesToJoinAndViewsOne()
+	{
+		using (GameWorld world = new GameWorld("getGuildList", List, "applyJoinGuild", "{\"success\":1}", "getGuildInfo", "{" + Base + "9," + Members))
+		{
+			Enter(0);
+			NvUnionListDlg list = OpenUnion<NvUnionListDlg>();
+			NvUnionListItem leaf = list.mTrans[0].GetComponentInChildren<NvUnionListItem>();
+			Assert.Equal("Leaf", leaf.mName.text);
+			Assert.Equal("12/30", leaf.mNum.text);
+			Assert.Equal("1/2", list.mLblPage.text);   // 8 unions, 6 to a page
+			leaf.SendMessage("OnOperator");
+			NvUnionConfirmDlg confirm = Find<NvUnionConfirmDlg>();
+			Assert.True(GameWorld.RunUntil(confirm.isOpened));
+			confirm.SendMessage("OnApply");
+			Assert.Equal(Text("GuildApplyJoinOK"), Answer());
+			Assert.True(Asked(world, "applyJoinGuild", "guild_id = 31"));
+			confirm.SendMessage("OnViewGuild");
+			NvUnionMainDlg main = Find<NvUnionMainDlg>();
+			Assert.True(GameWorld.RunUntil(() => main.isOpened() && main.mBrief[0].text == "Konoha"));
+			Assert.True(Asked(world, "getGuildInfo", "guild_id = 31"));
+		}
+	}
+
+	[Fact]
+	public void CreateUnion_ChecksCoinsNameAndWordsThenCreatesItAndShowsItsMainPage()
+	{
+		using (GameWorld world = new GameWorld("getGuildList", List, "createMyGuild", "{\"success\":1,\"guild_id\":77}", "getGuildInfo", "{" + Base + "9," + Members))
+		{
+			NvPlayer player = Enter(0, 100);
+			OpenUnion<NvUnionListDlg>().CreateUnion();
+			NvUnionCreateDlg create = Find<NvUnionCreateDlg>();
+			Assert.True(GameWorld.RunUntil(create.isOpened));
+			create.OnOK();   // 100 coins, 200 needed
+			Assert.True(GameWorld.RunUntil(CoinDialogOpen));
+			player.mCoin = 500;
+			create.OnOK();
+			Assert.Equal(Text("GuildCreateNoName"), Answer());
+			UIInput input = create.mName.gameObject.AddComponent<UIInput>();
+			input.SendMessage("OnSelect", true);
+			input.SendMessage("OnInput", "shit");
+			create.OnOK();
+			Assert.Equal(Text("GuildCreateTextCheckError"), Answer());
+			input.SendMessage("OnInput", "\b\b\b\bKonoha");
+			create.OnOK();
+			Assert.Equal(Text("GuildCreateSuccess"), Answer());
+			Assert.True(Asked(world, "createMyGuild", "guild_name = Konoha"));
+			Assert.Equal(77, player.guild_id);
+			NvUnionMainDlg main = Find<NvUnionMainDlg>();
+			Assert.True(GameWorld.RunUntil(() => main.isOpened() && main.mBrief[0].text == "Konoha"));
+			Assert.True(Asked(world, "getGuildInfo", "guild_id = 77"));
+		}
+	}
+
+	[Fact]
+	public void MainPage_ShowsMembersAndBulletinsAssignsKicksShowsAMemberAndLeaves()
+	{
+		string kicked = "{\"success\":0,\"err\":{\"code\":720174,\"message\":{\"title\":\"Union\",\"message\":\"No longer a member\"}}}";
+		using (GameWorld world = new GameWorld("getGuildInfo", "{" + Base + "9," + Members, "changeMemberPosition", "{" + Base + "9}", "quitGuild", kicked, "getGuildList", List))
+		{
+			NvPlayer player = Enter(77);
+			NvUnionMainDlg main = OpenUnion<NvUnionMainDlg>();
+			Assert.True(GameWorld.RunUntil(() => main.mMemberGrid.childCount == 2));
+			Assert.Equal("Out", main.mBulletContent.text);
+			main.OnBulIn();
+			Assert.Equal("In", main.mBulletContent.text);
+			Assert.True(main.mButton[(int)NvUnionMainDlg.NvUnionMainButton.btnManage].gameObject.activeSelf);   // the leader manages
+			NvUnionMainMemberItem tobi = main.mMemberGrid.GetChild(1).GetComponent<NvUnionMainMemberItem>();
+			tobi.SendMessage("OnOperator");
+			NvUnionConfirmDlg confirm = Find<NvUnionConfirmDlg>();
+			Assert.True(GameWorld.RunUntil(confirm.isOpened));
+			confirm.OnAssignToVP();
+			Assert.True(GameWorld.RunUntil(() => Asked(world, "changeMemberPosition", "new_position = 8")));
+			Assert.True(Asked(world, "changeMemberPosition", "tgt_player_id = 2003"));
+			Until(() => Count(world, "getGuildInfo") == 2 && main.isOpened());
+			Engine.Step(2);   // the members are made again
+			tobi = main.mMemberGrid.GetChild(1).GetComponent<NvUnionMainMemberItem>();
+			tobi.SendMessage("OnOperator");
+			Assert.True(GameWorld.RunUntil(confirm.isOpened));
+			confirm.OnKick();
+			Assert.Equal(Text("GuildManageKickConfirm"), Answer("OnYesClicked"));
+			Assert.Equal("No longer a member", Answer());   // the server refuses (the network's box and the page's): the page loads again
+			Assert.Equal("No longer a member", Answer());
+			Assert.True(Asked(world, "quitGuild", "tgt_player_id = 2003"));
+			Until(() => Count(world, "getGuildInfo") == 3 && main.isOpened());
+			Engine.Step(2);
+			tobi = main.mMemberGrid.GetChild(1).GetComponent<NvUnionMainMemberItem>();
+			tobi.SendMessage("OnView");
+			Assert.Equal(2003, NvRivalSceneView.mRival.player_id);
+			Assert.True(GameWorld.Manager<SceneManager>().IsSceneIsAdd("Scene_Rival"));
+			world.Reply("quitGuild", "{\"success\":1,\"player_guild_id\":0}");
+			main.OnExit();
+			Assert.Equal(Text("GuildManageQuitConfirm"), Answer("OnYesClicked"));
+			Assert.True(GameWorld.RunUntil(() => Find<NvUnionListDlg>().isOpened()));
+			Assert.True(Asked(world, "quitGuild", "tgt_player_id = 1001"));
+			Assert.Equal(0, player.guild_id);
+		}
+	}
+
+	[Fact]
+	public void Manage_AgreesRejectsAndLevelsTheUnionUp()
+	{
+		string manage = "{" + Base + "9,\"guild_max_lv\":10,\"guild_info\":{\"guild_id\":77,\"guild_name\":\"Konoha\",\"guild_lv\":2,\"exp\":3500,\"max_exp\":3000},"
+			+ "\"apply_list\":[{\"player_id\":3001,\"nickname\":\"Naru\"},{\"player_id\":3002,\"nickname\":\"Sasu\"}]}";
+		using (GameWorld world = new GameWorld("getGuildInfo", "{" + Base + "9," + Members, "guildManageBillboard", manage, "handleGuildApply", "{" + Base + "9}",
+			"guildLevelUp", "{" + Base + "9,\"status\":1,\"lv\":3,\"exp\":500,\"max_exp\":5000}"))
+		{
+			Enter(77);
+			OpenUnion<NvUnionMainDlg>().OnManage();
+			NvUnionManageDlg manageDlg = Find<NvUnionManageDlg>();
+			Until(() => manageDlg.isOpened() && manageDlg.mMemberGrid.childCount == 2);
+			Assert.Equal("3500/3000", manageDlg.mBrief[2].text);
+			NvUnionConfirmDlg confirm = Find<NvUnionConfirmDlg>();
+			manageDlg.mMemberGrid.GetChild(0).SendMessage("OnOperator");
+			Assert.True(GameWorld.RunUntil(confirm.isOpened));
+			confirm.OnAgree();
+			Assert.True(GameWorld.RunUntil(() => Asked(world, "handleGuildApply", "decision = 1")));
+			Until(() => Count(world, "guildManageBillboard") == 2 && manageDlg.isOpened());
+			Engine.Step(2);
+			Assert.True(Asked(world, "handleGuildApply", "tgt_player_id = 3001"));
+			manageDlg.mMemberGrid.GetChild(1).SendMessage("OnOperator");
+			Assert.True(GameWorld.RunUntil(confirm.isOpened));
+			confirm.OnReject();
+			Until(() => Count(world, "guildManageBillboard") == 3 && manageDlg.isOpened());
+			Assert.True(Asked(world, "handleGuildApply", "decision = 0"));
+			manageDlg.OnUpgrade();
+			Assert.Equal(Text("GuildManageLevelupSuccess").Replace("XXX", "3"), Answer());   // after the congratulation
+			Assert.Equal("500/5000", manageDlg.mBrief[2].text);
+		}
+	}
+
+	[Theory]
+	[InlineData(8, 3500, "GuildManageAuthorityError")]   // only the leader (9) manages
+	[InlineData(9, 100, "GuildManageLevelupFail")]       // too little wealth for the next level
+	public void Manage_RefusesTheViceLeaderAndALevelUpShortOfWealth(int position, int wealth, string refusal)
+	{
+		string manage = "{" + Base + position + ",\"guild_max_lv\":10,\"guild_info\":{\"guild_id\":77,\"guild_lv\":2,\"exp\":" + wealth + ",\"max_exp\":3000},\"apply_list\":[]}";
+		using (GameWorld world = new GameWorld("getGuildInfo", "{" + Base + "9," + Members, "guildManageBillboard", manage))
+		{
+			Enter(77);
+			OpenUnion<NvUnionMainDlg>().OnManage();
+			NvUnionManageDlg manageDlg = Find<NvUnionManageDlg>();
+			Assert.True(GameWorld.RunUntil(() => manageDlg.isOpened() || GameWorld.Manager<NvCommonUIManager>().IsMessageBoxOpen));
+			manageDlg.OnUpgrade();
+			Assert.Equal(Text(refusal).Replace("XXX", "2900"), Answer());
+			Assert.False(Asked(world, "guildLevelUp", "guild_id"));
+		}
+	}
+
+	[Fact]
+	public void Build_SignsInAndDonatesOrOpensTheCoinDialog()
+	{
+		string board = "{" + Base + "9,\"guild_donate_mcoin\":50,\"can_sign\":1,\"can_donate\":1,\"sign_desc\":\"Daily\",\"members\":[{\"player_id\":1001,\"nickname\":\"Kage\",\"contribution\":900}]}";
+		using (GameWorld world = new GameWorld("getGuildInfo", "{" + Base + "9," + Members, "guildBuildBillboard", board,
+			"dailyGuildSign", "{" + Base + "9,\"guild_exp\":20,\"reward\":{\"gold\":300}}", "guildDonate", "{" + Base + "9,\"guild_exp\":50,\"contribution\":50}"))
+		{
+			NvPlayer player = Enter(77);
+			OpenUnion<NvUnionMainDlg>().OnBuild();
+			NvUnionBuildDlg build = Find<NvUnionBuildDlg>();
+			Assert.True(GameWorld.RunUntil(() => build.isOpened() && build.mLblCDonate.text == "50"));
+			Assert.Equal("qiandao_on", build.mImgSign.spriteName);
+			build.OnSign();
+			Assert.True(GameWorld.RunUntil(() => build.mLblCSignGold.text == "300" && build.isOpened()));
+			build.OnConfirmYes();
+			Assert.True(GameWorld.RunUntil(build.isOpened));
+			build.OnDonate();
+			Assert.True(GameWorld.RunUntil(build.isOpened));
+			build.OnConfirmOK();
+			Assert.True(GameWorld.RunUntil(() => build.mLblCDonateWealth.text == "+50"));
+			Assert.True(Asked(world, "guildDonate", "guild_id = 77"));
+			build.OnConfirmYes();
+			Assert.True(GameWorld.RunUntil(build.isOpened));
+			player.mCoin = 10;
+			build.OnDonate();
+			Assert.True(GameWorld.RunUntil(build.isOpened));
+			build.OnConfirmOK();
+			Assert.True(GameWorld.RunUntil(CoinDialogOpen));
+		}
+	}
+}
