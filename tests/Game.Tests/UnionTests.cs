@@ -252,4 +252,154 @@ public class UnionTests
 			Assert.True(GameWorld.RunUntil(CoinDialogOpen));
 		}
 	}
+
+	// The village's scenes hold their dialogs under the roots the controllers name.
+	static NvPlayer EnterVillage(int coins = 500)
+	{
+		Engine.PlaceOnLoad("Scene_UnionVillage", typeof(NvVillageMainDlg), "VillageMain");
+		Engine.PlaceOnLoad("Scene_UnionVillageShop", typeof(NvVillageShopDlg), "Village Shop UI Root");
+		Engine.PlaceOnLoad("Scene_UnionVillageShopLvUp", typeof(NvVillageShopLvUpDlg), "Village ShopLvUp UI Root");
+		Engine.PlaceOnLoad("Scene_UnionTechnology", typeof(NvVillageTechnologyDlg), "ViliageTechnology");
+		Engine.PlaceOnLoad("Scene_UnionTechnologyLvUp", typeof(NvVillageTechnologyLvUpDlg), "ViliageTechnologyLvUp");
+		Engine.PlaceOnLoad("Scene_UnionHuntGround", typeof(NvVillageHuntDlg), "HuntGroundRoot");
+		Engine.PlaceOnLoad("Scene_UnionStatue", typeof(NvVillageStatueDlg), "VillageStatue");
+		return Enter(77, coins);
+	}
+
+	// A building's scene, opened as the village's building menu does, once its dialog shows its board.
+	static T OpenBuilding<T>(NvUnionVillageBaseController controller, Func<T, bool> shown) where T : NvVillageBaseDlg
+	{
+		controller.Open(false, null, null);
+		T dlg = null;
+		Assert.True(GameWorld.RunUntil(() => (dlg = Find<T>()) != null && shown(dlg)));
+		Engine.Step();
+		return dlg;
+	}
+
+	static string Yard(int shopLv) { return "{\"success\":1,\"resource_info\":{\"shop\":810001},\"guild_info\":{\"shop_lv\":" + shopLv + ",\"hy_lv\":3},\"resource\":{\"810001\":{\"0\":{\"res_filename\":\"cangbaoge_2\"}}}}"; }
+
+	[Fact]
+	public void Village_OpensFromTheMainPageLoadsItsBuildingsShowsALevelUpAndEntersABuilding()
+	{
+		using (GameWorld world = new GameWorld("getGuildInfo", "{" + Base + "9," + Members, "yardScene", Yard(2)))
+		{
+			EnterVillage();
+			OpenUnion<NvUnionMainDlg>().OnLobby();
+			NvVillageMainDlg village = null;
+			Assert.True(GameWorld.RunUntil(() => (village = Find<NvVillageMainDlg>()) != null && Count(world, "yardScene") == 1));
+			Engine.Step(2);
+			Assert.True(Asked(world, "yardScene", "guild_id = 77"));
+			UnionBuildingData data = GameWorld.Manager<NvUnionVillageMainController>().m_BuildingData;
+			Assert.Equal(3, data.hunteryard.lv);
+			Assert.Equal("cangbaoge_2", data.shop.icon);
+			Assert.Equal("liechang_1", data.hunteryard.icon);
+			Assert.Equal(2, PlayerPrefs.GetInt("77_NV_SHOP_LV"));
+			world.Reply("yardScene", Yard(3));
+			village.UpdateVillageData();
+			Assert.True(GameWorld.RunUntil(() => village.m_BuildingList[3].m_LvUpEffect.activeSelf));   // the shop went up a level
+			Assert.False(village.m_BuildingList[1].m_LvUpEffect.activeSelf);
+			village.m_BuildingList[3].SendMessage("OnClick");
+			Assert.True(village.m_BuildingList[3].m_Menu.activeSelf);
+			village.m_BuildingList[3].SendMessage("OnEnterClick");
+			Assert.True(GameWorld.RunUntil(() => GameWorld.Manager<SceneManager>().IsSceneIsAdd("Scene_UnionVillageShop")));
+		}
+	}
+
+	[Fact]
+	public void Shop_ListsGoodsAndBuysTheChosenOnes()
+	{
+		string goods = "{\"success\":1,\"shop_lv\":2,\"contribution\":120,\"left_time\":3600,\"current_buy\":1,\"buy_limit\":5,\"owner\":{\"wealth_dot\":500},"
+			+ "\"item_list\":[{\"item_id\":203501,\"remain_num\":10,\"wealth_cost\":100,\"contribution_require\":50,\"shop_level_require\":1},"
+			+ "{\"item_id\":203502,\"remain_num\":3,\"wealth_cost\":300,\"shop_level_require\":3}],\"dict\":{\"203501\":{\"name\":\"Pill\"}}}";
+		using (GameWorld world = new GameWorld("guildShopBillboard", goods, "guildShopBuyItem", "{\"success\":1}"))
+		{
+			EnterVillage();
+			NvVillageShopDlg shop = OpenBuilding<NvVillageShopDlg>(GameWorld.Manager<NvUnionVillageShopController>(), d => d.m_lblItemName.text == "Pill");
+			Assert.Equal("500", shop.m_lblWealthOwn.text);
+			Assert.Equal(Text("UnionShopTime") + "4", shop.m_PurchaseTime.text);
+			shop.OnItemClick(1);   // the shop is below the level it needs
+			Assert.False(shop.m_btnBuy.enable);
+			shop.OnItemClick(0);
+			Assert.True(shop.m_btnBuy.enable);
+			shop.m_btnBuy.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => shop.m_B_LblItemNum.text == "1"));
+			Engine.Step();
+			shop.m_B_btnPlus.SendMessage("OnClick");
+			Assert.Equal("200", shop.m_B_lblWealthAmount.text);
+			shop.OnBuyOK();
+			Assert.Equal(Text("VillageShopBuySuccess").Replace("MMM", "Pill").Replace("NNN", "2"), Answer());
+			Assert.True(Asked(world, "guildShopBuyItem", "item_id = 203501") && Asked(world, "guildShopBuyItem", "buy_num = 2"));
+			Assert.True(GameWorld.RunUntil(() => Count(world, "guildShopBillboard") == 2));
+		}
+	}
+
+	[Fact]
+	public void ShopLevelUp_ShowsThisAndTheNextLevelsGoodsAndLevelsTheShopUp()
+	{
+		string board = "{\"success\":1,\"shop_lv\":2,\"dot_require\":400,\"yard_dot\":900,\"can_level_up\":0,\"shop_items\":[{\"item_id\":203501,\"init_hold_num\":10}],"
+			+ "\"next_shop_items\":[{\"item_id\":203501,\"init_hold_num\":12},{\"item_id\":203502,\"init_hold_num\":3,\"new_flag\":1}]}";
+		using (GameWorld world = new GameWorld("guildShopLevelUpBillboard", board, "guildShopLevelUp", "{\"success\":1}"))
+		{
+			EnterVillage();
+			NvVillageShopLvUpDlg dlg = OpenBuilding<NvVillageShopLvUpDlg>(GameWorld.Manager<NvUnionVillageShopLvUpController>(), d => d.m_lblDotOwn.text == "900");
+			Assert.Equal(Text("VillageShopLvUpLevel").Replace("XXX", "3"), dlg.m_lblLevelNext.text);
+			Assert.True(dlg.mTrans[7].GetComponentInChildren<NvVillageShopLvUpItem>().mNew.activeSelf);   // a new good of the next level
+			Assert.True(dlg.m_btnLevelUp.enable);
+			dlg.m_btnLevelUp.SendMessage("OnClick");
+			LevelUpLine line = null;
+			Assert.True(GameWorld.RunUntil(() => (line = Find<LevelUpLine>()) != null));
+			line.mLevelupObj = line.transform.root.gameObject;   // the effect the scene's line removes when it is over
+			Assert.True(GameWorld.RunUntil(() => Count(world, "guildShopLevelUpBillboard") == 2, 300));
+		}
+	}
+
+	[Fact]
+	public void Technology_ListsSciencesAndDonatesMaterials()
+	{
+		string sciences = "{\"success\":1,\"sm_lv\":2,\"science_list\":[{\"science_id\":710926,\"science_lv\":1,\"buff\":5,\"next_buff\":8,\"science_exp\":30,\"max_exp\":99}],"
+			+ "\"dict\":{\"710926\":{\"description\":\"Maturity +%s\"}}}";
+		string donation = "{\"success\":1,\"sm_lv\":2,\"science_info\":{\"science_id\":710926,\"science_lv\":1,\"science_exp\":30,\"max_exp\":99},"
+			+ "\"material_list\":[{\"material_id\":200101,\"amount\":5},{\"material_id\":200102,\"amount\":3}]}";
+		using (GameWorld world = new GameWorld("scienceMuseum", sciences, "getSmDonateBillboard", donation,
+			"scienceDonate", "{\"success\":1,\"sm_lv\":2,\"science_info\":{\"science_lv\":1,\"science_exp\":32,\"max_exp\":99}}"))
+		{
+			EnterVillage();
+			NvVillageTechnologyDlg tech = OpenBuilding<NvVillageTechnologyDlg>(GameWorld.Manager<NvUnionVillageTechnologyController>(), d => d.m_LevelLabels[(int)TechnologyType.MATURITY_PROMOTION].text == "LV.1");
+			Assert.Equal("Maturity +5%", tech.m_CurrentLevelDiscLabel.text);
+			Assert.Equal("30/100", tech.m_ExperienceProgressBarLabel.text);
+			tech.OnDonate();
+			NvTechnologyDonateDlg donate = tech.m_DonateDlg.GetComponent<NvTechnologyDonateDlg>();
+			Assert.True(GameWorld.RunUntil(() => donate.m_MaterialsInventory[1].HasMaterial));
+			donate.m_MaterialsInventory[0].SendMessage("OnDrag", Vector2.zero);
+			donate.m_MaterialsInDonateList[0].SendMessage("OnDrop", donate.m_MaterialsInventory[0].gameObject);
+			donate.OnIncreaseMaterialNum();
+			donate.OnIncreaseMaterialNum();
+			donate.OnDonateOk();
+			Assert.Equal("32/100", donate.m_ExperienceProgressBarLabel.text);   // 30 and the 2 given
+			donate.OnDonateComplete();
+			Assert.Equal(Text("VillageTechnologyDonateConfirm"), Answer("OnYesClicked"));
+			Assert.True(GameWorld.RunUntil(() => Asked(world, "scienceDonate", "material_id = 200101\n")));
+			Assert.True(Asked(world, "scienceDonate", "amount = 2\n"));
+		}
+	}
+
+	[Fact]
+	public void TechnologyLevelUp_ShowsThisAndTheNextLevelsSciencesAndLevelsTheHallUp()
+	{
+		string board = "{\"success\":1,\"can_upgrade\":1,\"village_point\":800,\"next_lv_cost\":500,\"sm_lv\":2,\"sm_lvup_info\":{\"2\":[{\"science_id\":710926,\"science_lv\":1}],"
+			+ "\"3\":[{\"science_id\":710926,\"science_lv\":1},{\"science_id\":710928}]}}";
+		using (GameWorld world = new GameWorld("smLvUpBillboard", board, "scienceMuseumLvUp", "{\"success\":1}"))
+		{
+			EnterVillage();
+			NvVillageTechnologyLvUpDlg dlg = OpenBuilding<NvVillageTechnologyLvUpDlg>(GameWorld.Manager<NvUnionVillageTechnologyLvUpController>(), d => d.m_PointLabel.text == "800");
+			Assert.Equal("pve_recovery", dlg.m_NextLevelItems[1].m_ItemTitle.spriteName);
+			Assert.True(dlg.m_NextLevelItems[1].m_ItemNewIcon.activeSelf);   // a science the next level opens
+			dlg.OnLevelUp();
+			LevelUpLine line = null;
+			Assert.True(GameWorld.RunUntil(() => (line = Find<LevelUpLine>()) != null));
+			line.mLevelupObj = line.transform.root.gameObject;
+			Assert.True(GameWorld.RunUntil(() => Count(world, "smLvUpBillboard") == 2, 300));
+			Assert.True(Asked(world, "scienceMuseumLvUp", "guild_id = 77"));
+		}
+	}
 }
