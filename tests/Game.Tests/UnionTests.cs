@@ -286,11 +286,10 @@ public class UnionTests
 			EnterVillage();
 			OpenUnion<NvUnionMainDlg>().OnLobby();
 			NvVillageMainDlg village = null;
-			Assert.True(GameWorld.RunUntil(() => (village = Find<NvVillageMainDlg>()) != null && Count(world, "yardScene") == 1));
-			Engine.Step(2);
-			Assert.True(Asked(world, "yardScene", "guild_id = 77"));
 			UnionBuildingData data = GameWorld.Manager<NvUnionVillageMainController>().m_BuildingData;
-			Assert.Equal(3, data.hunteryard.lv);
+			Assert.True(GameWorld.RunUntil(() => (village = Find<NvVillageMainDlg>()) != null && data.hunteryard.lv == 3));
+			Engine.Step();
+			Assert.True(Asked(world, "yardScene", "guild_id = 77"));
 			Assert.Equal("cangbaoge_2", data.shop.icon);
 			Assert.Equal("liechang_1", data.hunteryard.icon);
 			Assert.Equal(2, PlayerPrefs.GetInt("77_NV_SHOP_LV"));
@@ -400,6 +399,64 @@ public class UnionTests
 			line.mLevelupObj = line.transform.root.gameObject;
 			Assert.True(GameWorld.RunUntil(() => Count(world, "smLvUpBillboard") == 2, 300));
 			Assert.True(Asked(world, "scienceMuseumLvUp", "guild_id = 77"));
+		}
+	}
+
+	[Fact]
+	public void HuntingGround_ShowsItsLevelAndMonstersFightsOneAndComesBackFromTheBattle()
+	{
+		string ground = "{\"success\":1,\"next_flush\":1700000600,\"system_time\":1700000000,\"hy_enemy_list\":[{\"enemy_id\":1,\"phye_id\":501},{\"enemy_id\":1,\"phye_id\":502,\"battle_cd\":3600}],"
+			+ "\"hy_info\":{\"hy_lv\":3,\"hy_exp\":40,\"exp_require\":100},\"buff_info\":{\"hp_rate\":5,\"str_rate\":3},\"next_buff_info\":{\"hp_rate\":8}}";
+		using (GameWorld world = new GameWorld("initHunteryard", ground, "yardScene", Yard(2)))
+		{
+			EnterVillage();
+			AssetBundleLoader loader = GameWorld.Manager<AssetBundleLoader>();
+			loader.Init();   // as the boot does: the monsters' pictures come through it
+			Assert.True(GameWorld.RunUntil(() => loader.bStart));
+			NvVillageHuntDlg hunt = OpenBuilding<NvVillageHuntDlg>(GameWorld.Manager<NvUnionVillageHuntGroundController>(), d => d.barLable.text == "40/100");
+			Assert.Equal("09:5", hunt.timeLabel.text.Substring(0, 4));   // ten minutes to the next refresh
+			Assert.Equal(2, hunt.grid1.transform.childCount);
+			Assert.Equal("+5%", hunt.grid1.transform.GetChild(0).GetComponent<NvUnionHuntPorpertyItem>().propertyLabel.text);
+			NvMonsterBtnSpirit resting = null, ready = null;
+			Assert.True(GameWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(NvMonsterBtnSpirit)).Length == 2));
+			Engine.Step(2);
+			foreach (NvMonsterBtnSpirit m in UnityEngine.Object.FindObjectsOfType(typeof(NvMonsterBtnSpirit)))
+				if (m.countDownLabel.gameObject.activeSelf) resting = m; else ready = m;   // 502 rests an hour
+			resting.SendMessage("OnClick");
+			Assert.Equal(Text("VillageHuntBattleCD"), Answer());
+			ready.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "BattleScene - Barrack"));
+			NvBattleManager battles = GameWorld.Manager<NvBattleManager>();
+			Assert.Equal(BattleMode.HuntBattle, battles.GetBattleType());
+			Assert.Equal(501, battles.GetHuntId());
+			NvFightController fight = Engine.PlaceInScene(typeof(NvFightController), "FightController") as NvFightController;
+			Engine.Step();
+			fight.ReturnScene();   // the battle is over
+			Assert.True(GameWorld.RunUntil(() => Find<NvVillageHuntDlg>() != null && Find<NvVillageMainDlg>() != null && Count(world, "initHunteryard") == 2));
+			Assert.Equal("Scene - ConstructionSite", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void Statue_ShowsItsLevelVisitsAndRewardsVisitsAndOpensTheCoinDialogWhenShort()
+	{
+		string visit = "\"cost_type\":1,\"limit_num\":2,\"exp\":";
+		string statue = "{\"success\":1,\"statue\":{\"exp\":60,\"lv\":2,\"exp_require\":200},\"normal_visit\":{\"cost_num\":100,\"exp\":10},"
+			+ "\"advanced_visit\":{\"cost_num\":20," + visit + "30},\"extreme_visit\":{\"cost_num\":900," + visit + "80},\"half_reward\":{\"gold\":500},\"full_reward\":{\"mcoin\":10}}";
+		using (GameWorld world = new GameWorld("yardStatueBillboard", statue, "yardStatueVisit", "{\"success\":1}"))
+		{
+			EnterVillage(500);
+			NvVillageStatueDlg dlg = OpenBuilding<NvVillageStatueDlg>(GameWorld.Manager<NvUnionVillageStatueController>(), d => d.barLable.text == "60/200");
+			Assert.Equal("900", dlg.btn1.GetComponent<NvVisitButton>().useNum.text);
+			NvVillageStatueRewardItem half = dlg.mRewardPos[0].GetComponentInChildren<NvVillageStatueRewardItem>();
+			Assert.Equal("+500", half.m_Num.text);
+			Assert.Equal(Text("MCoin"), dlg.mRewardPos[4].GetComponentInChildren<NvVillageStatueRewardItem>().m_NameLab.text);
+			dlg.SendMessage("OnClickBtn", dlg.btn3);
+			Assert.True(GameWorld.RunUntil(() => Count(world, "yardStatueBillboard") == 2));
+			Assert.True(Asked(world, "yardStatueVisit", "type = 1"));
+			dlg.SendMessage("OnClickBtn", dlg.btn1);   // 900 coins, the player has 500
+			Assert.True(GameWorld.RunUntil(CoinDialogOpen));
+			Assert.False(Asked(world, "yardStatueVisit", "type = 3"));
 		}
 	}
 }
