@@ -3,13 +3,16 @@
 // and takes commands on standard input, one a line:
 //   add <Component> [name]         a GameObject holding that script, as a scene would place it
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
+//                                  (a name with spaces in quotes, as an object path of the other commands)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap
-//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does (an object's path passes the object)
+//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
+//   set <object path> <field> <value>   a value the scene holds in a script's field (a list field gets it added)
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state, each label's text and sprite name
 //   quit
-// A name or path with spaces is written in quotes ("Village Shop UI Root").
 using System;
+using System.Collections;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -55,7 +58,10 @@ public static class Program
 				Engine.Step();
 				break;
 			case "place":
-				string[] where = w.Length > 2 ? Words(w[2], 2) : new string[0];
+				// an object name with spaces is quoted: place QuestFinishEffect "Quest Finish Node" QuestFinishScene
+				string[] where = w.Length < 3 ? new string[0] : w[2].StartsWith("\"") ? w[2].Substring(1).Split('"', 2)
+					: w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+				if (where.Length > 1) where[1] = where[1].Trim();
 				Type script = Engine.FindType(w[1]);
 				if (where.Length < 2) { Console.WriteLine("usage: place <Component> <object name> <scene name>"); return; }
 				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }
@@ -66,12 +72,17 @@ public static class Program
 				Engine.Step();
 				break;
 			case "send":
-				string[] rest = w.Length > 2 ? Words(w[2], 2) : new string[0];
+				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
-				// an argument that is an object's path passes that object, as UICamera passes the dragged one with OnDrop
+				// an argument naming an object passes that object, as NGUI's UIButtonMessage passes its button
 				object arg = rest.Length > 1 ? (object)Engine.FindByPath(rest[1]) ?? rest[1] : null;
 				Target(w[1])?.SendMessage(rest[0], arg, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
+				break;
+			case "set":
+				string[] fv = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
+				GameObject holder = fv.Length > 1 ? Target(w[1]) : null;
+				if (holder != null) Set(holder, fv[0], fv[1]);
 				break;
 			case "frames":
 				Frames(int.Parse(w[1]));
@@ -102,7 +113,29 @@ public static class Program
 		}
 	}
 
-	// At most n words split at spaces, the last taking the rest; a "quoted name" with spaces is one word.
+	// A value the scene holds in a field of a script of that object: a number, a text or true/false, or the path of an
+	// object for a reference (its component of the field's type); a list field gets the value added.
+	static void Set(GameObject go, string field, string value)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) continue;
+			bool list = f.FieldType.IsGenericType && typeof(IList).IsAssignableFrom(f.FieldType);
+			Type type = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			object v = type == typeof(GameObject) ? Target(value)
+				: typeof(Component).IsAssignableFrom(type) ? Target(value)?.GetComponent(type)
+				: Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+			if (!list) { f.SetValue(c, v); return; }
+			IList items = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType);
+			items.Add(v);
+			f.SetValue(c, items);
+			return;
+		}
+		Console.WriteLine("no field " + field + " on " + go.name);
+	}
+
+	// At most n words split at spaces, the last taking the rest; a "quoted path" with spaces is one word.
 	static string[] Words(string line, int n)
 	{
 		System.Collections.Generic.List<string> words = new System.Collections.Generic.List<string>();
@@ -114,7 +147,7 @@ public static class Program
 			words.Add(rest.StartsWith("\"") ? rest.Substring(1, end - 1) : rest.Substring(0, end));
 			rest = rest.Substring(end + 1).Trim();
 		}
-		if (rest.Length > 0) words.Add(rest.Length > 1 && rest.StartsWith("\"") && rest.EndsWith("\"") ? rest.Substring(1, rest.Length - 2) : rest);
+		if (rest.Length > 0) words.Add(rest.Length > 1 && rest.StartsWith("\"") && rest.EndsWith("\"") && rest.IndexOf('"', 1) == rest.Length - 1 ? rest.Substring(1, rest.Length - 2) : rest);
 		return words.ToArray();
 	}
 

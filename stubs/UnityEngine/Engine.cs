@@ -91,16 +91,32 @@ namespace UnityEngine
 			return s_Objects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
 		}
 
-		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder).
-		/// A path ("Root/Child") places it on that object of the scene's hierarchy, made where it is missing.</summary>
+		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder);
+		/// a path ("Camera/Dialog") places it on a child of a new placeholder root, or on that object when the scene
+		/// holds it already (a script more on it).</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
-			GameObject go = path.Length > 1 ? FindByPath(path[0]) : null;
-			if (go == null) go = new GameObject(path[0], false) { m_Placeholder = true };
-			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
+			return Place(script, name ?? script.Name, null);
+		}
+
+		// roots: those a scene's load has made, which its other placements share (its dialogs under one camera)
+		static Component Place(Type script, string name, Dictionary<string, GameObject> roots)
+		{
+			string[] path = name.Split(new[] { '/' }, 2);
+			GameObject go = roots == null && path.Length > 1 ? SceneObjects().FirstOrDefault(o => PathOf(o.transform) == name) : null;
+			if (go == null)
+			{
+				if (roots == null || !roots.TryGetValue(path[0], out go))
+				{
+					go = new GameObject(path[0], false) { m_Placeholder = true };
+					if (roots != null) roots[path[0]] = go;
+				}
+				if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
+			}
 			return go.AddComponent(script);
 		}
+
+		static string PathOf(Transform t) { return t.m_Parent == null ? t.m_GameObject.name : PathOf(t.m_Parent) + "/" + t.m_GameObject.name; }
 
 		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it.</summary>
 		public static void PlaceOnLoad(string scene, Type script, string name)
@@ -171,6 +187,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
+			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = go.name, length = 0.5f };	// the prefab's clip, blank
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}
@@ -261,6 +278,10 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
+				Type listOf = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
+				if (value is IList items && listOf != null && SerializableClass(listOf))
+					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
 				if (value is Array arr && arr.GetType().GetElementType() is Type et)
 				{
 					// an array the script sized itself: its empty elements are the prefab's too
@@ -280,16 +301,9 @@ namespace UnityEngine
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
-				else if (value == null && !NullByDefault(f)) f.SetValue(target, EmptyList(f.FieldType) ?? Placeholder(go, f.Name, f.FieldType));
+				else if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));	// Unity loads an unset array empty
+				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
-		}
-
-		// Unity leaves no serialized array or List null: one the prefab does not fill is empty.
-		static object EmptyList(Type t)
-		{
-			Type e = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-			if (e == null || !(e.IsSerializable || typeof(Object).IsAssignableFrom(e))) return null;
-			return t.IsArray ? Array.CreateInstance(e, 0) : Activator.CreateInstance(t);
 		}
 
 		static bool SerializableClass(Type t)
@@ -474,8 +488,9 @@ namespace UnityEngine
 				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
 				Application.m_LoadedLevelName = name;
 			}
+			Dictionary<string, GameObject> roots = new Dictionary<string, GameObject>();
 			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
-				if (p.Item1 == name) PlaceInScene(p.Item2, p.Item3);
+				if (p.Item1 == name) Place(p.Item2, p.Item3, roots);
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 

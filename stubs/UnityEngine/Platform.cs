@@ -33,20 +33,22 @@ namespace UnityEngine
 		internal static string m_LoadedLevelName = "";
 		static string s_DataPath;
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		// The setting GAME_PLATFORM (e.g. Android) picks the device the game runs on; WindowsPlayer when unset.
+		public static RuntimePlatform platform
+		{
+			get { return Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.WindowsPlayer; }
+		}
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; }
 		public static string loadedLevelName { get { return m_LoadedLevelName; } }
 
+		// the setting GAME_DATA_PATH, read each time (a test gives its run a folder of its own)
 		public static string persistentDataPath
 		{
 			get
 			{
-				if (s_DataPath == null)
-				{
-					s_DataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "game-persistent");
-					Directory.CreateDirectory(s_DataPath);
-				}
+				s_DataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "game-persistent");
+				Directory.CreateDirectory(s_DataPath);
 				return s_DataPath;
 			}
 		}
@@ -83,8 +85,8 @@ namespace UnityEngine
 		public static void Save() { }
 	}
 
-	// Text assets come from 001_Assets/Resources (or GAME_RESOURCES_DIR); prefabs and art the project does not
-	// have are blank placeholders.
+	// Text assets come from 001_Assets/Resources (or GAME_RESOURCES_DIR), a sound file there is a blank clip; prefabs
+	// and art the project does not have are blank placeholders.
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -117,8 +119,10 @@ namespace UnityEngine
 			string file = FindFile(path);
 			if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+			else if (systemTypeInstance.IsAssignableFrom(typeof(AudioClip)) && AudioFile(path))
+				result = new AudioClip { name = Path.GetFileName(path) };
 			else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
-				result = new GameObject(Path.GetFileName(path), true) { m_Placeholder = true };
+				result = new GameObject(Path.GetFileName(path) ?? "", true) { m_Placeholder = true };
 			else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !typeof(Component).IsAssignableFrom(systemTypeInstance)
 				&& systemTypeInstance != typeof(TextAsset) && !systemTypeInstance.IsAbstract)
 			{
@@ -127,6 +131,12 @@ namespace UnityEngine
 			}
 			if (result != null) s_Cache[key] = result;
 			return result;
+		}
+
+		// a sound file (its samples are art the project does not have: the clip is blank)
+		static bool AudioFile(string path)
+		{
+			return Root != "" && Array.Exists(new[] { ".ogg", ".wav", ".mp3" }, ext => File.Exists(Path.Combine(Root, path + ext)));
 		}
 
 		static string FindFile(string path)
