@@ -8,7 +8,7 @@
 //   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does
 //   set <object path> <field> <value>   a value the scene holds in a script's field (a list field gets it added)
 //   frames <n>                     run n frames
-//   tree [object path]             the hierarchy with active state, each label's text and sprite name
+//   tree [object path]             the hierarchy with active state, local position, each label's text and sprite name
 //   quit
 using System;
 using System.Collections;
@@ -68,7 +68,7 @@ public static class Program
 				Engine.PlaceOnLoad(where[1], script, where[0]);
 				break;
 			case "click":
-				Target(w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Target(w.Length > 2 ? w[1] + " " + w[2] : w[1])?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;
 			case "send":
@@ -163,6 +163,7 @@ public static class Program
 		GameObject go = t.gameObject;
 		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
 		if (!go.activeSelf) sb.Append(" (inactive)");
+		if (t.localPosition != Vector3.zero) sb.Append(" @").Append(t.localPosition.ToString());
 		// GetComponents, not GetComponent: a placeholder would add a blank one.
 		UILabel label = go.GetComponents<UILabel>().Length > 0 ? go.GetComponents<UILabel>()[0] : null;
 		if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');

@@ -62,7 +62,9 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears time, coroutines and preferences: a fresh start for tests.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
+			// what an OnDestroy creates while the world goes (a manager asked for again) goes too
+			for (int pass = 0; pass < 4 && s_Objects.Count > 0; pass++)
+				foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
 			s_Objects.Clear();
 			s_Ticked.Clear();
 			s_Coroutines.Clear();
@@ -99,7 +101,8 @@ namespace UnityEngine
 			return Place(script, name ?? script.Name, null);
 		}
 
-		// roots: those a scene's load has made, which its other placements share (its dialogs under one camera)
+		// roots: those a scene's load has made, which its other placements share (its dialogs under one camera, its
+		// scripts placed under one name on one object)
 		static Component Place(Type script, string name, Dictionary<string, GameObject> roots)
 		{
 			string[] path = name.Split(new[] { '/' }, 2);
@@ -118,11 +121,15 @@ namespace UnityEngine
 
 		static string PathOf(Transform t) { return t.m_Parent == null ? t.m_GameObject.name : PathOf(t.m_Parent) + "/" + t.m_GameObject.name; }
 
-		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it.</summary>
+		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it
+		/// (scripts placed under one name share the object).</summary>
 		public static void PlaceOnLoad(string scene, Type script, string name)
 		{
 			s_ScenePlacements.Add(Tuple.Create(scene, script, name));
 		}
+
+		/// <summary>True for a blank placeholder: prefab or scene content the project does not have.</summary>
+		public static bool IsPlaceholder(GameObject go) { return go != null && go.m_Placeholder; }
 
 		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
 		public static GameObject FindByPath(string path)
@@ -282,19 +289,12 @@ namespace UnityEngine
 				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
 				if (value is IList items && listOf != null && SerializableClass(listOf))
 					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
-				if (value is Array arr && arr.GetType().GetElementType() is Type et)
+				if (value is IList arr && (arr is Array ? arr.GetType().GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type et)
 				{
-					// an array the script sized itself: its empty elements are the prefab's too
-					for (int i = 0; i < arr.Length; i++)
-					{
-						object element = arr.GetValue(i);
-						if (SerializableClass(et))
-						{
-							if (element == null) arr.SetValue(element = Activator.CreateInstance(et), i);
-							FillFields(element, go, depth + 1);
-						}
-						else if (element == null) arr.SetValue(Placeholder(go, f.Name + i, et), i);
-					}
+					// an array or list the script sized itself: its empty elements are the prefab's too
+					for (int i = 0; i < arr.Count; i++)
+						if (arr is Array && SerializableClass(et)) FillFields(arr[i] ?? (arr[i] = Activator.CreateInstance(et)), go, depth + 1);
+						else if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et);
 				}
 				else if (SerializableClass(f.FieldType))
 				{
@@ -314,10 +314,8 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // a prefab reference
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
-			// an Object field names a prefab: a blank placeholder asset, as Resources.Load gives one
-			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
@@ -488,6 +486,7 @@ namespace UnityEngine
 				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
 				Application.m_LoadedLevelName = name;
 			}
+			// the scene's scripts share the objects their names give, as the scene holds them
 			Dictionary<string, GameObject> roots = new Dictionary<string, GameObject>();
 			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
 				if (p.Item1 == name) Place(p.Item2, p.Item3, roots);
@@ -551,7 +550,7 @@ namespace UnityEngine
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length == 0) none = none ?? m;
 				else if (arg != null && ps[0].ParameterType.IsInstanceOfType(arg)) exact = exact ?? m;
-				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg)) converted = converted ?? m;
+				else if (arg == null || IsNumericPair(ps[0].ParameterType, arg) || (arg is string && ps[0].ParameterType == typeof(GameObject))) converted = converted ?? m;
 			}
 			return exact ?? none ?? converted;
 		}
@@ -579,6 +578,8 @@ namespace UnityEngine
 		{
 			if (arg == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t.IsInstanceOfType(arg)) return arg;
+			// the Player's send names the object a UIButtonMessage would pass (its own button)
+			if (t == typeof(GameObject) && arg is string path) return FindGameObject(path);
 			return System.Convert.ChangeType(arg, t);
 		}
 
