@@ -56,6 +56,7 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
+	// Typed text, as UICamera hands it to the selected input (the Player's send … OnInput <text>).
 	void OnInput(string input)
 	{
 		foreach (char c in input ?? "")

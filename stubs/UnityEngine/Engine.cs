@@ -94,32 +94,16 @@ namespace UnityEngine
 		}
 
 		/// <summary>Places an object holding that script as a scene would (the scene's content is a placeholder);
-		/// a path ("Camera/Dialog") places it on a child of a new placeholder root, or on that object when the scene
-		/// holds it already (a script more on it).</summary>
+		/// a path ("Camera/Dialog") places it on a child of a new placeholder root.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			return Place(script, name ?? script.Name, null);
-		}
-
-		// roots: those a scene's load has made, which its other placements share (its dialogs under one camera, its
-		// scripts placed under one name on one object)
-		static Component Place(Type script, string name, Dictionary<string, GameObject> roots)
-		{
-			string[] path = name.Split(new[] { '/' }, 2);
-			GameObject go = roots == null && path.Length > 1 ? SceneObjects().FirstOrDefault(o => PathOf(o.transform) == name) : null;
-			if (go == null)
-			{
-				if (roots == null || !roots.TryGetValue(path[0], out go))
-				{
-					go = new GameObject(path[0], false) { m_Placeholder = true };
-					if (roots != null) roots[path[0]] = go;
-				}
-				if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
-			}
+			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it; a placed
+			// object of that name gets the script too, as a scene's object holds several
+			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
+			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
+			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			return go.AddComponent(script);
 		}
-
-		static string PathOf(Transform t) { return t.m_Parent == null ? t.m_GameObject.name : PathOf(t.m_Parent) + "/" + t.m_GameObject.name; }
 
 		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it
 		/// (scripts placed under one name share the object).</summary>
@@ -285,23 +269,26 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				Type listOf = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
-				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
-				if (value is IList items && listOf != null && SerializableClass(listOf))
-					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
-				if (value is IList arr && (arr is Array ? arr.GetType().GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type et)
+				Type et = f.FieldType.IsArray ? f.FieldType.GetElementType()
+					: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+				if (value is IList arr && et != null)
 				{
 					// an array or list the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Count; i++)
-						if (arr is Array && SerializableClass(et)) FillFields(arr[i] ?? (arr[i] = Activator.CreateInstance(et)), go, depth + 1);
-						else if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et);
+					{
+						if (arr[i] != null) continue;
+						if (!SerializableClass(et)) { arr[i] = Placeholder(go, f.Name + i, et); continue; }
+						arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
+						FillFields(arr[i], CreatePlaceholderChild(go, f.Name + i), depth + 1);
+					}
 				}
 				else if (SerializableClass(f.FieldType))
 				{
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
-				else if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));	// Unity loads an unset array empty
+				else if (value == null && et != null)   // Unity loads an array or list empty, never null
+					f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(f.FieldType));
 				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
 		}
@@ -314,7 +301,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // a prefab reference
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
@@ -486,10 +473,14 @@ namespace UnityEngine
 				foreach (GameObject root in Roots()) if (!root.m_KeepOnLoad) DestroyNow(root);
 				Application.m_LoadedLevelName = name;
 			}
-			// the scene's scripts share the objects their names give, as the scene holds them
-			Dictionary<string, GameObject> roots = new Dictionary<string, GameObject>();
+			// scripts placed under the same object name in a scene are on one object, as the scene holds them
+			Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
 			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
-				if (p.Item1 == name) Place(p.Item2, p.Item3, roots);
+			{
+				if (p.Item1 != name) continue;
+				if (placed.TryGetValue(p.Item3, out GameObject holder)) holder.AddComponent(p.Item2);
+				else placed[p.Item3] = PlaceInScene(p.Item2, p.Item3).gameObject;
+			}
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);
 		}
 
