@@ -102,6 +102,7 @@ namespace UnityEngine
 			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
 			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
 			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
+			if (script == typeof(Camera) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
 			return go.AddComponent(script);
 		}
 
@@ -178,7 +179,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
-			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = go.name, length = 0.5f };	// the prefab's clip, blank
+			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = "Take 001", length = 0.5f };	// the prefab's clip, blank
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}
@@ -276,9 +277,8 @@ namespace UnityEngine
 					// an array or list the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Count; i++)
 					{
-						if (arr[i] != null) continue;
-						if (!SerializableClass(et)) { arr[i] = Placeholder(go, f.Name + i, et); continue; }
-						arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
+						if (!SerializableClass(et)) { if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et); continue; }
+						if (arr[i] == null) arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
 						FillFields(arr[i], CreatePlaceholderChild(go, f.Name + i), depth + 1);
 					}
 				}
@@ -303,6 +303,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)

@@ -12,9 +12,9 @@ public class NvDailyChallengeUISceneView : NvUIDialogTabPage, IPlayerDataListene
 
     public NvChallengeCharaFrame[] mChallengeCharaFrame = new NvChallengeCharaFrame[6];
 
-    public NvUIImage[] mCutTimesImg;
+    public NvUIImage[] mCutTimesImg = new NvUIImage[3];
 
-    public NvDailyChallBonusItem[] mDailyChallItems;
+    public NvDailyChallBonusItem[] mDailyChallItems = new NvDailyChallBonusItem[5];
 
     private int mCurrentEnergyNum = -1;
 
@@ -323,6 +323,7 @@ public class NvDailyChallengeUISceneView : NvUIDialogTabPage, IPlayerDataListene
         while (chargeCtrl == null)
         {
             yield return null;
+            chargeCtrl = NvPlayerManager.getInstance().ChargeController;
         }
         chargeCtrl.ShowBuy(BuyEnergyController.E_BUYTYPE.TYPE_PVP, UpdateEnergyStatus);
     }
