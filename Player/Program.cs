@@ -4,7 +4,7 @@
 //   add <Component>[,<Component>…] [name]   a GameObject holding those scripts, as a scene would place it; a path
 //                                  under a placed object ("Root/Part") is prefab content, made with its parent
 //   place <Component> <object name> <scene name>   from then on each load of that scene places the script, as add does
-//                                  (a name with spaces in quotes)
+//                                  (a name with spaces in quotes, as an object path of the other commands)
 //   set <object path> [<Component>] <field> <value>   a value the scene holds in a script's field: without the script's
 //                                  name, set now in the first script that has the field (a list or array gets it added);
 //                                  with it, the scene's saved value, given before its Awake when placed (an array's is its length)
@@ -44,11 +44,7 @@ public static class Program
 	// Runs one command line; false for quit.
 	public static bool Command(string line)
 	{
-		// the first argument in quotes may hold spaces (an object path such as "Root/Camera (Avatar)/Panel")
-		System.Text.RegularExpressions.Match q = System.Text.RegularExpressions.Regex.Match(line.Trim(), "^(\\S+) \"([^\"]*)\" *(.*)$");
-		string[] words = q.Success ? new[] { q.Groups[1].Value, q.Groups[2].Value, q.Groups[3].Value }
-			: line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-		if (q.Success && words[2].Length == 0) words = new[] { words[0], words[1] };
+		string[] words = Words(line, 3);
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;
 		if (words[0] == "quit") return false;
 		try { Run(words); }
@@ -147,6 +143,22 @@ public static class Program
 			return;
 		}
 		Console.WriteLine("no field " + field + " on " + go.name);
+	}
+
+	// At most n words split at spaces, the last taking the rest; a "quoted path" with spaces is one word.
+	static string[] Words(string line, int n)
+	{
+		System.Collections.Generic.List<string> words = new System.Collections.Generic.List<string>();
+		string rest = line.Trim();
+		while (rest.Length > 0 && words.Count < n - 1)
+		{
+			int end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
+			if (end < 0) break;
+			words.Add(rest.StartsWith("\"") ? rest.Substring(1, end - 1) : rest.Substring(0, end));
+			rest = rest.Substring(end + 1).Trim();
+		}
+		if (rest.Length > 0) words.Add(rest.Length > 1 && rest.StartsWith("\"") && rest.EndsWith("\"") && rest.IndexOf('"', 1) == rest.Length - 1 ? rest.Substring(1, rest.Length - 2) : rest);
+		return words.ToArray();
 	}
 
 	static GameObject Target(string path)
