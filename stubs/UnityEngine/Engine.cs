@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: not a Unity API but the part of the engine that runs scripts.
-// Step() runs one frame: Start, Update, coroutines, Invoke, animations, LateUpdate, end-of-frame coroutines,
+// Step() runs one frame: Start, FixedUpdate, Update, coroutines, Invoke, animations, LateUpdate, end-of-frame coroutines,
 // destruction and level loading, in Unity's order. The Player and the tests drive the game through it.
 using System;
 using System.Collections;
@@ -48,6 +48,7 @@ namespace UnityEngine
 					Call(mb, "Start");
 				}
 			}
+			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "FixedUpdate");	// one fixed step a frame
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "Update");
 			ResumeCoroutines(false);
 			RunInvokes();
@@ -634,7 +635,7 @@ namespace UnityEngine
 			if (y is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame) return false;
 			if (y is WaitForSeconds) return Time.time >= co.m_ResumeTime;
-			if (y is WWW www) return www.isDone;
+			if (y is WWW www) return www.isDone && FrameCount >= co.m_ResumeFrame;	// as in Unity, not before the next frame
 			if (y is Coroutine nested) return nested.m_Done;
 			return FrameCount >= co.m_ResumeFrame;
 		}

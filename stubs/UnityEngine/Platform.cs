@@ -116,6 +116,7 @@ namespace UnityEngine
 			string key = path + "|" + systemTypeInstance.FullName;
 			if (s_Cache.TryGetValue(key, out Object cached) && cached) return cached;
 			Object result = null;
+			if (path != null && path.Contains("://")) return null;	// a URL names no resource (the caller downloads it)
 			string file = FindFile(path);
 			if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
