@@ -134,7 +134,7 @@ public class WayInTests
 			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "StoryBoardScene"));
 			Assert.Contains("player_id = 155009061", world.ServerLog.ToString());
 			Assert.Null(Object.FindObjectOfType(typeof(NvTutorial)));
-			Assert.False(NvTutorialManager.TUTORIAL_FLAG);
+			Assert.True(GameWorld.RunUntil(() => !NvTutorialManager.TUTORIAL_FLAG));   // once the scene's load has ended
 		}
 	}
 
