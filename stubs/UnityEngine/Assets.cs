@@ -58,7 +58,7 @@ namespace UnityEngine
 			Chunk(png, "IHDR", ihdr.ToArray());
 			using (var ms = new System.IO.MemoryStream())
 			{
-				using (var z = new System.IO.Compression.ZLibStream(ms, System.IO.Compression.CompressionLevel.Optimal, true))
+				using (var z = new System.IO.Compression.ZLibStream(ms, System.IO.Compression.CompressionLevel.NoCompression, true))
 					z.Write(raw.ToArray(), 0, raw.Count);
 				Chunk(png, "IDAT", ms.ToArray());
 			}

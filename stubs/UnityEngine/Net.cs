@@ -78,7 +78,16 @@ namespace UnityEngine
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public Texture2D texture { get { return new Texture2D(2, 2); } }
+		// a PNG's size from its header (the pixels are art, blank here); anything else is a 2x2 texture
+		public Texture2D texture
+		{
+			get
+			{
+				byte[] b = bytes;
+				bool png = b.Length >= 24 && b[0] == 137 && b[1] == 80 && b[2] == 78 && b[3] == 71;
+				return png ? new Texture2D(b[18] << 8 | b[19], b[22] << 8 | b[23]) : new Texture2D(2, 2);
+			}
+		}
 		// A bundle's content is engine data the project does not have: a bundle file that holds text (a version record,
 		// a table) has it as its main asset, any other gives a placeholder.
 		public AssetBundle assetBundle
