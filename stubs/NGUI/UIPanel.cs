@@ -15,6 +15,12 @@ public class UIPanel : MonoBehaviour
 
 	public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
 
+	// A blank placeholder panel stands for a prefab's panel of unknown size: it shows the screen.
+	void Awake()
+	{
+		if (Engine.IsPlaceholder(gameObject) && mClipRange.z == 0f && mClipRange.w == 0f) mClipRange = new Vector4(0f, 0f, Screen.width, Screen.height);
+	}
+
 	public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 
 	// Rebuilds draw calls in NGUI; nothing is drawn here.

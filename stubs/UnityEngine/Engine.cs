@@ -98,15 +98,12 @@ namespace UnityEngine
 		/// a path ("Camera/Dialog") places it on a child of a new placeholder root.</summary>
 		public static Component PlaceInScene(Type script, string name)
 		{
-			// a path ("UIRoot/Dialog") places the script on a child, under blank parents of those names
-			string[] path = (name ?? script.Name).Split('/');
-			GameObject go = null;
-			foreach (string part in path)
-			{
-				GameObject child = new GameObject(part, false) { m_Placeholder = true };
-				if (go != null) child.transform.parent = go.transform;
-				go = child;
-			}
+			// a path ("Camera/Dialog") places it under parents of those names, as the scene nests it; a placed
+			// object of that name gets the script too, as a scene's object holds several
+			string[] path = (name ?? script.Name).Split(new[] { '/' }, 2);
+			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
+			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
+			if (script == typeof(Camera) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
 			return go.AddComponent(script);
 		}
 
@@ -183,7 +180,7 @@ namespace UnityEngine
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour || c is Animation) s_Ticked.Add(c);
 			if (go.m_Placeholder) FillPlaceholderFields(c);
-			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = go.name, length = 0.5f };	// the prefab's clip, blank
+			if (go.m_Placeholder && c is Animation anim) anim.clip = new AnimationClip { name = "Take 001", length = 0.5f };	// the prefab's clip, blank
 			if (awake && !go.m_Asset && go.activeInHierarchy) Awaken(c);
 			return c;
 		}
@@ -274,22 +271,25 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
-				Type listOf = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
-				if (value == null && listOf != null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));	// a list is never null once loaded
-				if (value is IList items && listOf != null && SerializableClass(listOf))
-					for (int i = 0; i < items.Count; i++) FillFields(items[i] ?? (items[i] = Activator.CreateInstance(listOf)), go, depth + 1);
-				if (value is IList arr && (arr is Array ? arr.GetType().GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null) is Type et)
+				Type et = f.FieldType.IsArray ? f.FieldType.GetElementType()
+					: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+				if (value is IList arr && et != null)
 				{
 					// an array or list the script sized itself: its empty elements are the prefab's too
 					for (int i = 0; i < arr.Count; i++)
-						if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et);
+					{
+						if (!SerializableClass(et)) { if (arr[i] == null) arr[i] = Placeholder(go, f.Name + i, et); continue; }
+						if (arr[i] == null) arr[i] = Activator.CreateInstance(et);   // a [Serializable] element, its parts under a child of its own
+						FillFields(arr[i], CreatePlaceholderChild(go, f.Name + i), depth + 1);
+					}
 				}
 				else if (SerializableClass(f.FieldType))
 				{
 					if (value == null) f.SetValue(target, value = Activator.CreateInstance(f.FieldType));
 					FillFields(value, go, depth + 1);
 				}
-				else if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));	// Unity loads an unset array empty
+				else if (value == null && et != null)   // Unity loads an array or list empty, never null
+					f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(f.FieldType));
 				else if (value == null && !NullByDefault(f)) f.SetValue(target, Placeholder(go, f.Name, f.FieldType));
 			}
 		}
@@ -302,8 +302,9 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
-			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // a prefab reference
+			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)

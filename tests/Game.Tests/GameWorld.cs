@@ -8,6 +8,7 @@ using UnityEngine;
 sealed class GameWorld : IDisposable
 {
 	public readonly string DataDir = Directory.CreateTempSubdirectory("game-data").FullName;
+	readonly string DeviceDir = Directory.CreateTempSubdirectory("game-device").FullName;
 	public readonly StringWriter ServerLog = new StringWriter();
 	public readonly GameServer.Server Server;
 
@@ -18,7 +19,7 @@ sealed class GameWorld : IDisposable
 		for (int i = 0; i + 1 < replies.Length; i += 2) Reply(replies[i], replies[i + 1]);
 		Server = new GameServer.Server(DataDir, 0, ServerLog);
 		NvConst.kUrlRelease = NvConst.kUrlAssets = Server.Url;   // what the setting GAME_SERVER_URL gives the Player
-		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("game-device").FullName);   // a fresh device
+		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", DeviceDir);   // a fresh device
 		Engine.PlaceOnLoad("FadeUIScene", typeof(FadeController), "FadeController");   // the fade scene NvGame's FadeManage adds
 		Engine.PlaceOnLoad("Scene_Tutorial", typeof(NvTutorial), "TutorialBase");   // the tutorial scene a login adds
 		Engine.PlaceInScene(typeof(NvGame), "NvGame");
@@ -55,7 +56,23 @@ sealed class GameWorld : IDisposable
 		return NvPlayerManager.getInstance().CurrentPlayer;
 	}
 
-	public void Dispose() { Server.Dispose(); }
+	// Logged in with the status of that owner and the village's costs (the building list's const_value), as the village leaves them.
+	public NvPlayer LogInWithCosts(string owner, string costs)
+	{
+		Reply("getUserStatus", "{\"success\":1,\"owner\":" + owner + "}");
+		Reply("getBldgList", "{\"success\":1,\"building_list\":[],\"const_value\":{" + costs + "}}");
+		NvPlayer player = LogIn(2014);
+		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
+		(player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy).RequestBuildinglist();
+		RunUntil(() => player.CostSettings != null);
+		return player;
+	}
+
+	public void Dispose()
+	{
+		Server.Dispose();
+		foreach (string dir in new[] { DataDir, DeviceDir }) try { Directory.Delete(dir, true); } catch (IOException) { }
+	}
 }
 
 // Records what a proxy notifies.
