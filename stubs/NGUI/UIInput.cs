@@ -1,6 +1,5 @@
 // Stand-in for NGUI (2.x): UIInput, a text field. There is no keyboard: it keeps the text the code (or a test)
 // sets and shows it on its label; the label's own starting text is the default shown while the input is empty.
-// Typing comes as UICamera sends it: OnInput with the characters ('\b' erases one).
 // [DefaultValue(null)] marks references that NGUI treats as optional: left empty, NGUI uses its own default.
 using UnityEngine;
 
@@ -38,15 +37,5 @@ public class UIInput : MonoBehaviour
 		mDoInit = false;
 		if (label == null) label = NGUITools.ExistingInChildren<UILabel>(gameObject);
 		if (label != null) mDefaultText = label.text;
-	}
-
-	void OnInput(string input)
-	{
-		foreach (char c in input ?? "")
-		{
-			if (c == '\b') { if (mText.Length > 0) mText = mText.Substring(0, mText.Length - 1); }
-			else if (c >= ' ' && (maxChars <= 0 || mText.Length < maxChars)) mText += c;
-		}
-		if (label != null) label.text = mText;
 	}
 }

@@ -340,6 +340,10 @@ public class SocialTests
 	public void EventsBoard_ListsTheEventsWithTheirPicture_DetailsRankingsAndBonuses_ThenTheNextEvent()
 	{
 		using (GameWorld world = World("eventsBillboard", Events))
+		// the board reads the asset address once a run (a static, as the setting is for the game's process): a board
+		// opened before in this run fixed it, so the pictures are served there too
+		using (new System.Uri(ActivityDlg.s_PicUrlBase).Port == world.Server.Port ? null
+			: new GameServer.Server(world.DataDir, new System.Uri(ActivityDlg.s_PicUrlBase).Port, world.ServerLog))
 		{
 			world.Serve("activity/ev9001.png", new string('p', 400));
 			ActivityDlg board = OpenEvents();
