@@ -434,8 +434,9 @@ namespace UnityEngine
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
 		static bool NullByDefault(FieldInfo f)
 		{
-			// a field hidden from the inspector holds nothing the prefab could have set
-			if (f.IsDefined(typeof(HideInInspector), false)) return true;
+			// a public field hidden from the inspector holds nothing the prefab could have set (one kept with
+			// [SerializeField], as NGUI's widgets keep theirs, is the prefab's)
+			if (f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(SerializeField), false)) return true;
 			return f.GetCustomAttribute<System.ComponentModel.DefaultValueAttribute>() is System.ComponentModel.DefaultValueAttribute d && d.Value == null;
 		}
 
