@@ -103,7 +103,15 @@ namespace UnityEngine
 			GameObject go = Array.Find(Roots(), r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
 			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			if (script == typeof(Camera) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
-			return go.AddComponent(script);
+			go.m_ScenePart = true;
+			return Started(go.AddComponent(script));
+		}
+
+		// a scene's animation plays its clip as the scene starts (playAutomatically)
+		static Component Started(Component placed)
+		{
+			if (placed is Animation anim && anim.playAutomatically) anim.Play();
+			return placed;
 		}
 
 		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it
@@ -301,6 +309,12 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type)
 		{
+			// a part of that name the scene placed under the object, nested as the prefab nests it
+			GameObject part = PlacedPart(parent.transform, name);
+			if (part != null && (type == typeof(GameObject) || type == typeof(Object))) return part;
+			if (part != null && type == typeof(Transform)) return part.transform;
+			Component held = part != null ? part.FindComponent(type) : null;
+			if (held != null) return held;
 			if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholderChild(parent, name);   // an Object field holds a prefab
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
@@ -310,6 +324,17 @@ namespace UnityEngine
 				foreach (Component c in t.m_GameObject.m_Components)
 					if (c.GetType() == type && !c.m_Destroyed) return c;
 			return AddComponent(CreatePlaceholderChild(parent, name), type, true);
+		}
+
+		static GameObject PlacedPart(Transform t, string name)
+		{
+			foreach (Transform child in t.m_Children)
+			{
+				if (child.m_GameObject.m_ScenePart && child.name == name && !child.m_Destroyed) return child.m_GameObject;
+				GameObject found = PlacedPart(child, name);
+				if (found != null) return found;
+			}
+			return null;
 		}
 
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.
@@ -479,7 +504,7 @@ namespace UnityEngine
 			foreach (Tuple<string, Type, string> p in s_ScenePlacements.ToArray())
 			{
 				if (p.Item1 != name) continue;
-				if (placed.TryGetValue(p.Item3, out GameObject holder)) holder.AddComponent(p.Item2);
+				if (placed.TryGetValue(p.Item3, out GameObject holder)) Started(holder.AddComponent(p.Item2));
 				else placed[p.Item3] = PlaceInScene(p.Item2, p.Item3).gameObject;
 			}
 			if (!additive) foreach (GameObject go in SceneObjects()) Deliver(go, "OnLevelWasLoaded", 0);

@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal bool m_Asset;         // a loaded prefab: not part of the scene
 		internal bool m_KeepOnLoad;
 		internal int m_PlaceholderDepth;
+		internal bool m_ScenePart;     // holds a script the scene placed (the Player's add/place)
 		Transform m_Transform;
 		string m_Tag = "Untagged";
 

@@ -23,13 +23,13 @@ public class VillageTests
 	// the mine cooling down: a tap opens its dialog
 	static readonly string Cooling = Buildings.Replace("\"harvest_cd\":60", "\"harvest_cd\":3600,\"last_harvest\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
-	static string Reply(string fields) { return "{\"success\":1," + fields + "}"; }
+	internal static string Reply(string fields) { return "{\"success\":1," + fields + "}"; }
 
 	static string WithOwner(string fields, int gold) { return Reply(fields + "\"owner\":" + Owner.Replace("\"gold\":3000", "\"gold\":" + gold)); }
 
 	// The server knows the player and the village; the site, its slots and the main menu's root are placed as the scenes
 	// hold them. The replies given last win.
-	static GameWorld Village(params string[] replies)
+	internal static GameWorld Village(params string[] replies)
 	{
 		GameWorld world = new GameWorld(new[] { "getUserStatus", Reply("\"owner\":" + Owner), "getBldgList", Buildings }.Concat(replies).ToArray());
 		GameWorld.LogIn(2014);
@@ -43,7 +43,7 @@ public class VillageTests
 		return world;
 	}
 
-	static NvMainMenuSceneUIView Enter()
+	internal static NvMainMenuSceneUIView Enter()
 	{
 		GameWorld.Manager<SceneManager>().ChangeScene(Site);
 		NvMainMenuSceneUIView menu = null;
@@ -52,9 +52,9 @@ public class VillageTests
 		return menu;
 	}
 
-	static T Find<T>(string path) where T : Component { GameObject go = GameObject.Find(path); return go != null ? go.GetComponent<T>() : null; }
+	internal static T Find<T>(string path) where T : Component { GameObject go = GameObject.Find(path); return go != null ? go.GetComponent<T>() : null; }
 
-	static NvStructure Slot(int i) { return Find<NvStructure>("Slot" + i); }
+	internal static NvStructure Slot(int i) { return Find<NvStructure>("Slot" + i); }
 
 	static void Tap(string path) { GameObject.Find(path).SendMessage("OnClick"); Engine.Step(); }
 
@@ -63,7 +63,7 @@ public class VillageTests
 
 	static string Money(NvMainMenuSceneUIView menu) { return menu.m_Money.m_NumLab.text; }
 
-	static bool Added(string scene) { return GameWorld.Manager<SceneManager>().IsSceneIsAdd(scene); }
+	internal static bool Added(string scene) { return GameWorld.Manager<SceneManager>().IsSceneIsAdd(scene); }
 
 	static NvUIDialogBase Dialog(string name) { return GameObject.Find("MainMenuUIRoot").GetComponent<NvUIDialogManager>().FindDialog(name); }
 
@@ -138,8 +138,12 @@ public class VillageTests
 			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Contains("bldg_id = 600004")));
 			Assert.True(GameWorld.RunUntil(() => page.mLblRequiredBuildCount.text.Contains("(0/3)")));
 			Assert.True(page.mBtnBuild.enable);
+			NvAnimationMessage effectEnd = (NvAnimationMessage)Engine.PlaceInScene(typeof(NvAnimationMessage), "Slot2/buildingAnim");   // the build effect's end goes to its slot
+			effectEnd.target = Slot(2).gameObject;
+			effectEnd.functionName = "OnAnimationEvent";
 			Tap("BuildList/m_TabPage/mBtnBuild");
 			Assert.True(GameWorld.RunUntil(() => Slot(2).buildingId == 600004));
+			Assert.True(GameWorld.RunUntil(() => Slot(2).GetResObj() != null && Slot(2).GetResObj().activeSelf && !Slot(2).buildingAnim.gameObject.activeSelf));
 			Assert.Contains("location = 2", world.ServerLog.ToString());
 			Assert.Equal(2500, NvPlayerManager.getInstance().CurrentPlayer.money);
 		}
@@ -411,10 +415,14 @@ public class VillageTests
 		string tree = Reply("\"free_shake_num\":2,\"watered_num\":3,\"remained_water_num\":2,\"mcoin\":10,\"friend_list\":[{\"player_id\":3001,"
 			+ "\"nickname\":\"Ame\",\"lv\":15,\"school\":2,\"can_water\":1}]");
 		using (GameWorld world = Village("getBldgList", list, "getBldgDetail", detail, "initMoneytree", tree,
-			"shakeMoneytree", Reply("\"reward\":{\"gold\":500,\"drop_id\":762001,\"owner\":" + Owner.Replace("3000", "3500") + "}")))
+			"shakeMoneytree", Reply("\"reward\":{\"gold\":500,\"drop_id\":762001,\"owner\":" + Owner.Replace("3000", "3500") + "}"),
+			"waterMoneytree", Reply("\"reward\":{\"gold\":200}")))
 		{
 			Engine.PlaceOnLoad("Scene_MoneyTree", typeof(NvMoneyTreeSceneView), "MoneyTreeUI");
 			Engine.PlaceOnLoad("Scene_MoneyTree", typeof(Camera), "MoneyTreeRoot/MoneyTreeCamera");
+			foreach (string button in new[] { "mBtnHelp", "mBtnHelpBack" })   // a friend's frame holds its buttons in a group
+				Engine.PlaceOnLoad("Scene_MoneyTree", typeof(NvUIButton), "MoneyTreeUI/mFriendFramePerfab/Buttons/" + button);
+			Engine.PlaceOnLoad("Scene_MoneyTree", typeof(MoneyTreeFriendFrame), "MoneyTreeUI/mFriendFramePerfab");
 			Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
 			NvMainMenuSceneUIView menu = Enter();
 			Assert.True(GameWorld.RunUntil(() => Slot(2).buildingId == 600011 && Slot(2).billboardPrepared));
@@ -433,6 +441,12 @@ public class VillageTests
 			Assert.True(GameWorld.RunUntil(() => Money(menu) == "3500"));
 			Assert.EndsWith("1", view.mLblFreeShakeTimes.text);
 			Assert.Contains("type = 0", world.ServerLog.ToString());
+
+			MoneyTreeFriendFrame ame = friends.GetChild(0).GetComponent<MoneyTreeFriendFrame>();
+			ame.mBtnHelp.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => !ame.mBtnHelp.visible));
+			Assert.Contains("tgt_player_id = 3001", world.ServerLog.ToString());
+			Assert.Contains("1", view.mLblRemainHelpTimes.text);
 		}
 	}
 
