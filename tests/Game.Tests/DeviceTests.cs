@@ -8,11 +8,23 @@ public class DeviceTests
 {
 	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":1001,\"lv\":12,\"gold\":300,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1}";
 
-	static void OnAndroid(Action run)
+	internal static void OnAndroid(Action run)
 	{
 		Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");
 		try { run(); }
 		finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
+	}
+
+	// The title on the device, its session made, ready to go to the player list.
+	internal static NvTitleSceneUIView Title()
+	{
+		Engine.PlaceOnLoad("TitleScene", typeof(NvTitleSceneUIView), "Title");
+		Engine.PlaceOnLoad("Scene - PlayerList", typeof(UIPlayerList), "UIPlayerList");
+		GameWorld.Manager<SceneManager>().ChangeScene("TitleScene");
+		NvTitleSceneUIView title = null;
+		Assert.True(GameWorld.RunUntil(() => (title = Object.FindObjectOfType(typeof(NvTitleSceneUIView)) as NvTitleSceneUIView) != null
+			&& title.meState == NvTitleSceneUIView.E_STATE.E_CAN_ENTER));
+		return title;
 	}
 
 	[Fact]
@@ -25,12 +37,7 @@ public class DeviceTests
 				"getPlayerList", "{\"success\":1,\"player_list\":[{\"nickname\":\"Kage\",\"lv\":12,\"chara_id\":500001,\"player_id\":1001,\"school\":1}],\"resource\":{\"500001\":{\"0\":{\"res_filename\":\"crow_face\"}}}}",
 				"playerLogin", "{\"success\":1,\"player_session_id\":\"ps-1\"," + Owner + "}"))
 			{
-				Engine.PlaceOnLoad("TitleScene", typeof(NvTitleSceneUIView), "Title");
-				Engine.PlaceOnLoad("Scene - PlayerList", typeof(UIPlayerList), "UIPlayerList");
-				GameWorld.Manager<SceneManager>().ChangeScene("TitleScene");
-				NvTitleSceneUIView title = null;
-				Assert.True(GameWorld.RunUntil(() => (title = Object.FindObjectOfType(typeof(NvTitleSceneUIView)) as NvTitleSceneUIView) != null
-					&& title.meState == NvTitleSceneUIView.E_STATE.E_CAN_ENTER));
+				NvTitleSceneUIView title = Title();
 				Assert.Equal("s-9", NvGame.gSessionToken);
 				Assert.Equal("start", title.m_btnStart.GetComponentInChildren<UISprite>().spriteName);
 

@@ -192,9 +192,10 @@ public class WayInTests
 		string owner = "\"owner\":{\"user_id\":7,\"player_id\":3001,\"lv\":1,\"nickname\":\"Rin\",\"chara_id\":500004,\"school\":1}";
 		using (GameWorld world = new GameWorld("regUser", "{\"success\":1," + owner + "}", "playerLogin", "{\"success\":1,\"player_session_id\":\"ps-3\"," + owner + "}"))
 		{
+			GameWorld.Manager<AssetBundleLoader>().FakeInit();   // the boot's asset loader, for the ninja shown
 			RegisterSceneController register = RegisterScreen();
 			Placed<SelectCharacterController>("SelectCharacter");
-			Assert.True(GameWorld.RunUntil(() => register.m_SchoolDesc.text != ""));
+			Assert.True(GameWorld.RunUntil(() => register.m_SchoolDesc.text != "" && register.m_CharaterPanel.gameObject.activeSelf));   // in once the ninja is shown
 			register.SendMessage("OnClickCharacter", register.m_RegData[3].gameObject);   // a crow girl
 			Assert.Equal("crow", register.m_SchoolNameBg.spriteName);
 			register.SendMessage("GetRandomName");
