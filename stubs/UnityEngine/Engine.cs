@@ -114,7 +114,11 @@ namespace UnityEngine
 			GameObject go = Roots().FirstOrDefault(r => r.name == path[0] && r.m_Placeholder) ?? new GameObject(path[0], false) { m_Placeholder = true };
 			if (path.Length > 1) go = go.transform.Find(path[1]).gameObject;
 			if (scripts.Contains(typeof(Camera)) && Camera.main == null) go.tag = "MainCamera";   // a scene's first camera is its main one
-			return AddTogether(go, scripts);
+			go.m_ScenePart = true;
+			Component[] placed = AddTogether(go, scripts);
+			// a scene's animation plays its clip as the scene starts (playAutomatically)
+			foreach (Component c in placed) if (c is Animation anim && anim.playAutomatically) anim.Play();
+			return placed;
 		}
 
 		static Component[] AddTogether(GameObject go, Type[] scripts)
@@ -417,6 +421,12 @@ namespace UnityEngine
 			if (given != null)
 				return type == typeof(GameObject) || type == typeof(Object) ? given : type == typeof(Transform) ? given.transform
 					: CanAdd(type) ? given.FindComponent(type) ?? AddComponent(given, type, true) : null;
+			// a part of that name the scene placed under the object, nested as the prefab nests it
+			GameObject part = PlacedPart(parent.transform, name);
+			if (part != null && (type == typeof(GameObject) || type == typeof(Object))) return part;
+			if (part != null && type == typeof(Transform)) return part.transform;
+			Component held = part != null ? part.FindComponent(type) : null;
+			if (held != null) return held;
 			// a field of type Object holds a prefab: a blank placeholder asset, as Resources.Load gives
 			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
@@ -427,8 +437,19 @@ namespace UnityEngine
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
 				foreach (Component c in t.m_GameObject.m_Components)
 					if (c.GetType() == type && !c.m_Destroyed) return c;
-			GameObject part = CreatePlaceholderChild(parent, name);
-			return part.FindComponent(type) ?? AddComponent(part, type, true);
+			GameObject blank = CreatePlaceholderChild(parent, name);
+			return blank.FindComponent(type) ?? AddComponent(blank, type, true);
+		}
+
+		static GameObject PlacedPart(Transform t, string name)
+		{
+			foreach (Transform child in t.m_Children)
+			{
+				if (child.m_GameObject.m_ScenePart && child.name == name && !child.m_Destroyed) return child.m_GameObject;
+				GameObject found = PlacedPart(child, name);
+				if (found != null) return found;
+			}
+			return null;
 		}
 
 		// A field marked [DefaultValue(null)] means "none" when null (NGUI's optional targets): it is not filled.

@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal bool m_KeepOnLoad;
 		internal int m_PlaceholderDepth;
 		internal bool m_Given;         // prefab content the run's input gave: it holds what was given, nothing more
+		internal bool m_ScenePart;     // holds a script the scene placed (the Player's add/place)
 		Transform m_Transform;
 		string m_Tag = "Untagged";
 

@@ -66,12 +66,13 @@ public class FormingTests
 	[Fact]
 	public void FormingWindow_OpensFromTheMainMenuSwitchesTabsAndQuitsBack()
 	{
-		using (GameWorld world = new GameWorld("getCharaList", CharaList, "getBldgList", "{\"success\":1,\"building_list\":[],\"player_notice\":[]}"))
+		using (GameWorld world = new GameWorld("getCharaList", CharaList, "getBldgList", "{\"success\":1,\"building_list\":[],\"player_notice\":[],"
+			+ "\"const_value\":{\"storage_ninja_page\":3,\"storage_pet_page\":2,\"gold_training\":1.5,\"gold_training_pet\":1.2,\"gold_retrain\":1.5}}"))
 		{
 			InVillage();
 			Engine.PlaceInScene(typeof(NvConstructionController), "Construction Controller");
-			Component menu = Engine.PlaceInScene(typeof(NvMainMenuSceneUIView), "MainMenuSceneView");
-			Engine.Step();
+			NvMainMenuSceneUIView menu = Engine.PlaceInScene(typeof(NvMainMenuSceneUIView), "MainMenuSceneView") as NvMainMenuSceneUIView;
+			Assert.True(Until(() => menu.isInited && !NvMainMenuSceneUIView.IsInteractCooldown && !NvStructure.IsInteractCooldown && NvPlayerManager.getInstance().CurrentPlayer.CostSettings.storage_ninja_page == 3));
 			menu.transform.Find("m_btnFunctionGroup4").SendMessage("OnClick");   // the forming button
 			Assert.True(Until(() => Page<NvUIRecruitTabPage2>() != null && Page<NvUIRecruitTabPage2>().mCharaInventory[3].HasChara));
 			Assert.Equal("Scene - ConstructionSite", Application.loadedLevelName);   // added over the village, not changed to
