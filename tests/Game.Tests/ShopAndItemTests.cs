@@ -415,23 +415,27 @@ public class ShopAndItemTests
 		string invite = "{\"success\":1,\"reward_info\":{\"reward_interval_gift\":{\"gift_id\":203410},\"been_invite_reward\":{\"gift_id\":203400},"
 			+ "\"reward_hash\":{}},\"player_invite_info\":{\"invite_code\":\"KAGE01\"},\"share_info\":{\"android\":\"Join me: KAGE01\"},"
 			+ "\"dict\":{\"203400\":{\"name\":\"Welcome\"},\"203410\":{\"name\":\"Fifth\"}}}";
-		using (GameWorld world = new GameWorld("getRewardList", RewardList, "getInviteInfo", invite))
+		System.Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");   // the share goes to the device's plugin
+		try
 		{
-			GameWorld.LogIn(1001);
-			NvRewardGetDlg dlg = OpenRewards();
-			dlg.SendMessage("OnInviteFriendClicked");
-			Assert.True(GameWorld.RunUntil(() => dlg.mInviteFriendInfo.mLblPlayerInviteCode.text == "KAGE01"));
-			dlg.SendMessage("OnShareInvateCodeClicked");
-			dlg.mWeibo.SendMessage("WeiboShareSina");
-			Assert.True(GameWorld.RunUntil(() => Box() != null));
-			Assert.Equal("Join me: KAGE01", Box().m_LblText.text);
-			Assert.False(dlg.mWeibo.mBtnSina.collider.enabled);
-			Box().SendMessage("OnYesClicked");
-			Assert.True(GameWorld.RunUntil(() => dlg.mWeibo.mBtnSina.collider.enabled));
-			GameWorld.RunUntil(() => Box() == null);
-			Engine.FindByPath("EventManager").SendMessage("OnWeiboShare", "0,7");   // the plugin reports the post sent
-			Assert.True(GameWorld.RunUntil(() => Box() != null));
-			Assert.Equal(GameWorld.Manager<NvLocalizationManager>().GetValue("WeiboSuccessSina"), Box().m_LblText.text);
+			using (GameWorld world = new GameWorld("getRewardList", RewardList, "getInviteInfo", invite))
+			{
+				GameWorld.LogIn(1001);
+				NvRewardGetDlg dlg = OpenRewards();
+				dlg.SendMessage("OnInviteFriendClicked");
+				Assert.True(GameWorld.RunUntil(() => dlg.mInviteFriendInfo.mLblPlayerInviteCode.text == "KAGE01"));
+				dlg.SendMessage("OnShareInvateCodeClicked");
+				dlg.mWeibo.SendMessage("WeiboShareSina");
+				Assert.True(GameWorld.RunUntil(() => Box() != null));
+				Assert.Equal("Join me: KAGE01", Box().m_LblText.text);
+				Assert.False(dlg.mWeibo.mBtnSina.collider.enabled);
+				Box().SendMessage("OnYesClicked");
+				Assert.True(GameWorld.RunUntil(() => dlg.mWeibo.mBtnSina.collider.enabled));   // the plugin reported the post sent
+				Assert.Equal("Join me: KAGE01", IxdalorNative.Posts[IxdalorNative.Posts.Count - 1]);
+				Assert.True(GameWorld.RunUntil(() => Box() != null));
+				Assert.Equal(GameWorld.Manager<NvLocalizationManager>().GetValue("WeiboSuccessSina"), Box().m_LblText.text);
+			}
 		}
+		finally { System.Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
 	}
 }
