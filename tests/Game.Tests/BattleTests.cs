@@ -15,7 +15,7 @@ public class BattleTests
 	}
 
 	// An action: the actor (side, box) uses the skill on the target (side, box) with that result; dead: the target falls.
-	static string Act(string type, int skill, int side, int pos, int tside, int tpos, int hp, string result, bool dead = false, string buffs = "")
+	internal static string Act(string type, int skill, int side, int pos, int tside, int tpos, int hp, string result, bool dead = false, string buffs = "")
 	{
 		return "{\"action_type\":\"" + type + "\",\"action_id\":" + skill + ",\"actor\":{\"chara_id\":500001,\"side\":" + side + ",\"position\":" + pos
 			+ ",\"mp_delta\":10" + buffs + "},\"others\":[{\"chara_id\":500001,\"side\":" + tside + ",\"position\":" + tpos + ",\"hp_delta\":" + hp
@@ -23,17 +23,17 @@ public class BattleTests
 	}
 
 	// The battle part of a reply: one fighter a side, the rounds (each a list of actions) and the result.
-	static string Fight(string result, params string[] rounds)
+	internal static string Fight(string result, params string[] rounds)
 	{
 		string r = string.Join(",", rounds.Select((a, i) => "{\"round_num\":" + (i + 1) + ",\"action\":[" + a + "]}"));
 		return "\"p1\":{" + Actor(1, 1) + "},\"p2\":{" + Actor(2, 1) + "},\"round\":{\"Round\":[" + r + "]},\"result\":\"" + result + "\"";
 	}
 
-	const string Win = "\"reward\":{\"exp\":10,\"gold\":50},\"owner\":{\"player_id\":1001,\"gold\":150},\"dict\":{\"500001\":{\"name\":\"Kage\"}}";
+	internal const string Win = "\"reward\":{\"exp\":10,\"gold\":50},\"owner\":{\"player_id\":1001,\"gold\":150},\"dict\":{\"500001\":{\"name\":\"Kage\"}}";
 	const string Rival = ",\"tgt_owner\":{\"player_id\":2002,\"nickname\":\"Rival\"}";
 
 	// The game logged in, the battle scenes placing their scripts as the scenes hold them.
-	static GameWorld World(params string[] replies)
+	internal static GameWorld World(params string[] replies)
 	{
 		GameWorld world = new GameWorld(replies);
 		GameWorld.LogIn(1001);
@@ -57,7 +57,7 @@ public class BattleTests
 		GameWorld.Manager<SceneManager>().ChangeScene(scene);
 	}
 
-	static T Open<T>(int frames = 2000) where T : NvUIDialogBase
+	internal static T Open<T>(int frames = 2000) where T : NvUIDialogBase
 	{
 		T dlg = null;
 		Assert.True(GameWorld.RunUntil(() => (dlg = UnityEngine.Object.FindObjectOfType(typeof(T)) as T) != null && dlg.isRun, frames), typeof(T).Name + " not open");

@@ -9,7 +9,7 @@ public class ShopAndItemTests
 {
 	const string Owner = "\"owner\":{\"user_id\":7,\"player_id\":1001,\"lv\":12,\"gold\":300,\"mcoin\":50,\"maturity\":20,"
 		+ "\"equip_slot\":40,\"energy_pve\":10,\"nickname\":\"Kage\",\"chara_id\":500001,\"school\":1}";
-	const string Dict = "\"dict\":{\"203501\":{\"name\":\"Rice\",\"description\":\"Stamina\"},\"200302\":{\"name\":\"Medicine\"},"
+	internal const string Dict = "\"dict\":{\"203501\":{\"name\":\"Rice\",\"description\":\"Stamina\"},\"200302\":{\"name\":\"Medicine\"},"
 		+ "\"200101\":{\"name\":\"Iron\"},\"200102\":{\"name\":\"Wood\"},\"202501\":{\"name\":\"Scroll\"},\"203601\":{\"name\":\"Charm\"}},"
 		+ "\"resource\":{\"203501\":{\"0\":{\"res_filename\":\"rice\"}},\"203601\":{\"0\":{\"res_filename\":\"charm\"}},\"200101\":{\"0\":{\"res_filename\":\"iron\"}}}";
 	const string Inventory = "{\"success\":1," + Owner + "," + Dict + ",\"mlist\":[{\"material_id\":200101,\"amount\":5,\"price\":40},"
@@ -20,9 +20,9 @@ public class ShopAndItemTests
 	static GameObject Find(string path) { return Engine.FindByPath(path); }
 	static T Get<T>(string path) where T : Component { return Find(path).GetComponent<T>(); }
 	static string Text(string path) { return Get<UILabel>(path).text; }
-	static T[] All<T>() where T : Object { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+	internal static T[] All<T>() where T : Object { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	static string Log(GameWorld world) { return world.ServerLog.ToString(); }
-	static NvItemUseMessage Popup(string name = "mItemUseMsgPrefab") { return Get<NvItemUseMessage>("Singlton/NvCommonUIManager/SystemUICamera/" + name); }
+	internal static NvItemUseMessage Popup(string name = "mItemUseMsgPrefab") { return Get<NvItemUseMessage>("Singlton/NvCommonUIManager/SystemUICamera/" + name); }
 	static NvMessageBox Box() { return All<NvMessageBox>().FirstOrDefault(b => b.isOpened); }
 
 	// The shop as its listener opens it; the charge scene comes with it (the shop hooks the top-up).
@@ -97,7 +97,7 @@ public class ShopAndItemTests
 	}
 
 	// The item dialog as the main menu opens it: Scene_Item holds the dialog, its animation and the animation's listener.
-	static NvUIItemDialog OpenItems()
+	internal static NvUIItemDialog OpenItems()
 	{
 		foreach (System.Type script in new[] { typeof(Animation), typeof(NvAnimListenStop), typeof(NvUIItemDialog) })
 			Engine.PlaceOnLoad("Scene_Item", script, "ItemDlg");
