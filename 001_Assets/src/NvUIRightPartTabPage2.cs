@@ -53,7 +53,7 @@ public class NvUIRightPartTabPage2 : MonoBehaviour,
         if (!mInited) {
             mInited = true;
             mCurrentPlayer = NvPlayerManager.getInstance ().CurrentPlayer;
-            mFormingProxy = mCurrentPlayer.GetProxy (NvConst.EGameProxy.Forming) as NvFormingProxy;
+            mFormingProxy = mCurrentPlayer.GetProxy ((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
 
             mButtonRightDown.eventOnClick += OnBtnRightDownClicked;
 

@@ -177,7 +177,7 @@ public class VillageTests
 			Assert.True(GameWorld.RunUntil(() => ore.visible));   // ready to gather
 			ore.SendMessage("OnClick");
 			Assert.True(GameWorld.RunUntil(() => Money(menu) == "3050"));
-			NvInventoryProxy inventory = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(NV_PROXY.INVENTORY_PROXY) as NvInventoryProxy;
+			NvInventoryProxy inventory = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
 			Assert.Equal(5, inventory.FindMaterial(200100).overlappedCount);
 			Assert.True(Slot(0).GatherCounter > 50f);
 		}

@@ -5,7 +5,6 @@ using System;
 [System.Serializable]
 public class MotionEvent
 {
-    public static class EMotionEvtType { public const int Roletweendone = (int)MotionEvtType.FadeOut; }	// the dead role's fade-out event
     public string m_ResStr = string.Empty;
     public int m_KeyFrameTime;
     public int m_MotionEvtType;
@@ -15,9 +14,9 @@ public class MotionEvent
     public MotionEvent()
     {
         m_KeyFrameTime = 0;
-        m_MotionEvtType = (int)CombatEventType.REVENT_RESEFX;
+        m_MotionEvtType = (int)MotionEvtType.Efx;
         m_ResId = 0;
-        m_EvtListernerType = (int)CombatEventListenerType.CREVENT_EFXLISTENER;
+        m_EvtListernerType = (int)MotionEvtListernerType.Common;
         m_ParaObj = null;
 
     }

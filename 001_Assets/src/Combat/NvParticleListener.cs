@@ -213,7 +213,7 @@ public class NvParticleListener : MonoBehaviour
     public Vector3 GetTargetPos()
     {
            Vector3 targetwolrdpos = Vector3.zero ;
-        if (m_Hunt != null && m_Efx.m_desc.m_EfxType == (int)NvEfxType.EFX_HURT && m_Efx.m_desc.m_FlySpeed > 0)
+        if (m_Hunt != null && m_Efx.m_desc.m_EfxType == (int)EfxType.Hunt && m_Efx.m_desc.m_FlySpeed > 0)
         {
             targetwolrdpos = m_Hunt.transform.position;
         }
@@ -236,11 +236,11 @@ public class NvParticleListener : MonoBehaviour
 
     void GetFlyMove(ref Vector3 targetpos)
     {
-        if (m_Efx.m_desc.m_FlyType == (int)NvEfxFlyType.EFLY_LINE)
+        if (m_Efx.m_desc.m_FlyType == (int)FlyType.Line)
         {
             GetLineFlyMove(ref targetpos);
         }
-        else if (m_Efx.m_desc.m_FlyType == (int)NvEfxFlyType.EFLY_PARABOLA)
+        else if (m_Efx.m_desc.m_FlyType == (int)FlyType.Parabola)
         {
             GetParabolaFlyMove(ref targetpos);
         }
@@ -390,13 +390,13 @@ public class NvParticleListener : MonoBehaviour
             }
 
             List<NvParticle> newefxlist = new List<NvParticle>();
-            if (evtdesc.m_EfxType == (int)NvEfxType.EFX_SELF)
+            if (evtdesc.m_EfxType == (int)EfxType.Attach)
             {
                 CreatOneEfx(efx.m_EfxId, null, ref newefxlist, evtdesc.m_FlyUpMaxOffSet / 1000f);
             }
             else if (evtdesc.m_EfxType == m_Efx.m_desc.m_EfxType)
             {
-                if (evtdesc.m_EfxType == (int)NvEfxType.EFX_HURT && m_Efx.m_HuntTarget != null)
+                if (evtdesc.m_EfxType == (int)EfxType.Hunt && m_Efx.m_HuntTarget != null)
                 {
                     Vector3 curpos = gameObject.transform.position;
                     curpos.y = 0;
@@ -404,22 +404,22 @@ public class NvParticleListener : MonoBehaviour
                     huntpos.y = 0;
                     float dis = (curpos - huntpos).magnitude;
                     float offset = evtdesc.m_FlyUpMaxOffSet / 1000f * (dis / 2);
-                    if (efx.m_AddEfxSizeType == (int)AddEfxSizeType.EDEFAULT)
+                    if (efx.m_AddEfxSizeType == (int)NvEfxEvent.AddEfxSizeType.One)
                     {
                         CreatOneEfx(efx.m_EfxId, m_Efx.m_HuntTarget, ref newefxlist, offset);
                     }
-                    else if (efx.m_AddEfxSizeType == (int)AddEfxSizeType.EDOUBLE)
+                    else if (efx.m_AddEfxSizeType == (int)NvEfxEvent.AddEfxSizeType.Two)
                     {
                         CreatOneEfx(efx.m_EfxId, m_Efx.m_HuntTarget, ref newefxlist, offset);
                         CreatOneEfx(efx.m_EfxId, m_Efx.m_HuntTarget, ref newefxlist, -offset);
                     }
-                    else if (efx.m_AddEfxSizeType == (int)AddEfxSizeType.ETIRPLE)
+                    else if (efx.m_AddEfxSizeType == (int)NvEfxEvent.AddEfxSizeType.Three)
                     {
                         CreatOneEfx(efx.m_EfxId, m_Efx.m_HuntTarget, ref newefxlist, offset);
                         CreatOneEfx(efx.m_EfxId, m_Efx.m_HuntTarget, ref newefxlist, -offset);
                         CreatOneEfx(efx.m_EfxId, m_Efx.m_HuntTarget, ref newefxlist, 5000f);
                     }
-                    else if (efx.m_AddEfxSizeType == (int)AddEfxSizeType.ETARGET)
+                    else if (efx.m_AddEfxSizeType == (int)NvEfxEvent.AddEfxSizeType.HurtersNum)
                     {
                         if (m_Efx.m_Owner != null)
                         {
@@ -438,9 +438,9 @@ public class NvParticleListener : MonoBehaviour
                         }
                     }
                 }
-                else if (evtdesc.m_EfxType == (int)NvEfxType.EFX_SCRTARGET ||
-                 evtdesc.m_EfxType == (int)NvEfxType.EFX_TARTARGET ||
-                 evtdesc.m_EfxType == (int)NvEfxType.EFX_GRID)
+                else if (evtdesc.m_EfxType == (int)EfxType.WorldPosList ||
+                 evtdesc.m_EfxType == (int)EfxType.OneBoxPosMoveList ||
+                 evtdesc.m_EfxType == (int)EfxType.BoxMoveList)
                 {
                     NvParticle childEfx = efxctr.CreateEfx(efx.m_EfxId, gameObject, null, m_Efx.m_IsMirror, 0.5f, m_Efx.m_Speed);
                     if (childEfx != null)
@@ -492,7 +492,7 @@ public class NvParticleListener : MonoBehaviour
     {
         if (para.Length > 0 && particle != null)
         {
-            if (particle.m_desc.m_FlyType == (int)NvEfxFlyType.EFLY_PARABOLA && particle.m_Hurt != null)
+            if (particle.m_desc.m_FlyType == (int)FlyType.Parabola && particle.m_Hurt != null)
             {
                 NvParticleListener listener = particle.m_Obj.GetComponent<NvParticleListener>();
                 if (listener != null)
@@ -557,7 +557,7 @@ public class NvParticleListener : MonoBehaviour
             }
         }
 
-        if (m_Efx.m_desc.m_FlySpeed > 0 && m_Efx.m_desc.m_FlyType == (int)NvEfxFlyType.EFLY_PARABOLA && m_Efx.m_desc.m_FlyUpMaxOffSet > 0)
+        if (m_Efx.m_desc.m_FlySpeed > 0 && m_Efx.m_desc.m_FlyType == (int)FlyType.Parabola && m_Efx.m_desc.m_FlyUpMaxOffSet > 0)
         {
             SetInterpAlg();
         }

@@ -913,10 +913,10 @@ public class NvPlayerBattle : NvTimerListener
 
             switch(currentweapontype)
             {
-                case (int)CharacterWeaponType.BLUNT:
+                case (int)WeaponType.BLUNTWEAPON:
                     name = "se_blunt";
                     break;
-                case (int)CharacterWeaponType.SHARP:
+                case (int)WeaponType.SHARPWEAPON:
                     name = "se_sharp";
                     break;
                 case (int)CharacterWeaponType.Magic:
@@ -948,7 +948,7 @@ public class NvPlayerBattle : NvTimerListener
 
         switch (app.m_CharaType)
         {
-            case (int)CharacterType.CHAR_JOB_BOY:
+            case (int)AppearanceType.BOY:
             if (m_SkillType == 0)
             {
                 name = "se_boy";
@@ -958,7 +958,7 @@ public class NvPlayerBattle : NvTimerListener
                 name = "se_boymagic";
             }
             break;
-            case (int)CharacterType.CHAR_JOB_OJIZ:
+            case (int)AppearanceType.UNCLE:
             if (m_SkillType == 0)
             {
                 name = "se_uncle";
@@ -968,7 +968,7 @@ public class NvPlayerBattle : NvTimerListener
                 name = "se_unclemagic";
             }
             break;
-            case (int)CharacterType.CHAR_JOB_NINJA:
+            case (int)AppearanceType.NINJIA:
             if (m_SkillType == 0)
             {
                 name = "se_ninja";
@@ -978,7 +978,7 @@ public class NvPlayerBattle : NvTimerListener
                 name = "se_ninjamagic";
             }
             break;
-            case (int)CharacterType.CHAR_JOB_LADYBOY:
+            case (int)AppearanceType.LADYBOY:
             if (m_SkillType == 0)
             {
                 name = "se_ladyboy";
@@ -988,7 +988,7 @@ public class NvPlayerBattle : NvTimerListener
                 name = "se_ladyboymagic";
             }
             break;
-            case (int)CharacterType.CHAR_JOB_GIRL:
+            case (int)AppearanceType.GIRL:
             if (m_SkillType == 0)
             {
                 name = "se_girl";
@@ -998,7 +998,7 @@ public class NvPlayerBattle : NvTimerListener
                 name = "se_girlmagic";
             }
             break;
-            case (int)CharacterType.CHAR_JOB_LADY:
+            case (int)AppearanceType.LADY:
             if (m_SkillType == 0)
             {
                 name = "se_lady";
@@ -1008,7 +1008,7 @@ public class NvPlayerBattle : NvTimerListener
                 name = "se_ladymagic";
             }
             break;
-            case (int)CharacterType.CHAR_JOB_KUNNOICHI:
+            case (int)AppearanceType.KUNNOICHI:
             if (m_SkillType == 0)
             {
                 name = "se_kunnoichi";
@@ -1019,52 +1019,52 @@ public class NvPlayerBattle : NvTimerListener
             }
           
             break;
-            case (int)CharacterType.CHAR_JOB_WOLF:
+            case (int)AppearanceType.WOLF:
             name = "se_wolf";
             break;
-            case (int)CharacterType.CHAR_JOB_SNAKE:
+            case (int)AppearanceType.SNAKE:
             name = "se_snake";
             break;
-            case (int)CharacterType.CHAR_JOB_FROG:
+            case (int)AppearanceType.FROG:
             name = "se_frog";
             break;
-            case (int)CharacterType.CHAR_JOB_ANT:
+            case (int)AppearanceType.ANT:
             name = "se_ant";
             break;
-            case (int)CharacterType.CHAR_JOB_SAND:
+            case (int)AppearanceType.SAND:
             name = "se_sand";
             break;
-            case (int)CharacterType.CHAR_JOB_DOG:
+            case (int)AppearanceType.FOX:
             name = "se_fox";
             break;
-            case (int)CharacterType.CHAR_JOB_GHOST:
+            case (int)AppearanceType.GHOSTFIRE:
             name = "se_ghostfire";
             break;
-            case (int)CharacterType.CHAR_JOB_SPRING_ZOMBI:
+            case (int)AppearanceType.ZOMBIE:
             name = "se_zombie";
             break;
-            case (int)CharacterType.CHAR_JOB_SPRING_SKELETON:
+            case (int)AppearanceType.SKELETON:
             name = "se_skeleton";
             break;
-            case (int)CharacterType.CHAR_JOB_SPRING_STONE:
+            case (int)AppearanceType.STONE:
             name = "se_stone";
             break;
-            case (int)CharacterType.CHAR_JOB_SPRING_DEVIL:
+            case (int)AppearanceType.DEVIL:
             name = "se_devil";
             break;
-            case (int)CharacterType.CHAR_JOB_SPRING_WATER:
+            case (int)AppearanceType.GHOST:
             name = "se_ghost";
             break;
-            case (int)CharacterType.CHAR_JOB_RED_SPRING_SATANMONKEY:
+            case (int)AppearanceType.MONKEY:
             name = "se_monkey";
             break;
-            case (int)CharacterType.CHAR_JOB_RED_SPRING_TREE:
+            case (int)AppearanceType.TREE:
             name = "se_tree";
             break;
-            case (int)CharacterType.CHAR_JOB_RED_SPRING_MONS:
+            case (int)AppearanceType.MONST:
             name = "se_monst";
             break;
-            case (int)CharacterType.CHAR_JOB_RED_SPRING_CHICK:
+            case (int)AppearanceType.CHICK:
             name = "se_chick";
             break;
             default:

@@ -110,7 +110,7 @@ public class NvStructure : MonoBehaviour,IPlayerDataListener
         }
 
 		m_Player = NvPlayerManager.getInstance().CurrentPlayer;
-		m_ReqProxy = m_Player.GetProxy((int)NvPlayer.PlayerProxyType.ePPT_Building) as NvPlayerBuildingProxy;
+		m_ReqProxy = m_Player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy;
 		m_ReqProxy.RegisterPlayerDataListener((int)NetworkUtils.ENetworkCmd.eNC_MSG_BLDG_HARVEST, this);
 		m_ReqProxy.RegisterPlayerDataListener((int)NetworkUtils.ENetworkCmd.eNC_MSG_BLDG_UPGRADE,this);
         s_Cooldown = false;
@@ -775,7 +775,7 @@ public class NvStructure : MonoBehaviour,IPlayerDataListener
 		if(player != null)
 		{
 			//Store intance to player's x change proxy so next scene can get info about current selected structure
-			NvPlayerDataXChange dataXChange = player.GetProxy((int)NvPlayer.PlayerProxyType.ePPT_XChange) as NvPlayerDataXChange;
+			NvPlayerDataXChange dataXChange = player.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
 			dataXChange.LastSelectedStructure = this;
 		}
 

@@ -155,8 +155,8 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
             if (m_BuildingLoc != -1)
             {
                 m_Player                            = NvPlayerManager.getInstance().CurrentPlayer;
-                m_ReqProxy                      = m_Player.GetProxy(NvPlayer.EPROXY_TYPE.PROXY_BUILDING) as NvPlayerBuildingProxy;
-                m_DataChangeProxy         = m_Player.GetProxy(NvPlayer.EPROXY_TYPE.PROXY_DATAXCHANGE) as NvPlayerDataXChange;
+                m_ReqProxy                      = m_Player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy;
+                m_DataChangeProxy         = m_Player.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
                 m_ReqProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_BLDG_UPGRADE, this);
                 m_ReqProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_BLDG_SELL, this);
                 m_ReqProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_BLDG_HARVEST, this);
@@ -1138,7 +1138,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
         NvPlayerDataXChange dataProxy = null;
         if (player != null)
         {
-            dataProxy = player.GetProxy(NvPlayer.EPROXY_TYPE.PROXY_DATAXCHANGE) as NvPlayerDataXChange;
+            dataProxy = player.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
         }
         
         if (dataProxy.LastSelectedStructure != null)
@@ -1154,7 +1154,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
         NvPlayerDataXChange dataProxy = null;
         if (player != null)
         {
-            dataProxy = player.GetProxy(NvPlayer.EPROXY_TYPE.PROXY_DATAXCHANGE) as NvPlayerDataXChange;
+            dataProxy = player.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
         }
         
         if (dataProxy.LastSelectedStructure != null)

@@ -101,7 +101,7 @@ public class NvConstructionModel : ModelBase
         NvNetworkHandler nh = NvNetworkHandler.getInstance();
         NetworkArgument args = nh.queryNetworkArgument(30004u);
         args.modifyField("quest_id", questid.ToString());
-        NvPlayerDataXChange xchange = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(PlayerDataXProxyType.PDXPT_DATAXCHANGE) as NvPlayerDataXChange;
+        NvPlayerDataXChange xchange = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
         xchange.LastFinisedQuest = questItem;
         this.requestNetworkMessage(30004u, args);
     }

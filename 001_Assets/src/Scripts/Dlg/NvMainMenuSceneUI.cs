@@ -1293,7 +1293,7 @@ public class NvMainMenuSceneUIView : NvUIDialogBase,IPlayerFieldValueListener
 		
 		if(m_Player == null) return ;
 		
-		NvProxy tempFunc = m_Player.GetProxy((int)NvPlayer.EProxyType.eType_Building);
+		NvProxy tempFunc = m_Player.GetProxy((int)NvProxy.EProxyType.ePT_Building);
 		if(tempFunc != null)
 		{
             NvPlayerBuildingProxy tempFuncBuild = tempFunc as NvPlayerBuildingProxy;
@@ -1325,7 +1325,7 @@ public class NvMainMenuSceneUIView : NvUIDialogBase,IPlayerFieldValueListener
 		bool tempBossState = false;
 		if(m_Player == null){return ;}
 		
-		NvProxy tempFunc = m_Player.GetProxy((int)NvPlayer.EProxyType.eType_Building);
+		NvProxy tempFunc = m_Player.GetProxy((int)NvProxy.EProxyType.ePT_Building);
 		if(tempFunc != null){
 			NvPlayerBuildingProxy tempFuncBuild = tempFunc as NvPlayerBuildingProxy;
 			if(tempFuncBuild != null){

@@ -62,7 +62,7 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
         if (!mInited)
         {
             mCurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
-            mFormingProxy = mCurrentPlayer.GetProxy(E_PlayerProxyType.ePPT_FormingProxy) as NvFormingProxy;
+            mFormingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
 
             for (int i = 0; i < 4; i++)
             {

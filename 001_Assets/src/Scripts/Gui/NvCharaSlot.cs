@@ -154,7 +154,7 @@ public class NvCharaSlot : NvCharaSlotBase
 	}
 	bool CheckSrcNum(NvPetFormingSlot srcSlot)
 	{
-		NvFormingProxy formingProxy = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(NvProxyId.FORMING_PROXY) as NvFormingProxy;
+		NvFormingProxy formingProxy = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
 		NvFormingProxy.FormingCharacter[] chars = formingProxy.PetsOnField;
         int num = 0;
         bool sourceSchool = false;

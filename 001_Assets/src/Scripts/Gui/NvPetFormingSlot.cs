@@ -113,7 +113,7 @@ public class NvPetFormingSlot : NvCharaSlotBase
 	}
 	bool CheckSrcNum(NvCharaSlot srcSlot)
 	{
-		NvFormingProxy formingProxy = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(NvProxyId.FORMING_PROXY) as NvFormingProxy;
+		NvFormingProxy formingProxy = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
 		NvFormingProxy.FormingCharacter[] chars = formingProxy.PetsOnField;
 		int num = 0;
         bool sourceSchool = false;

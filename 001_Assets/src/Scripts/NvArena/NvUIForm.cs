@@ -184,7 +184,7 @@ public class NvUIForm : NvFormTabPage
 
 		mTutorial = NvTutorialManager.getInstance().CurrentTutorial;
         NvPlayer plr = NvPlayerManager.getInstance().CurrentPlayer;
-        mFormingProxy = plr.GetProxy(NvPlayer.ProxyID.FormingProxy) as NvFormingProxy;
+        mFormingProxy = plr.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
     }
 
 	bool IsHaveAnim() { 

@@ -132,7 +132,7 @@ public class NvCharaFormingSlot : NvCharaSlotBase {
         if (result && source is NvCharaSlot)
         {
             NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
-            NvFormingProxy fp = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(NvPlayer.eProxyNames.Forming) as NvFormingProxy;
+            NvFormingProxy fp = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
             NvFormingProxy.FormingCharacter[] chars = fp.CharasOnField;
             int cnt = 0;
             foreach(NvFormingProxy.FormingCharacter item in chars){

@@ -41,7 +41,7 @@ public class NvUIFormingPetTabPage2 : NvUIFormTabBase, IPlayerDataListener {
 		base.ApplyTab();
         m_DlgMgr = UnityEngine.Object.FindObjectOfType(typeof(NvUIDialogManager)) as NvUIDialogManager;
         mCurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
-        mFormingProxy = mCurrentPlayer.GetProxy(ProxyID.PROXY_FORMING) as NvFormingProxy;
+        mFormingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
         mFormingProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_LIST, this);
         mFormingProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_PET_CHANGE_POSITION, this);
 		if (!m_inited) {

@@ -1492,32 +1492,32 @@ public class NvNinjutsuUISceneView : NvTimerListener, IPlayerDataListener
 		/** 网络 */
 		if(mCurrentPlayer != null && mCharaListDataProxy == null)
 		{
-			mCharaListDataProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaList) as NvCharaListDataProxy;
+			mCharaListDataProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaListData) as NvCharaListDataProxy;
 		}
 		if(mCurrentPlayer != null && mCharaListDataProxy != null && mCharaCraftPutOnProxy == null)
 		{
-			mCharaCraftPutOnProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaCraftPutOn) as NvCharaCraftPutOnProxy;
+			mCharaCraftPutOnProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaCraftPutOn) as NvCharaCraftPutOnProxy;
 		}
 		if(mCurrentPlayer != null && mCharaListDataProxy != null && mCharaCraftTakeOffProxy == null)
 		{
-			mCharaCraftTakeOffProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaCraftTakeOff) as NvCharaCraftTakeOffProxy;
+			mCharaCraftTakeOffProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaCraftTakeOff) as NvCharaCraftTakeOffProxy;
 		}
       
 		if(mCurrentPlayer != null && mCharaListDataProxy != null && mShopProxy == null)
 		{
-			mShopProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_Shop) as NvShopProxy;
+			mShopProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Shop) as NvShopProxy;
 		}
 		if(mCurrentPlayer != null && mCharaListDataProxy != null && mCharaCraftStrengthenProxy == null)
 		{
-			mCharaCraftStrengthenProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaCraftStrengthen) as NvCharaCraftStrengthenProxy;
+			mCharaCraftStrengthenProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaCraftStrengthen) as NvCharaCraftStrengthenProxy;
 		}
 		if(mCurrentPlayer != null && mCharaListDataProxy != null && mCharaCraftExchangeProxy == null)
 		{
-			mCharaCraftExchangeProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaCraftExchange) as NvCharaCraftExchangeProxy;
+			mCharaCraftExchangeProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaCraftExchange) as NvCharaCraftExchangeProxy;
 		}
 		if(mCurrentPlayer != null && mCharaListDataProxy != null && mCharaCraftChangeSlotProxy == null)
 		{
-			mCharaCraftChangeSlotProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaCraftChangeSlot) as NvCharaCraftChangeSlotProxy;
+			mCharaCraftChangeSlotProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaCraftChangeSlot) as NvCharaCraftChangeSlotProxy;
 		}
 		registerProxy();
 	}
@@ -2048,7 +2048,7 @@ public class NvNinjutsuUISceneView : NvTimerListener, IPlayerDataListener
 	{
 		int lv = -1;
 		List<NvPlayerBuildingProxy.NvBuildingInstance> buildList = null;
-		NvPlayerBuildingProxy buildingProxy =  mCurrentPlayer.GetProxy( (int)NvPlayer.EProxyType.eProxy_Building ) as NvPlayerBuildingProxy;
+		NvPlayerBuildingProxy buildingProxy =  mCurrentPlayer.GetProxy( (int)NvProxy.EProxyType.ePT_Building ) as NvPlayerBuildingProxy;
 		buildingProxy.GetAllBuildingInstance (600008, out buildList);
 		if(buildList == null)
 		{

@@ -251,7 +251,7 @@ public class NvShopDlg : NvTimerListener, IPlayerDataListener
 	{
         if (mCurrentPlayer != null && m_ShopProxy == null)
         {
-            m_ShopProxy = mCurrentPlayer.GetProxy((int)NetworkUtils.PlayerDataProxies.eShop) as NvShopProxy;
+            m_ShopProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Shop) as NvShopProxy;
             registerProxy();
         }
         InitFramePerfab();

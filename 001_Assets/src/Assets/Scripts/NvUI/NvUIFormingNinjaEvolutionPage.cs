@@ -75,7 +75,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
             m_LocalMgr = Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager;
 
             mCurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
-            mFormingProxy = mCurrentPlayer.GetProxy(NetworkModuleType.ENUM_PROXY.eNMP_FORMING) as NvFormingProxy;
+            mFormingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
 
 
             for (int i = 0; i < 2; i++)

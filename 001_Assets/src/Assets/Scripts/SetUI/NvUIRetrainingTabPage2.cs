@@ -58,8 +58,8 @@ public class NvUIRetrainingTabPage2 : NvUIFormTabBase , IPlayerDataListener
             m_LocalizationMgr = Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager;
             mSoundController = Singlton.getInstance("NvSoundController") as NvSoundController;
             mCurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
-            mFormingProxy = mCurrentPlayer.GetProxy(NvPlayer.EPlayerProxy.eFormingProxy) as NvFormingProxy;
-            mInventoryProxy = mCurrentPlayer.GetProxy(NvPlayer.EPlayerProxy.eInventoryProxy) as NvInventoryProxy;
+            mFormingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
+            mInventoryProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
             m_ButtonAttrLock.eventOnClick += new OnElementTriggered(OnAttrLockClicked);
             m_ButtonRetrain.eventOnClick += new OnElementTriggered(OnRetrainClicked);
             m_AttributeLockView.m_RetrainAttributeView = m_RetrainAttributeView;   // the lock view and the bars show each other's state

@@ -234,15 +234,15 @@ public class NvBuildinglistTabPage : MonoBehaviour, IPlayerDataListener
 		//初始化玩家数据得到相关的代理
 		if(mCurrentPlayer != null && m_PlayerBuildingProxy == null)
 		{
-			m_PlayerBuildingProxy = mCurrentPlayer.GetProxy((int)NvPlayer.ProxyModuleEnum.Building) as NvPlayerBuildingProxy;
+			m_PlayerBuildingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy;
 		}
 		if(mCurrentPlayer != null && m_PlayerDataXChangeProxy == null)
 		{
-			m_PlayerDataXChangeProxy = mCurrentPlayer.GetProxy((int)NvPlayer.ProxyModuleEnum.DataExchange) as NvPlayerDataXChange;
+			m_PlayerDataXChangeProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
 		}
 		if(mCurrentPlayer != null && m_InventoryProxy == null)
 		{
-			m_InventoryProxy = mCurrentPlayer.GetProxy((int)NvPlayer.ProxyModuleEnum.Inventory) as NvInventoryProxy;
+			m_InventoryProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
 		}
 		//注册玩家数据事件
 		if(m_InventoryProxy != null)

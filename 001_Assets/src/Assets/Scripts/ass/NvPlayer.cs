@@ -582,23 +582,4 @@ public class NvPlayer : MonoBehaviour
         E_CHARA_QUEUE,
         _E_EXTEND_SLOT_NUM
     }
-
-    // Other names callers give the proxy slot ids of GetProxy: all point at NvProxy.EProxyType
-    public static class EProxyType { public const int eType_Building = (int)NvProxy.EProxyType.ePT_Building, eProxy_Building = eType_Building,
-        eProxy_Inventory = (int)NvProxy.EProxyType.ePT_Inventory, eProxy_CharaList = (int)NvProxy.EProxyType.ePT_CharaListData,
-        eProxy_CharaCraftPutOn = (int)NvProxy.EProxyType.ePT_CharaCraftPutOn, eProxy_CharaCraftTakeOff = (int)NvProxy.EProxyType.ePT_CharaCraftTakeOff,
-        eProxy_CharaCraftStrengthen = (int)NvProxy.EProxyType.ePT_CharaCraftStrengthen, eProxy_CharaCraftExchange = (int)NvProxy.EProxyType.ePT_CharaCraftExchange,
-        eProxy_CharaCraftChangeSlot = (int)NvProxy.EProxyType.ePT_CharaCraftChangeSlot, eProxy_CharaScrollList = (int)NvProxy.EProxyType.ePT_CharaScrollList,
-        eProxy_CharaScrollUse = (int)NvProxy.EProxyType.ePT_CharaScrollUse, eProxy_DungeonAvail = (int)NvProxy.EProxyType.ePT_DungeonAvail,
-        eProxy_Shop = (int)NvProxy.EProxyType.ePT_Shop, eProxy_treasure = (int)NvProxy.EProxyType.ePT_Collection; }
-    public static class EPlayerProxy { public const int ePlayerBuildingProxy = EProxyType.eProxy_Building, eInventoryProxy = EProxyType.eProxy_Inventory,
-        eCharaScrollListProxy = EProxyType.eProxy_CharaScrollList, eCharaScrollUseProxy = EProxyType.eProxy_CharaScrollUse,
-        eDungeonAvailProxy = EProxyType.eProxy_DungeonAvail, eShopProxy = EProxyType.eProxy_Shop, eFormingProxy = (int)NvProxy.EProxyType.ePT_Forming; }
-    public static class ProxyModuleEnum { public const int Building = EProxyType.eProxy_Building, Inventory = EProxyType.eProxy_Inventory, DataExchange = (int)NvProxy.EProxyType.ePT_PlayerDataXChange; }
-    public static class PlayerProxyType { public const int ePPT_Building = ProxyModuleEnum.Building, ePPT_XChange = ProxyModuleEnum.DataExchange; }
-    public static class EPROXY_TYPE { public const int PROXY_BUILDING = ProxyModuleEnum.Building, PROXY_DATAXCHANGE = ProxyModuleEnum.DataExchange; }
-    public static class NV_PROXY_TYPE { public const int REPUTE_RANKING = (int)NvProxy.EProxyType.ePT_ReputeRanking; }
-    public static class eDataProxyType { public const int eDataProxyType_Forming = EPlayerProxy.eFormingProxy; }
-    public static class ProxyID { public const int FormingProxy = EPlayerProxy.eFormingProxy; }
-    public static class eProxyNames { public const int Forming = EPlayerProxy.eFormingProxy; }
 }

@@ -191,7 +191,7 @@ public class TrapSetView : NvUIBase, IPlayerDataListener
 			return -2;
 		}
 
-		m_traps = m_InventoryProxy.GetItems((int)NvInventoryProxy.NvOverlappableItem.EOverlappableItemType.eOIT_TRAP, false);
+		m_traps = m_InventoryProxy.GetItems((int)NvInventoryProxy.EInventoryMask.eIM_TrapInventory, false);
 		if (null != m_traps && 0 < m_traps.Count)
 		{
 			NvInventoryProxy.NvOverlappableItem defTrap = null;

@@ -52,7 +52,7 @@ public class TreasureBattleListModel : MonoBehaviour, IPlayerDataListener
 	void Awake()
 	{
 		m_OriginalBatMod = (Singlton.getInstance("NvBattleManager") as NvBattleManager).GetBattleType();
-		mProxy = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_treasure) as CollectionProxy;
+		mProxy = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Collection) as CollectionProxy;
 		mProxy.RegisterPlayerDataListener(NetworkUtils.ENetworkCmd.eNC_MSG_COLLECTION_BATTLE_HISTORY, this);
 		mProxy.RegisterPlayerDataListener(NetworkUtils.ENetworkCmd.eNC_MSG_COLLECTION_BATTLE, this);
 		mProxy.RegisterPlayerDataListener(NetworkUtils.ENetworkCmd.eNC_MSG_COLLECTION_REVENGE, this);

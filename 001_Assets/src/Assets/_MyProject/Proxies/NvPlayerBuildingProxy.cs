@@ -137,7 +137,7 @@ public class NvPlayerBuildingProxy : NvProxy
 				filledStatus[(int)EConditionCatagory.eCC_Money] = false;
             }
 
-			NvInventoryProxy inventoryProxy = p.GetProxy(NV_PROXY.INVENTORY_PROXY) as NvInventoryProxy;
+			NvInventoryProxy inventoryProxy = p.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
 			int matIdx = 0;
 			const int MAX_MAT = 2;
 			foreach(NvBuildingRequirements.NvMaterialObj mat in requiredMaterialList)
@@ -163,7 +163,7 @@ public class NvPlayerBuildingProxy : NvProxy
 				matIdx++;
 			}
 
-			NvPlayerBuildingProxy buildingProxy = p.GetProxy(NV_PROXY.BUILDING_PROXY) as NvPlayerBuildingProxy;
+			NvPlayerBuildingProxy buildingProxy = p.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy;
 			int bldgIdx = 0;
 			const int MATX_BUILDING = 1;
 			foreach(NvBuildingRequirements.NvBuidlingObj bldg in requiredBuildingList)
@@ -616,7 +616,7 @@ public class NvPlayerBuildingProxy : NvProxy
 
         if(mInventoryProxy == null)
         {
-            mInventoryProxy = mPlayer.GetProxy(NV_PROXY.INVENTORY_PROXY) as NvInventoryProxy;  
+            mInventoryProxy = mPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;  
         }
 		NvBuildingInfo buildingInfo = null;
 		if(BuildingInfoFAtlocation.TryGetValue(location, out buildingInfo))
@@ -797,7 +797,7 @@ public class NvPlayerBuildingProxy : NvProxy
 		}
 		if(mInventoryProxy == null)
 		{
-			mInventoryProxy = mPlayer.GetProxy(NV_PROXY.INVENTORY_PROXY) as NvInventoryProxy;
+			mInventoryProxy = mPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
 		}
 		mInventoryProxy.UpdateMetarialInventoryFromBldgContents(msg);
 	}

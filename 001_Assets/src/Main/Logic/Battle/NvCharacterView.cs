@@ -767,7 +767,7 @@ public class NvCharacterView: MonoBehaviour
             MotionEvent eventRoleDead = null; 
             foreach( var item in MotionListener.m_CurMotion.m_MotionEvtList )
             {
-                if( item.m_MotionEvtType == MotionEvent.EMotionEvtType.Roletweendone )
+                if( item.m_MotionEvtType == (int)MotionEvtType.FadeOut )
                 {
                     eventRoleDead = item;
                     break; 

@@ -61,12 +61,6 @@ public static class NvConst
 		public const int RIGHT_WEAPON = 5;
 	}
 
-	// proxy slots of NvPlayer.GetProxy
-	public static class EGameProxy
-	{
-		public const int Forming = 24;
-	}
-
 	// the access code of NvFormingProxy.RequestCharaList
 	public enum eCharacterType
 	{

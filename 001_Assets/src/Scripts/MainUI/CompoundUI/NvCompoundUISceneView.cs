@@ -409,27 +409,27 @@ public class NvCompoundUISceneView : NvTimerListener, IPlayerDataListener
 	{
 		if (mCurrentPlayer != null && mCharaScrollListProxy == null)
 		{
-			mCharaScrollListProxy = (mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.eCharaScrollListProxy) as NvCharaScrollListProxy);
+			mCharaScrollListProxy = (mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaScrollList) as NvCharaScrollListProxy);
 		}
 		
 		if (mCurrentPlayer != null && mCharaScrollUseProxy == null)
 		{
-			mCharaScrollUseProxy = (mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.eCharaScrollUseProxy) as NvCharaScrollUseProxy);
+			mCharaScrollUseProxy = (mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaScrollUse) as NvCharaScrollUseProxy);
 		}
 		
 		if (mCurrentPlayer != null && mInventoryProxy == null)
 		{
-			mInventoryProxy = (mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.eInventoryProxy) as NvInventoryProxy);
+			mInventoryProxy = (mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy);
 		}
 		
 		if (mCurrentPlayer != null && mDungeonAvailProxy == null)
 		{
-			mDungeonAvailProxy = (mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.eDungeonAvailProxy) as NvDungeonAvailProxy);
+			mDungeonAvailProxy = (mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_DungeonAvail) as NvDungeonAvailProxy);
 		}
 		
 		if (mCurrentPlayer != null && mShopProxy == null)
 		{
-			mShopProxy = (mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.eShopProxy) as NvShopProxy);
+			mShopProxy = (mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Shop) as NvShopProxy);
 		}
 		
 		mScrollBagList.ClearAllItem(false);
@@ -1417,7 +1417,7 @@ public class NvCompoundUISceneView : NvTimerListener, IPlayerDataListener
 		}
 
         //再消耗支 建造物CD需要清理
-        (mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.ePlayerBuildingProxy) as NvPlayerBuildingProxy).SetConsDetailDirty();
+        (mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy).SetConsDetailDirty();
 	}
 
 	private void ScrollUseAniInit()
@@ -1493,7 +1493,7 @@ public class NvCompoundUISceneView : NvTimerListener, IPlayerDataListener
 	{
 		int result = -1;
         List<NvPlayerBuildingProxy.NvBuildingInstance> tmpBuildings = null;
-        NvPlayerBuildingProxy playerBuildingProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EPlayerProxy.ePlayerBuildingProxy) as NvPlayerBuildingProxy;
+        NvPlayerBuildingProxy playerBuildingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy;
         playerBuildingProxy.GetAllBuildingInstance(600008, out tmpBuildings);
         if (null == tmpBuildings)
         {

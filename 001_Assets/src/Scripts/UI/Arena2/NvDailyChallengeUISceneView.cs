@@ -203,7 +203,7 @@ public class NvDailyChallengeUISceneView : NvUIDialogTabPage, IPlayerDataListene
     {
         if (mCurrentPlayer != null && mChallengeInitProxy == null)
         {
-            mChallengeInitProxy = mCurrentPlayer.GetProxy(NvProxyFactory.E_PROXY_TYPE.EPT_CHALLENGE_INIT) as NvChallengeInitProxy;
+            mChallengeInitProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_ChallengeInit) as NvChallengeInitProxy;
         }
         this.registerProxy();
     }

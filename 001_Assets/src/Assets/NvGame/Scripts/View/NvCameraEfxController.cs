@@ -42,11 +42,11 @@ public class NvCameraEfxController : MonoBehaviour
 
 
         m_CurCameraEfx = skillins.m_Desc.m_CameraEfx;
-        if (m_CurCameraEfx.m_CamerEfxType == (int)E_CAMERA_EFX_TYPE.COLOR)
+        if (m_CurCameraEfx.m_CamerEfxType == (int)CamerEfxType.ChangeSceneObjectColor)
         {
             mColorChange.Play(NvSceneChangeColor.E_TYPE.E_ONCE, skillins.m_Desc.m_CameraEfx.m_Color.ToColor(), 0.2f);
         }
-        else if (m_CurCameraEfx.m_CamerEfxType == (int)E_CAMERA_EFX_TYPE.SPEEDLINE)
+        else if (m_CurCameraEfx.m_CamerEfxType == (int)CamerEfxType.KeepOutSceneObject)
         {
             GetSpeedLine().SetColor(m_CurCameraEfx.m_Color.ToColor());
             if (m_CurCameraEfx.m_MoveDistance != null && m_CurCameraEfx.m_MoveSpeed != null)
@@ -68,7 +68,7 @@ public class NvCameraEfxController : MonoBehaviour
 
         ///-------------产出Handle---------
         NvPlayerBattle attackerbattle = skillins.m_Attacker.GetComponent<NvPlayerBattle>();
-        if (m_CurCameraEfx.m_CameraEfxOverType == (int) E_CAMERA_EFX_OVER_TYPE.AnimationPlayEnd)
+        if (m_CurCameraEfx.m_CameraEfxOverType == (int) CameraEfxOverType.SkillOver)
         {
             NvCamerEfxHandle handle
                 = new NvCamerEfxHandle( true
@@ -76,7 +76,7 @@ public class NvCameraEfxController : MonoBehaviour
                                         , NvCamerEfxHandle.CameraEfxHandleType.Over);
             attackerbattle.m_CameraEfxHandle.AddHandle(NvCamerEfxHandle.CameraEfxHandleType.Over, handle);
         }
-        else if ( m_CurCameraEfx.m_CameraEfxOverType == (int) E_CAMERA_EFX_OVER_TYPE.Hit )
+        else if ( m_CurCameraEfx.m_CameraEfxOverType == (int) CameraEfxOverType.SkillHit )
         {
             NvCamerEfxHandle lengqueEndHandle
                 = new NvCamerEfxHandle(true, new NvCamerEfxHandle.CameraEfxHandle(ResetCameraEfxAndVisablePlayer),
@@ -89,8 +89,8 @@ public class NvCameraEfxController : MonoBehaviour
     /// 该函数不需要 设置 特效持续结束时间
     public void SetCameraEfx(NvCameraEfx efx, Dictionary<GameObject,GameObject> Visableplayers)
     {
-        if ( efx.m_PlayerVisableType != (int) E_CAMERA_EFX_VISABLE_PLAYER_TYPE.SPECIALPLAYERS ||
-             efx.m_CameraEfxOverType != (int) E_CAMERA_EFX_OVER_TYPE.ExternalControl)
+        if ( efx.m_PlayerVisableType != (int) PlayerVisableType.None ||
+             efx.m_CameraEfxOverType != (int) CameraEfxOverType.None)
         {
             Utility.DebugLogError("Check it!!");
             return;
@@ -98,11 +98,11 @@ public class NvCameraEfxController : MonoBehaviour
 
         ResetCameraEfxAndVisablePlayer();
         m_CurCameraEfx = efx;
-        if (m_CurCameraEfx.m_CamerEfxType == (int)E_CAMERA_EFX_TYPE.COLOR)
+        if (m_CurCameraEfx.m_CamerEfxType == (int)CamerEfxType.ChangeSceneObjectColor)
         {
             mColorChange.Play(NvSceneChangeColor.E_TYPE.E_ONCE, m_CurCameraEfx.m_Color.ToColor(), 0.2f);
         }
-        else if (m_CurCameraEfx.m_CamerEfxType == (int)E_CAMERA_EFX_TYPE.SPEEDLINE)
+        else if (m_CurCameraEfx.m_CamerEfxType == (int)CamerEfxType.KeepOutSceneObject)
         {
             GetSpeedLine().SetColor(m_CurCameraEfx.m_Color.ToColor());
             if (m_CurCameraEfx.m_MoveDistance != null && m_CurCameraEfx.m_MoveSpeed != null)
@@ -127,11 +127,11 @@ public class NvCameraEfxController : MonoBehaviour
         }
         ResetCameraEfxAndVisablePlayer();
         m_CurCameraEfx = efx.m_desc.m_CameEfx;
-        if (m_CurCameraEfx.m_CamerEfxType == (int)E_CAMERA_EFX_TYPE.COLOR)
+        if (m_CurCameraEfx.m_CamerEfxType == (int)CamerEfxType.ChangeSceneObjectColor)
         {
             mColorChange.Play(NvSceneChangeColor.E_TYPE.E_ONCE, m_CurCameraEfx.m_Color.ToColor(),  0.2f);
         }
-        else if (m_CurCameraEfx.m_CamerEfxType == (int)E_CAMERA_EFX_TYPE.SPEEDLINE)
+        else if (m_CurCameraEfx.m_CamerEfxType == (int)CamerEfxType.KeepOutSceneObject)
         {
             GetSpeedLine().SetColor(m_CurCameraEfx.m_Color.ToColor());
             if (m_CurCameraEfx.m_MoveDistance != null && m_CurCameraEfx.m_MoveSpeed != null)
@@ -216,12 +216,12 @@ public class NvCameraEfxController : MonoBehaviour
 
         switch (m_CameEfx.m_PlayerVisableType)
         {
-            case (int) E_CAMERA_EFX_VISABLE_PLAYER_TYPE.ONESELF:
+            case (int) PlayerVisableType.Owner:
             {
                 vismap[m_Owner] = m_Owner;
             } break;
 
-            case (int) E_CAMERA_EFX_VISABLE_PLAYER_TYPE.TEAM:
+            case (int) PlayerVisableType.OwnerTeam:
             {
                 int teamid = fc.GetTeam(m_Owner);      //MayBE  the self is Null
                 if (teamid == 0)
@@ -250,7 +250,7 @@ public class NvCameraEfxController : MonoBehaviour
 
             break;
 
-            case (int) E_CAMERA_EFX_VISABLE_PLAYER_TYPE.TARGET:
+            case (int) PlayerVisableType.HunterTeam:
             {
                 ///---------Player Target-------
                 List<GameObject> targetlist =  GetTargets(m_Owner);
@@ -285,7 +285,7 @@ public class NvCameraEfxController : MonoBehaviour
 
             }
             break;
-            case (int) E_CAMERA_EFX_VISABLE_PLAYER_TYPE.SPECIALTARGETINORORIGHT:
+            case (int) PlayerVisableType.OwnerAndHuntTargets:
                 vismap[m_Owner] = m_Owner;
                 ///---------Player self--------
                 List<GameObject> targetlist1 = GetTargets(m_Owner);
@@ -352,7 +352,7 @@ public class NvCameraEfxController : MonoBehaviour
 
     private void UpdateCameraEfx()
     {
-        if (m_CurCameraEfx != null && m_CurCameraEfx.m_CameraEfxOverType == (int)E_CAMERA_EFX_OVER_TYPE.PassTime)
+        if (m_CurCameraEfx != null && m_CurCameraEfx.m_CameraEfxOverType == (int)CameraEfxOverType.TimeOver)
         {
             m_PassTime += Time.deltaTime;
             if (m_PassTime > m_CurCameraEfx.m_Passtime)

@@ -27,8 +27,6 @@ public class NvInventoryProxy : NvProxy
 		public string itemIcon;
 		public int req_lv;
 		public int if_multi;
-		// the item kind as TrapSetView passes it to GetItems: the inventory mask bit of that kind
-		public enum EOverlappableItemType { eOIT_TRAP = (int)EInventoryMask.eIM_TrapInventory }
 
 		public NvOverlappableItem ()
 		{

@@ -10,8 +10,6 @@ public class NvFormingProxy : NvProxy
 		Pet,
 		Unknow
 	}
-	// the FormingCharacter.charaType values (an int) as NvUIContinuousResult names them
-	public static class EFormType { public const int eFormType_Char = (int)FormingCharacterType.Chara, eFormType_Spt = (int)FormingCharacterType.Pet; }
 
 	public class FormingCharacter
 	{

@@ -236,8 +236,8 @@ public class TreasureListTabPage : NvUIDialogTabPage,IPlayerDataListener
         m_TrapSetView.eventOnSetTrap += OnSetTrap;
 
         m_CurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
-        m_CollectionProxy = m_CurrentPlayer.GetProxy(NvPlayerProxy.NvProxyType.COLLECTION) as CollectionProxy;
-        m_InventoryProxy = m_CurrentPlayer.GetProxy(NvPlayerProxy.NvProxyType.MATERIAL) as NvInventoryProxy;
+        m_CollectionProxy = m_CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Collection) as CollectionProxy;
+        m_InventoryProxy = m_CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
         m_TrapSetView.m_InventoryProxy = m_InventoryProxy;
         m_TrapSetView.m_CollectionProxy = m_CollectionProxy;
         m_TrapSetView.Owner = gameObject;

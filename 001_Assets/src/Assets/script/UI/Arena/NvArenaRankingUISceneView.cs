@@ -36,7 +36,7 @@ public class NvArenaRankingUISceneView : NvUIDialogTabPage, IPlayerDataListener
 
         mCurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
         if (mCurrentPlayer != null && mReputeRankingProxy == null)
-            mReputeRankingProxy = mCurrentPlayer.GetProxy(NvPlayer.NV_PROXY_TYPE.REPUTE_RANKING) as NvReputeRankingProxy;
+            mReputeRankingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_ReputeRanking) as NvReputeRankingProxy;
 
         if (mSoundController == null)
             mSoundController = Singlton.getInstance("NvSoundController") as NvSoundController;

@@ -343,7 +343,7 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
         retEffect.m_TargetPosList.Clear();
         switch (desc.m_EfxType)
         {
-            case (int)eEfxShotType.EfxTargetArea:
+            case (int)EfxType.BoxMoveList:
                 {
                     List<int> tmplist = this.GetParamBoxIndexList(desc.m_EfxId);
 
@@ -359,7 +359,7 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
                     }
                 }
                 break;
-            case (int)eEfxShotType.EfxOnePoint:
+            case (int)EfxType.OneBoxPosMoveList:
                 {
 
                     List<Vector3> tmplist = GetParamVectorList(desc.m_EfxId);
@@ -380,7 +380,7 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
                     }
                 }
                 break;
-            case (int)eEfxShotType.EfxChangeArea:
+            case (int)EfxType.WorldPosList:
                 {
                     List<Vector3> tmplist = GetParamVectorList(desc.m_EfxId);
                     Vector3 tmppos = NvGlobalFunc.GetFightPostionController().GetMidPosOfTwoTeam();
@@ -394,9 +394,9 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
                     }
                 }
                 break;
-            case (int)eEfxShotType.EfxTargetPeople:
+            case (int)EfxType.Attach:
                 break;
-            case (int)eEfxShotType.EfxPeopleToPeople:
+            case (int)EfxType.Hunt:
                 break;
         }
 
@@ -440,14 +440,14 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
     public void SetParentHunterandOwner(ref NvParticle retEffect, GameObject obj, GameObject huntobj)
     {
 
-        if (retEffect.m_desc.m_EfxType == (int)eEfxShotType.EfxTargetPeople || retEffect.m_desc.m_EfxType == (int)eEfxShotType.EfxPeopleToPeople)
+        if (retEffect.m_desc.m_EfxType == (int)EfxType.Attach || retEffect.m_desc.m_EfxType == (int)EfxType.Hunt)
         {
             GameObject attachobj = GetEfxAttachObj(ref retEffect, obj);
             retEffect.m_Parent = attachobj;
-            if (retEffect.m_desc.m_EfxType == (int)eEfxShotType.EfxPeopleToPeople)
+            if (retEffect.m_desc.m_EfxType == (int)EfxType.Hunt)
             {
                 retEffect.m_Owner = obj;
-                GameObject neckobjHunter = GeBoneObjByType((int)eEfxAtachType.EfxForceAttachCenter, huntobj);
+                GameObject neckobjHunter = GeBoneObjByType((int)AttachType.Waist, huntobj);
                 retEffect.m_HuntTarget = neckobjHunter;
             }
         }
@@ -478,14 +478,14 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
         Vector3 initpos = Vector3.zero;
         switch (desc.m_EfxType)
         {
-            case (int)eEfxShotType.EfxTargetPeople:
-            case (int)eEfxShotType.EfxPeopleToPeople:
+            case (int)EfxType.Attach:
+            case (int)EfxType.Hunt:
                 {
                     GameObject attachobj = GetEfxAttachObj(ref retEffect, obj);
                     initpos = attachobj.transform.position;
                 }
                 break;
-            case (int)eEfxShotType.EfxChangeArea:
+            case (int)EfxType.WorldPosList:
                 {
                     List<Vector3> tmplist = GetParamVectorList(desc.m_EfxId);
                     Vector3 tmppos = NvGlobalFunc.GetFightPostionController().GetMidPosOfTwoTeam();
@@ -499,7 +499,7 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
                     }
                 }
                 break;
-            case (int)eEfxShotType.EfxTargetArea:
+            case (int)EfxType.BoxMoveList:
                 {
 
                     List<int> tmplist = this.GetParamBoxIndexList(desc.m_EfxId);
@@ -515,7 +515,7 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
                     }
                 }
                 break;
-            case (int)eEfxShotType.EfxOnePoint:
+            case (int)EfxType.OneBoxPosMoveList:
                 {
 
 
@@ -581,12 +581,12 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
         GameObject retObj = GameObject.Find(BonePath);
         if (retObj == null)
         {
-            BonePath = GetRealBoneByType((int)eEfxAtachType.EfxForceAttachRoot, obj);
+            BonePath = GetRealBoneByType((int)AttachType.Root, obj);
             retObj = GameObject.Find(BonePath);
         }
         if (retObj == null)
         {
-            BonePath = GetRealBoneByType((int)eEfxAtachType.EfxForceAttachFoot, obj);
+            BonePath = GetRealBoneByType((int)AttachType.Base, obj);
             retObj = GameObject.Find(BonePath);
         }
         if (retObj == null)
@@ -601,17 +601,17 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
         string retStrPath = string.Empty;
         switch (mtype)
         {
-            case (int)eEfxAtachType.EfxForceAttachRoot:
+            case (int)AttachType.Root:
                 if (obj.transform.root == null)
                 {
                     Utility.DebugLogError("Check it! AttachType.Root  obj.name: " + obj.name);
                 }
                 retStrPath = obj.transform.root.gameObject.name + "/" + obj.name + "/root";
                 break;
-            case (int)eEfxAtachType.EfxForceAttachCenter:
+            case (int)AttachType.Waist:
                 retStrPath = obj.transform.root.gameObject.name + "/" + obj.name + "/root/spine";
                 break;
-            case (int)eEfxAtachType.EfxForceAttachNeck:
+            case (int)AttachType.Head:
                 retStrPath = obj.transform.root.gameObject.name + "/" + obj.name + "/root/spine/neck/head";
                 break;
         }

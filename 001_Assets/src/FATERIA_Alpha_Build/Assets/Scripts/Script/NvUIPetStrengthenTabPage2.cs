@@ -76,7 +76,7 @@ public class NvUIPetStrengthenTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			{
 				mButtonBeginLineage.eventOnClick += HandleMButtonBeginLineageeventOnClick;
 				mCurrentPlayer = NvPlayerManager.getInstance().CurrentPlayer;
-				mFormingProxy = mCurrentPlayer.GetProxy(NvPlayer.eDataProxyType.eDataProxyType_Forming) as NvFormingProxy;
+				mFormingProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy;
 				for (int i = 0; i < 4; i++)
 				{
 					mOriginPos[i] = mLineageCharas[i].transform.localPosition;

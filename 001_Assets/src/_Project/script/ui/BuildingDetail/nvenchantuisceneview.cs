@@ -435,15 +435,15 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 	private void InternalInit()
 	{
 		if(mCurrentPlayer != null && mCharaScrollListProxy == null)
-			mCharaScrollListProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaScrollList) as NvCharaScrollListProxy;
+			mCharaScrollListProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaScrollList) as NvCharaScrollListProxy;
 		if(mCurrentPlayer != null && mCharaScrollUseProxy == null)
-			mCharaScrollUseProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_CharaScrollUse) as NvCharaScrollUseProxy;
+			mCharaScrollUseProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_CharaScrollUse) as NvCharaScrollUseProxy;
 		if(mCurrentPlayer != null && mInventoryProxy == null)
-			mInventoryProxy = mCurrentPlayer.GetProxy ((int)NvPlayer.EProxyType.eProxy_Inventory) as NvInventoryProxy;
+			mInventoryProxy = mCurrentPlayer.GetProxy ((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
 		if (mCurrentPlayer != null && mDungeonAvailProxy == null)
-			mDungeonAvailProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_DungeonAvail) as NvDungeonAvailProxy;
+			mDungeonAvailProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_DungeonAvail) as NvDungeonAvailProxy;
 		if (mCurrentPlayer != null && mShopProxy == null)
-			mShopProxy = mCurrentPlayer.GetProxy((int)NvPlayer.EProxyType.eProxy_Shop) as NvShopProxy;
+			mShopProxy = mCurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Shop) as NvShopProxy;
 		
 		mScrollBagList.ClearAllItem(false);
 
@@ -1380,7 +1380,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 			
 		}
 		
-		NvPlayerBuildingProxy proxy = (mCurrentPlayer.GetProxy((int)(NvPlayer.EProxyType.eProxy_Building)) as NvPlayerBuildingProxy);
+		NvPlayerBuildingProxy proxy = (mCurrentPlayer.GetProxy((int)(NvProxy.EProxyType.ePT_Building)) as NvPlayerBuildingProxy);
 		proxy.SetConsDetailDirty();
 	}
 	#region scroll use ani
@@ -1459,7 +1459,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 		int level = -1;
         List<NvPlayerBuildingProxy.NvBuildingInstance> instancelist = null;
 
-        NvPlayerBuildingProxy bproxy = (mCurrentPlayer.GetProxy((int)(NvPlayer.EProxyType.eProxy_Building)) as NvPlayerBuildingProxy);
+        NvPlayerBuildingProxy bproxy = (mCurrentPlayer.GetProxy((int)(NvProxy.EProxyType.ePT_Building)) as NvPlayerBuildingProxy);
         bproxy.GetAllBuildingInstance(600003, out instancelist);
         if (instancelist == null)
         {

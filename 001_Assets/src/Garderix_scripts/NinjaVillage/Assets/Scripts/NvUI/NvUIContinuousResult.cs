@@ -149,7 +149,7 @@ public class NvUIContinuousResult : NvUIBase
     {
         if (chr != null)
         {
-            if(chr.charaType == NvFormingProxy.EFormType.eFormType_Char) // char
+            if(chr.charaType == (int)NvFormingProxy.FormingCharacterType.Chara) // char
             {
                 mNinjaName.setVisible(true);
 			
@@ -183,7 +183,7 @@ public class NvUIContinuousResult : NvUIBase
 			
 
             }
-            else if(chr.charaType == NvFormingProxy.EFormType.eFormType_Spt) //pet
+            else if(chr.charaType == (int)NvFormingProxy.FormingCharacterType.Pet) //pet
             {
                 mNinjaName.setVisible(false);
 

@@ -97,7 +97,7 @@ public class NvShoutBoxController : MonoBehaviour, IPlayerDataListener
             {
                 m_Player = NvPlayerManager.getInstance().CurrentPlayer;
                 if (m_Player != null)
-                    mBProxy = m_Player.GetProxy(NvPlayer.EProxyType.eProxy_Building) as NvPlayerBuildingProxy;
+                    mBProxy = m_Player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy;
             }
 
             if (mBProxy != null)
