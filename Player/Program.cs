@@ -28,7 +28,7 @@ public static class Program
 		Console.OutputEncoding = Encoding.UTF8;
 		Start();
 		string line;
-		while ((line = Console.ReadLine()) != null && Command(line)) { }
+		while (!Engine.HasQuit && (line = Console.ReadLine()) != null && Command(line)) { }	// the game's quit ends the run too
 		return 0;
 	}
 
@@ -114,7 +114,7 @@ public static class Program
 	static void Frames(int n)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int i = 1; i <= n; i++)
+		for (int i = 1; i <= n && !Engine.HasQuit; i++)
 		{
 			Engine.Step();
 			int wait = (int)(i * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds);

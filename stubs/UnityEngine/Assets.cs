@@ -105,7 +105,22 @@ namespace UnityEngine
 		public Texture GetTexture(string propertyName) { return m_Textures.TryGetValue(propertyName, out Texture t) ? t : null; }
 	}
 
-	public sealed class AudioClip : Object { }
+	// A sound file of Resources: blank, with no samples, so its length is 0.
+	public sealed class AudioClip : Object { internal float m_Length; }
+
+	// Plays a clip with no audio device: a clip ends by itself once its length has played (a blank clip on the next
+	// frame); a looped one plays until it is stopped.
+	public sealed class AudioSource : Behaviour
+	{
+		bool m_Playing;
+		float m_Start;
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public float volume { get; set; } = 1f;
+		public bool isPlaying { get { return m_Playing && clip != null && (loop || Time.realtimeSinceStartup <= m_Start + clip.m_Length); } }
+		public void Play() { m_Playing = true; m_Start = Time.realtimeSinceStartup; }
+		public void Stop() { m_Playing = false; }
+	}
 
 	// A downloaded asset bundle: its content is engine data the project does not have, so the main asset is a placeholder.
 	public sealed class AssetBundle : Object

@@ -23,6 +23,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 		static string s_PendingLevel;
 		static bool s_PendingAdditive;
+		static bool s_Quitting;
 		static readonly List<Tuple<string, Type, string>> s_ScenePlacements = new List<Tuple<string, Type, string>>();
 		static readonly List<Tuple<string, Type, string, string>> s_Parts = new List<Tuple<string, Type, string, string>>();
 		static readonly List<GameObject> s_Given = new List<GameObject>();
@@ -30,6 +31,8 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by game code that the engine caught and logged, as Unity does.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		public static int FrameCount { get; private set; }
+		/// <summary>True once the app has quit (Application.Quit): the Player ends its run.</summary>
+		public static bool HasQuit { get; private set; }
 
 		class Invocation { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
@@ -59,6 +62,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_Started && Runs(mb)) Call(mb, "LateUpdate");
 			ResumeCoroutines(true);
 			RunDestroys();
+			RunQuit();
 			RunLevelLoad();
 		}
 
@@ -74,6 +78,7 @@ namespace UnityEngine
 			s_Invokes.Clear();
 			s_PendingDestroy.Clear();
 			s_PendingLevel = null;
+			s_Quitting = HasQuit = false;
 			s_ScenePlacements.Clear();
 			s_Parts.Clear();
 			s_Given.Clear();
@@ -585,6 +590,19 @@ namespace UnityEngine
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.m_KeepOnLoad = true;
+		}
+
+		internal static void Quit() { s_Quitting = true; }
+
+		// the app quits at the end of the frame: every object hears OnApplicationQuit, then the world is destroyed
+		static void RunQuit()
+		{
+			if (!s_Quitting) return;
+			s_Quitting = false;
+			HasQuit = true;
+			s_PendingLevel = null;
+			foreach (GameObject go in SceneObjects()) Deliver(go, "OnApplicationQuit", null);
+			foreach (GameObject root in Roots()) DestroyNow(root);
 		}
 
 		internal static void LoadLevel(string name, bool additive)

@@ -56,6 +56,10 @@ namespace UnityEngine
 		// Loads an empty scene of that name at the end of the frame (the scenes are engine data the project does not have).
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, false); }
 		public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true); }
+		// Ends the app at the end of the frame (OnApplicationQuit to every object, the world destroyed; the Player stops).
+		public static void Quit() { Engine.Quit(); }
+		// No browser: the address is printed.
+		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
 	}
 
 	public static class Debug

@@ -612,33 +612,11 @@ public static class Utility
 		DebugLog("CloseSdkKeyBackFinish: " + m_SdkKeyBackClosed);
 	}
 
-	// quits as Application.Quit does: every object hears OnApplicationQuit, then the world is destroyed
+	// quits the game: the engine ends the app
 	public static void QuitGame()
 	{
 		DebugLog("QuitGame");
-		List<GameObject> roots = new List<GameObject>();
-		foreach (UnityEngine.Object obj in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
-		{
-			GameObject go = obj as GameObject;
-			if (go != null && go.transform.parent == null)
-			{
-				roots.Add(go);
-			}
-		}
-		foreach (GameObject go in roots)
-		{
-			if (go != null)
-			{
-				go.BroadcastMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-		foreach (GameObject go in roots)
-		{
-			if (go != null)
-			{
-				UnityEngine.Object.Destroy(go);
-			}
-		}
+		Application.Quit();
 	}
 	#endregion
 }

@@ -2,10 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 
 // The game's sound player: two BGM tracks (the active one and the one fading out, for cross fading) and a set of
-// SE tracks. Clips are loaded from Resources "Sound/Bgm/<name>" and "Sound/Se/<name>". There is no audio device:
-// the controller keeps what each track plays, its volume, fades (over frames, on game time) and play time.
-// The clips the project has are blank (no samples), so a one-shot SE ends on the next frame; BGM and looped SE
-// play until they are stopped.
+// SE tracks. Clips are loaded from Resources "Sound/Bgm/<name>" and "Sound/Se/<name>" and played on an AudioSource
+// of each track; the controller keeps what each track plays, its volume, fades (over frames, on game time) and play
+// time. A one-shot SE frees its track once its clip has played through; BGM and looped SE play until they are stopped.
 public class NvSoundController : MonoBehaviour
 {
 	const string BGM_PATH = "Sound/Bgm/";
@@ -26,7 +25,7 @@ public class NvSoundController : MonoBehaviour
 		public float m_FadeSpeed;		// volume per second while fading, 0 when not fading
 		public bool m_StopAtSilence;	// stop once a fade out reaches 0
 		public float m_StartDelay;		// seconds to wait before starting (BGM waiting for the old one to fade out)
-		public float m_StartTime;		// when it was started (real time)
+		public AudioSource m_Source;
 
 		public void Play(string name, AudioClip clip, bool loop, float volume)
 		{
@@ -40,7 +39,10 @@ public class NvSoundController : MonoBehaviour
 			m_FadeSpeed = 0f;
 			m_StopAtSilence = false;
 			m_StartDelay = 0f;
-			m_StartTime = Time.realtimeSinceStartup;
+			m_Source.clip = clip;
+			m_Source.loop = loop;
+			m_Source.volume = volume;
+			m_Source.Play();
 		}
 
 		public void FadeTo(float volume, float time, bool stopAtSilence)
@@ -77,6 +79,7 @@ public class NvSoundController : MonoBehaviour
 			m_StopAtSilence = false;
 			m_StartDelay = 0f;
 			m_PlayTime = 0f;
+			m_Source.Stop();
 		}
 
 		public void Tick(float dt)
@@ -107,6 +110,7 @@ public class NvSoundController : MonoBehaviour
 					}
 				}
 			}
+			m_Source.volume = m_Volume;
 		}
 	}
 
@@ -125,10 +129,12 @@ public class NvSoundController : MonoBehaviour
 		for (int i = 0; i < m_BgmTracks.Length; i++)
 		{
 			m_BgmTracks[i] = new SndTrack();
+			m_BgmTracks[i].m_Source = gameObject.AddComponent<AudioSource>();
 		}
 		for (int i = 0; i < m_SeTracks.Length; i++)
 		{
 			m_SeTracks[i] = new SndTrack();
+			m_SeTracks[i].m_Source = gameObject.AddComponent<AudioSource>();
 		}
 		m_IsInit = true;
 	}
@@ -161,9 +167,9 @@ public class NvSoundController : MonoBehaviour
 				continue;
 			}
 			track.Tick(dt);
-			if (track.m_IsPlaying && !track.m_Loop && Time.realtimeSinceStartup > track.m_StartTime)
+			if (track.m_IsPlaying && !track.m_Source.isPlaying)
 			{
-				// a one-shot SE has played its (blank) clip through by the frame after it started
+				// a one-shot SE has played its clip through
 				track.Stop();
 			}
 		}

@@ -187,7 +187,7 @@ public class NvCommonUIManager : MonoBehaviour
 	}
 
 	// A refused request's error. A fatal one (the client cannot go on, e.g. 720087: too old a version) ends
-	// the game once the player has read it.
+	// the game once the player has read it, opening the new client's download address when the error names one.
 	public void pushFailedMessage(MsgError err, bool fatal)
 	{
 		MessageDescriptor descriptor = new MessageDescriptor();
@@ -217,7 +217,7 @@ public class NvCommonUIManager : MonoBehaviour
 		if (descriptor != null && descriptor.errorBase != null && descriptor.errorBase.err != null
 			&& !string.IsNullOrEmpty(descriptor.errorBase.err.download_url))
 		{
-			Utility.DebugLog("new client: " + descriptor.errorBase.err.download_url);
+			Application.OpenURL(descriptor.errorBase.err.download_url);
 		}
 		Utility.QuitGame();
 	}
