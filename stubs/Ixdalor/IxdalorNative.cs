@@ -10,8 +10,6 @@ public class IxdalorNative : AndroidJavaObject
 {
 	public static readonly List<string> Posts = new List<string>();
 
-	public IxdalorNative() : base("com.ixdalor.IxdalorNative") { }
-
 	public override T GetStatic<T>(string fieldName)
 	{
 		return fieldName == "m_pInstance" ? (T)(object)this : default(T);

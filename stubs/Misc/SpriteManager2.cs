@@ -7,7 +7,6 @@ using UnityEngine;
 [Serializable]
 public class TextureAnim
 {
-	public string name = "";
 	public int loopCycles;          // 0 plays once, n repeats n times, -1 loops forever
 	public float framerate = 15f;
 }
@@ -36,13 +35,6 @@ public class SpriteBase : MonoBehaviour
 		if (m_CurAnim != null) m_Framerate = m_CurAnim.framerate;
 		m_Animating = true;
 		m_PlayFrame = Engine.FrameCount;
-	}
-
-	public void PlayAnim(string name)
-	{
-		TextureAnim[] anims = Anims;
-		int index = anims == null ? -1 : Array.FindIndex(anims, a => a != null && a.name == name);
-		PlayAnim(index);
 	}
 
 	public void SetFramerate(float fps)

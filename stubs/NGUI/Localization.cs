@@ -14,24 +14,6 @@ public class Localization : MonoBehaviour
 
 	static Localization mInst;
 
-	public static Localization instance
-	{
-		get
-		{
-			if (mInst == null)
-			{
-				mInst = Object.FindObjectOfType(typeof(Localization)) as Localization;
-				if (mInst == null)
-				{
-					GameObject go = new GameObject("_Localization");
-					DontDestroyOnLoad(go);
-					mInst = go.AddComponent<Localization>();
-				}
-			}
-			return mInst;
-		}
-	}
-
 	public string startingLanguage;
 	public TextAsset[] languages;
 

@@ -1,5 +1,5 @@
 // Stand-in for NGUI (2.x): NGUITools, the helper functions the game calls (children, activation, cameras,
-// finding components, colliders). There is no audio: PlaySound does nothing.
+// finding components, colliders).
 using UnityEngine;
 
 public static class NGUITools
@@ -93,11 +93,6 @@ public static class NGUITools
 	{
 		if (go != null) go.SetActive(state);
 	}
-
-	// No audio output.
-	public static void PlaySound(AudioClip clip) { }
-	public static void PlaySound(AudioClip clip, float volume) { }
-	public static void PlaySound(AudioClip clip, float volume, float pitch) { }
 
 	// A component already on the object. Unlike GetComponent, it never adds a blank one to a placeholder.
 	internal static T Existing<T>(GameObject go) where T : Component

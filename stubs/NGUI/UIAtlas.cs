@@ -1,6 +1,5 @@
 // Stand-in for NGUI (2.x): UIAtlas, a list of named sprites with their rectangles and the atlas material.
 // The project has no atlas art, so an atlas holds only the sprites the code adds and a blank material.
-// [DefaultValue(null)] marks references that NGUI treats as optional: left empty, NGUI uses its own default.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,43 +10,31 @@ public class UIAtlas : MonoBehaviour
 	{
 		public string name = "Unity Bug";
 		public Rect outer = new Rect(0f, 0f, 1f, 1f);
-		public Rect inner = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	[HideInInspector][SerializeField] Material material;
 	// NGUI 2.x keeps this private; the game's code reaches it directly (Test.cs: m_atlas.sprites.Clear()).
 	[HideInInspector] public List<Sprite> sprites = new List<Sprite>();
-	[HideInInspector][SerializeField][System.ComponentModel.DefaultValue(null)] UIAtlas mReplacement;
 
 	// The atlas material is art the project does not have: a blank material stands in for it.
 	public Material spriteMaterial
 	{
 		get
 		{
-			if (mReplacement != null) return mReplacement.spriteMaterial;
 			if (material == null) material = new Material(Shader.Find("Unlit/Transparent Colored"));
 			return material;
 		}
-		set
-		{
-			if (mReplacement != null) mReplacement.spriteMaterial = value;
-			else material = value;
-		}
+		set { material = value; }
 	}
 
 	public List<Sprite> spriteList
 	{
-		get { return mReplacement != null ? mReplacement.spriteList : sprites; }
-		set { if (mReplacement != null) mReplacement.spriteList = value; else sprites = value; }
+		get { return sprites; }
+		set { sprites = value; }
 	}
-
-	public Texture texture { get { return spriteMaterial.mainTexture; } }
-
-	public UIAtlas replacement { get { return mReplacement; } set { mReplacement = value == this ? null : value; } }
 
 	public Sprite GetSprite(string name)
 	{
-		if (mReplacement != null) return mReplacement.GetSprite(name);
 		if (string.IsNullOrEmpty(name)) return null;
 		foreach (Sprite s in sprites)
 			if (s != null && s.name == name) return s;

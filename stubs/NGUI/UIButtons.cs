@@ -7,13 +7,9 @@ using UnityEngine;
 public class UIButtonColor : MonoBehaviour
 {
 	[System.ComponentModel.DefaultValue(null)] public GameObject tweenTarget;
-	public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
-	public Color pressed = Color.grey;
-	public float duration = 0.2f;
 
 	protected Color mColor;
 	protected bool mStarted = false;
-	protected bool mHighlighted = false;
 
 	public Color defaultColor
 	{
@@ -54,29 +50,11 @@ public class UIButtonColor : MonoBehaviour
 			}
 		}
 	}
-
-	public virtual void OnPress(bool isPressed)
-	{
-		if (!enabled) return;
-		if (!mStarted) Start();
-		TweenColor.Begin(tweenTarget, duration, isPressed ? pressed : (mHighlighted ? hover : mColor));
-	}
-
-	public virtual void OnHover(bool isOver)
-	{
-		if (!enabled) return;
-		if (!mStarted) Start();
-		TweenColor.Begin(tweenTarget, duration, isOver ? hover : mColor);
-		mHighlighted = isOver;
-	}
 }
 
 public class UIButton : UIButtonColor
 {
 	public Color disabledColor = Color.grey;
-
-	public override void OnHover(bool isOver) { if (isEnabled) base.OnHover(isOver); }
-	public override void OnPress(bool isPressed) { if (isEnabled) base.OnPress(isPressed); }
 
 	// A button is enabled when its collider is (no collider: disabled), as in NGUI 2.x.
 	public bool isEnabled
@@ -113,23 +91,17 @@ public class UIButton : UIButtonColor
 	}
 }
 
-// Swaps its target sprite between the normal, hover and pressed sprite names.
+// Shows its normal sprite on its target.
 public class UIImageButton : MonoBehaviour
 {
 	[System.ComponentModel.DefaultValue(null)] public UISprite target;
 	public string normalSprite;
-	public string hoverSprite;
-	public string pressedSprite;
 
 	void OnEnable()
 	{
 		if (target == null) target = NGUITools.ExistingInChildren<UISprite>(gameObject);
 		SetSprite(normalSprite);
 	}
-
-	void OnHover(bool isOver) { if (enabled) SetSprite(isOver ? hoverSprite : normalSprite); }
-
-	void OnPress(bool pressed) { if (enabled) SetSprite(pressed ? pressedSprite : normalSprite); }
 
 	void SetSprite(string spriteName)
 	{

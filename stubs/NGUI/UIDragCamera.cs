@@ -1,5 +1,5 @@
 // Stand-in for NGUI (2.x): UIDragCamera and the UIDraggableCamera it hands drags to. There is no touch input,
-// so they only keep their settings.
+// so they only find each other.
 // [DefaultValue(null)] marks references that NGUI treats as optional: left empty, NGUI uses its own default.
 using UnityEngine;
 
@@ -16,7 +16,4 @@ public class UIDragCamera : MonoBehaviour
 [RequireComponent(typeof(Camera))]
 public class UIDraggableCamera : MonoBehaviour
 {
-	public Transform rootForBounds;
-	public Vector2 scale = new Vector2(1f, 1f);
-	public bool smoothDragStart = true;
 }

@@ -158,14 +158,6 @@ public class UIDraggablePanel : MonoBehaviour
 		if (m_EvtOnChangePanelPos != null) m_EvtOnChangePanelPos(relative);
 	}
 
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		Init();
-		Vector3 a = mTrans.InverseTransformPoint(absolute);
-		Vector3 b = mTrans.InverseTransformPoint(Vector3.zero);
-		MoveRelative(a - b);
-	}
-
 	// Brings the content back inside the clipped area: at once, or with a spring (MomentumAndSpring).
 	public bool RestrictWithinBounds(bool instant)
 	{

@@ -9,7 +9,6 @@ public class UIFont : MonoBehaviour
 	[HideInInspector][SerializeField][System.ComponentModel.DefaultValue(null)] UIAtlas mAtlas;
 	[HideInInspector][SerializeField][System.ComponentModel.DefaultValue(null)] UIFont mReplacement;
 	[HideInInspector][SerializeField] int mSpacingX = 0;
-	[HideInInspector][SerializeField] int mSpacingY = 0;
 
 	// The font material is art the project does not have: a blank material stands in for it.
 	public Material material
@@ -28,8 +27,6 @@ public class UIFont : MonoBehaviour
 		}
 	}
 
-	public UIAtlas atlas { get { return mReplacement != null ? mReplacement.atlas : mAtlas; } set { mAtlas = value; } }
-
 	public UIFont replacement
 	{
 		get { return mReplacement; }
@@ -45,11 +42,5 @@ public class UIFont : MonoBehaviour
 	{
 		get { return mReplacement != null ? mReplacement.horizontalSpacing : mSpacingX; }
 		set { if (mReplacement != null) mReplacement.horizontalSpacing = value; else mSpacingX = value; }
-	}
-
-	public int verticalSpacing
-	{
-		get { return mReplacement != null ? mReplacement.verticalSpacing : mSpacingY; }
-		set { if (mReplacement != null) mReplacement.verticalSpacing = value; else mSpacingY = value; }
 	}
 }

@@ -15,8 +15,6 @@ public class UIInput : MonoBehaviour
 	Color mDefaultColor = Color.white;
 	bool mDoInit = true;
 
-	public string defaultText { get { Init(); return mDefaultText; } set { Init(); mDefaultText = value ?? ""; } }
-
 	public string text
 	{
 		get { Init(); return mText; }

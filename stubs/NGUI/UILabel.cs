@@ -10,11 +10,8 @@ public class UILabel : UIWidget
 	[HideInInspector][SerializeField] string mText = "";
 	[HideInInspector][SerializeField] int mMaxLineWidth = 0;
 	[HideInInspector][SerializeField] bool mEncoding = true;
-	[HideInInspector][SerializeField] int mMaxLineCount = 0;
 	[HideInInspector][SerializeField] Effect mEffectStyle = Effect.None;
 	[HideInInspector][SerializeField] Color mEffectColor = Color.black;
-	[HideInInspector][SerializeField] bool mMultiline = true;
-	[HideInInspector][SerializeField] bool mPassword = false;
 
 	public UIFont font { get { return mFont; } set { mFont = value; } }
 
@@ -26,12 +23,9 @@ public class UILabel : UIWidget
 	}
 
 	public int lineWidth { get { return mMaxLineWidth; } set { mMaxLineWidth = value; } }
-	public int maxLineCount { get { return mMaxLineCount; } set { mMaxLineCount = Mathf.Max(value, 0); } }
-	public bool multiLine { get { return mMultiline; } set { mMultiline = value; } }
 	public bool supportEncoding { get { return mEncoding; } set { mEncoding = value; } }
 	public Effect effectStyle { get { return mEffectStyle; } set { mEffectStyle = value; } }
 	public Color effectColor { get { return mEffectColor; } set { mEffectColor = value; } }
-	public bool password { get { return mPassword; } set { mPassword = value; } }
 
 	public override Material material
 	{
@@ -46,7 +40,7 @@ public class UILabel : UIWidget
 		get
 		{
 			if (string.IsNullOrEmpty(mText)) return new Vector2(1f, 1f);
-			string[] lines = (mMultiline ? mText : mText.Replace("\n", " ")).Split('\n');
+			string[] lines = mText.Split('\n');
 			float width = 0f;
 			foreach (string line in lines)
 			{

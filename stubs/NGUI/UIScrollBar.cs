@@ -5,25 +5,14 @@ using UnityEngine;
 
 public class UIScrollBar : MonoBehaviour
 {
-	public enum Direction { Horizontal, Vertical }
-
 	public delegate void OnScrollBarChange(UIScrollBar sb);
-	public delegate void OnDragFinished();
 
 	[HideInInspector][SerializeField] UISprite mBG;
 	[HideInInspector][SerializeField] UISprite mFG;
-	[HideInInspector][SerializeField] Direction mDir = Direction.Horizontal;
-	[HideInInspector][SerializeField] bool mInverted = false;
 	[HideInInspector][SerializeField] float mScroll = 0f;
 	[HideInInspector][SerializeField] float mSize = 1f;
 
 	[System.NonSerialized] public OnScrollBarChange onChange;
-	[System.NonSerialized] public OnDragFinished onDragFinished;
-
-	public UISprite background { get { return mBG; } set { mBG = value; } }
-	public UISprite foreground { get { return mFG; } set { mFG = value; } }
-	public Direction direction { get { return mDir; } set { mDir = value; } }
-	public bool inverted { get { return mInverted; } set { mInverted = value; } }
 
 	public float scrollValue
 	{

@@ -17,7 +17,6 @@ public class UISpriteAnimation : MonoBehaviour
 	bool mActive = true;
 	List<string> mSpriteNames = new List<string>();
 
-	public int frames { get { return mSpriteNames.Count; } }
 	public int framesPerSecond { get { return mFPS; } set { mFPS = value; } }
 
 	public string namePrefix

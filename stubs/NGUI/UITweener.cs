@@ -2,7 +2,6 @@
 // (Time.deltaTime) in Update, by its style (Once, Loop, PingPong) and easing method, and when a Once tween ends
 // it calls onFinished, then eventReceiver.SendMessage(callWhenFinished, this), then disables itself.
 using UnityEngine;
-using AnimationOrTween;
 
 public abstract class UITweener : MonoBehaviour
 {
@@ -16,7 +15,6 @@ public abstract class UITweener : MonoBehaviour
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 	[System.ComponentModel.DefaultValue(null)]
 	public GameObject eventReceiver;
 	public string callWhenFinished;
@@ -40,10 +38,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta;
 		}
 	}
-
-	public float tweenFactor { get { return mFactor; } }
-
-	public Direction direction { get { return mAmountPerDelta < 0f ? Direction.Reverse : Direction.Forward; } }
 
 	// NGUI samples on Start, so a tween moves in the frame it starts.
 	void Start() { Update(); }
@@ -150,13 +144,6 @@ public abstract class UITweener : MonoBehaviour
 		mStarted = false;
 		mFactor = mAmountPerDelta < 0f ? 1f : 0f;
 		Sample(mFactor, false);
-	}
-
-	public void Toggle()
-	{
-		if (mFactor > 0f) mAmountPerDelta = -amountPerDelta;
-		else mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		enabled = true;
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);

@@ -20,11 +20,7 @@ public abstract class UIWidget : MonoBehaviour
 		set { Color c = mColor; c.a = value; color = c; }
 	}
 
-	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
-
 	public int depth { get { return mDepth; } set { mDepth = value; } }
-
-	public Transform cachedTransform { get { return transform; } }
 
 	public virtual Material material { get { return mMat; } set { mMat = value; } }
 
@@ -51,8 +47,6 @@ public abstract class UIWidget : MonoBehaviour
 			return v;
 		}
 	}
-
-	public void MarkAsChanged() { }
 
 	// There is no art to measure, so the widget keeps its size (UISprite uses its atlas sprite's size when known).
 	public virtual void MakePixelPerfect() { }

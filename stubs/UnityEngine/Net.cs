@@ -19,13 +19,12 @@ namespace UnityEngine
 			m_Data.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
 		}
 
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public byte[] data { get { return Encoding.UTF8.GetBytes(m_Data.ToString()); } }
 		public Hashtable headers { get { return (Hashtable)m_Headers.Clone(); } }
 	}
 
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool m_Done;
@@ -99,6 +98,5 @@ namespace UnityEngine
 				return new AssetBundle { mainAsset = main };
 			}
 		}
-		public void Dispose() { }
 	}
 }

@@ -224,7 +224,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = default(RaycastHit); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = default(RaycastHit); return false; }
 	}
 
@@ -251,7 +250,6 @@ namespace UnityEngine
 	// a stand-in of its own that overrides them.
 	public class AndroidJavaObject
 	{
-		public AndroidJavaObject(string className, params object[] args) { }
 		public virtual void Call(string methodName, params object[] args) { }
 		public virtual T GetStatic<T>(string fieldName) { return default(T); }
 	}
