@@ -56,6 +56,10 @@ namespace UnityEngine
 		// Loads an empty scene of that name at the end of the frame (the scenes are engine data the project does not have).
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, false); }
 		public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true); }
+		// Ends the app at the end of the frame (OnApplicationQuit to every object, the world destroyed; the Player stops).
+		public static void Quit() { Engine.Quit(); }
+		// No browser: the address is printed.
+		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
 	}
 
 	public static class Debug
@@ -220,7 +224,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = default(RaycastHit); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = default(RaycastHit); return false; }
 	}
 
@@ -247,7 +250,6 @@ namespace UnityEngine
 	// a stand-in of its own that overrides them.
 	public class AndroidJavaObject
 	{
-		public AndroidJavaObject(string className, params object[] args) { }
 		public virtual void Call(string methodName, params object[] args) { }
 		public virtual T GetStatic<T>(string fieldName) { return default(T); }
 	}
