@@ -1350,7 +1350,7 @@ public class NvPlayerBattle : NvTimerListener
                     int[] param = new int[2];
                     param[0] = Ins.m_Desc.m_BuffId;
                     param[1] = buffins;
-                    MotionEvent ts = new MotionEvent((int)((moveintervaltime - 0.2f) * 1000), (int)MotionType.CALLBACK, 0, 1, param);
+                    MotionEvent ts = new MotionEvent((int)((moveintervaltime - 0.2f) * 1000), (int)MotionEvtType.BuffActionUp, 0, 1, param);
                     motionevt.AddMotionEvent(ts);
                     TellActorsBuffUp(Ins,string.Empty,"shengxiao");
                 }

@@ -62,21 +62,21 @@ public class NvCharaScrollListProxy : NvProxy
     void UpdateScrollList(MsgCharaScrollList msg) {
         mCharaEquipScrollList.Clear();
         foreach (NvPlayerData.NvScrollAttrData scroll in msg.slist) {
-            if (scroll != null && scroll.scroll_type == (int)EScrollType.Equip) {
+            if (scroll != null && scroll.scroll_type == (int)EScrollType.EST_EQUIP) {
                 mCharaEquipScrollList.Add(scroll);
             }
         }
 
         mCharaCraftScrollList.Clear();
         foreach (NvPlayerData.NvScrollAttrData scroll in msg.slist) {
-            if (scroll != null && scroll.scroll_type == (int)EScrollType.Craft) {
+            if (scroll != null && scroll.scroll_type == (int)EScrollType.EST_CRAFT) {
                 mCharaCraftScrollList.Add(scroll);
             }
         }
         
         mCharaFuseScrollList.Clear();
         foreach (NvPlayerData.NvScrollAttrData scroll in msg.slist) {
-            if (scroll != null && scroll.scroll_type == (int)EScrollType.Fuse) {
+            if (scroll != null && scroll.scroll_type == (int)EScrollType.EST_FUSE) {
                 mCharaFuseScrollList.Add(scroll);
             }
         }

@@ -24,19 +24,19 @@ public class NvCharaScrollUseProxy : NvProxy
 
     public void RequestCharaScrollUse(int scrollID, int scrollType)
     {
-        if (scrollType == (int)EScrollType.Equip)
+        if (scrollType == (int)EScrollType.EST_EQUIP)
         {
             NetworkUtils.NetworkArgument arg = NvNetworkHandler.getInstance().queryNetworkArgument((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_SCROLL_USE_EQUIP);
             arg.modifyField("scroll_id", scrollID.ToString());
             NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_SCROLL_USE_EQUIP, arg, OnOk, OnFailed);
         }
-        else if (scrollType == (int)EScrollType.Craft)
+        else if (scrollType == (int)EScrollType.EST_CRAFT)
         {
             NetworkUtils.NetworkArgument arg = NvNetworkHandler.getInstance().queryNetworkArgument((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_SCROLL_USE_CRAFT);
             arg.modifyField("scroll_id", scrollID.ToString());
             NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_SCROLL_USE_CRAFT, arg, OnOk, OnFailed);
         }
-        else if (scrollType == (int)EScrollType.Fuse)
+        else if (scrollType == (int)EScrollType.EST_FUSE)
         {
             NetworkUtils.NetworkArgument arg = NvNetworkHandler.getInstance().queryNetworkArgument((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_SCROLL_USE_FUSE);
             arg.modifyField("scroll_id", scrollID.ToString());

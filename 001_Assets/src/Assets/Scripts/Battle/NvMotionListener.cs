@@ -107,7 +107,7 @@ public class NvMotionListener : MonoBehaviour {
             Utility.DebugLogWarning("===>>DoEvent evt == null");
 			return ; 
 		}
-		if( evt.m_MotionEvtType == (int)MotionEvtType.animend )
+		if( evt.m_MotionEvtType == (int)MotionEvtType.AnimEnd )
 		{
 			NvCharacterView cview = gameObject.GetComponent<NvCharacterView>();
 			cview.OnAnimEnd();
@@ -118,36 +118,36 @@ public class NvMotionListener : MonoBehaviour {
 			Utility.DebugLog("________DoEvent    m_MotionEvtType: "+(MotionEvtType)evt.m_MotionEvtType+ "   curanim: "+m_CurMotion.m_ClipName+ "          TIME: "+ Time.time);
 			switch( evt.m_MotionEvtType )
 			{
-			case (int)MotionEvtType.goefx:
+			case (int)MotionEvtType.GoAnimEfx:
 				pb.OnPlayGoEffect();
 				break;
-			case (int)MotionEvtType.animend:
+			case (int)MotionEvtType.AnimEnd:
 				NvCharacterView cview = gameObject.GetComponent<NvCharacterView>();
 				cview.OnAnimEnd();
 				pb.OnAnimEnd();
 				break;
-			case (int)MotionEvtType.hit:
+			case (int)MotionEvtType.HitPoint:
 				pb.OnHit();
 				break;
-			case (int)MotionEvtType.sound:
+			case (int)MotionEvtType.SoundEffect:
 				if( evt.m_ResStr != string.Empty )
 				{
 					NvSoundController sc = Singlton.getInstance("NvSoundController") as NvSoundController;
 					sc.PlaySe(evt.m_ResStr);
 				}
 				break;
-			case (int)MotionEvtType.fade://消失
+			case (int)MotionEvtType.FadeOut://消失
                     NvCharacterView cv = gameObject.GetComponent<NvCharacterView>();
                     cv.OnFadeOut();
                 break;
-			case (int)MotionEvtType.buffnameup:
+			case (int)MotionEvtType.BuffActionUp:
 				int[] paras = (int[])evt.m_ParaObj;
 				pb.OnBuffNameUp(paras[0],paras[1]);
 				break;
-			case (int)MotionEvtType.buffbeginanimend:
+			case (int)MotionEvtType.BuffBeginUp:
 				pb.OnBuffBeginAnimEnd();
 				break;
-			case (int)MotionEvtType.motionefx:
+			case (int)MotionEvtType.Efx:
 			{
 					if (evt.m_ResId != 0)
 					{

@@ -54,7 +54,7 @@ public class SignBonusItem : MonoBehaviour
     public void SetBonusItemState(SIGN_BONUS_ITEM_STATE state)
     {
         m_State = state;
-        if (m_State == SIGN_BONUS_ITEM_STATE.E_NONE)
+        if (m_State == SIGN_BONUS_ITEM_STATE.E_HIDE)
         {
             gameObject.SetActiveRecursively(false);
             m_Enable = false;

@@ -952,7 +952,7 @@ public class NvUnionMainDlg : NvUIBase
         mUnionBase.PlayerGuildID = data.player_guild_id;
         if (mGuildID != mUnionBase.PlayerGuildID)
         {
-            mPlayerPosition = (mUnionBase.PlayerGuildID <= 0) ? GuildPosition.NoGuild : GuildPosition.OtherGuild;	// 已踢出
+            mPlayerPosition = (mUnionBase.PlayerGuildID <= 0) ? GuildPosition.Rangers : GuildPosition.Stranger;	// 已踢出
         }
         else
         {

@@ -204,19 +204,19 @@ public class TechnologyItem
 		string title = string.Empty;
 		switch(type)
 		{
-		case TechnologyType.Type_Money:
+		case TechnologyType.MONEY_PROMOTION:
 			icon = "money";
 			title = "money_promotion";
 			break;
-		case TechnologyType.Type_Maturity:
+		case TechnologyType.MATURITY_PROMOTION:
 			icon = "maturity";
 			title = "maturity_promotion";
 			break;
-		case TechnologyType.Type_Pvp_Energy:
+		case TechnologyType.PVP_RECOVERY:
 			icon = "pvpEnergy";
 			title = "pvp_recovery";
 			break;
-		case TechnologyType.Type_Pve_Energy:
+		case TechnologyType.PVE_RECOVERY:
 			icon = "pveEnergy";
 			title = "pve_recovery";
 			break;

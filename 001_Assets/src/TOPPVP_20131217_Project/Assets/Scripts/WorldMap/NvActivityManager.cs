@@ -13,7 +13,7 @@ public class ActivityInfo
     public string m_detail;         // activity detail define
     public int m_flag;              // activity flag, show any icon or other on title etc.
 
-    public E_ACTIVITY_STATUS m_state = E_ACTIVITY_STATUS.E_WAIT; // appreciated by server
+    public E_ACTIVITY_STATUS m_state = E_ACTIVITY_STATUS.E_NOT_START; // appreciated by server
     public int m_dungeonID;         // show markpoint location on world map.
 
     // time        
@@ -273,7 +273,7 @@ public class NvActivityManager : MonoBehaviour
             }
 
             // change to time gathering
-            if (info.m_state == E_ACTIVITY_STATUS.E_WAIT)
+            if (info.m_state == E_ACTIVITY_STATUS.E_NOT_START)
             {
                 // start tiem
                 info.m_countTimer = updateCountdownTimer(info.m_startTime);

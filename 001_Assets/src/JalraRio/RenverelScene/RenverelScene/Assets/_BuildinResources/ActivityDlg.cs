@@ -415,7 +415,7 @@ public class ActivityDlg : MonoBehaviour
 
         // rank input info
 		if (info.m_type == E_ACTIVITY_TYPE.E_SCORE_NORANK ||
-			info.m_type == E_ACTIVITY_TYPE.E_RANK ||
+			info.m_type == E_ACTIVITY_TYPE.E_SCORE ||
 			info.m_type == E_ACTIVITY_TYPE.E_MATERIAL)
 		{
 			m_spriteRankOnInfo.gameObject.active = true;

@@ -32,8 +32,7 @@ public enum TechnologyType
     MATURITY_PROMOTION,
     PVP_RECOVERY,
     PVE_RECOVERY,
-    MAX,
-    Type_Money = MONEY_PROMOTION, Type_Maturity = MATURITY_PROMOTION, Type_Pvp_Energy = PVP_RECOVERY, Type_Pve_Energy = PVE_RECOVERY
+    MAX
 }
 
 public enum EquipPos
@@ -64,8 +63,7 @@ public enum MotionType
     STUN,
     PREPARESKILL,
     Win,
-    MAX,
-    CALLBACK = (int)MotionEvtType.BuffActionUp,	// a motion event calling NvPlayerBattle.OnBuffNameUp back (NvMotionListener: buffnameup)
+    MAX
 }
 
 public enum SkillType
@@ -154,8 +152,7 @@ public enum MotionEvtType
     BuffActionUp,
     BuffBeginUp,
     Efx,
-    MAX,
-    animend = AnimEnd, hit = HitPoint, sound = SoundEffect, goefx = GoAnimEfx, fade = FadeOut, buffnameup = BuffActionUp, buffbeginanimend = BuffBeginUp, motionefx = Efx,	// NvMotionListener's names
+    MAX
 }
 
 public enum MotionEvtListernerType
@@ -296,7 +293,6 @@ public enum GuildPosition
     Member,
     VP,
     Ceo,
-    NoGuild = Rangers, OtherGuild = Stranger,	// NvUnionMainDlg's names of 0 (no guild) and 1 (another guild)
 }
 
 public enum FadeState
@@ -354,7 +350,6 @@ public enum EScrollType
     EST_CRAFT,
     EST_FUSE,
     _EST_NUMBER,
-    Equip = EST_EQUIP, Craft = EST_CRAFT, Fuse = EST_FUSE,	// the scroll proxies' names
 }
 
 public enum E_ENERGY_TYPE
@@ -375,7 +370,6 @@ public enum E_ACTIVITY_DLG_TYPE
 public enum E_ACTIVITY_STATUS
 {
     E_NOT_START = 0,
-    E_WAIT = E_NOT_START,
     E_IN_PROCESS,
     E_END,
 }
@@ -383,7 +377,6 @@ public enum E_ACTIVITY_STATUS
 public enum E_ACTIVITY_TYPE
 {
     E_SCORE = 0,
-    E_RANK = E_SCORE,
     E_MATERIAL,
     E_NOSCORE_NORANK,
     E_SCORE_NORANK,
@@ -409,7 +402,6 @@ public enum RankType
 public enum SIGN_BONUS_ITEM_STATE 
 {
 	E_HIDE,		// 不显示
-	E_NONE = E_HIDE,
 	E_ENABLE,	// 可点击
 	E_DISABLE,	// 不可点击
 }
