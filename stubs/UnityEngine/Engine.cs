@@ -26,7 +26,6 @@ namespace UnityEngine
 		static bool s_Quitting;
 		static readonly List<Tuple<string, Type, string>> s_ScenePlacements = new List<Tuple<string, Type, string>>();
 		static readonly List<Tuple<string, Type, string, string>> s_Parts = new List<Tuple<string, Type, string, string>>();
-		static readonly List<GameObject> s_Given = new List<GameObject>();
 
 		/// <summary>Exceptions thrown by game code that the engine caught and logged, as Unity does.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -81,7 +80,6 @@ namespace UnityEngine
 			s_Quitting = HasQuit = false;
 			s_ScenePlacements.Clear();
 			s_Parts.Clear();
-			s_Given.Clear();
 			Exceptions.Clear();
 			FrameCount = 0;
 			Time.Reset();
@@ -176,10 +174,10 @@ namespace UnityEngine
 				Transform child = go.transform.m_Children.FirstOrDefault(t => t.m_GameObject.name == seg);   // Find would make a blank one
 				if (child != null) { ApplyParts(child.m_GameObject); continue; }
 				GameObject made;
-				if (s_Parts.Exists(q => q.Item3 == null && q.Item1 == path + "/" + seg)) s_Given.Add(made = CreatePlaceholderChild(go, seg, false));
+				if (s_Parts.Exists(q => q.Item3 == null && q.Item1 == path + "/" + seg)) made = CreatePlaceholderChild(go, seg, false);
 				else
 				{
-					s_Given.Add(made = new GameObject(seg, go.m_Asset));
+					made = new GameObject(seg, go.m_Asset);
 					made.transform.parent = go.transform;
 				}
 				made.m_Given = true;
@@ -189,14 +187,6 @@ namespace UnityEngine
 			AddTogether(go, scripts);
 		}
 
-		static GameObject GivenPart(GameObject holder, string name)
-		{
-			foreach (GameObject g in s_Given)
-				if (!g.m_Destroyed && g.name == name)
-					for (Transform t = g.transform.m_Parent; t != null; t = t.m_Parent)
-						if (t.m_GameObject == holder) return g;
-			return null;
-		}
 
 		static void ApplyValues(Component c)
 		{
@@ -419,7 +409,7 @@ namespace UnityEngine
 
 		static object Placeholder(GameObject parent, string name, Type type, bool shared = false)
 		{
-			GameObject given = s_Given.Count > 0 ? GivenPart(parent, name) : null;
+			GameObject given = PartUnder(parent.transform, name, true);
 			// the scripts of one object that name a part alike (m_TrainDlg …) share it
 			if (shared) given = given ?? parent.transform.m_Children.Select(t => t.m_GameObject).FirstOrDefault(g => g.name == name && g.m_Placeholder
 				&& (type == typeof(GameObject) || type == typeof(Object) || type == typeof(Transform) || g.FindComponent(type) != null));
@@ -427,7 +417,7 @@ namespace UnityEngine
 				return type == typeof(GameObject) || type == typeof(Object) ? given : type == typeof(Transform) ? given.transform
 					: CanAdd(type) ? given.FindComponent(type) ?? AddComponent(given, type, true) : null;
 			// a part of that name the scene placed under the object, nested as the prefab nests it
-			GameObject part = PlacedPart(parent.transform, name);
+			GameObject part = PartUnder(parent.transform, name, false);
 			if (part != null && (type == typeof(GameObject) || type == typeof(Object))) return part;
 			if (part != null && type == typeof(Transform)) return part.transform;
 			Component held = part != null ? part.FindComponent(type) : null;
@@ -446,12 +436,14 @@ namespace UnityEngine
 			return blank.FindComponent(type) ?? AddComponent(blank, type, true);
 		}
 
-		static GameObject PlacedPart(Transform t, string name)
+		// The part of that name under the object, at any depth, that the run's input gave as prefab content (given) or
+		// placed a script on.
+		static GameObject PartUnder(Transform t, string name, bool given)
 		{
 			foreach (Transform child in t.m_Children)
 			{
-				if (child.m_GameObject.m_ScenePart && child.name == name && !child.m_Destroyed) return child.m_GameObject;
-				GameObject found = PlacedPart(child, name);
+				if ((given ? child.m_GameObject.m_Given : child.m_GameObject.m_ScenePart) && child.name == name && !child.m_Destroyed) return child.m_GameObject;
+				GameObject found = PartUnder(child, name, given);
 				if (found != null) return found;
 			}
 			return null;
