@@ -65,9 +65,7 @@ public static class Program
 				break;
 			case "place":
 				// an object name with spaces is quoted: place QuestFinishEffect "Quest Finish Node" QuestFinishScene
-				string[] where = w.Length < 3 ? new string[0] : w[2].StartsWith("\"") ? w[2].Substring(1).Split('"', 2)
-					: w[2].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-				if (where.Length > 1) where[1] = where[1].Trim();
+				string[] where = w.Length < 3 ? new string[0] : Words(w[2], 2);
 				Type script = Engine.FindType(w[1]);
 				if (where.Length < 2) { Console.WriteLine("usage: place <Component> <object name> <scene name>"); return; }
 				if (script == null || !typeof(Component).IsAssignableFrom(script)) { Console.WriteLine("no script " + w[1]); return; }
