@@ -377,7 +377,7 @@ namespace UnityEngine
 			{
 				object value = f.GetValue(target);
 				// past the depth the prefab is left blank, but its serialized arrays are not null either
-				if (depth >= MaxPlaceholderDepth) { if (value == null && f.FieldType.IsArray) f.SetValue(target, Placeholder(go, f.Name, f.FieldType)); continue; }
+				if (depth >= MaxPlaceholderDepth) { if (value == null && f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0)); continue; }
 				Type et = f.FieldType.IsArray ? f.FieldType.GetElementType()
 					: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
 				if (value is IList arr && et != null)
@@ -426,7 +426,6 @@ namespace UnityEngine
 			if (type == typeof(Object)) return new GameObject(name, true) { m_Placeholder = true };
 			if (type == typeof(GameObject)) return CreatePlaceholderChild(parent, name);
 			if (type == typeof(Transform)) return CreatePlaceholderChild(parent, name).transform;
-			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);   // a serialized array is never null, at least empty
 			if (!CanAdd(type)) return null;
 			// a reference back to the script that holds this part of the prefab (a model's m_Controller …)
 			for (Transform t = parent.transform; t != null; t = t.m_Parent)
