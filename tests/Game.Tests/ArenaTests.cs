@@ -54,7 +54,7 @@ public class ArenaTests
 	[Fact]
 	public void ReputeRanking_TodayAndYesterdayTopTenAndBonusTier_ARowOpensTheRivalsTeam()
 	{
-		using (GameWorld world = new GameWorld("maturityBillboard", Ranking, "initChallenge", "{\"success\":1}"))
+		using (GameWorld world = new GameWorld("maturityBillboard", Ranking, "initChallenge", Challengers(12, TwoPlayers)))
 		{
 			NvDailyChallengeUISceneView daily = Open<NvDailyChallengeUISceneView>(world, 0);
 			Find<TreasureHuntTab>().m_TabButtons[1].SendMessage("OnClick");

@@ -38,7 +38,13 @@ public class BattleTests
 		GameWorld world = new GameWorld(replies);
 		GameWorld.LogIn(1001);
 		NvTutorialManager.getInstance().mPlayerLevel = 30;   // past the tutorial, as the login sets it
-		foreach (string scene in new[] { "BattleScene - Arena", "BattleScene - Arena2" })
+		PlaceBattleScenes("BattleScene - Arena", "BattleScene - Arena2");
+		return world;
+	}
+
+	internal static void PlaceBattleScenes(params string[] scenes)
+	{
+		foreach (string scene in scenes)
 		{
 			Engine.PlaceOnLoad(scene, typeof(NvFightSceneController), "NvFightSceneControllerObj");
 			Engine.PlaceOnLoad(scene, typeof(Camera), "SceneCamera");
@@ -47,7 +53,6 @@ public class BattleTests
 			Engine.PlaceOnLoad(scene, typeof(NvSpeedLineController), "SpeedLine");
 		}
 		Engine.PlaceOnLoad("Scene_UI_Fight", typeof(NvUIDialogManager), "FightUIRoot");
-		return world;
 	}
 
 	// What a caller does: the battle type (and the script it already has), then the battle scene.

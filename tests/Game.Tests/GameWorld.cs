@@ -72,6 +72,7 @@ sealed class GameWorld : IDisposable
 	{
 		Server.Dispose();
 		foreach (string dir in new[] { DataDir, DeviceDir }) try { Directory.Delete(dir, true); } catch (IOException) { }
+		if (Engine.Exceptions.Count > 0) throw new Xunit.Sdk.XunitException("script exception in the frames: " + Engine.Exceptions[0]);
 	}
 }
 

@@ -194,7 +194,7 @@ public class RaidBossTests
 	{
 		string friend = "\"greet_desc_id\":200101,\"progress_reward\":{\"mcoin\":10},"
 			+ "\"meet_friend\":{\"player_id\":2015,\"nickname\":\"Hana\",\"lv\":22,\"chara_id\":500002,\"school\":2,\"gender\":1}";
-		using (GameWorld world = new GameWorld("caseTrigger", Case(0, "\"case_reward_0\":{\"gold\":120,\"exp\":30}"), "friendGreet", "{\"success\":1}"))
+		using (GameWorld world = new GameWorld("caseTrigger", Case(0, "\"case_reward_0\":{\"gold\":120,\"exp\":30}"), "friendGreet", "{\"success\":1,\"greet_reward\":{\"gold\":50}}"))
 		{
 			NvUIRaidAreaDlg area = EnterRaidArea(world);
 			NvRaidCommonRewardDlg common = Encounter<NvRaidCommonRewardDlg>(area);

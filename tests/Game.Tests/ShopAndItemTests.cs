@@ -296,7 +296,7 @@ public class ShopAndItemTests
 		}
 	}
 
-	const string EnergyOwner = "\"owner\":{\"player_id\":1001,\"mcoin\":50,\"energy_pve\":40,\"energy_pvp\":3}";
+	const string EnergyOwner = "\"owner\":{\"player_id\":1001,\"lv\":12,\"mcoin\":50,\"energy_pve\":40,\"energy_pvp\":3}";
 
 	static ChargeSceneController PlaceCharge()
 	{

@@ -407,8 +407,10 @@ public class UnionTests
 	{
 		string ground = "{\"success\":1,\"next_flush\":1700000600,\"system_time\":1700000000,\"hy_enemy_list\":[{\"enemy_id\":1,\"phye_id\":501},{\"enemy_id\":1,\"phye_id\":502,\"battle_cd\":3600}],"
 			+ "\"hy_info\":{\"hy_lv\":3,\"hy_exp\":40,\"exp_require\":100},\"buff_info\":{\"hp_rate\":5,\"str_rate\":3},\"next_buff_info\":{\"hp_rate\":8}}";
-		using (GameWorld world = new GameWorld("initHunteryard", ground, "yardScene", Yard(2)))
+		string battle = "{\"success\":1,\"hy_battle\":{" + BattleTests.Fight("win", BattleTests.Act("attack", 0, 1, 1, 2, 1, -100, "hit", true)) + "}," + BattleTests.Win + "}";
+		using (GameWorld world = new GameWorld("initHunteryard", ground, "yardScene", Yard(2), "hunteryardBattle", battle))
 		{
+			BattleTests.PlaceBattleScenes("BattleScene - Barrack");
 			EnterVillage();
 			AssetBundleLoader loader = GameWorld.Manager<AssetBundleLoader>();
 			loader.Init();   // as the boot does: the monsters' pictures come through it
@@ -429,9 +431,7 @@ public class UnionTests
 			NvBattleManager battles = GameWorld.Manager<NvBattleManager>();
 			Assert.Equal(BattleMode.HuntBattle, battles.GetBattleType());
 			Assert.Equal(501, battles.GetHuntId());
-			NvFightController fight = Engine.PlaceInScene(typeof(NvFightController), "FightController") as NvFightController;
-			Engine.Step();
-			fight.ReturnScene();   // the battle is over
+			BattleTests.Open<NvUIBattleReward>().SendMessage("OnOk");
 			Assert.True(GameWorld.RunUntil(() => Find<NvVillageHuntDlg>() != null && Find<NvVillageMainDlg>() != null && Count(world, "initHunteryard") == 2));
 			Assert.Equal("Scene - ConstructionSite", Application.loadedLevelName);
 		}

@@ -74,6 +74,7 @@ public class VillageTests
 		{
 			Engine.PlaceOnLoad("Scene_ShopNew", typeof(NvShopDlgNew), "ShopUI/Shop");
 			Engine.PlaceOnLoad("Scene_NGUI_Map", typeof(NvMapSceneController), "MapSceneController");
+			Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
 			NvMainMenuSceneUIView menu = Enter();
 			Assert.True(GameWorld.RunUntil(() => Money(menu) == "3000"));
 			Assert.Equal("20", menu.m_MCoin.m_NumLab.text);
@@ -344,7 +345,7 @@ public class VillageTests
 		string data = Reply("\"mon\":1,\"wed\":1,\"can_sign\":1,\"can_resign\":1,\"sign\":2,\"weekly_sign\":1,\"resign_consume\":5,"
 			+ "\"current_item_id\":200302,\"reward_list\":{\"2\":200302},\"reward\":{\"gold\":100},\"dict\":{\"200302\":{\"name\":\"Medicine\"}}");
 		using (GameWorld world = Village("dailyLoginBillboard", data, "dailySign", WithOwner("\"reward\":{\"gold\":100},", 3100),
-			"reSign", WithOwner("\"reward\":{\"gold\":0},", 3100).Replace("\"mcoin\":20", "\"mcoin\":15")))
+			"reSign", WithOwner("\"reward\":{\"gold\":100},", 3200).Replace("\"mcoin\":20", "\"mcoin\":15")))
 		{
 			Engine.PlaceOnLoad("Scene_Sign", typeof(NvSignDlg), "SignUI/SignDlg");
 			Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
@@ -461,7 +462,10 @@ public class VillageTests
 		{
 			Engine.PlaceOnLoad("Scene_NGUI_Map", typeof(NvMapSceneView), "WorldMapRoot/MapView");
 			Engine.PlaceOnLoad("Scene_NGUI_Map", typeof(NvMapSceneController), "MapSceneController");
+			Engine.PlaceOnLoad("Scene_UI_Area", typeof(PatrolModel), "AreaRoot");
 			Engine.PlaceOnLoad("Scene_UI_Area", typeof(NvAreaController), "AreaRoot");
+			Engine.PlaceOnLoad("Scene_UI_Area", typeof(PatrolController), "AreaRoot/mPatrolPanel");
+			Engine.PlaceOnLoad("Scene_UI_Area", typeof(PatrolSelect), "AreaRoot/mPatrolPanel/mContent1");
 			Enter();
 			NvPlayerManager.getInstance().SetCurrentArea("Swirl");   // as the house's "Swirl" facility chooses it
 			Tap("MainMenuSceneView/m_btnFunctionGroup0");

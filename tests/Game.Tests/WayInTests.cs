@@ -141,12 +141,13 @@ public class WayInTests
 	[Fact]
 	public void ServerChoice_ListsTheWorldsWithTheLastTwoUsed_TheChosenOneIsTheTitlesWorld()
 	{
-		string worlds = "{\"success\":1,\"world_list\":{\"1\":{\"id\":1,\"name\":\"Leaf\",\"status\":3,\"open_flag\":1,\"display_weight\":1},"
-			+ "\"2\":{\"id\":2,\"name\":\"Sand\",\"status\":2,\"open_flag\":1,\"display_weight\":999},"
-			+ "\"3\":{\"id\":3,\"name\":\"Mist\",\"status\":4,\"open_flag\":0,\"display_weight\":5},"
-			+ "\"4\":{\"id\":4,\"name\":\"Cloud\",\"status\":3,\"open_flag\":1,\"display_weight\":5}}}";
-		using (GameWorld world = new GameWorld("getUserStatus", Status, "getWorldList", worlds))
+		using (GameWorld world = new GameWorld("getUserStatus", Status))
 		{
+			world.Reply("getWorldList", "{\"success\":1,\"world_list\":{\"1\":{\"id\":1,\"name\":\"Leaf\",\"status\":3,\"open_flag\":1,\"display_weight\":1},"
+				+ "\"2\":{\"id\":2,\"name\":\"Sand\",\"status\":2,\"open_flag\":1,\"display_weight\":999,\"description\":\"" + world.Server.Url + "/sand.png\"},"
+				+ "\"3\":{\"id\":3,\"name\":\"Mist\",\"status\":4,\"open_flag\":0,\"display_weight\":5},"
+				+ "\"4\":{\"id\":4,\"name\":\"Cloud\",\"status\":3,\"open_flag\":1,\"display_weight\":5}}}");
+			world.Serve("sand.png", "picture");   // the recommended world's picture
 			PlayerPrefs.SetInt("NV_PLAYER_WORLD_ID_1", 3);
 			PlayerPrefs.SetInt("NV_PLAYER_WORLD_ID_2", 1);
 			Engine.PlaceOnLoad("Scene_ServerDivide", typeof(NvServerDivideDlg), "ServerCamera/ServerDivide");
