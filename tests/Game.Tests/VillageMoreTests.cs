@@ -47,7 +47,7 @@ public class VillageMoreTests
 			Engine.PlaceOnLoad("Scene_BuildingList", typeof(NvUIDialogBuildList), "BuildList");
 			VillageTests.Enter();
 			// the slot's hit-box billboard as the site holds it: its prefab's button and the message that shows it
-			NvUIButton part = (NvUIButton)Engine.PlaceInScene(typeof(NvUIButton), "Slot2/HitBox/m_billboardPrefab/UIButton");
+			NvUIButton part = (NvUIButton)Engine.PlaceInScene("Slot2/HitBox/m_billboardPrefab/UIButton", typeof(NvUIButton), typeof(BoxCollider))[0];
 			((NvBillboardUIMessage)Engine.PlaceInScene(typeof(NvBillboardUIMessage), "Slot2/HitBox/m_billboardPrefab")).targets = new NvUIBase[] { part };
 			NvBillboard hitBox = (NvBillboard)Engine.PlaceInScene(typeof(NvBillboard), "Slot2/HitBox");
 			hitBox.EventReceiver = VillageTests.Slot(2).gameObject;
