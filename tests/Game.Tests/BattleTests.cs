@@ -38,6 +38,12 @@ public class BattleTests
 		GameWorld world = new GameWorld(replies);
 		GameWorld.LogIn(1001);
 		NvTutorialManager.getInstance().mPlayerLevel = 30;   // past the tutorial, as the login sets it
+		PlaceBattleScenes();
+		return world;
+	}
+
+	internal static void PlaceBattleScenes()
+	{
 		foreach (string scene in new[] { "BattleScene - Arena", "BattleScene - Arena2" })
 		{
 			Engine.PlaceOnLoad(scene, typeof(NvFightSceneController), "NvFightSceneControllerObj");
@@ -47,7 +53,6 @@ public class BattleTests
 			Engine.PlaceOnLoad(scene, typeof(NvSpeedLineController), "SpeedLine");
 		}
 		Engine.PlaceOnLoad("Scene_UI_Fight", typeof(NvUIDialogManager), "FightUIRoot");
-		return world;
 	}
 
 	// What a caller does: the battle type (and the script it already has), then the battle scene.

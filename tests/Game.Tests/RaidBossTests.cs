@@ -217,6 +217,43 @@ public class RaidBossTests
 		}
 	}
 
+	// A rival met: the dialog shows the rival and the PVP energy it costs; the fight is the raid challenge battle for
+	// the rival, and its OK comes back to the raid area.
+	[Fact]
+	public void Encounter_TheRivalMetIsFoughtInTheRaidChallengeAndTheBattleReturnsToTheArea()
+	{
+		string rival = "\"random_pvp_energy\":2,\"pvp_tgt\":{\"player_id\":2016,\"nickname\":\"Ren\",\"lv\":28,\"chara_id\":500001,\"school\":1}";
+		string battle = "{\"success\":1," + BattleTests.Fight("win", BattleTests.Act("attack", 0, 1, 1, 2, 1, -100, "hit", true)) + ",\"reward\":{\"exp\":10,\"gold\":50}}";
+		using (GameWorld world = new GameWorld("caseTrigger", Case(5, rival), "challengeBattle", battle))
+		{
+			NvUIRaidAreaDlg area = EnterRaidArea(world);
+			BattleTests.PlaceBattleScenes();
+			NvRaidBossRewardPVPDlg dlg = Encounter<NvRaidBossRewardPVPDlg>(area);
+			Assert.Equal("Ren", dlg.mPlayerFrame.mLblName.text);
+			Assert.Equal("LV:28", dlg.mPlayerFrame.mLblLv.text);
+			Assert.Equal("[ffffff]2", dlg.mLblBattleCost.text);
+			dlg.SendMessage("OnPVPBattleClicked");
+			BattleTests.Open<NvUIBattleReward>().SendMessage("OnOk");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_RaidBoss"));
+			string log = world.ServerLog.ToString();
+			Assert.Contains("tgt_player_id = 2016", log);
+			Assert.Contains("random_pk = 1", log);
+			Assert.Contains("checksum = ck5", log);
+		}
+	}
+
+	// The chief: the reply holds nothing to show, so its dialog closes at once and the area takes taps again.
+	[Fact]
+	public void Encounter_TheChiefReleasesTheArea()
+	{
+		using (GameWorld world = new GameWorld("caseTrigger", Case(6, "\"chara_id\":500001")))
+		{
+			NvUIRaidAreaDlg area = EnterRaidArea(world);
+			area.SendMessage("OnRaidBoss");
+			Assert.True(GameWorld.RunUntil(() => Object.FindObjectOfType(typeof(NvRaidBossRewardChiefDlg)) != null && !area.m_LockDownCollider.enabled, 300));
+		}
+	}
+
 	// The secret shop sells for the player's coins; short of coins, OK opens the coin purchase, which the billing
 	// stand-in leaves unpaid.
 	[Fact]
