@@ -205,7 +205,7 @@ namespace UnityEngine
 					for (int i = int.Parse(p.Item4); i > 0; i--) list.Add(null);
 					f.SetValue(c, list);
 				}
-				else f?.SetValue(c, System.Convert.ChangeType(p.Item4, f.FieldType));
+				else f?.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Item4) : System.Convert.ChangeType(p.Item4, f.FieldType));
 			}
 		}
 

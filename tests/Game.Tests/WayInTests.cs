@@ -277,6 +277,31 @@ public class WayInTests
 	}
 
 	[Fact]
+	public void Tutorial_ANewPlayerOfferedTheFirstQuestStartsTheFirstMission_TheTapPointsOnToTheLeadersHouse()
+	{
+		string list = "{\"success\":1,\"building_list\":[],\"avail_quest_list\":[{\"quest_id\":400001,\"relate_id\":600001}],\"main_quest_id\":400001,\"const_value\":{},\"player_notice\":[]}";
+		using (new GameWorld("getUserStatus", Status.Replace("\"lv\":12", "\"lv\":1"), "getBldgList", list))
+		{
+			const string Summary = "TutorialBase/TutorialRoot/Camera/Link/Anchor/Panel/STEP_1_MISSION/STEP_1_0_SUMMARY/Collider1";
+			Engine.SetSerialized(Summary, typeof(NvTutorialMessage), "mStep", "STEP_1_MISSION");   // the summary's tap, as the tutorial scene holds it
+			Engine.SetSerialized(Summary, typeof(NvTutorialMessage), "subStep", "-1");
+			Engine.PlaceOnLoad("Scene - ConstructionSite", typeof(NvConstructionController), "Construction Controller");
+			Engine.PlaceOnLoad("Scene_UI_MainMenu", typeof(NvUIDialogManager), "MainMenuUIRoot");
+			Title("1001").SendMessage("OnBtnStartClick");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene - ConstructionSite"));
+			NvTutorial tutorial = NvTutorialManager.getInstance().CurrentTutorial;
+			Assert.True(GameWorld.RunUntil(() => tutorial.mStepTree[0].activeSelf && VillageTests.Find<NvMainMenuSceneUIView>("MainMenuSceneView").isInited));
+			Assert.Equal(E_TUTORIAL_STEP.STEP_1_MISSION, tutorial.mStep);
+			Find(Summary).GetComponent<NvTutorialMessage>().mTree = Find(Summary).transform.parent.gameObject;   // as the scene holds it
+			Find(Summary).SendMessage("OnClick");
+			Assert.False(tutorial.mStepTree[0].activeSelf);
+			Assert.True(tutorial.mStepTree[1].activeSelf);
+			Assert.Equal(11, PlayerPrefs.GetInt("NV_PLAYER_TUTORIAL_STEP"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void Fade_InWithTextAndOutCallBack_LoadingBarShowsWhileASceneLoads()
 	{
 		using (new GameWorld())

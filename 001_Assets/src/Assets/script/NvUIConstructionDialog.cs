@@ -553,6 +553,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 	        if (mTutorial != null)
 	        {
 	            mTutorial.TutorialChkInside("ConstructionDlg");
+	            mTutorial.TutorialAcceptMissionChk(m_CurrentQuest.m_CurrentQuests[m_CurrentQuestNo].quest_id);
 	        }
         }
     }

@@ -705,13 +705,17 @@ public class NvPlayerBuildingProxy : NvProxy
             }
         }
 
+		mPlayer.main_quest_id = msg.main_quest_id;
+		NvTutorial t = NvTutorialManager.getInstance().CurrentTutorial;
 		if(msg.avail_quest_list != null)
 		{
 			SetAvailQuestList(msg.avail_quest_list);
+			if(t != null) msg.avail_quest_list.ForEach(q => t.TutorialAvailMissionChk(q.quest_id));
 		}
-		else if(msg.current_quest_list != null)
+		if(msg.current_quest_list != null)
 		{
 			SetCurrentQuestList(msg.current_quest_list);
+			if(t != null) msg.current_quest_list.ForEach(q => t.TutorialCurrentMissionChk(q.quest_id, q.status));
 		}
 
 		if(msg.system_notice != null)
@@ -738,7 +742,6 @@ public class NvPlayerBuildingProxy : NvProxy
 		mPlayer.min_exp = msg.min_exp;
 		mPlayer.rank = msg.rank;
 		mPlayer.friendRequestNum = msg.friend_request_num;
-		mPlayer.main_quest_id = msg.main_quest_id;
 
         mPlayer.chara_id = msg.chara_id;
         CommonRes charaPortrait = msg.GetCommRes (msg.chara_id.ToString (), "0");
