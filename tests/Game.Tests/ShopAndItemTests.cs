@@ -96,6 +96,22 @@ public class ShopAndItemTests
 		}
 	}
 
+	[Fact]
+	public void Shop_AfterABuyItsLabelsShowWhatIsLeft()
+	{
+		using (GameWorld world = new GameWorld("getShopItemList", ShopList, "shopBuy", "{\"success\":1,\"purchased_id\":203501," + Dict + "}"))
+		{
+			NvPlayer player = GameWorld.LogIn(1001);
+			NvShopDlgNew shop = OpenShop();
+			Assert.Equal(NvGlobalFunc.TextColorWhite + "50", shop.m_McoinLab.text);
+			Choose(1, 0);   // one rice for 20 coins
+			Assert.True(GameWorld.RunUntil(() => player.mCoin == 30));
+			Assert.Equal(NvGlobalFunc.TextColorWhite + "30", shop.m_McoinLab.text);
+			Assert.Equal(NvGlobalFunc.TextColorWhite + "300", shop.m_GlodLab.text);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	// The item dialog as the main menu opens it: Scene_Item holds the dialog, its animation and the animation's listener.
 	internal static NvUIItemDialog OpenItems()
 	{

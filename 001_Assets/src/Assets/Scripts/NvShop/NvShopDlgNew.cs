@@ -311,6 +311,7 @@ public class NvShopDlgNew : NvTimerListener, IPlayerDataListener
 						mCurrentPlayer.maturity = mCurrentPlayer.maturity - mTotalPrice;
 						break;
 				}
+				ShowOwner();
 				m_ShopProxy.mItemGotten.itemMaxNum = mItemNum;
 				mItemUseMsg.Play(m_ShopProxy.mItemGotten);
 				mSelectItemData = null;
