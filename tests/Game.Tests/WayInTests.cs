@@ -210,19 +210,41 @@ public class WayInTests
 		}
 	}
 
+	const string NameTaken = "{\"success\":0,\"err\":{\"code\":720110,\"message\":{\"title\":\"\",\"message\":\"Name taken\"}}}";
+
+	// The register screen's start with a name the server refuses: its message box.
+	static NvMessageBox StartRefused(RegisterSceneController register)
+	{
+		Engine.Step();
+		register.SendMessage("OnClickCharacter", register.m_RegData[0].gameObject);
+		register.SendMessage("OnPressStart");
+		NvMessageBox box = null;
+		Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
+		return box;
+	}
+
 	[Fact]
 	public void Register_RefusedName_ShowsTheServersMessageAndStays()
 	{
-		using (new GameWorld("regUser", "{\"success\":0,\"err\":{\"code\":720110,\"message\":{\"title\":\"\",\"message\":\"Name taken\"}}}"))
+		using (new GameWorld("regUser", NameTaken))
+		{
+			Assert.Equal("Name taken", StartRefused(RegisterScreen()).m_LblText.text);
+			Assert.False(GameWorld.RunUntil(() => Application.loadedLevelName != "", 30));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void Register_AfterARefusedName_AnotherNameIsPosted()
+	{
+		using (GameWorld world = new GameWorld("regUser", NameTaken))
 		{
 			RegisterSceneController register = RegisterScreen();
-			Engine.Step();
-			register.SendMessage("OnClickCharacter", register.m_RegData[0].gameObject);
+			StartRefused(register).SendMessage("OnOkClicked");
+			Assert.False(Find("Singlton/NvCommonUIManager/SystemUICamera/LoadingIndicator").activeSelf);
+			register.m_NameLbl.text = "Rin";   // the name typed anew
 			register.SendMessage("OnPressStart");
-			NvMessageBox box = null;
-			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
-			Assert.Equal("Name taken", box.m_LblText.text);
-			Assert.False(GameWorld.RunUntil(() => Application.loadedLevelName != "", 30));
+			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Contains("nickname = Rin")));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

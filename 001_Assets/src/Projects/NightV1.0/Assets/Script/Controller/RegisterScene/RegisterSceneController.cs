@@ -350,6 +350,13 @@ public class RegisterSceneController : MonoBehaviour
         BringOutRegisterFrame();
     }
 
+    public void RegFailed()
+    {
+        m_HasPressedStart = false;
+        (Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).
+            ShowLoadingIndicator(false, false);
+    }
+
     void OnSubmit()
     {
         Utility.DebugLogError("===>>>>OnSubmit: " + m_NameLbl.text);

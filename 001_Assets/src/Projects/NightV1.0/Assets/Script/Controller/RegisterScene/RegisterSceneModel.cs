@@ -104,6 +104,7 @@ public class RegisterSceneModel : MonoBehaviour
         switch (msgId)
         {
             case CMD_REG_USER:
+                m_Controller.RegFailed();
                 break;
         }
 
