@@ -438,6 +438,26 @@ public class UnionTests
 	}
 
 	[Fact]
+	public void HuntingGround_AMonsterRestingTwoHoursCountsDownItsMinutes()
+	{
+		string ground = "{\"success\":1,\"next_flush\":1700000600,\"system_time\":1700000000,\"hy_enemy_list\":[{\"enemy_id\":1,\"phye_id\":502,\"battle_cd\":7200}],"
+			+ "\"hy_info\":{\"hy_lv\":3,\"hy_exp\":40,\"exp_require\":100},\"buff_info\":{\"hp_rate\":5},\"next_buff_info\":{\"hp_rate\":8}}";
+		using (GameWorld world = new GameWorld("initHunteryard", ground, "yardScene", Yard(2)))
+		{
+			EnterVillage();
+			AssetBundleLoader loader = GameWorld.Manager<AssetBundleLoader>();
+			loader.Init();   // as the boot does: the monsters' pictures come through it
+			Assert.True(GameWorld.RunUntil(() => loader.bStart));
+			OpenBuilding<NvVillageHuntDlg>(GameWorld.Manager<NvUnionVillageHuntGroundController>(), d => d.barLable.text == "40/100");
+			NvMonsterBtnSpirit resting = null;
+			Assert.True(GameWorld.RunUntil(() => (resting = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(NvMonsterBtnSpirit)),
+				m => ((NvMonsterBtnSpirit)m).countDownLabel.text != "") as NvMonsterBtnSpirit) != null));
+			Assert.StartsWith("119:5", resting.countDownLabel.text);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void Statue_ShowsItsLevelVisitsAndRewardsVisitsAndOpensTheCoinDialogWhenShort()
 	{
 		string visit = "\"cost_type\":1,\"limit_num\":2,\"exp\":";

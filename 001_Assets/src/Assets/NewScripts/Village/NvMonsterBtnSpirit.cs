@@ -175,7 +175,7 @@ public class NvMonsterBtnSpirit : MonoBehaviour {
         var left = monsterConfig.cdTime - DateTime.Now;
         if (left > TimeSpan.Zero)
         {
-            countDownLabel.text = left.Minutes.ToString().PadLeft(2, '0') + ":" + left.Seconds.ToString().PadLeft(2, '0');
+            countDownLabel.text = ((int)left.TotalMinutes).ToString().PadLeft(2, '0') + ":" + left.Seconds.ToString().PadLeft(2, '0');
         }
         else
         {
