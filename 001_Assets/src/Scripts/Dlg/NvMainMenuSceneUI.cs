@@ -961,6 +961,8 @@ public class NvMainMenuSceneUIView : NvUIDialogBase,IPlayerFieldValueListener
 
 	private void UpdatePVPEnergyCounter()
 	{
+		if(m_Player.CostSettings==null)
+			return;
 		if(m_Player.energy_pvp<m_Player.CostSettings.max_energy_pvp)
 		{
 			if(m_PVPEnergyCounter!=null)
@@ -984,6 +986,8 @@ public class NvMainMenuSceneUIView : NvUIDialogBase,IPlayerFieldValueListener
 	}
 	private void UpdatePVEEnergyCounter()
 	{
+		if(m_Player.CostSettings==null)
+			return;
 		if(m_Player.energy<m_Player.CostSettings.max_energy_pve)
 		{
 			if(m_PVEEnergyCounter!=null)
