@@ -1,4 +1,4 @@
-// Stand-in for NGUI (2.x): NGUITools, the helper functions the game calls (children, activation, cameras,
+// Stand-in for NGUI (2.x): NGUITools, the helper functions the game calls (children, activation, destroying, cameras,
 // finding components, colliders).
 using UnityEngine;
 
@@ -68,6 +68,15 @@ public static class NGUITools
 		if (comp != null) return comp;
 		// Prefab content the project does not have: a placeholder answers GetComponent with a blank component.
 		return go.GetComponent<T>();
+	}
+
+	// Destroys the object at the end of the frame, taken from its parent now, so that a table or grid laid out in the
+	// meantime no longer counts it (NGUI while playing).
+	public static void Destroy(Object obj)
+	{
+		if (obj == null) return;
+		if (obj is GameObject go) go.transform.parent = null;
+		Object.Destroy(obj);
 	}
 
 	public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }

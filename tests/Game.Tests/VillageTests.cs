@@ -408,6 +408,26 @@ public class VillageTests
 	}
 
 	[Fact]
+	public void Help_ATopicOfOnePageAfterOneOfTwo_ShowsOnlyItsOwnPage()
+	{
+		using (GameWorld world = Village())
+		{
+			world.Reply("getGuideList", Reply("\"base_url\":\"" + world.Server.Url + "/help/\",\"list\":{\"620010\":{\"detail\":[630001,630002]},\"620011\":{\"detail\":[630003]}},"
+				+ "\"dict\":{\"630001\":{\"description\":\"Shake once a day\"},\"630002\":{\"description\":\"Water a friend\"},\"630003\":{\"description\":\"Finish a quest\"}}"));
+			Engine.PlaceOnLoad("Scene - HelpUI", typeof(UIHelpManager), "HelpUI");
+			foreach (string topic in new[] { "MoneyTree", "Task" }) Engine.PlaceOnLoad("Scene - HelpUI", typeof(UIHelpItem), "HelpButtons/" + topic);
+			Enter();
+			GameWorld.Manager<HelpSystem>().Open();
+			Assert.True(GameWorld.RunUntil(() => Find<UIHelpManager>("HelpUI") != null && Find<UIHelpManager>("HelpUI").HelpInfo != null));
+			GameObject.Find("HelpUI").SendMessage("OnClickButton", GameObject.Find("HelpButtons/MoneyTree"));
+			Engine.Step();
+			GameObject.Find("HelpUI").SendMessage("OnClickButton", GameObject.Find("HelpButtons/Task"));
+			Engine.Step();
+			Assert.Equal(new[] { "Finish a quest" }, GameObject.Find("HelpUI/ContentList").GetComponentsInChildren<UIHelpContent>().Select(c => c.ItemLabel.text).ToArray());
+		}
+	}
+
+	[Fact]
 	public void MoneyTree_OpensFromItsBuildingListsFriendsAndShakesTheTree()
 	{
 		string list = Buildings.Replace("{\"bldg_id\":600001", "{\"bldg_id\":600011,\"location\":2,\"bldg_lv\":1,\"max_num\":1},{\"bldg_id\":600001");

@@ -352,7 +352,7 @@ public class UIHelpManager : MonoBehaviour
 			{
 				for (int j = 0; j < this.ContentList.children.Count - list.Count; j++)
 				{
-					UnityEngine.Object.Destroy(this.objList[j]);
+					NGUITools.Destroy(this.objList[j]);
 				}
 				this.objList.RemoveRange(0, this.ContentList.children.Count - list.Count);
 			}
