@@ -194,6 +194,29 @@ public class EquipCraftTests
 	}
 
 	[Fact]
+	public void Equipment_OpenedFromTheMenuBehindAMessage_IsLeftForTheNextScene()
+	{
+		using (VillageTests.Village("getUserStatus", "{\"success\":1," + Owner.Replace("\"lv\":30", "\"lv\":9") + "}", "getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", "") + "]}",
+			"getScrollList", "{\"success\":1,\"slist\":[]}", "getMaterialList", "{\"success\":1,\"mlist\":[]}"))
+		{
+			// Scene_Equipment as the README places it
+			Place(new[] { "set EquipCraft/m_EquipView NvEquipmentUISceneView mCharaheadPrefabName UI Prefabs/Prefabs/CharaHead",
+				"set EquipCraft/m_EquipView/mAvatarShow NvAvatarShow mAvatarConverPrefabName UI Prefabs/Prefabs/CardProtrait/CardConver",
+				"set EquipCraft/m_EnchantUIview NvEnchantUISceneView mEquipBaseDisplayGroup 1", "set EquipCraft/m_EnchantUIview NvEnchantUISceneView mScrollDisplayGroup 1",
+				"place Animation EquipCraft Scene_Equipment", "place NvAnimListenStop EquipCraft Scene_Equipment", "place NvEquipCraftUITab2 EquipCraft Scene_Equipment" });
+			VillageTests.Enter();
+			VillageTests.Tap("MainMenuSceneView/m_btnFunctionGroup11");   // the shop is closed below level 11: a message
+			Engine.Step(6);
+			VillageTests.Tap("MainMenuSceneView/m_btnFunctionGroup2");   // the Player's tap reaches the equipment button behind it
+			Assert.True(GameWorld.RunUntil(() => Part<NvAvatarShow>("EquipCraft/m_EquipView/mAvatarShow").m_Avatarvis));
+			Assert.Equal("等级不足，商店尚未开放", MessageBox());
+			VillageTests.Tap("MainMenuSceneView/m_btnFunctionGroup8");   // the friends, another scene
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "FriendsScene"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void Ninjutsu_ArrangesStrengthensAndSells()
 	{
 		using (GameWorld world = World("getCharaList", "{\"success\":1,\"chara_list\":[" + Chara.Replace("%s", ",\"mp\":50,\"craft\":{\"1\":" + Fireball + "}")

@@ -56,7 +56,7 @@ public class VillageTests
 
 	internal static NvStructure Slot(int i) { return Find<NvStructure>("Slot" + i); }
 
-	static void Tap(string path) { GameObject.Find(path).SendMessage("OnClick"); Engine.Step(); }
+	internal static void Tap(string path) { GameObject.Find(path).SendMessage("OnClick"); Engine.Step(); }
 
 	// the building's title billboard on the game UI
 	static Transform Billboard(int slot) { return Slot(slot).GetResObj().transform.Find("title").GetComponent<NvBillboard>().Entity.transform; }

@@ -1540,7 +1540,8 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 
     private void CloseSubUIWhenMsgOpened()
     {
-        mItemSellDlg.setVisible(false);
+        if (mItemSellDlg != null)
+            mItemSellDlg.setVisible(false);
         if (isSmithDlgPopUp)
         {
             OnScrollUseResultOk(null, null);
