@@ -211,6 +211,20 @@ public class FormingTests
 		}
 	}
 
+	[Fact]
+	public void Evolve_PagesThroughTheNinjaBag()
+	{
+		using (new GameWorld("getCharaList", CharaList))
+		{
+			NvUIFormingNinjaEvolutionPage page = OpenTab<NvUIFormingNinjaEvolutionPage>("OnNinjaEvolution");
+			Assert.True(Until(() => page.mCharasInventory[2].HasChara));
+			Assert.Equal("1/3", page.mPortraitPage.text);   // the ninja bag's three pages
+			page.SendMessage("OnRightArrow");
+			page.SendMessage("OnRightArrow");
+			Assert.Equal("3/3", page.mPortraitPage.text);
+		}
+	}
+
 	static void ConfirmAll(int boxes)
 	{
 		for (int i = 0; i < boxes; i++)

@@ -117,7 +117,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
         mSuccessPopup.setVisible(false);
 
         mCurrentPortraitPage = 1;
-        mMaxPortraitPage = mCurrentPlayer.CostSettings.storage_pet_page;
+        mMaxPortraitPage = mCurrentPlayer.CostSettings.storage_ninja_page;
         mPortraitPage.text = mCurrentPortraitPage.ToString() + "/" + mMaxPortraitPage.ToString();
 
         foreach (var obj in mCharasInventory)
@@ -167,7 +167,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
 
     private void OnUnlockSlot()
     {
-        mCurrentPortraitPage = (mCurrentPlayer.pet_slot + 11) / 12;
+        mCurrentPortraitPage = (mCurrentPlayer.chara_slot + 11) / 12;
         mPortraitPage.text = mCurrentPortraitPage.ToString() + "/" + mMaxPortraitPage.ToString();
         ApplyCharaInventory();
     }
@@ -239,7 +239,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
             mSoundController.PlaySe("se_click", false);
 
                      
-            mCurrentPortraitPage = (mFormingProxy.AllPets.Length + 11) / 12;
+            mCurrentPortraitPage = (mFormingProxy.AllCharas.Length + 11) / 12;
             mCurrentPortraitPage = mCurrentPortraitPage < 1 ? 1 : mCurrentPortraitPage;
             mPortraitPage.text = mCurrentPortraitPage.ToString() + "/" + mMaxPortraitPage.ToString();
             ApplyCharaInventory();
