@@ -169,7 +169,7 @@ public class FormingTests
 			page.mCharaInventory[3].SendMessage("OnClick");   // Mizu wears equipment
 			page.mButtonDismiss.SendMessage("OnClick");
 			Assert.True(Until(() => MessageBox() != null && MessageBox().isOpened));
-			Assert.Contains("装备", MessageBox().m_LblText.text);
+			Assert.Equal("Mizu身上还有装备或忍术，请先卸下", MessageBox().m_LblText.text);
 			MessageBox().SendMessage("OnOkClicked");
 			Assert.True(Until(() => MessageBox() == null));
 
@@ -222,6 +222,21 @@ public class FormingTests
 			page.SendMessage("OnRightArrow");
 			page.SendMessage("OnRightArrow");
 			Assert.Equal("3/3", page.mPortraitPage.text);
+		}
+	}
+
+	[Fact]
+	public void Evolve_WithAnEquippedMaterial_IsRefusedNamingIt()
+	{
+		using (GameWorld world = new GameWorld("getCharaList", CharaList.Replace("\"star_exp\":1},", "\"star_exp\":1,\"equip\":{\"1\":{}}},")))   // Hayate wears equipment
+		{
+			NvUIFormingNinjaEvolutionPage page = OpenTab<NvUIFormingNinjaEvolutionPage>("OnNinjaEvolution");
+			Assert.True(Until(() => page.mCharasInventory[2].HasChara));
+			Drag(page.mCharasInventory[2], page.mLineageCharas[0]);   // Kaze evolves
+			Drag(page.mCharasInventory[1], page.mLineageCharas[1]);   // Hayate is the material
+			page.SendMessage("ButtonBeginEvolutiontOnClick");
+			Refused("Hayate身上还有装备或忍术，请先卸下");
+			Assert.DoesNotContain("_slg_starUp", world.ServerLog.ToString());
 		}
 	}
 

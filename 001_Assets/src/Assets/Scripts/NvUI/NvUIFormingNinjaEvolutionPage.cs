@@ -302,7 +302,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
                 }
                 if (FromChr.hasEquipmentsOrCrafts)
                 {
-                    msg = m_LocalMgr.GetValue("CantDismissDueToEquipmentsOrCrafts");   // 角色有装备或者奥义，不能培养
+                    msg = m_LocalMgr.GetValue("CantDismissDueToEquipmentsOrCrafts").Replace("%1", FromChr.name);   // 角色有装备或者奥义，不能培养
                 }
 
             }

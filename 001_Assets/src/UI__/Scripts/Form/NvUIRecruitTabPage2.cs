@@ -358,7 +358,7 @@ public class NvUIRecruitTabPage2 : NvUIFormTabBase, IPlayerDataListener
 			NvFormingProxy.FormingCharacter chr = mLastSelectedSlot.mChara;
 			if (chr.charaType == 0 && chr.hasEquipmentsOrCrafts)
 			{
-				msg = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("CantDismissDueToEquipmentsOrCrafts");
+				msg = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("CantDismissDueToEquipmentsOrCrafts").Replace("%1", chr.name);
 				
 				(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).showMessageBox(msg, 
 					okText, 
