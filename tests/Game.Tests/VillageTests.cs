@@ -56,7 +56,7 @@ public class VillageTests
 
 	internal static NvStructure Slot(int i) { return Find<NvStructure>("Slot" + i); }
 
-	static void Tap(string path) { GameObject.Find(path).SendMessage("OnClick"); Engine.Step(); }
+	internal static void Tap(string path) { GameObject.Find(path).SendMessage("OnClick"); Engine.Step(); }
 
 	// the building's title billboard on the game UI
 	static Transform Billboard(int slot) { return Slot(slot).GetResObj().transform.Find("title").GetComponent<NvBillboard>().Entity.transform; }
@@ -423,6 +423,26 @@ public class VillageTests
 			Assert.Equal(new[] { "Shake once a day", "Water a friend" }, pages.Select(c => c.ItemLabel.text).ToArray());
 			// the pictures, from the player's cache or the guide's base address
 			Assert.True(GameWorld.RunUntil(() => pages.All(c => c.ItemSprite.mainTexture != CommonUITexture.TransparentTex)));
+		}
+	}
+
+	[Fact]
+	public void Help_ATopicOfOnePageAfterOneOfTwo_ShowsOnlyItsOwnPage()
+	{
+		using (GameWorld world = Village())
+		{
+			world.Reply("getGuideList", Reply("\"base_url\":\"" + world.Server.Url + "/help/\",\"list\":{\"620010\":{\"detail\":[630001,630002]},\"620011\":{\"detail\":[630003]}},"
+				+ "\"dict\":{\"630001\":{\"description\":\"Shake once a day\"},\"630002\":{\"description\":\"Water a friend\"},\"630003\":{\"description\":\"Finish a quest\"}}"));
+			Engine.PlaceOnLoad("Scene - HelpUI", typeof(UIHelpManager), "HelpUI");
+			foreach (string topic in new[] { "MoneyTree", "Task" }) Engine.PlaceOnLoad("Scene - HelpUI", typeof(UIHelpItem), "HelpButtons/" + topic);
+			Enter();
+			GameWorld.Manager<HelpSystem>().Open();
+			Assert.True(GameWorld.RunUntil(() => Find<UIHelpManager>("HelpUI") != null && Find<UIHelpManager>("HelpUI").HelpInfo != null));
+			GameObject.Find("HelpUI").SendMessage("OnClickButton", GameObject.Find("HelpButtons/MoneyTree"));
+			Engine.Step();
+			GameObject.Find("HelpUI").SendMessage("OnClickButton", GameObject.Find("HelpButtons/Task"));
+			Engine.Step();
+			Assert.Equal(new[] { "Finish a quest" }, GameObject.Find("HelpUI/ContentList").GetComponentsInChildren<UIHelpContent>().Select(c => c.ItemLabel.text).ToArray());
 		}
 	}
 
