@@ -8,8 +8,10 @@
 //   set <object path> [<Component>] <field> <value>   a value the scene holds in a script's field: without the script's
 //                                  name, set now in the first script that has the field (a list or array gets it added);
 //                                  with it, the scene's saved value, given before its Awake when placed (an array's is its length)
+//                                  (a reference's value is an object's path, as without the script's name)
 //   click <object path>            OnClick to that object, as NGUI's UICamera does on a tap  (Name#1: the second of that name)
-//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does (an argument naming an object passes it)
+//   send <object path> <method> [argument]   SendMessage, as NGUI's UIButtonMessage does (an argument naming an object passes it;
+//                                  one with spaces in quotes)
 //   frames <n>                     run n frames
 //   tree [object path]             the hierarchy with active state (hidden: a widget turned off), local position,
 //                                  each label's text and sprite name
@@ -76,7 +78,7 @@ public static class Program
 				Engine.Step();
 				break;
 			case "send":
-				string[] rest = w.Length > 2 ? w[2].Split(' ', 2) : new string[0];
+				string[] rest = w.Length > 2 ? Words(w[2], 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
 				// an argument naming an object passes that object, as NGUI's UIButtonMessage passes its button
 				object arg = rest.Length > 1 ? (object)Find(rest[1]) ?? rest[1] : null;
@@ -121,7 +123,8 @@ public static class Program
 	}
 
 	// A value the scene holds in a field of a script of that object: a number, a text or true/false, or the path of an
-	// object for a reference (its component of the field's type); a list or array field gets the value added.
+	// object (or a shipped view) for a reference, its component of the field's type: Engine.Value; a list or array field gets
+	// the value added.
 	static void Set(GameObject go, string field, string value)
 	{
 		foreach (Component c in go.GetComponents<Component>())
@@ -130,9 +133,8 @@ public static class Program
 			if (f == null) continue;
 			bool list = f.FieldType.IsGenericType && typeof(IList).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray;
 			Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
-			object v = type == typeof(GameObject) ? Target(value)
-				: typeof(Component).IsAssignableFrom(type) ? Target(value)?.GetComponent(type)
-				: Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+			object v = Engine.Value(value, type);
+			if (v == null) Console.WriteLine("no object " + value);
 			if (!list) { f.SetValue(c, v); return; }
 			IList items = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType, 0);
 			if (f.FieldType.IsArray) { Array grown = Array.CreateInstance(type, items.Count + 1); items.CopyTo(grown, 0); grown.SetValue(v, items.Count); items = grown; }

@@ -205,8 +205,18 @@ namespace UnityEngine
 					for (int i = int.Parse(p.Item4); i > 0; i--) list.Add(null);
 					f.SetValue(c, list);
 				}
-				else f?.SetValue(c, System.Convert.ChangeType(p.Item4, f.FieldType));
+				else f?.SetValue(c, Value(p.Item4, f.FieldType));
 			}
+		}
+
+		/// <summary>A value given as text: a number, a text or true/false, or for a reference an object's path, or a shipped
+		/// view's (a prefab under Resources), and of that object the component of the field's type.</summary>
+		public static object Value(string text, Type type)
+		{
+			GameObject go = !typeof(Object).IsAssignableFrom(type) ? null : FindByPath(text) ?? GameObject.Find(text)
+				?? (Resources.Ships(text) ? (GameObject)Resources.Load(text) : null);
+			return type == typeof(GameObject) ? go : typeof(Component).IsAssignableFrom(type) ? go?.GetComponent(type)
+				: System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>From now on each load of that scene places the script under that name, as the scene would hold it

@@ -128,11 +128,10 @@ namespace UnityEngine
 				result = new AudioClip { name = Path.GetFileName(path) };
 			else if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject))
 			{
-				GameObject prefab = new GameObject(Path.GetFileName(path) ?? "", true) { m_Placeholder = true };
-				// a view the project ships, <path>.prefab: the scripts the prefab's root holds, one a line
-				string view = Root == "" ? null : Path.Combine(Root, path + ".prefab");
-				if (view != null && File.Exists(view))
-					foreach (string line in File.ReadAllLines(view)) if (line.Trim() != "") prefab.AddComponent(Engine.FindType(line.Trim()));
+				// a view the project ships, <path>.prefab: the scripts the prefab's root holds (nothing more), one a line
+				GameObject prefab = new GameObject(Path.GetFileName(path) ?? "", true) { m_Placeholder = true, m_Given = Ships(path) };
+				if (prefab.m_Given)
+					foreach (string line in File.ReadAllLines(Path.Combine(Root, path + ".prefab"))) if (line.Trim() != "") prefab.AddComponent(Engine.FindType(line.Trim()));
 				result = prefab;
 			}
 			else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !typeof(Component).IsAssignableFrom(systemTypeInstance)
@@ -144,6 +143,8 @@ namespace UnityEngine
 			if (result != null) s_Cache[key] = result;
 			return result;
 		}
+
+		internal static bool Ships(string path) { return Root != "" && File.Exists(Path.Combine(Root, path + ".prefab")); }
 
 		// a sound file (its samples are art the project does not have: the clip is blank)
 		static bool AudioFile(string path)

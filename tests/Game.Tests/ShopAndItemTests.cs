@@ -138,6 +138,21 @@ public class ShopAndItemTests
 	}
 
 	[Fact]
+	public void ItemBag_ATapOnASlotSelectsThatItem()
+	{
+		using (new GameWorld("getMaterialList", Inventory))
+		{
+			GameWorld.LogIn(1001);
+			Assert.True(Program.Command("set ItemDlg/m_ItemUISceneView NvItemUISceneView mItemBagSlotPrefab UI Prefabs/Prefabs/ItemUI/ScrollItem"));
+			NvItemUISceneView view = OpenItems().m_ItemUISceneView;
+			Assert.True(GameWorld.RunUntil(() => view.mItemDisplayGroup.mItemName.text == "Iron [-]X5"));   // the first slot, as the list opens
+			All<NvScrollItem>().First(s => s.mItemId == 203501).SendMessage("OnClick");
+			Assert.Equal("Rice [-]X3", view.mItemDisplayGroup.mItemName.text);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void Fuse_ShowsTheScrollsMaterials_FusesAndShowsTheItem_SellsAScroll_AndGoesToAMaterialsDungeon()
 	{
 		string scrolls = "{\"success\":1," + Dict + ",\"slist\":[{\"scroll_id\":202501,\"scroll_type\":2,\"target_id\":203601,"

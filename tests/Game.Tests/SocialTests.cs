@@ -24,6 +24,16 @@ public class SocialTests
 		+ "\"player_notice\":[{\"player_id\":3001,\"title\":\"Hana\",\"message\":\"Welcome\",\"broadcast_num\":2},"
 		+ "{\"title\":\"Event\",\"message\":\"Double gold\",\"broadcast_num\":1}]}";
 
+	// Scene - Chat as the README places it: the player tab's sprite, then the chat with the references its scene holds.
+	static readonly string[] ChatScene =
+	{
+		"place UISprite UIChat/Player/Background \"Scene - Chat\"",
+		"place UIChatManager UIChat \"Scene - Chat\"",
+		"set UIChat UIChatManager UIRootGameObject UIChat",
+		"set UIChat UIChatManager Tab_Player UIChat/Player",
+		"set UIChat UIChatManager PlayerTab UIChat/Player",
+	};
+
 	// The player logged in with his status, as the title leaves him.
 	static GameWorld World(params string[] replies)
 	{
@@ -32,7 +42,7 @@ public class SocialTests
 		bool status = false;
 		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => status = true, (id, err, user) => { });
 		Assert.True(GameWorld.RunUntil(() => status));
-		Engine.PlaceOnLoad("Scene - Chat", typeof(UIChatManager), "UIChat");
+		foreach (string line in ChatScene) Assert.True(Program.Command(line));
 		FriendsSceneController.lastBattleFriendId = -1;
 		return world;
 	}
@@ -53,23 +63,17 @@ public class SocialTests
 		return chat.ContentTB.GetComponentsInChildren<UIChatItem>().Select(i => i.user.text + i.contex.text).ToArray();
 	}
 
-	// The chat scene as ChatSystem opens it; its tab objects carry the names the chat tells them by. A private chat's
-	// start taps the player tab, whose placeholder is not named yet: its second tap comes too fast and is refused.
+	// The chat scene as ChatSystem opens it.
 	static UIChatManager OpenChat(ChatSystem.CHATTYPE type, int id, int lines)
 	{
 		GameWorld.Manager<ChatSystem>().Open(type, id);
-		return Chat(type, lines);
+		return Chat(lines);
 	}
 
-	static UIChatManager Chat(ChatSystem.CHATTYPE type, int lines)
+	static UIChatManager Chat(int lines)
 	{
 		UIChatManager chat = null;
 		Assert.True(GameWorld.RunUntil(() => (chat = Find<UIChatManager>("UIChat")) != null && Lines(chat).Length == lines));
-		chat.Tab_World.name = "World";
-		chat.Tab_Player.name = "Player";
-		chat.PlayerTab = chat.Tab_Player;
-		chat.UIRootGameObject = chat.gameObject;
-		if (type == ChatSystem.CHATTYPE.TYPE_PLAYER) MessageBox().SendMessage("OnOkClicked");
 		return chat;
 	}
 
@@ -121,9 +125,8 @@ public class SocialTests
 			Assert.True(GameWorld.RunUntil(() => chat.UserIDLabel.text == "Hana"));
 			Assert.Contains("tgt_player_id = 3001", world.ServerLog.ToString());
 
-			Engine.Step(80);   // the tab cool-down
-			chat.SendMessage("OnClickButton", chat.Tab_Player);
-			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Contains("message_type = 2")));
+			Engine.Step(10);
+			Assert.Contains("message_type = 2", world.ServerLog.ToString());
 			Assert.True(GameWorld.RunUntil(() => Lines(chat).Length == 2));
 			Assert.Equal("[0000ff]Hana(3001)对我说:  hello", Lines(chat)[1]);
 			Say(chat, chat.PlayerInputLabel, "hi");
@@ -236,7 +239,7 @@ public class SocialTests
 			FriendDlg popup = Popup(friends, 0);
 			Assert.Equal("3/5", popup.label.text);
 			popup.OnChat();
-			UIChatManager chat = Chat(ChatSystem.CHATTYPE.TYPE_PLAYER, 2);
+			UIChatManager chat = Chat(2);
 			Assert.True(GameWorld.RunUntil(() => chat.UserIDLabel.text == "Hana" && Object.FindObjectOfType(typeof(NvMessageBox)) == null));
 			popup.OnDelete();   // locked while the chat is open
 			Engine.Step(3);
@@ -251,6 +254,23 @@ public class SocialTests
 			popup.OnView();
 			Assert.True(GameWorld.Manager<SceneManager>().IsSceneIsAdd("Scene_Rival"));
 			Assert.Equal(3002, NvRivalSceneView.mRival.player_id);
+		}
+	}
+
+	[Fact]
+	public void FriendPopup_PrivateChatOpensOnThePlayerTabWithThatFriend()
+	{
+		using (GameWorld world = World("friendListAll", Friends, "getChatList", Chats, "searchByPlayerId", Hana))
+		{
+			Popup(OpenFriends(), 0).OnChat();
+			UIChatManager chat = Chat(2);
+			Assert.True(GameWorld.RunUntil(() => chat.UserIDLabel.text == "Hana"));
+			Assert.Equal("_on", Engine.FindByPath("UIChat/Player/Background").GetComponent<UISprite>().spriteName);
+			Assert.Equal("[0000ff]Hana(3001)对我说:  hello", Lines(chat)[1]);
+			Assert.Contains("message_type = 2", world.ServerLog.ToString());
+			Assert.DoesNotContain("message_type = 1", world.ServerLog.ToString());
+			Assert.Null(Object.FindObjectOfType(typeof(NvMessageBox)));   // no tab tapped too fast
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
