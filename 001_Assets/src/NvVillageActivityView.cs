@@ -3,7 +3,6 @@ using UnityEngine;
 public enum ACTIVITY_BONUS_ITEM_STATE
 {
 	E_HIDE = 0,		
-	E_NOT_USED = E_HIDE,
 	E_ENABLE,
 	E_DISABLE
 };

@@ -89,10 +89,10 @@ public class PlatformRegister : NvTimerListener
 
     void ProductionCheck()
     {
-        NetworkUtils.NetworkArgument args = NvNetworkHandler.getInstance().queryNetworkArgument((uint)NetworkUtils.ENetworkCmd.eNC_MSG_WORLD_PROD_CHECK);
+        NetworkUtils.NetworkArgument args = NvNetworkHandler.getInstance().queryNetworkArgument((uint)NetworkUtils.ENetworkCmd.eNC_MSG_PROD_CHK);
         args.modifyField("client_version", "1.0.7.0.2");
         args.modifyField("sdk_name", NvConst.kSDKName);
-        NvNetworkHandler.getInstance().postCommandSafe((uint)NetworkUtils.ENetworkCmd.eNC_MSG_WORLD_PROD_CHECK, args, OnCheckOK, OnCheckError);
+        NvNetworkHandler.getInstance().postCommandSafe((uint)NetworkUtils.ENetworkCmd.eNC_MSG_PROD_CHK, args, OnCheckOK, OnCheckError);
 
         Utility.DebugLogWarning(">>>>>>   STEP 1: ProductionCheck <<<<<<");
         mPreState = PlatformRegister.E_PRE_STATE.E_PROD_CHK;

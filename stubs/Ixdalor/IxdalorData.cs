@@ -57,9 +57,6 @@ public class IxdalorResult
 	public void setStart(int start) { m_Start = start; }
 	public void setCount(int count) { m_Count = count; }
 	public void setTotal(int total) { m_Total = total; }
-	public int getStart() { return m_Start; }
-	public int getCount() { return m_Count; }
-	public int getTotal() { return m_Total; }
 }
 
 public class IxdalorLeaderboardResponse

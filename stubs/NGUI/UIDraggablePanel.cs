@@ -1,30 +1,22 @@
 // Stand-in for NGUI (2.x): UIDraggablePanel, UIDragPanelContents and SpringPanel. A draggable panel moves its
 // content by moving the panel's transform and shifting the clip range the other way (MoveRelative,
-// SetDragAmount, ResetPosition, RestrictWithinBounds), keeps its scroll bars in step with the content bounds,
-// and fades them out when the content fits (showScrollBars OnlyIfNeeded). There is no touch input: nothing drags
-// it and onDragFinished is only called by whoever ends a drag.
+// SetDragAmount, ResetPosition, RestrictWithinBounds) and keeps its vertical scroll bar in step with the content
+// bounds. There is no touch input: nothing drags it and onDragFinished is only called by whoever ends a drag.
 // [DefaultValue(null)] marks references that NGUI treats as optional: left empty, NGUI uses its own default.
 using UnityEngine;
 
 [RequireComponent(typeof(UIPanel))]
 public class UIDraggablePanel : MonoBehaviour
 {
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
-	public enum ShowCondition { Always, OnlyIfNeeded, WhenDragging }
-
 	public delegate void OnDragFinished();
 	// The game's addition to NGUI: told of each relative move of the panel.
 	public delegate void OnChangePanelPos(Vector3 relative);
 
 	public bool restrictWithinPanel = true;
 	public bool disableDragIfFits = false;
-	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 	public Vector3 scale = Vector3.one;
 	public Vector2 relativePositionOnReset = Vector2.zero;
-	public bool repositionClipping = false;
-	public UIScrollBar horizontalScrollBar;
 	public UIScrollBar verticalScrollBar;
-	public ShowCondition showScrollBars = ShowCondition.OnlyIfNeeded;
 	[System.NonSerialized] public OnDragFinished onDragFinished;
 	[System.NonSerialized] public OnChangePanelPos m_EvtOnChangePanelPos;
 
@@ -51,26 +43,6 @@ public class UIDraggablePanel : MonoBehaviour
 		}
 	}
 
-	public bool shouldMoveHorizontally
-	{
-		get
-		{
-			float size = bounds.size.x;
-			if (panel.clipping == UIDrawCall.Clipping.SoftClip) size += mPanel.clipSoftness.x * 2f;
-			return size > mPanel.clipRange.z;
-		}
-	}
-
-	public bool shouldMoveVertically
-	{
-		get
-		{
-			float size = bounds.size.y;
-			if (panel.clipping == UIDrawCall.Clipping.SoftClip) size += mPanel.clipSoftness.y * 2f;
-			return size > mPanel.clipRange.w;
-		}
-	}
-
 	void Init()
 	{
 		if (mTrans != null) return;
@@ -83,16 +55,7 @@ public class UIDraggablePanel : MonoBehaviour
 	void Start()
 	{
 		UpdateScrollbars(true);
-		if (horizontalScrollBar != null)
-		{
-			horizontalScrollBar.onChange += OnHorizontalBar;
-			horizontalScrollBar.alpha = (showScrollBars == ShowCondition.Always || shouldMoveHorizontally) ? 1f : 0f;
-		}
-		if (verticalScrollBar != null)
-		{
-			verticalScrollBar.onChange += OnVerticalBar;
-			verticalScrollBar.alpha = (showScrollBars == ShowCondition.Always || shouldMoveVertically) ? 1f : 0f;
-		}
+		if (verticalScrollBar != null) verticalScrollBar.onChange += OnVerticalBar;
 	}
 
 	// Moves the content back to relativePositionOnReset (0 = top/left edge).
@@ -158,7 +121,7 @@ public class UIDraggablePanel : MonoBehaviour
 		if (m_EvtOnChangePanelPos != null) m_EvtOnChangePanelPos(relative);
 	}
 
-	// Brings the content back inside the clipped area: at once, or with a spring (MomentumAndSpring).
+	// Brings the content back inside the clipped area: at once, or with a spring.
 	public bool RestrictWithinBounds(bool instant)
 	{
 		Init();
@@ -166,7 +129,7 @@ public class UIDraggablePanel : MonoBehaviour
 		Vector3 constraint = mPanel.CalculateConstrainOffset(NGUIMath.Min(b), NGUIMath.Max(b));
 		if (constraint.magnitude > 0.001f)
 		{
-			if (!instant && dragEffect == DragEffect.MomentumAndSpring)
+			if (!instant)
 				SpringPanel.Begin(mPanel.gameObject, mTrans.localPosition + constraint, 13f);
 			else
 				MoveRelative(constraint);
@@ -181,16 +144,12 @@ public class UIDraggablePanel : MonoBehaviour
 		if (sp != null) sp.enabled = false;
 	}
 
-	// Sets the scroll bars' size and value from where the clip range lies within the content bounds.
+	// Sets the scroll bar's size and value from where the clip range lies within the content bounds.
 	public void UpdateScrollbars(bool recalculateBounds)
 	{
 		Init();
-		if (horizontalScrollBar == null && verticalScrollBar == null)
-		{
-			if (recalculateBounds) mCalculatedBounds = false;
-			return;
-		}
 		if (recalculateBounds) mCalculatedBounds = false;
+		if (verticalScrollBar == null) return;
 
 		Bounds b = bounds;
 		Vector2 bmin = NGUIMath.Min(b);
@@ -202,23 +161,7 @@ public class UIDraggablePanel : MonoBehaviour
 			bmax += soft;
 		}
 
-		if (horizontalScrollBar != null && bmax.x > bmin.x)
-		{
-			Vector4 clip = mPanel.clipRange;
-			float extents = clip.z * 0.5f;
-			float min = clip.x - extents - bmin.x;
-			float max = bmax.x - extents - clip.x;
-			float width = bmax.x - bmin.x;
-			min = Mathf.Clamp01(min / width);
-			max = Mathf.Clamp01(max / width);
-			float sum = min + max;
-			mIgnoreCallbacks = true;
-			horizontalScrollBar.barSize = 1f - sum;
-			horizontalScrollBar.scrollValue = sum > 0.001f ? min / sum : 0f;
-			mIgnoreCallbacks = false;
-		}
-
-		if (verticalScrollBar != null && bmax.y > bmin.y)
+		if (bmax.y > bmin.y)
 		{
 			Vector4 clip = mPanel.clipRange;
 			float extents = clip.w * 0.5f;
@@ -235,44 +178,10 @@ public class UIDraggablePanel : MonoBehaviour
 		}
 	}
 
-	void OnHorizontalBar(UIScrollBar sb)
-	{
-		if (mIgnoreCallbacks) return;
-		float x = horizontalScrollBar != null ? horizontalScrollBar.scrollValue : 0f;
-		float y = verticalScrollBar != null ? verticalScrollBar.scrollValue : 0f;
-		SetDragAmount(x, y, false);
-	}
-
 	void OnVerticalBar(UIScrollBar sb)
 	{
 		if (mIgnoreCallbacks) return;
-		float x = horizontalScrollBar != null ? horizontalScrollBar.scrollValue : 0f;
-		float y = verticalScrollBar != null ? verticalScrollBar.scrollValue : 0f;
-		SetDragAmount(x, y, false);
-	}
-
-	// Fades the scroll bars in while the content is larger than the panel and out when it fits.
-	void LateUpdate()
-	{
-		if (repositionClipping)
-		{
-			repositionClipping = false;
-			mCalculatedBounds = false;
-			SetDragAmount(relativePositionOnReset.x, relativePositionOnReset.y, true);
-		}
-		if (showScrollBars == ShowCondition.Always) return;
-
-		float delta = Time.deltaTime;
-		bool vertical = showScrollBars == ShowCondition.OnlyIfNeeded && shouldMoveVertically;
-		bool horizontal = showScrollBars == ShowCondition.OnlyIfNeeded && shouldMoveHorizontally;
-		if (verticalScrollBar != null) Fade(verticalScrollBar, vertical, delta);
-		if (horizontalScrollBar != null) Fade(horizontalScrollBar, horizontal, delta);
-	}
-
-	static void Fade(UIScrollBar sb, bool show, float delta)
-	{
-		float alpha = Mathf.Clamp01(sb.alpha + (show ? delta * 6f : -delta * 3f));
-		if (sb.alpha != alpha) sb.alpha = alpha;
+		SetDragAmount(0f, verticalScrollBar.scrollValue, false);
 	}
 }
 
@@ -291,11 +200,8 @@ public class UIDragPanelContents : MonoBehaviour
 [RequireComponent(typeof(UIPanel))]
 public class SpringPanel : MonoBehaviour
 {
-	public delegate void OnFinished();
-
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
-	[System.NonSerialized] public OnFinished onFinished;
 
 	UIPanel mPanel;
 	Transform mTrans;
@@ -314,14 +220,12 @@ public class SpringPanel : MonoBehaviour
 		float delta = Time.deltaTime;
 		if (mThreshold == 0f) mThreshold = (target - mTrans.localPosition).magnitude * 0.005f;
 
-		bool trigger = false;
 		Vector3 before = mTrans.localPosition;
 		Vector3 after = NGUIMath.SpringLerp(mTrans.localPosition, target, strength, delta);
 		if (mThreshold >= (after - target).magnitude)
 		{
 			after = target;
 			enabled = false;
-			trigger = true;
 		}
 		mTrans.localPosition = after;
 
@@ -332,7 +236,6 @@ public class SpringPanel : MonoBehaviour
 		mPanel.clipRange = cr;
 
 		if (mDrag != null) mDrag.UpdateScrollbars(false);
-		if (trigger && onFinished != null) onFinished();
 	}
 
 	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
@@ -341,7 +244,6 @@ public class SpringPanel : MonoBehaviour
 		if (sp == null) sp = go.AddComponent<SpringPanel>();
 		sp.target = pos;
 		sp.strength = strength;
-		sp.onFinished = null;
 		if (!sp.enabled)
 		{
 			sp.mThreshold = 0f;

@@ -160,20 +160,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool any = false;
-			Broadcast(methodName, parameter, ref any);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		void Broadcast(string methodName, object parameter, ref bool any)
-		{
-			any |= Engine.Deliver(this, methodName, parameter);
-			foreach (Transform child in m_Transform.m_Children.ToArray()) child.m_GameObject.Broadcast(methodName, parameter, ref any);
-		}
-
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }

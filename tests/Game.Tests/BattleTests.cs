@@ -258,8 +258,9 @@ public class BattleTests
 			NvCharacterController characters = GameWorld.Manager<NvCharacterController>();
 			Assert.True(characters.GetCharacterView(1).m_IsVisable);
 			Assert.False(characters.GetCharacterView(-1).m_IsVisable);
-			ShakeCamera shake = UnityEngine.Object.FindObjectOfType(typeof(ShakeCamera)) as ShakeCamera;
-			Assert.True(GameWorld.RunUntil(shake.IsShaking, 100));
+			Transform shake = (UnityEngine.Object.FindObjectOfType(typeof(ShakeCamera)) as ShakeCamera).transform;
+			Vector3 still = shake.localPosition;
+			Assert.True(GameWorld.RunUntil(() => shake.localPosition != still, 100));   // the skill's shock
 			Assert.False(efx.IsInCameraEfx());
 			NvCharacterView winner = characters.GetCharacterView(1);
 			Assert.True(GameWorld.RunUntil(() => winner.m_CurMotion.m_MotionId == 1009, 300));

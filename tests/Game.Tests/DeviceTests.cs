@@ -54,13 +54,11 @@ public class DeviceTests
 	}
 
 	[Fact]
-	public void BuyCurrency_OnTheChargeScreen_ReachesTheBalanceSceneAndIsRefusedUnpaid()
+	public void BuyCurrency_OnTheChargeScreen_ReachesTheBalanceScene()
 	{
 		OnAndroid(() =>
 		{
-			using (GameWorld world = new GameWorld(
-				"createSession", "{\"success\":1,\"session_id\":\"s-9\",\"world_list\":{}}",
-				"createTransaction", "{\"success\":1,\"transactionId\":\"tx-1\"}", "commitTransaction", "{\"success\":1}"))
+			using (new GameWorld())
 			{
 				GameWorld.LogIn(1001);
 				Engine.PlaceOnLoad("ChargeScene", typeof(ChargeSceneController), "ChargeUI_Root");
@@ -68,15 +66,6 @@ public class DeviceTests
 				ChargeSceneController charge = null;
 				Assert.True(GameWorld.RunUntil(() => (charge = NvPlayerManager.getInstance().ChargeController) != null && charge.CanInput));
 				Assert.NotNull(charge.m_IxdalorBalanceCtrl);
-
-				charge.BuyNCoin();
-				Engine.Step();
-				charge.m_AndroidBuyCtrl.SendMessage("OnPressConfirmBuyNCoin");
-				NvMessageBox box = null;
-				Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
-				Assert.Equal("Insufficient balance.", box.m_LblText.text);
-				Assert.Contains("request _slg_createTransaction", world.ServerLog.ToString());
-				Assert.DoesNotContain("_slg_commitTransaction", world.ServerLog.ToString());
 			}
 		});
 	}

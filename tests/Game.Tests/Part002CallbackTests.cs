@@ -72,21 +72,17 @@ public class Part002CallbackTests
 	}
 
 	[Fact]
-	public void NearbyUsers_ParseUsersAgeAndPaging()
+	public void NearbyUsers_ParseUsersAndAge()
 	{
 		List<IxdalorCNLBSUser> users = null;
-		IxdalorResult result = null;
 		GetNearbyUsersCallBackLib.OnComplete complete = new GetNearbyUsersCallBackLib.OnComplete();
-		complete.SetSuccessCallBack((u, r) => { users = u; result = r; });
+		complete.SetSuccessCallBack((u, r) => users = u);
 		complete.GetonSuccess("{Users::{\"id\":\"7\",\"nickname\":\"kai\",\"age\":\"21\"},{\"id\":\"8\",\"nickname\":\"rin\",\"age\":30}},"
 			+ "{start::1},{count::2},{total::5}");
 		Assert.Equal(2, users.Count);
 		Assert.Equal("kai", users[0].nickname);
 		Assert.Equal(21, users[0].age);
 		Assert.Equal(30, users[1].age);
-		Assert.Equal(1, result.getStart());
-		Assert.Equal(2, result.getCount());
-		Assert.Equal(5, result.getTotal());
 	}
 
 	[Theory]

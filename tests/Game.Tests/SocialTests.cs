@@ -179,11 +179,11 @@ public class SocialTests
 			friends.SendMessage("EnterReqFrame");
 			Assert.Equal("ID:3004", Rows(friends).Single().m_FdId.text);
 			Asks(world, friends, "friendAccept", 3004, Rows(friends)[0].AcceptRequest);
-			Asks(world, friends, "friendCancel", 3004, Rows(friends)[0].IgnoreRequest);
+			Asks(world, friends, "friendWithdraw", 3004, Rows(friends)[0].IgnoreRequest);
 			Assert.Equal(FriendsSceneController.E_FRIEND_TYPE.REQUEST, friends.m_CurrentFrame);
 
 			friends.SendMessage("EnterInAppFrame");
-			Asks(world, friends, "friendWithdraw", 3003, () => { Rows(friends)[0].CancelApply(); MessageBox().SendMessage("OnOkClicked"); });
+			Asks(world, friends, "friendCancel", 3003, () => { Rows(friends)[0].CancelApply(); MessageBox().SendMessage("OnOkClicked"); });
 
 			friends.SendMessage("OnPressRefresh");
 			Assert.Equal(string.Empty, friends.m_RefreshBtn.GetComponent<UIButtonMessage>().functionName);

@@ -642,7 +642,7 @@ public class NvPlayerBattle : NvTimerListener
         {
             foreach (BuffInstance buffins in i.Values)
             {
-                if (buffins.m_Buffstate == BuffState.BF_NONE)
+                if (buffins.m_Buffstate == BuffState.BF_BEFORE)
                 {
                     if (buffins.m_Desc.m_BuffName != null)
                     {
@@ -1286,7 +1286,7 @@ public class NvPlayerBattle : NvTimerListener
         float offsetlength = GetOffsetOfBuffEfx(Ins);
 
 
-        if (Ins.m_Buffstate == BuffState.BF_NONE)
+        if (Ins.m_Buffstate == BuffState.BF_BEFORE)
         {
             Utility.DebugLogError("Add Buff: " + Ins.m_Desc.m_BuffId + " " + buffins);
             if (!m_CurBuffEventMap.ContainsKey(Ins.m_Desc.m_BuffId))

@@ -649,7 +649,7 @@ public class NvStructure : MonoBehaviour,IPlayerDataListener
     public void applyQuest()
     {
         NvConstructionQuestGroup.QuestShowBBType showBBType = Owner.GetCurrentQuestShowType((int)m_Context.m_buildingId);
-        if (showBBType == NvConstructionQuestGroup.QuestShowBBType.NEWQUEST)
+        if (showBBType == NvConstructionQuestGroup.QuestShowBBType.QUESTNEW)
         {
             m_newQuest.setVisible(true);
             m_finishedQuest.setVisible(false);

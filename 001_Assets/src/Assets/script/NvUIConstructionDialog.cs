@@ -821,14 +821,14 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
         m_GatherFrame.SetActiveRecursively(false);
         
         NvPlayerBuildingProxy.NvBuildingRequirements req = m_ReqProxy.BuildingUpgradeRequirements;
-        bool[] condBool = new bool[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eEND];
+        bool[] condBool = new bool[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory._Number_];
                 
         bool canUpgrade = req.CheckCondition(condBool);
         
         m_NextLevelValue.text = "Lv." + (m_OfflineTestData.building.bldg_lv + 1);
         string[] labelArray = GetLabelStatus(req);
         // attach red label
-        for (int i = 0; i < (int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eEND; ++i)
+        for (int i = 0; i < (int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory._Number_; ++i)
         {
             if (condBool[i] == false)
             {
@@ -837,7 +837,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
         }
         
 		//reqested coins
-		m_GoldValue.text = labelArray[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eGold];
+		m_GoldValue.text = labelArray[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Money];
 		if(req.requiredPrice <= 0)
         {
 			m_GoldTxtLbl.gameObject.SetActiveRecursively(false);
@@ -851,7 +851,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 			m_GoldSprite.gameObject.SetActiveRecursively(true);
 		}
 		
-		m_LevelValue.text = labelArray[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eLevel];
+		m_LevelValue.text = labelArray[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Level];
 		
 		if(req.requiredLevel <= 0)
         {
@@ -864,7 +864,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 			m_LevelValue.gameObject.SetActiveRecursively(true);
 		}
 		
-		m_MaturityValue.text = labelArray[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eMaturity];
+		m_MaturityValue.text = labelArray[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Maturity];
 		
 		if(req.requiredMaturity <= 0)
         {
@@ -879,7 +879,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 			m_MaturityValue.gameObject.SetActiveRecursively(true);
 		}
 		
-		m_OtherBdlgValue.text = labelArray[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eOtherBdlg];
+		m_OtherBdlgValue.text = labelArray[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Building0];
 		
 		if(req.requiredBuildingList.Count <= 0)
         {
@@ -893,7 +893,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
 		}
 		
 		//reqested materials
-		m_ReqMet1.text = labelArray[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eMet1];
+		m_ReqMet1.text = labelArray[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Mat0];
 		
 		if(req.requiredMaterialList.Count <= 0)
         {
@@ -910,7 +910,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
             m_ReqMetSprite1.spriteName = m_OfflineTestData.resource[req.requiredMaterialList[0].materialId.ToString()]["0"].res_filename;
 		}
 		
-		m_ReqMet2.text = labelArray[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eMet2];
+		m_ReqMet2.text = labelArray[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Mat1];
 		
 		if(req.requiredMaterialList.Count <= 1)
         {
@@ -945,28 +945,28 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
    
     private string[] GetLabelStatus(NvPlayerBuildingProxy.NvBuildingRequirements req)
     {
-        string[] label = new string[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eEND];
+        string[] label = new string[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory._Number_];
         
         for (int i = 0; i < label.Length; ++i)
         {
             label[i] = m_Localization.GetValue("None");
         }
         
-		label[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eGold] = req.requiredPrice.ToString();
-		label[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eMaturity] = req.requiredMaturity.ToString();
-        label[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eLevel] = req.requiredLevel.ToString() + m_Localization.GetValue("Simplelevel");
+		label[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Money] = req.requiredPrice.ToString();
+		label[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Maturity] = req.requiredMaturity.ToString();
+        label[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Level] = req.requiredLevel.ToString() + m_Localization.GetValue("Simplelevel");
         
         // single other bldg
         if (req.requiredBuildingList.Count > 0)
         {
             // 條件需求形成的限制物的list, 一般遊戲設定前台這裡只有一個，可以直接pick
             NvPlayerBuildingProxy.NvBuildingRequirements.NvBuidlingObj otherBldg = req.requiredBuildingList[0];
-			label[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eOtherBdlg] = otherBldg.buildingName + " " + otherBldg.buildingLevel.ToString() + " " + m_Localization.GetValue("Simplelevel");
+			label[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Building0] = otherBldg.buildingName + " " + otherBldg.buildingLevel.ToString() + " " + m_Localization.GetValue("Simplelevel");
         }
         else
         {
             // NO condition
-			label[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eOtherBdlg] = m_Localization.GetValue("None");
+			label[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Building0] = m_Localization.GetValue("None");
         }
         
         // dual materials
@@ -975,7 +975,7 @@ public class NvUIConstructionDialog : NvUIDialogBase, IPlayerDataListener
             for (int i = 0; i < req.requiredMaterialList.Count; i++)
             {
                 NvPlayerBuildingProxy.NvBuildingRequirements.NvMaterialObj mto = req.requiredMaterialList[i];
-				label[(int)NvPlayerBuildingProxy.EBUILDING_UPDGRADE_CONDITION.eMet1 + i] = mto.materialName + "X" + mto.materialAmount;
+				label[(int)NvPlayerBuildingProxy.NvBuildingRequirements.EConditionCatagory.eCC_Mat0 + i] = mto.materialName + "X" + mto.materialAmount;
             }
         }
         

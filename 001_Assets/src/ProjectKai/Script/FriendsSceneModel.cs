@@ -31,16 +31,16 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvAll_MsgFriendListAll))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_FRIEND_LIST_ALL))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvAll_MsgFriendListAll] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_FRIEND_LIST_ALL] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvAll_MsgFriendListAll, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_FRIEND_LIST_ALL, cb);
             }
         }
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvAll_MsgFriendListAll, null,                                                                     
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_FRIEND_LIST_ALL, null,                                                                     
                 OnOk, OnError);
     }
 
@@ -48,18 +48,18 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListSearchById))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_SEARCH_BY_ID))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListSearchById] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_SEARCH_BY_ID] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListSearchById, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_SEARCH_BY_ID, cb);
             }
         }
         NetworkUtils.NetworkArgument arg = new NetworkUtils.NetworkArgument();
         arg.addField("tgt_player_id", id.ToString());
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListSearchById, arg,
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_SEARCH_BY_ID, arg,
                 OnOk, OnError);
     }
 
@@ -67,16 +67,16 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListSearchByLevel))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_SEARCH_BY_LV))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListSearchByLevel] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_SEARCH_BY_LV] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListSearchByLevel, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_SEARCH_BY_LV, cb);
             }
         }
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListSearchByLevel, null,                                                                     
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_SEARCH_BY_LV, null,                                                                     
                 OnOk, OnError, true);
     }
 
@@ -84,18 +84,18 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListRequest))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListRequest] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListRequest, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND, cb);
             }
         }
         NetworkUtils.NetworkArgument arg = new NetworkUtils.NetworkArgument();
         arg.addField("tgt_player_id", id);
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListRequest, arg,
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND, arg,
                 OnOk, OnError);
 
     }
@@ -104,19 +104,19 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListRelease))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_DELETE_FRIEND))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListRelease] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_DELETE_FRIEND] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListRelease, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_DELETE_FRIEND, cb);
             }
         }
 
         NetworkUtils.NetworkArgument arg = new NetworkUtils.NetworkArgument();
         arg.addField("tgt_player_id", id);
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListRelease, arg,
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_DELETE_FRIEND, arg,
                  OnOk, OnError);
 
     }
@@ -125,19 +125,19 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListPermit))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_REFUSE_FRIEND))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListPermit] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_REFUSE_FRIEND] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListPermit, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_REFUSE_FRIEND, cb);
             }
         }
 
         NetworkUtils.NetworkArgument arg = new NetworkUtils.NetworkArgument();
         arg.addField("tgt_player_id", id);
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListPermit, arg,
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_REFUSE_FRIEND, arg,
                 OnOk, OnError);
     }
 
@@ -145,18 +145,18 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListPermitted))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_ACCEPT_FRIEND))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListPermitted] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_ACCEPT_FRIEND] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListPermitted, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_ACCEPT_FRIEND, cb);
             }
         }
         NetworkUtils.NetworkArgument arg = new NetworkUtils.NetworkArgument();
         arg.addField("tgt_player_id", id);
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListPermitted, arg,
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_ACCEPT_FRIEND, arg,
                 OnOk, OnError);
     }
 
@@ -164,18 +164,18 @@ public class FriendsSceneModel : MonoBehaviour
     {
         if (cb != null)
         {
-            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eRecvList_MsgFriendListWithdraw))
+            if (m_CallBacks.ContainsKey((uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND_CANCEL))
             {
-                m_CallBacks[(uint)ENetworkCmd.eRecvList_MsgFriendListWithdraw] = cb;
+                m_CallBacks[(uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND_CANCEL] = cb;
             }
             else
             {
-                m_CallBacks.Add((uint)ENetworkCmd.eRecvList_MsgFriendListWithdraw, cb);
+                m_CallBacks.Add((uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND_CANCEL, cb);
             }
         }
         NetworkUtils.NetworkArgument arg = new NetworkUtils.NetworkArgument();
         arg.addField("tgt_player_id", id);
-        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eRecvList_MsgFriendListWithdraw, arg,
+        NvNetworkHandler.getInstance().postCommand((uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND_CANCEL, arg,
                 OnOk, OnError);
     }
 
@@ -183,8 +183,8 @@ public class FriendsSceneModel : MonoBehaviour
     {
         switch (msgId)
         {
-            case (uint)ENetworkCmd.eRecvAll_MsgFriendListAll:
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListRequest:
+            case (uint)ENetworkCmd.eNC_MSG_FRIEND_LIST_ALL:
+            case (uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND:
                 {
                     MsgBase msg = obj as MsgBase;
                     if (msg.success == 1)
@@ -207,7 +207,7 @@ public class FriendsSceneModel : MonoBehaviour
                     }
                 }
                 break;
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListSearchById:
+            case (uint)ENetworkCmd.eNC_MSG_SEARCH_BY_ID:
                 {
                     MsgBase msg = obj as MsgBase;
                     if (msg.success == 1)
@@ -221,7 +221,7 @@ public class FriendsSceneModel : MonoBehaviour
                     }
                 }
                 break;
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListSearchByLevel:
+            case (uint)ENetworkCmd.eNC_MSG_SEARCH_BY_LV:
                 {
                     MsgBase msg = obj as MsgBase;
                     if (msg.success == 1)
@@ -243,14 +243,14 @@ public class FriendsSceneModel : MonoBehaviour
                 }
                 break;
 
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListRelease:
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListPermit:
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListPermitted:
+            case (uint)ENetworkCmd.eNC_MSG_DELETE_FRIEND:
+            case (uint)ENetworkCmd.eNC_MSG_REFUSE_FRIEND:
+            case (uint)ENetworkCmd.eNC_MSG_ACCEPT_FRIEND:
                 {
 
                 }
                 break;
-            case (uint)ENetworkCmd.eRecvList_MsgFriendListWithdraw:
+            case (uint)ENetworkCmd.eNC_MSG_REQUEST_FRIEND_CANCEL:
                 {
 
                 }
@@ -270,7 +270,7 @@ public class FriendsSceneModel : MonoBehaviour
     {
         switch ((ENetworkCmd)msgId)
         {
-            case ENetworkCmd.eRecvList_MsgFriendListSearchById:
+            case ENetworkCmd.eNC_MSG_SEARCH_BY_ID:
                 {
 
                 }

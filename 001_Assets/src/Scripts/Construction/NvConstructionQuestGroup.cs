@@ -28,7 +28,6 @@ public class NvConstructionQuestGroup
     public enum QuestShowBBType
     {
         QUESTNEW,
-        NEWQUEST = QUESTNEW,
         QUESTOVER,
         NOQUEST
     }

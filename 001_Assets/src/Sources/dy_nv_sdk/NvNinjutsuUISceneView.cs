@@ -1538,7 +1538,7 @@ public class NvNinjutsuUISceneView : NvTimerListener, IPlayerDataListener
 	{
 		if(mCharaListDataProxy != null)
 		{
-			mCharaListDataProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaList, this);
+			mCharaListDataProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_LIST, this);
 			if(!isCache)
 			{
 				mCharaListDataProxy.RequestCharaListdata(mCurrentPlayer.playerId.ToString());
@@ -1553,27 +1553,27 @@ public class NvNinjutsuUISceneView : NvTimerListener, IPlayerDataListener
 		
 		if(mCharaCraftPutOnProxy != null)
 		{
-			mCharaCraftPutOnProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftPutOn, this);
+			mCharaCraftPutOnProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_PUT_ON, this);
 		}
 		if(mCharaCraftTakeOffProxy != null)
 		{
-			mCharaCraftTakeOffProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftTakeOff, this);
+			mCharaCraftTakeOffProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_TAKE_OFF, this);
 		}
 		if(mShopProxy != null)
 		{
-			mShopProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_Sell, this);
+			mShopProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_SHOP_SELL, this);
 		}
 		if(mCharaCraftStrengthenProxy != null)
 		{
-			mCharaCraftStrengthenProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftStrengthen, this);
+			mCharaCraftStrengthenProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_STRENGTHEN, this);
 		}
 		if(mCharaCraftExchangeProxy != null)
 		{
-			mCharaCraftExchangeProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftExchange, this);
+			mCharaCraftExchangeProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_EXCHANGE, this);
 		}
 		if(mCharaCraftChangeSlotProxy != null)
 		{
-			mCharaCraftChangeSlotProxy.RegisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftChangeSlot, this);
+			mCharaCraftChangeSlotProxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_CHANGE_SLOT, this);
 		}
 		
 	}
@@ -1582,31 +1582,31 @@ public class NvNinjutsuUISceneView : NvTimerListener, IPlayerDataListener
 	{
 		if(mCharaListDataProxy != null)
 		{
-			mCharaListDataProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaList, this);
+			mCharaListDataProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_LIST, this);
 		}
 		if(mCharaCraftPutOnProxy != null)
 		{
-			mCharaCraftPutOnProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftPutOn, this);
+			mCharaCraftPutOnProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_PUT_ON, this);
 		}
 		if(mCharaCraftTakeOffProxy != null)
 		{
-			mCharaCraftTakeOffProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftTakeOff, this);
+			mCharaCraftTakeOffProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_TAKE_OFF, this);
 		}
 		if(mShopProxy != null)
 		{
-			mShopProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_Sell, this);
+			mShopProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_SHOP_SELL, this);
 		}
 		if(mCharaCraftStrengthenProxy != null)
 		{
-			mCharaCraftStrengthenProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftStrengthen, this);
+			mCharaCraftStrengthenProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_STRENGTHEN, this);
 		}
 		if(mCharaCraftExchangeProxy != null)
 		{
-			mCharaCraftExchangeProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftExchange, this);
+			mCharaCraftExchangeProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_EXCHANGE, this);
 		}
 		if(mCharaCraftChangeSlotProxy != null)
 		{
-			mCharaCraftChangeSlotProxy.UnregisterPlayerDataListener((uint)NvDataProxy.EUpdateType.eUpdate_CharaCraftChangeSlot, this);
+			mCharaCraftChangeSlotProxy.UnregisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_CRAFT_CHANGE_SLOT, this);
 		}
 	}
 	

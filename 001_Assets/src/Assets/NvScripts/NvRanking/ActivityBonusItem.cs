@@ -56,7 +56,7 @@ public class ActivityBonusItem : MonoBehaviour
     public void SetBonusItemState(ACTIVITY_BONUS_ITEM_STATE state)
     {
         m_State = state;
-        if (m_State == ACTIVITY_BONUS_ITEM_STATE.E_NOT_USED)
+        if (m_State == ACTIVITY_BONUS_ITEM_STATE.E_HIDE)
         {
             gameObject.SetActiveRecursively(false);
             m_Enable = false;

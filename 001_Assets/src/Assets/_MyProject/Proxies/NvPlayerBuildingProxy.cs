@@ -7,10 +7,6 @@ using NvLitJson;
 public class NvPlayerBuildingProxy : NvProxy
 {
 	private static bool sBuildingProxyGlobalInited;
-	// the upgrade conditions as NvUIConstructionDialog names them: the indices NvBuildingRequirements.CheckCondition fills
-	public enum EBUILDING_UPDGRADE_CONDITION { eLevel = (int)NvBuildingRequirements.EConditionCatagory.eCC_Level, eMaturity = (int)NvBuildingRequirements.EConditionCatagory.eCC_Maturity,
-		eGold = (int)NvBuildingRequirements.EConditionCatagory.eCC_Money, eMet1 = (int)NvBuildingRequirements.EConditionCatagory.eCC_Mat0, eMet2 = (int)NvBuildingRequirements.EConditionCatagory.eCC_Mat1,
-		eOtherBdlg = (int)NvBuildingRequirements.EConditionCatagory.eCC_Building0, eEND = (int)NvBuildingRequirements.EConditionCatagory._Number_ }
 	// the main menu buttons that buildings (and the tutorial) unlock, as NvMainMenuSceneUI.EnableBuildingRelatedBtn takes them
 	public enum EBuildingProgress { eBuildingProgress_Equip = 0, eBuildingProgress_Technology, eBuildingProgress_Shape, eBuildingProgress_Arena, eBuildingProgress_Item }
 

@@ -45,7 +45,7 @@ public class NvFightModel : ModelBase
 		if (!mManager.IsOffLine())
 		{
 			BattleMode battleMode = mManager.GetBattleType();
-			if (battleMode == BattleMode.NormalBattle)
+			if (battleMode == BattleMode.TestBattle)
 			{
 				requestNetworkMessage(20000u, null, null, true, false);
 			}
@@ -250,7 +250,7 @@ public class NvFightModel : ModelBase
 	void LoadLocationFightJson()
 	{
 		BattleMode battleMode = (Singlton.getInstance("NvBattleManager") as NvBattleManager).GetBattleType();
-		if (battleMode == BattleMode.NormalBattle)
+		if (battleMode == BattleMode.TestBattle)
 		{
 			TextAsset m_Txt = (TextAsset)Resources.Load("Combat Prefabs/FightJs", typeof(TextAsset));
 			string str = m_Txt.text;

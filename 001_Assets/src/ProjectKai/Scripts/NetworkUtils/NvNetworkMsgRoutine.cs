@@ -285,7 +285,7 @@ public class NvNetworkMsgRoutine : MonoBehaviour
 
 				Utility.DebugLog("error code = " + err.err.code);
 				
-				if(err.err.code == (uint)EWorldError.SESSION_ID_NOT_FOUND)
+				if(err.err.code == (uint)MSG_ERR_CODE.E_ERR_THE_PLAYER_IS_NOT_FOUND)
 				{
 					NvGame.getInstance().ForceBackToTitle("", err.err.code, err);
 				}				

@@ -55,15 +55,6 @@ namespace NetworkUtils
         eNC_MSG_DELETE_FRIEND = 14006,		// 删除好友
         eNC_MSG_SEARCH_BY_LV = 14007,		// 查询指定等级范围内玩家
         eNC_MSG_SEARCH_BY_ID = 14008,        // 查询指定ID玩家信息
-        // the same friend commands as FriendsSceneModel names them
-        eRecvAll_MsgFriendListAll = eNC_MSG_FRIEND_LIST_ALL,
-        eRecvList_MsgFriendListRequest = eNC_MSG_REQUEST_FRIEND,
-        eRecvList_MsgFriendListPermit = 14003,			// _slg_friendCancel: refuse a request
-        eRecvList_MsgFriendListWithdraw = 14004,		// _slg_friendWithdraw: withdraw one's own request
-        eRecvList_MsgFriendListPermitted = eNC_MSG_ACCEPT_FRIEND,
-        eRecvList_MsgFriendListRelease = eNC_MSG_DELETE_FRIEND,
-        eRecvList_MsgFriendListSearchByLevel = eNC_MSG_SEARCH_BY_LV,
-        eRecvList_MsgFriendListSearchById = eNC_MSG_SEARCH_BY_ID,
 
         // Challenge Msg
         eNC_MSG_CHALLENGE_INIT = 15000,		// 初始化
@@ -209,7 +200,6 @@ namespace NetworkUtils
 
         // avatar url change
         eNC_MSG_PROD_CHK = 11001,		// 产品审核状态确认
-        eNC_MSG_WORLD_PROD_CHECK = eNC_MSG_PROD_CHK,
         eNC_MSG_SESSION = 11003,		// SESSION索引
         eNC_MSG_WORLD_LIST = 11004,		// 玩家总数
         eNC_MSG_PLAYER_LIST = 11010,	// 玩家列表

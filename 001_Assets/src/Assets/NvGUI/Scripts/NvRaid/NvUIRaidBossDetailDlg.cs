@@ -242,7 +242,7 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
             SetBtnState(i, GetBtnCanEnable(i));
         }
 
-        if (m_Msg.boss_info.boss_status == (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_CLOSED)
+        if (m_Msg.boss_info.boss_status == (int)NvUIRaidBossListDlg.BossTabType.Defeat)
         {
             SetWidgetEnable(mCanDisableBtnList[(int)BtnType.CommonFight].m_sprite, false);
             SetWidgetEnable(mCanDisableBtnList[(int)BtnType.StrengthFight].m_sprite, false);
@@ -275,8 +275,8 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
         {
             case (int)BtnType.GiveUp:
                 {
-                    if ((m_Msg.boss_info.requestor_id == 0 && m_Msg.boss_info.boss_status != (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_DEAD) ||
-                        (m_Msg.boss_info.requestor_id != 0 && m_Msg.boss_info.hurt_acc != 0 && m_Msg.boss_info.boss_status != (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_DEAD))
+                    if ((m_Msg.boss_info.requestor_id == 0 && m_Msg.boss_info.boss_status != (int)NvUIRaidBossListDlg.BossTabType.Flee) ||
+                        (m_Msg.boss_info.requestor_id != 0 && m_Msg.boss_info.hurt_acc != 0 && m_Msg.boss_info.boss_status != (int)NvUIRaidBossListDlg.BossTabType.Flee))
                     {
                         state = false;
                     }
@@ -288,7 +288,7 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
                 break;
             case (int)BtnType.CommonFight:
                 {
-                    if (m_Msg.boss_info.boss_status == (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_DEAD)
+                    if (m_Msg.boss_info.boss_status == (int)NvUIRaidBossListDlg.BossTabType.Flee)
                     {
                         state = false;
                     }
@@ -300,7 +300,7 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
                 break;
             case (int)BtnType.StrengthFight:
                 {
-                    if (m_Msg.boss_info.boss_status == (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_DEAD)
+                    if (m_Msg.boss_info.boss_status == (int)NvUIRaidBossListDlg.BossTabType.Flee)
                     {
                         state = false;
                     }
@@ -312,7 +312,7 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
                 break;
             case (int)BtnType.GetReward:
                 {
-                    if (m_Msg.boss_info.boss_status == (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_CLOSED)
+                    if (m_Msg.boss_info.boss_status == (int)NvUIRaidBossListDlg.BossTabType.Defeat)
                     {
                         state = true;
                     }
@@ -666,7 +666,7 @@ public class NvUIRaidBossDetailDlg : NvRaidDlgBase
     void OnGetReward()
     {
         Utility.DebugLog("==========>>>>>>> OnGetReward ");
-        if (m_Msg.boss_info.boss_status == (int)NvRaidBossArealData.BOSS_STATUS.ARENA_BOSS_STATUS_CLOSED)
+        if (m_Msg.boss_info.boss_status == (int)NvUIRaidBossListDlg.BossTabType.Defeat)
         {
             RequestScore();
         }

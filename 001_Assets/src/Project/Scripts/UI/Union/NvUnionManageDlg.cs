@@ -849,11 +849,11 @@ public class NvUnionManageDlg : NvUIBase
 		mNetErrString[0] = msg.err.message.title;
 		mNetErrString[1] = msg.err.message.message;
 		switch (msg.err.code) {
-		case (int)ENetworkError.eGME_ERROR_GUILD_DB_ERROR:
+		case (int)GUILD_NETWORK_ERROR.Guild_invalid:
 			return NvUnionManageDataNetworkRet.eRetGuildError;
-		case (int)ENetworkError.eGME_ERROR_GUILD_MEMBER_KICKED:
+		case (int)GUILD_NETWORK_ERROR.Member_invalid:
 			return NvUnionManageDataNetworkRet.eRetGuildKick;
-		case (int)ENetworkError.eGME_ERROR_GUILD_NO_LEVELUP_PERMISSION:
+		case (int)GUILD_NETWORK_ERROR.No_authority:
 			return NvUnionManageDataNetworkRet.eRetGuildAuthority;
 		default: {
 			NvCommonUIManager commonUI = Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager;

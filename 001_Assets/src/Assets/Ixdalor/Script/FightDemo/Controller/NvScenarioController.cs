@@ -32,16 +32,6 @@ public class NvScenarioController : MonoBehaviour
 		return m_IsShowOver;
 	}
 
-	// the line on show, null when no story plays
-	public NvScenariogItem GetCurItem()
-	{
-		if (m_IsShowOver || m_CurIndex < 0 || m_CurIndex >= m_Items.Count)
-		{
-			return null;
-		}
-		return m_Items[m_CurIndex];
-	}
-
 	public void SetScenario(List<NvScenariogItem> items, CallBackFinishScenario callback, bool isPlayMusic, string musicname)
 	{
 		m_Items.Clear();

@@ -61,11 +61,11 @@ public class NvFightView : ViewBase
         NvFightController controller = Controller as NvFightController;
         if (controller != null)
         {
-            controller.registerDataObserver( (uint)NvMessageID.eMSG_BATTLE_ROUND , OnReceiveFightJson );
-            controller.registerDataObserver( (uint)NvMessageID.eMSG_DUNGEON_LAUNCH , OnReceiveDungeonJson );
-            controller.registerDataObserver((uint)NvMessageID.eMSG_PK_LAUNCH , OnReceivePKJson);
-            controller.registerDataObserver((uint)NvMessageID.eMSG_DAOJO_LAUNCH, OnReceiveTrainJson);
-            controller.registerDataObserver((uint)NvMessageID.eMSG_HUNT_BATTLE, OnReceiveHuntJson);
+            controller.registerDataObserver( (uint)NetworkUtils.ENetworkCmd.eNC_MSG_FIGHT_ROUND , OnReceiveFightJson );
+            controller.registerDataObserver( (uint)NetworkUtils.ENetworkCmd.eNC_MSG_EXPLORE_DUNGEON , OnReceiveDungeonJson );
+            controller.registerDataObserver((uint)NetworkUtils.ENetworkCmd.eNC_MSG_PK_Battle , OnReceivePKJson);
+            controller.registerDataObserver((uint)NetworkUtils.ENetworkCmd.eNC_MSG_TRAIN_BATTLE, OnReceiveTrainJson);
+            controller.registerDataObserver((uint)NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_HUNTBATTLE, OnReceiveHuntJson);
         }
         else
         {
@@ -1646,7 +1646,7 @@ public class NvFightView : ViewBase
     public void OnMsgError(uint msgId,object _errMsg, object userObj)
     {
         switch(msgId){
-            case (uint)NvMessageID.eMSG_BOSS_LAUNCH :
+            case (uint)NetworkUtils.ENetworkCmd.eNC_MSG_BOSS_BATTLE_ASK_HELP :
                 //保护解锁状态
                 if(m_BattleBossFightEndDlg != null){
                     m_BattleBossFightEndDlg.Unlock();

@@ -35,7 +35,7 @@ public class NvUIBattleBossFightEnd : NvUIDialogBase
 		m_FightCtr = NvGlobalFunc.GetFightController();
 		if (m_FightCtr != null)
 		{
-			m_FightCtr.registerDataObserver((uint)NvMessageID.eMSG_BOSS_LAUNCH, OnReceiveAskHelper);
+			m_FightCtr.registerDataObserver((uint)NetworkUtils.ENetworkCmd.eNC_MSG_BOSS_BATTLE_ASK_HELP, OnReceiveAskHelper);
 		}
 	}
 
@@ -52,7 +52,7 @@ public class NvUIBattleBossFightEnd : NvUIDialogBase
 		base.OnDestroy();
 		if (m_FightCtr != null)
 		{
-			m_FightCtr.unregisterDataObserver((uint)NvMessageID.eMSG_BOSS_LAUNCH, OnReceiveAskHelper);
+			m_FightCtr.unregisterDataObserver((uint)NetworkUtils.ENetworkCmd.eNC_MSG_BOSS_BATTLE_ASK_HELP, OnReceiveAskHelper);
 		}
 	}
 

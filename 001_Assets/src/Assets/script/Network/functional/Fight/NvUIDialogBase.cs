@@ -44,7 +44,6 @@ public class NvUIDialogBase : NvUIBase
 	public NvUITab mTab;
 
 	private EState m_State = EState.E_STATE_NONE;
-	private int m_OpenParam = 0;
 	private bool m_LoopRunning = false;
 
 	public NvUIDialogManager DlgManagerOwner
@@ -73,12 +72,6 @@ public class NvUIDialogBase : NvUIBase
 	public bool isClosed
 	{
 		get { return m_State == EState.E_STATE_CLOSED || m_State == EState.E_STATE_NONE; }
-	}
-
-	// the parameter the dialog was last opened with (NvUIDialogManager.OpenDialog)
-	protected int openParam
-	{
-		get { return m_OpenParam; }
 	}
 
 	public EState GetState()
@@ -116,7 +109,6 @@ public class NvUIDialogBase : NvUIBase
 		{
 			EndClose();
 		}
-		m_OpenParam = param;
 		gameObject.SetActive(true);
 		setVisible(true);
 		if (mTab != null)

@@ -15,11 +15,6 @@ public class ShakeCamera : MonoBehaviour
 	private float m_Duration = 0f;
 	private float m_PassTime = 0f;
 
-	public bool IsShaking()
-	{
-		return m_IsShaking;
-	}
-
 	public void Shake()
 	{
 		Shake(m_DefaultDir, m_DefaultTime, false);

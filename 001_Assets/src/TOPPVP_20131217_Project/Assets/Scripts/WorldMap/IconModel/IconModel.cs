@@ -6,7 +6,6 @@ public class IconModel : MonoBehaviour
     public enum E_STATE
     {
         E_OPEN,
-        E_UNLOCK = E_OPEN,
         E_CLEAR,
         E_LOCK,
     }

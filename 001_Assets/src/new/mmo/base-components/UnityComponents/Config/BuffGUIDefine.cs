@@ -19,13 +19,11 @@ public enum BattleMode
     ChanllegeInRaidBoss,
     HuntBattle,
     DemoBattle,
-    NormalBattle = TestBattle,
 }
 
 public enum BuffState
 {
 	    BF_BEFORE,
-	    BF_NONE = BF_BEFORE,
 	    BF_WAIT,
 	    BF_ACTION,
 	    BF_OVER,

@@ -10,16 +10,8 @@ public class NvRaidBossSpriteAnim : MonoBehaviour
 	public string m_RunPrefix = "run";
 	public string m_IdlePrefix = "idle";
 
-	private bool m_IsRunning = false;
-
-	public bool IsRunning()
-	{
-		return m_IsRunning;
-	}
-
 	public void PlayRun(bool run)
 	{
-		m_IsRunning = run;
 		if (m_SpriteAnim == null)
 		{
 			m_SpriteAnim = (m_Role != null ? m_Role : gameObject).GetComponentInChildren<UISpriteAnimation>();

@@ -554,7 +554,7 @@ public class NvAreaController : ControllerBase
 			mCarry.SetActiveRecursively(true);
 	        mPatrol.SetActiveRecursively(iconModel.CanPatrol());
 	    }
-	    else if (iconModel.meState == IconModel.E_STATE.E_UNLOCK)
+	    else if (iconModel.meState == IconModel.E_STATE.E_OPEN)
 	    {
 			NvSoundController sm = Singlton.getInstance("NvSoundController") as NvSoundController;
 			sm.PlaySe("se_drum");
@@ -696,7 +696,7 @@ public class NvAreaController : ControllerBase
 			mCarry.SetActiveRecursively(true);
 	        mPatrol.SetActiveRecursively(iconModel.CanPatrol());
 	    }
-	    else if (iconModel.meState == IconModel.E_STATE.E_UNLOCK)
+	    else if (iconModel.meState == IconModel.E_STATE.E_OPEN)
 	    {
 			mCarry.transform.Find("Background").GetComponent<UISprite>().spriteName = "carry-out_on_g";
 			mCarry.transform.Find("Background").GetComponent<UISprite>().MakePixelPerfect();
