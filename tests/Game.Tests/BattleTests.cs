@@ -38,6 +38,12 @@ public class BattleTests
 		GameWorld world = new GameWorld(replies);
 		GameWorld.LogIn(1001);
 		NvTutorialManager.getInstance().mPlayerLevel = 30;   // past the tutorial, as the login sets it
+		PlaceBattleScenes();
+		return world;
+	}
+
+	internal static void PlaceBattleScenes()
+	{
 		foreach (string scene in new[] { "BattleScene - Arena", "BattleScene - Arena2" })
 		{
 			Engine.PlaceOnLoad(scene, typeof(NvFightSceneController), "NvFightSceneControllerObj");
@@ -47,7 +53,6 @@ public class BattleTests
 			Engine.PlaceOnLoad(scene, typeof(NvSpeedLineController), "SpeedLine");
 		}
 		Engine.PlaceOnLoad("Scene_UI_Fight", typeof(NvUIDialogManager), "FightUIRoot");
-		return world;
 	}
 
 	// What a caller does: the battle type (and the script it already has), then the battle scene.
@@ -181,26 +186,49 @@ public class BattleTests
 		}
 	}
 
-	// A friend's help: the friend of the script (rf_ours) is shown coming, runs in from the side and attacks the other
-	// team before the script's actions play; the reward names the friend.
+	// A friend's help: the friend of the script (rf_ours, school 3: chara 500005, help skill 300003) is shown coming,
+	// runs in from the side and attacks the other team before the script's actions play, which then play to the
+	// result; the reward names the friend.
 	[Fact]
 	public void FriendHelp_ComesInAndAttacksBeforeTheRounds()
 	{
 		string reply = "{\"success\":1," + Fight("win", Act("attack", 0, 1, 1, 2, 1, -100, "hit", true)) + Rival
-			+ ",\"rf_ours\":{\"nickname\":\"Friend\",\"lv\":25,\"school\":1,\"gender\":0,\"chara_id\":500001}," + Win + "}";
+			+ ",\"rf_ours\":{\"nickname\":\"Friend\",\"lv\":25,\"school\":3,\"gender\":0,\"chara_id\":500005}," + Win + "}";
 		using (World("challengeBattle", reply))
 		{
 			Enter(BattleMode.PkBattle, null, "BattleScene - Arena2");
 			NvUIHelpAttackDlg banner = Open<NvUIHelpAttackDlg>();
 			Assert.Equal("Friend", banner.m_LeftNameLabel.text);
-			Assert.Equal("yaren11M", banner.m_LeftHeadSprite.spriteName);
+			Assert.Equal("xiren01M", banner.m_LeftHeadSprite.spriteName);
 			NvFightController fight = NvGlobalFunc.GetFightController();
 			Transform helper = fight.m_MyTeam[10].transform;
+			Assert.Equal("Character_id(500005) gid(10)", helper.name);
 			Assert.True(GameWorld.RunUntil(() => helper.position == NvGlobalFunc.GetFightPostionController().GetPostion(8), 1000));
 			Transform name = helper.Find("FightBB2/hurtboardnode/SkillName").GetComponent<NvBillboard>().Entity.transform;
 			Assert.True(GameWorld.RunUntil(() => name.GetComponentInChildren<UILabel>().text == "援护", 1000));
 			Assert.Equal("100/100", View().m_BattlePetShow.m_OtherCharaDescs[0].mLabelHP.text);   // the script's actions have not begun
 			Assert.Equal("Friend", Open<NvUIBattleReward>().m_FriendNameLabel.text);
+			Assert.Equal("0/100", View().m_BattlePetShow.m_OtherCharaDescs[0].mLabelHP.text);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	// A dungeon monster (chara 510203) fights with its family's default skill (5100000): its plain attack hits, and the
+	// battle plays on to the result.
+	[Fact]
+	public void MonsterBattle_TheMonstersAttackHitsAndTheBattleReachesItsResult()
+	{
+		string fight = Fight("win", Act("attack", 0, 2, 1, 1, 1, -30, "hit") + "," + Act("attack", 0, 1, 1, 2, 1, -100, "hit", true));
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + fight.Replace("\"chara_id\":500001,\"side\":2", "\"chara_id\":510203,\"side\":2") + "}," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			Enter(BattleMode.DungeonBattle);
+			NvUIBattlePetShow teams = null;
+			Assert.True(GameWorld.RunUntil(() => (teams = View()?.m_BattlePetShow) != null && teams.isRun, 1000));
+			Assert.True(GameWorld.RunUntil(() => teams.m_OurCharaDescs[0].mLabelHP.text == "70/100", 1000));
+			Assert.Equal("win", Open<NvUIBattleEnd>().m_ResultSprite.spriteName);
+			Assert.Equal("0/100", teams.m_OtherCharaDescs[0].mLabelHP.text);
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
