@@ -184,12 +184,14 @@ public class ArenaTests
 		}
 	}
 
+	const string Holders = "{\"success\":1,\"collection_holders\":[{\"player_id\":4001,\"nickname\":\"Goro\",\"lv\":33,\"rank\":2,\"chara_id\":500002,\"school\":2}],\"resource\":{\"500002\":{\"0\":{\"res_filename\":\"goro_head\"}}}}";
+
 	// Rob: the treasure's holders; the one robbed had set a trap, which goes off (the bomb scene) before the fight.
 	[Fact]
 	public void TreasureRob_ListsTheHolders_TheirTrapGoesOffBeforeTheFight()
 	{
 		using (GameWorld world = new GameWorld("getCollectionList", Treasures(""), "getMaterialList", Traps,
-			"getCollectionHolders", "{\"success\":1,\"collection_holders\":[{\"player_id\":4001,\"nickname\":\"Goro\",\"lv\":33,\"rank\":2,\"chara_id\":500002,\"school\":2}],\"resource\":{\"500002\":{\"0\":{\"res_filename\":\"goro_head\"}}}}",
+			"getCollectionHolders", Holders,
 			"collectionBattle", "{\"success\":1,\"result\":\"w\",\"collection\":{\"collection_id\":230001,\"series_id\":203000,\"amount\":3,\"owner\":" + Player + "},\"trap\":{\"collection_id\":230001},\"reward\":{\"gold\":100}}"))
 		{
 			Engine.PlaceOnLoad("BombScene", typeof(AutoDestroyAfterAnim), "Bomb");
@@ -205,6 +207,30 @@ public class ArenaTests
 			Assert.Contains("tgt_player_id = 4001", world.ServerLog.ToString());
 			Assert.Equal(2, TreasureHuntTab.g_TabIndex);   // the screen comes back on the treasure list
 			Assert.Equal(3, list.m_slots[0].m_Collection.Amount);
+		}
+	}
+
+	// The rob's reply is the fight's round script: the fight plays to its reward, which holds the robbed treasure, and OK
+	// comes back to the treasure list.
+	[Fact]
+	public void TreasureRob_TheFightPlaysToItsRewardAndOkComesBackToTheTreasureList()
+	{
+		string battle = "{\"success\":1," + BattleTests.Fight("win", BattleTests.Act("attack", 0, 1, 1, 2, 1, -100, "hit", true))
+			+ ",\"collection\":{\"collection_id\":230001,\"series_id\":203000,\"amount\":3,\"owner\":" + Player + "},\"reward\":{\"gold\":100},\"dict\":{\"230001\":{\"name\":\"Red Blade\"}}}";
+		using (GameWorld world = new GameWorld("getCollectionList", Treasures(""), "getMaterialList", Traps, "getCollectionHolders", Holders, "collectionBattle", battle))
+		{
+			BattleTests.PlaceBattleScenes();
+			TreasureListTabPage list = OpenTreasureList(world);
+			list.m_BtnRob.SendMessage("OnClick");
+			FighterFrame holder = null;
+			Assert.True(GameWorld.RunUntil(() => (holder = Find<FighterFrame>()) != null));
+			holder.SendMessage("Fight");
+			NvUIBattleReward reward = BattleTests.Open<NvUIBattleReward>();
+			Assert.Equal("0/100", Find<NvFightView>().m_BattlePetShow.m_OtherCharaDescs[0].mLabelHP.text);
+			Assert.Equal(new[] { "100", "Red Blade x1" }, new[] { reward.m_GoldLabel.text, reward.m_ItemLabels[0].text });
+			reward.SendMessage("OnOk");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_DailyChallenge" && Find<TreasureListTabPage>() != null && Find<TreasureListTabPage>().isRun));
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-// Reply of a treasure hunt battle (collectionBattle, revengeBattle): the result ("w" won), the collection as
-// the player now holds it, the trap the battle set off, what it gave and each series' reward id.
-public class MsgCollectionBattle : MsgBase
+// Reply of a treasure hunt battle (collectionBattle, revengeBattle): the battle's round script (its result, "w" won,
+// and what it gave), the collection as the player now holds it, the trap the battle set off and each series' reward id.
+public class MsgCollectionBattle : MsgPKRound
 {
 	public class CollectionData : ItemCommonData
 	{
@@ -17,9 +17,7 @@ public class MsgCollectionBattle : MsgBase
 		public int collection_id;
 	}
 
-	public string result;
 	public CollectionData collection;
 	public TrapData trap;
-	public RewardBase reward;
 	public Dictionary<string, int> series_reward;
 }
