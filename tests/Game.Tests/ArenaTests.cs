@@ -219,7 +219,7 @@ public class ArenaTests
 			+ ",\"collection\":{\"collection_id\":230001,\"series_id\":203000,\"amount\":3,\"owner\":" + Player + "},\"reward\":{\"gold\":100},\"dict\":{\"230001\":{\"name\":\"Red Blade\"}}}";
 		using (GameWorld world = new GameWorld("getCollectionList", Treasures(""), "getMaterialList", Traps, "getCollectionHolders", Holders, "collectionBattle", battle))
 		{
-			BattleTests.PlaceBattleScenes();
+			BattleTests.PlaceBattleScenes("BattleScene - Arena2");
 			TreasureListTabPage list = OpenTreasureList(world);
 			list.m_BtnRob.SendMessage("OnClick");
 			FighterFrame holder = null;

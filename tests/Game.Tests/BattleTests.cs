@@ -38,13 +38,13 @@ public class BattleTests
 		GameWorld world = new GameWorld(replies);
 		GameWorld.LogIn(1001);
 		NvTutorialManager.getInstance().mPlayerLevel = 30;   // past the tutorial, as the login sets it
-		PlaceBattleScenes();
+		PlaceBattleScenes("BattleScene - Arena", "BattleScene - Arena2");
 		return world;
 	}
 
-	internal static void PlaceBattleScenes()
+	internal static void PlaceBattleScenes(params string[] scenes)
 	{
-		foreach (string scene in new[] { "BattleScene - Arena", "BattleScene - Arena2" })
+		foreach (string scene in scenes)
 		{
 			Engine.PlaceOnLoad(scene, typeof(NvFightSceneController), "NvFightSceneControllerObj");
 			Engine.PlaceOnLoad(scene, typeof(Camera), "SceneCamera");
