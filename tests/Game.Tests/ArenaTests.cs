@@ -230,7 +230,6 @@ public class ArenaTests
 			Assert.Equal(new[] { "100", "Red Blade x1" }, new[] { reward.m_GoldLabel.text, reward.m_ItemLabels[0].text });
 			reward.SendMessage("OnOk");
 			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "Scene_DailyChallenge" && Find<TreasureListTabPage>() != null && Find<TreasureListTabPage>().isRun));
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

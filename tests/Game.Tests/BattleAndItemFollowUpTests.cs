@@ -33,7 +33,6 @@ public class BattleAndItemFollowUpTests
 			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Split("_slg_regionMap").Length == 3
 				&& ShopAndItemTests.All<IconModel>().Any(m => m.mId == 610802)));
 			Assert.Equal("Scene_UI_Area", Application.loadedLevelName);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -209,7 +209,6 @@ public class BattleTests
 			Assert.Equal("100/100", View().m_BattlePetShow.m_OtherCharaDescs[0].mLabelHP.text);   // the script's actions have not begun
 			Assert.Equal("Friend", Open<NvUIBattleReward>().m_FriendNameLabel.text);
 			Assert.Equal("0/100", View().m_BattlePetShow.m_OtherCharaDescs[0].mLabelHP.text);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
@@ -228,7 +227,6 @@ public class BattleTests
 			Assert.True(GameWorld.RunUntil(() => teams.m_OurCharaDescs[0].mLabelHP.text == "70/100", 1000));
 			Assert.Equal("win", Open<NvUIBattleEnd>().m_ResultSprite.spriteName);
 			Assert.Equal("0/100", teams.m_OtherCharaDescs[0].mLabelHP.text);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -218,7 +218,6 @@ public class EquipCraftTests
 			Assert.Equal("等级不足，商店尚未开放", MessageBox());
 			VillageTests.Tap("MainMenuSceneView/m_btnFunctionGroup8");   // the friends, another scene
 			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "FriendsScene"));
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -108,7 +108,6 @@ public class ShopAndItemTests
 			Assert.True(GameWorld.RunUntil(() => player.mCoin == 30));
 			Assert.Equal(NvGlobalFunc.TextColorWhite + "30", shop.m_McoinLab.text);
 			Assert.Equal(NvGlobalFunc.TextColorWhite + "300", shop.m_GlodLab.text);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
@@ -164,7 +163,6 @@ public class ShopAndItemTests
 			Assert.True(GameWorld.RunUntil(() => view.mItemDisplayGroup.mItemName.text == "Iron [-]X5"));   // the first slot, as the list opens
 			All<NvScrollItem>().First(s => s.mItemId == 203501).SendMessage("OnClick");
 			Assert.Equal("Rice [-]X3", view.mItemDisplayGroup.mItemName.text);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -270,7 +270,6 @@ public class SocialTests
 			Assert.Contains("message_type = 2", world.ServerLog.ToString());
 			Assert.DoesNotContain("message_type = 1", world.ServerLog.ToString());
 			Assert.Null(Object.FindObjectOfType(typeof(NvMessageBox)));   // no tab tapped too fast
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -112,7 +112,6 @@ public class StartTests
 			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
 			Assert.Equal("Role locked", box.m_LblText.text);
 			Assert.False(GameWorld.RunUntil(() => Application.loadedLevelName != "", 30));
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }

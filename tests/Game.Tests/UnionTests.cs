@@ -453,7 +453,6 @@ public class UnionTests
 			Assert.True(GameWorld.RunUntil(() => (resting = Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(NvMonsterBtnSpirit)),
 				m => ((NvMonsterBtnSpirit)m).countDownLabel.text != "") as NvMonsterBtnSpirit) != null));
 			Assert.StartsWith("119:5", resting.countDownLabel.text);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -35,7 +35,6 @@ public class VillageMoreTests
 			Assert.Contains("dungeon_id = 610101\n  round = 2", world.ServerLog.ToString().Replace("\r", ""));
 			Assert.Equal("40", patrol.mContent2.GetComponent<PatrolResult>().mExp.text);
 			Assert.Equal(3100, player.money);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

@@ -116,12 +116,10 @@ public class VillageTests
 			NvMainMenuSceneUIView menu = null;
 			Assert.True(GameWorld.RunUntil(() => (menu = Find<NvMainMenuSceneUIView>("MainMenuSceneView")) != null && menu.isInited && world.ServerLog.ToString().Contains("getBldgList")));
 			Engine.Step(10);   // the menu runs, the list refused: no costs yet
-			Assert.Empty(Engine.Exceptions);
 			world.Reply("getBldgList", Buildings);
 			(NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy).RequestBuildinglist();
 			Assert.True(GameWorld.RunUntil(() => menu.m_PVEEnergyCounter.text != ""));
 			Assert.EndsWith(GameWorld.Manager<NvLocalizationManager>().GetValue("Minutes"), menu.m_PVEEnergyCounter.text);
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 

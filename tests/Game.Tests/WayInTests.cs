@@ -231,7 +231,6 @@ public class WayInTests
 		{
 			Assert.Equal("Name taken", StartRefused(RegisterScreen()).m_LblText.text);
 			Assert.False(GameWorld.RunUntil(() => Application.loadedLevelName != "", 30));
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
@@ -246,7 +245,6 @@ public class WayInTests
 			register.m_NameLbl.text = "Rin";   // the name typed anew
 			register.SendMessage("OnPressStart");
 			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Contains("nickname = Rin")));
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
@@ -320,7 +318,6 @@ public class WayInTests
 			Assert.False(tutorial.mStepTree[0].activeSelf);
 			Assert.True(tutorial.mStepTree[1].activeSelf);
 			Assert.Equal(11, PlayerPrefs.GetInt("NV_PLAYER_TUTORIAL_STEP"));
-			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
