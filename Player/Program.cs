@@ -81,7 +81,7 @@ public static class Program
 				string[] rest = w.Length > 2 ? Words(w[2], 2) : new string[0];
 				if (rest.Length == 0) { Console.WriteLine("usage: send <object path> <method> [argument]"); return; }
 				// an argument naming an object passes that object, as NGUI's UIButtonMessage passes its button
-				object arg = rest.Length > 1 ? (object)Find(rest[1]) ?? rest[1] : null;
+				object arg = rest.Length > 1 ? (object)Engine.FindObject(rest[1]) ?? rest[1] : null;
 				Target(w[1])?.SendMessage(rest[0], arg, SendMessageOptions.DontRequireReceiver);
 				Engine.Step();
 				break;
@@ -163,24 +163,9 @@ public static class Program
 
 	static GameObject Target(string path)
 	{
-		GameObject go = Find(path);
+		GameObject go = Engine.FindObject(path);
 		if (go == null) Console.WriteLine("no object " + path);
 		return go;
-	}
-
-	// A part "Name#1" of a path is the second object of that name there (dialogs made from one prefab share its name).
-	static GameObject Find(string path)
-	{
-		if (!path.Contains('#')) return Engine.FindByPath(path) ?? GameObject.Find(path);
-		Transform found = null;
-		foreach (string part in path.Split('/'))
-		{
-			string[] p = part.Split('#');
-			System.Collections.Generic.IEnumerable<Transform> level = found == null ? Engine.Roots().Select(r => r.transform) : found.Cast<Transform>();
-			found = level.Where(t => t.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) : 0).FirstOrDefault();
-			if (found == null) return null;
-		}
-		return found.gameObject;
 	}
 
 	static void Print(Transform t, int depth)

@@ -213,7 +213,7 @@ namespace UnityEngine
 		/// view's (a prefab under Resources), and of that object the component of the field's type.</summary>
 		public static object Value(string text, Type type)
 		{
-			GameObject go = !typeof(Object).IsAssignableFrom(type) ? null : FindByPath(text) ?? GameObject.Find(text)
+			GameObject go = !typeof(Object).IsAssignableFrom(type) ? null : FindObject(text)
 				?? (Resources.Ships(text) ? (GameObject)Resources.Load(text) : null);
 			return type == typeof(GameObject) ? go : typeof(Component).IsAssignableFrom(type) ? go?.GetComponent(type)
 				: type.IsEnum ? Enum.Parse(type, text) : System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
@@ -230,6 +230,22 @@ namespace UnityEngine
 		public static bool IsPlaceholder(GameObject go) { return go != null && go.m_Placeholder; }
 
 		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
+		/// <summary>The object a run's input names: a path from a root, or a name anywhere; a part "Name#1" of a path is
+		/// the second object of that name there (dialogs made from one prefab share its name).</summary>
+		public static GameObject FindObject(string path)
+		{
+			if (!path.Contains('#')) return FindByPath(path) ?? GameObject.Find(path);
+			Transform found = null;
+			foreach (string part in path.Split('/'))
+			{
+				string[] p = part.Split('#');
+				IEnumerable<Transform> level = found == null ? Roots().Select(r => r.transform) : found.Cast<Transform>();
+				found = level.Where(t => t.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) : 0).FirstOrDefault();
+				if (found == null) return null;
+			}
+			return found.gameObject;
+		}
+
 		public static GameObject FindByPath(string path)
 		{
 			string[] parts = path.TrimStart('/').Split(new[] { '/' }, 2);
