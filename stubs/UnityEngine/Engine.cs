@@ -229,7 +229,6 @@ namespace UnityEngine
 		/// <summary>True for a blank placeholder: prefab or scene content the project does not have.</summary>
 		public static bool IsPlaceholder(GameObject go) { return go != null && go.m_Placeholder; }
 
-		/// <summary>Finds an object by its path from a root ("Root/Child"), active or not.</summary>
 		/// <summary>The object a run's input names: a path from a root, or a name anywhere; a part "Name#1" of a path is
 		/// the second object of that name there (dialogs made from one prefab share its name).</summary>
 		public static GameObject FindObject(string path)

@@ -38,6 +38,7 @@ public class VillageTests
 		Assert.True(GameWorld.RunUntil(() => status));
 		NvTutorialManager.getInstance().mPlayerLevel = NvPlayerManager.getInstance().CurrentPlayer.level;   // as the title does
 		Engine.PlaceOnLoad(Site, typeof(NvConstructionController), "Construction Controller");
+		Engine.PlaceOnLoad(Site, typeof(Camera), "VillageCamera/cameraControllerTr/cameraTr");   // the view's camera, the scene's main one
 		for (int i = 0; i < 3; i++) Engine.PlaceOnLoad(Site, typeof(NvStructure), "Slot" + i);
 		Engine.PlaceOnLoad("Scene_UI_MainMenu", typeof(NvUIDialogManager), "MainMenuUIRoot");
 		return world;
@@ -315,14 +316,15 @@ public class VillageTests
 	{
 		using (Village())
 		{
+			Engine.PlaceOnLoad(Site, typeof(NvCameraController), "VillageCamera");
+			Engine.PlaceOnLoad(Site, typeof(FingerGestures), "FingerGestures");
 			Enter();
-			NvBillboard title = Slot(0).GetResObj().transform.Find("title").GetComponent<NvBillboard>();
-			Transform entity = title.Entity.transform;
+			Transform entity = Billboard(0);
 			Assert.Same(GameObject.Find("GameUICamera/GameUILayout Camera/Billboard").transform, entity.parent);
 			Vector3 before = entity.localPosition;
-			title.m_billboardCamera.transform.position = new Vector3(-10f, -5f, 0f);   // the view moves
-			Engine.Step(2);
-			Assert.NotEqual(before, entity.localPosition);
+			GameObject.Find("FingerGestures").SendMessage("Drag", "300,300 200,300");   // the view moves
+			Engine.Step(30);
+			Assert.NotEqual(before.x, entity.localPosition.x);
 			UnityEngine.Object.Destroy(Slot(0).GetResObj());
 			Engine.Step(2);
 			Assert.True(entity == null);

@@ -6,6 +6,7 @@ public class NvBillboard: MonoBehaviour
     [System.ComponentModel.DefaultValue(null)]
     public GameObject	m_billboardEntity = null;
 	public GameObject	m_billboardPrefab = null;
+    [System.ComponentModel.DefaultValue(null)]
     public Camera       m_billboardCamera = null;
 
 	public float	m_depth = 0.0f;
