@@ -49,7 +49,11 @@ public class NvAppearanceController : MonoBehaviour, IConfigStore
             m_AppearanceTable[charid.ToString()].m_MoveSpeed = movespeed;
             if (m_AppearanceTable[charid.ToString()].m_allAppearanceForChar.ContainsKey(appid.ToString()))
             {
-                m_AppearanceTable[charid.ToString()].m_allAppearanceForChar[appid.ToString()].Copy(app);
+                Appearance existing = m_AppearanceTable[charid.ToString()].m_allAppearanceForChar[appid.ToString()];
+                if (!object.ReferenceEquals(existing, app))
+                {
+                    existing.Copy(app);
+                }
             }
             else
             {
