@@ -335,7 +335,7 @@ public class ControllerBase : MonoBehaviour {
             } else {
                 MsgBase data_msg = ctx.m_obj as MsgBase;
                 if (data_msg.isSuccess) {
-                    foreach (dataObserver obs in list) {
+                    foreach (dataObserver obs in list.ToArray()) {
                         obs(ctx.m_obj);
                     }
                 } else {
