@@ -476,7 +476,7 @@ public class NvGlobalFunc : MonoBehaviour {
 		int safecount = 0;
 		while(curtfm.parent != null)
 		{
-			desreultpos = Vector3.Cross(curtfm.parent.localScale, desreultpos) + curtfm.parent.localPosition;
+			desreultpos = curtfm.parent.localRotation * Vector3.Scale(curtfm.parent.localScale, desreultpos) + curtfm.parent.localPosition;
 			curtfm = curtfm.parent;
 			safecount++;
 		}
