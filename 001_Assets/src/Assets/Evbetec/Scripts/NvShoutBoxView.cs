@@ -116,7 +116,7 @@ public class NvShoutBoxView : MonoBehaviour
         { 
             mLableTrf = label.transform;
             mLableLinkTrf = mLableTrf.parent;
-            mLableLinkTrf.localPosition = ratio;
+            mLableLinkTrf.localScale = ratio;
             mStartPos = mLableTrf.localPosition; 
         }
 
