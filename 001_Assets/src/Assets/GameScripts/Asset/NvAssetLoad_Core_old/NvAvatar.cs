@@ -136,7 +136,7 @@ public class NvAvatar
         }
         foreach (KeyValuePair<string, AppearanceItem> k in m_Appearance.m_allItems)
         {
-            result = result && ResetPart(k.Value);
+            result = ResetPart(k.Value) && result;
         }
 
         float fScale = m_Appearance.m_Size / 1000f;
