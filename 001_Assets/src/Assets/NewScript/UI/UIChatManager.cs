@@ -503,6 +503,11 @@ public class UIChatManager : MonoBehaviour {
         switch (flag)
         {
             case Direction.DIRECTION_NEW:
+                if (chatlist.Count == 0)
+                {
+                    directionvalue = "3";
+                    break;
+                }
                 directionvalue = "1";
                 numbervalue = GetNewRegTime().ToString();
                 break;
@@ -1353,7 +1358,7 @@ public class UIChatManager : MonoBehaviour {
     public void DragToUpdate()
     {
         #region down to read the old msg
-        if (scrollBar.scrollValue <= 0)
+        if (scrollBar.scrollValue <= 0 && chatlist.Count > 0)
         {
             dragflag = true;
             string tmpstr = GetOldCell().sender_id.ToString() + GetOldCell().reg_date.ToString();
@@ -1363,7 +1368,7 @@ public class UIChatManager : MonoBehaviour {
         #endregion
 
         #region up to read the new msg
-        if (scrollBar.scrollValue >= 1)
+        if (scrollBar.scrollValue >= 1 && chatlist.Count > 0)
         {
             UpdateTimer = 0;
             dragflag = false;
