@@ -242,6 +242,7 @@ public class NvCameraEfxController : MonoBehaviour
                     Utility.DebugLogError("Check it! Vismap == null");
                 }
 
+                if (teamcharas != null)
                 foreach (GameObject member in teamcharas.Values)
                 {
                     vismap[member] = member;
@@ -365,6 +366,7 @@ public class NvCameraEfxController : MonoBehaviour
 
     // Update is called once per frame
     void Update () {       
+        UpdateCameraEfx();
 	}
 }
 /// <summary>
