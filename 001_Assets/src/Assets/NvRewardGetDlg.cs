@@ -679,7 +679,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
                 UnityEngine.PlayerPrefs.Save();
                 mRewardProxy.PlayerBeenInvitedFlag = true;
                 Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-                RewardFrame[] frames = (object)UnityEngine.Object.FindObjectsOfType(typeof(RewardFrame)) as RewardFrame[];
+                RewardFrame[] frames = mGiftRewardList.ToArray();
                 if (frames.Length > 0) {
                     foreach (RewardFrame frame in frames) {
                         UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)frame).gameObject);
