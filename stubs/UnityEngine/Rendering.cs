@@ -38,11 +38,14 @@ namespace UnityEngine
 
 	public sealed class AudioListener : Behaviour { }
 
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
 	// A camera with an orthographic identity projection: screen point = world point offset to the screen centre.
 	public sealed class Camera : Behaviour
 	{
 		public Color backgroundColor { get; set; }
 		public int cullingMask { get; set; } = -1;
+		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
 		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
 		public static Camera mainCamera { get { return main; } }

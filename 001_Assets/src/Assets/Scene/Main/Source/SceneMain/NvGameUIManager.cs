@@ -60,6 +60,7 @@ public class NvGameUIManager : MonoBehaviour
 		camObj.layer = layer;
 		m_LayoutCamera = camObj.AddComponent<Camera>();
 		m_LayoutCamera.cullingMask = 1 << layer;
+		m_LayoutCamera.clearFlags = CameraClearFlags.Depth;
 
 		m_LinkDefaultScale = Utility.GetScreenRatio();
 		m_Link = CreateNode("Link", camObj.transform, layer);
