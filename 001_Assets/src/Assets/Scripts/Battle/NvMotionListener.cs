@@ -107,7 +107,7 @@ public class NvMotionListener : MonoBehaviour {
             Utility.DebugLogWarning("===>>DoEvent evt == null");
 			return ; 
 		}
-		if( evt.m_MotionEvtType == (int)MotionEvtType.AnimEnd )
+		if( evt.m_MotionEvtType == (int)MotionEvtType.AnimEnd && gameObject.GetComponent<NvPlayerBattle>() == null )
 		{
 			NvCharacterView cview = gameObject.GetComponent<NvCharacterView>();
 			cview.OnAnimEnd();
