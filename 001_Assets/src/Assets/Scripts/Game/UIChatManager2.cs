@@ -215,6 +215,10 @@ public class UIChatManager2 : MonoBehaviour {
                 break;
             case Direction.DIRECTION_NEWEST:
                 dirction = "3";
+                oldestTime = 0;
+                newestTime = 0;
+                oldestID = null;
+                newestID = null;
                 break;
             default:
                 break;
