@@ -65,6 +65,9 @@ public class NvFxAnimationInterface : NcEffectBehaviour {
 	void Start () {
 
         m_fStartTime = GetEngineTime();
+        if (m_fDelayTime == 0.0f) {
+            m_fEndDelayTime = m_fStartTime;
+        }
 
         CheckAnimation();
 
