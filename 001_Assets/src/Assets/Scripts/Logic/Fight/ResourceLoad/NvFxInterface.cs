@@ -175,7 +175,7 @@ public class NvFxInterface : MonoBehaviour {
 			if (newSpeedRate != curSpeedRate) {
 				NcEffectBehaviour[] behaviours = fxInst.GetComponentsInChildren<NcEffectBehaviour>();
 				foreach (NcEffectBehaviour be in behaviours) {
-					(be as NcEffectBehaviour).OnUpdateEffectSpeed( newSpeedRate, true );
+					(be as NcEffectBehaviour).OnUpdateEffectSpeed( newSpeedRate / curSpeedRate, true );
 				}
 			}
 		}
