@@ -249,12 +249,12 @@ public class AssetBundleLoader : MonoBehaviour, SceneSwitchListener
                 if (node != null)
                 {
                     waitingQueue.Remove(node);
+                    waitingQueue.AddFirst(handle);
                 }
                 else
                 {
                     Utility.DebugLogWarning("request:" + string.Join(",", request.LoadPaths) + "  in loading dic but not in waiting queue!!!!!!!!");
                 }
-                waitingQueue.AddFirst(handle);
                 continue;
             }
 
@@ -444,7 +444,7 @@ public class AssetBundleLoader : MonoBehaviour, SceneSwitchListener
                 try
                 {
                     handle.ExArg = request.ExArg;
-                    request.Callback(handle.loadWWW.resouceObject, handle, isError);
+                    request.Callback(handle.loadWWW != null ? handle.loadWWW.resouceObject : null, handle, isError);
                 }
                 catch (System.Exception e)
                 {
