@@ -1193,6 +1193,11 @@ public class NvFormingProxy : NvProxy
                 mGeneratedCharacter.str = charaData.str;
                 mGeneratedCharacter.wiz = charaData.wiz;
                 mGeneratedCharacter.res = charaData.res;
+                mGeneratedCharacter.fire = charaData.fire;
+                mGeneratedCharacter.water = charaData.water;
+                mGeneratedCharacter.air = charaData.air;
+                mGeneratedCharacter.earth = charaData.earth;
+                mGeneratedCharacter.thunder = charaData.thunder;
                 mGeneratedCharacter.rank = charaData.rank;
                 mGeneratedCharacter.exp = charaData.exp;
                 mGeneratedCharacter.pts = charaData.pts;
