@@ -1146,6 +1146,7 @@ public class NvPlayerBattle : NvTimerListener
 		if(m_CurHurt==null|| m_CurHurt.m_Targetobj==null)
 		{
 			Utility.DebugLogError("Check it!!");
+			return;
 		}
         SetHurtOver();
     }
