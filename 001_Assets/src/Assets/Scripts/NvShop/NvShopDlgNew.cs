@@ -495,6 +495,7 @@ public class NvShopDlgNew : NvTimerListener, IPlayerDataListener
 
 		while (mChargeSceneCtrl == null) {
 						yield return null;
+						mChargeSceneCtrl = NvPlayerManager.getInstance ().ChargeController;
 				}
 		mChargeSceneCtrl.InsuffientNCoin ();
 		 
