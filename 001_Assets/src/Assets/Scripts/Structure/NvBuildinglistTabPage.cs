@@ -91,8 +91,8 @@ public class NvBuildinglistTabPage : MonoBehaviour, IPlayerDataListener
 				m_StaticControls.Add(5, new NvUIBase[]{mStaticLblNecessary});
 			}
 			mTutorial = NvTutorialManager.getInstance().CurrentTutorial;
-			InternalInit();
 		}
+		InternalInit();
 	}
 
 	public void Apply()
@@ -217,6 +217,10 @@ public class NvBuildinglistTabPage : MonoBehaviour, IPlayerDataListener
 				break;
 			}
 		}
+		else if(msgId == (uint)ENetworkCmd.eNC_MSG_BLDG_CONSTRUCT)
+		{
+			mBtnBuild.setVisible(true);
+		}
 		if(isLockDlg)
 		{
 			Unlock();
@@ -291,6 +295,7 @@ public class NvBuildinglistTabPage : MonoBehaviour, IPlayerDataListener
 	//building template
 	private void SetCanBuildListData()
 	{
+		m_Canbuildlist.Clear();
 		foreach(NvPlayerBuildingProxy.NvBuildingTemplate item in sListBuildingTemplate)
 		{
 			if(item.canBuild == true)
@@ -413,7 +418,7 @@ public class NvBuildinglistTabPage : MonoBehaviour, IPlayerDataListener
 			for(; i < req.requiredBuildingList.Count; i++)
 			{
 				NvPlayerBuildingProxy.NvBuildingRequirements.NvBuidlingObj entry = req.requiredBuildingList[i];
-				result[i + 5] = entry.buildingName + " " + entry.buildingLevel.ToString() + " " + lm.GetValue( "Simplelevel" );
+				result[5] += (i > 0 ? " " : string.Empty) + entry.buildingName + " " + entry.buildingLevel.ToString() + " " + lm.GetValue( "Simplelevel" );
 			}
 		}
 		return result;
