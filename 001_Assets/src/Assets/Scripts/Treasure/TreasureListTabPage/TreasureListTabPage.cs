@@ -445,6 +445,11 @@ public class TreasureListTabPage : NvUIDialogTabPage,IPlayerDataListener
                         }
                         kv.Value.PrevAmount = kv.Value.Amount;
                     }
+                    else
+                    {
+                        slot.m_LblTreasureCount.SetNum(kv.Value.Amount);
+                        kv.Value.PrevAmount = kv.Value.Amount;
+                    }
                 }
                 slot.m_ImgTreasureIcon.transform.localScale = new Vector3(64, 64, 1);
             }
