@@ -223,9 +223,9 @@ public class TreasureBattleListModel : MonoBehaviour, IPlayerDataListener
 					}
 					else
 					{
-						Collection col = new Collection();
 						int newCollectionId = -1;
 						newCollectionId = m_LastBattleMsg.collection.collection_id;
+						Collection col = mProxy.FindCollection(newCollectionId);
 
 						RewardItemBase item = new RewardItemBase();
 						m_LastBattleMsg.reward.item_list.Add(newCollectionId.ToString(), item);
@@ -278,6 +278,7 @@ public class TreasureBattleListModel : MonoBehaviour, IPlayerDataListener
 				callback(msgId, msgObj, userObj);
 			}
 		}
+		m_Status = MODEL_STAT.STAT_NORMAL;
 		(Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).ShowLoadingIndicator(false, false);
 	}
 	
