@@ -167,7 +167,7 @@ public class NvPlayerBuildingProxy : NvProxy
 				if(bldgIdx < MATX_BUILDING)
 				{
 					NvBuildingInfo binfo = buildingProxy.FindBuildingInfo(bldg.buildingId);
-					if(binfo != null)
+					if(binfo != null && binfo.hasBuildings)
                     {
                         if (binfo.hasBuildings)
                         {
