@@ -477,6 +477,10 @@ public class NvStructure : MonoBehaviour,IPlayerDataListener
                     break;
             }
 		}
+		else if (m_spawnedBuilding != null)
+		{
+			m_spawnedBuilding.SetActiveRecursively(true);
+		}
 		
 		m_state = EState.eState_Nothing;
     }
