@@ -723,7 +723,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			
 			if (item.itemData == null && mSelectScrollItem != null && mSelectScrollItem != item)
 			{
-				mSelectScrollItem.setVisible(false);
+				mSelectScrollItem.mItemSelect.setVisible(false);
 				OnPanelInit();
 				mSelectScrollItem = null;
 			}
@@ -734,7 +734,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			
 	            if (mSelectScrollItem != null && mSelectScrollItem != item)
 	            {
-	                mSelectScrollItem.setVisible(false);
+	                mSelectScrollItem.mItemSelect.setVisible(false);
 	            }
 				
 	            mSelectScrollItem = item;
@@ -1173,7 +1173,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
                     mCurrentMaterialAmount[i] = mCurrentMaterialAmount[i] - data.m1_amount;
                     if (mCurrentScrollData.m1_id / 100000 == 1 || mCurrentScrollData.m1_id / 100000 == 3)
                     {
-                        return;
+                        break;
                     }
                     else
                     {
@@ -1188,7 +1188,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
                     mCurrentMaterialAmount[i] = mCurrentMaterialAmount[i] - data.m2_amount;
                     if (mCurrentScrollData.m2_id / 100000 == 1 || mCurrentScrollData.m2_id / 100000 == 3)
                     {
-                        return;
+                        break;
                     }
                     else
                     {
@@ -1203,7 +1203,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
                     mCurrentMaterialAmount[i] = mCurrentMaterialAmount[i] - data.m3_amount;
                     if (mCurrentScrollData.m3_id / 100000 == 1 || mCurrentScrollData.m3_id / 100000 == 3)
                     {
-                        return;
+                        break;
                     }
                     else
                     {
