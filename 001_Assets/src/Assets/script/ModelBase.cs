@@ -252,7 +252,7 @@ public class ModelBase : MonoBehaviour, ResourceListener
 				if (dataObj != null)
 				{
 					DataContext dataCtx = new DataContext();
-					foreach (dataListenerCallback cb in m_dataListeners)
+					foreach (dataListenerCallback cb in m_dataListeners.ToArray())
 					{
 						dataCtx.m_obj = dataObj;
 						dataCtx.m_requestContext = ctx;
