@@ -159,6 +159,7 @@ public class NvSoundController : MonoBehaviour
 		foreach (SndTrack track in m_BgmTracks)
 		{
 			track.Tick(dt);
+			track.m_Source.volume = track.m_Volume * m_BgmDuck;
 		}
 		foreach (SndTrack track in m_SeTracks)
 		{
