@@ -52,7 +52,19 @@ public class ImageLoader : MonoBehaviour {
             }
             if (freeSlot >= 0) {
                 Request req = m_requestQueue[0];
+                if (System.Array.IndexOf(m_WorkingChannels, req.url) >= 0) {
+                    // wait until the same url has been loaded
+                    return;
+                }
                 m_requestQueue.RemoveAt(0);
+                if (m_cachedList.ContainsKey(req.hash)) {
+                    if (req.callback != null) {
+                        ImagePack pack = m_cachedList[req.hash];
+                        pack.referenceCnt++;
+                        req.callback(req.url, pack.texture, true);
+                    }
+                    return;
+                }
 
                 object[] chunk = new object[4] { freeSlot, req.url, req.hash, req.callback };
                 StartCoroutine("ImageLoadAsync", chunk);
@@ -81,15 +93,16 @@ public class ImageLoader : MonoBehaviour {
                     } 
                     else if( m_WorkingChannels[i] == url )
                     {
-                        // do not issue a request!
-                        // just wait until current request has been done;
-                        return;
+                        // do not issue a new load!
+                        // queue it and wait until current request has been done;
+                        freeSlot = -1;
+                        break;
                     }
                 }
                 if (freeSlot < 0) {
                     Request _req = m_requestQueue.Find(
                         delegate (Request queued) {
-                            return (queued.hash == md5hash);
+                            return (queued.hash == md5hash && queued.callback == callback);
                         });
                     if (_req == null) {
                         _req = new Request();
@@ -167,6 +180,10 @@ public class ImageLoader : MonoBehaviour {
                     }
                 }
             }
+        }
+        if (done) {
+            success = true;
+            AddTexture(url, md5hash, tex);
         }
         if( callback != null ) {
             callback(url, tex, success);
