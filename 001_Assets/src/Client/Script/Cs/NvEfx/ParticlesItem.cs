@@ -20,16 +20,18 @@ public class ParticlesItem
 
         Dictionary<int, int> needAddEfx = new Dictionary<int, int>();
         needAddEfx[m_Desc.m_EfxId] = m_Desc.m_EfxId;
+        HashSet<int> doneEfx = new HashSet<int>();
 
         while(needAddEfx.Count>0)
         {
             int efxid = needAddEfx.First().Key;
+            doneEfx.Add(efxid);
             EfxDesc item = m_EfxCtr.GetEfxDesc(efxid);
             if(item != null)
             {
                 foreach(NvEfxEvent temp in item.m_EventList)
                 {
-                    if(temp.m_AddEfx != null)
+                    if(temp.m_AddEfx != null && !doneEfx.Contains(temp.m_AddEfx.m_EfxId))
                     {
                         needAddEfx[temp.m_AddEfx.m_EfxId] = temp.m_AddEfx.m_EfxId;
                     }
