@@ -65,6 +65,10 @@ public class NvCircleAlgorithm
 
 		Vector3 rel = cur - m_Center;
 		float angle = (float)System.Math.Atan2(Vector3.Dot(rel, m_Normal), Vector3.Dot(rel, m_Dir));
+		if (angle < -Mathf.PI / 2f)
+		{
+			angle += 2f * Mathf.PI;
+		}
 		if (angle <= m_EndAngle + kEpsilon)
 		{
 			next = m_End;
