@@ -26,12 +26,14 @@ public class NvFightPlayerCreater
 			{
 				Utility.DebugLogWarning("==>m_FightRound.p2 == null");
 			}			
+			if (mFightRound.p1 != null)
 			foreach (FightActorBase actor in mFightRound.p1.Values)
 			{				
 				CreatePlayer(actor);
 			}
 			
 			
+			if (mFightRound.p2 != null)
 			foreach (FightActorBase actor in mFightRound.p2.Values)
 			{				
 				CreatePlayer(actor);
