@@ -365,8 +365,12 @@ public class NvEfxController : MonoBehaviour, IConfigStore ,SceneSwitchListener
                     List<Vector3> tmplist = GetParamVectorList(desc.m_EfxId);
 
                     NvPlayerBattle targetplayer = retEffect.m_Owner.transform.parent.GetComponent<NvPlayerBattle>();
-                    int boxindex = targetplayer.GetOneBoxMoveIndex(retEffect.m_EfxId);
-                    Vector3 boxpos = NvGlobalFunc.GetFightPostionController().GetPostion(boxindex);
+                    Vector3 boxpos = retEffect.m_Obj.transform.position;
+                    if (targetplayer != null)
+                    {
+                        int boxindex = targetplayer.GetOneBoxMoveIndex(retEffect.m_EfxId);
+                        boxpos = NvGlobalFunc.GetFightPostionController().GetPostion(boxindex);
+                    }
 
 
                     if (retEffect.m_IsMirror)
