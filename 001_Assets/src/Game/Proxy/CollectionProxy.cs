@@ -264,7 +264,7 @@ public class CollectionProxy : NvProxy
 
                 if (currser.m_GiftIconName == string.Empty)
                 {
-                    if (tmpsid != 0)
+                    if (tmpsid != 0 && msg.series_reward != null && msg.series_reward.ContainsKey(series_id.ToString()))
                     {
                         currser.m_GiftId = msg.series_reward[series_id.ToString()];
                     }
