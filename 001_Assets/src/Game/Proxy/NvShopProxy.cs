@@ -28,6 +28,7 @@ public class FormingSearchButton
     {
         button.event_id = event_id;
         button.step = step;
+        button.location = location;
         button.gacha_type = gacha_type;
         button.new_gacha_flag = new_gacha_flag;
         button.price = price;
