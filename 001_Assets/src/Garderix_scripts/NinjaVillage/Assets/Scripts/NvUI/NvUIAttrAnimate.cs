@@ -111,7 +111,7 @@ public class NvUIAttrAnimate:NvUIBase
                     }
                 }
 
-                if (mToVal == mPBAttr.MaxValue)
+                if (mPBAttr != null && mToVal == mPBAttr.MaxValue)
                 {
                     mStaticLblPtsFull.setVisible(true);
                 }
