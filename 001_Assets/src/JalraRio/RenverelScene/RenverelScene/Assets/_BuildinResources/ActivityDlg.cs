@@ -831,8 +831,6 @@ public class ActivityDlg : MonoBehaviour
         {
             updateRankList();
         }
-
-        m_selfScore.text = string.Empty;
     }
 
     // 点击信息按钮
