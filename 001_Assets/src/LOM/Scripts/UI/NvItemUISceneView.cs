@@ -109,6 +109,10 @@ public class NvItemUISceneView : MonoBehaviour, IPlayerDataListener
             isFromInterrupt = true;
             CloseSubUIWhenMsgOpened();
         }
+        else
+        {
+            isFromInterrupt = false;
+        }
     }
 
     // Use this for initialization
