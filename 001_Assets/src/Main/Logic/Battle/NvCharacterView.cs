@@ -1398,7 +1398,7 @@ public class NvCharacterView: MonoBehaviour
         {
             if (m_IsMove == false)
             {
-                PlayMotion(NvConst.WAIT_MOTION_ID , WrapMode.Loop  );
+                PlayMotion(NvConst.RUN_MOTION_ID , WrapMode.Loop  );
             }
             m_CurTargetPos = targetpos;
             m_IsMove = true;
