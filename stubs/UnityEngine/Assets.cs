@@ -15,6 +15,30 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object { }
 
+	// A mesh's skinning data; no vertices, as nothing is drawn. Combining without merging keeps a sub-mesh per instance.
+	public sealed class Mesh : Object
+	{
+		public int subMeshCount { get; set; } = 1;
+		public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
+		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
+		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) { subMeshCount = mergeSubMeshes ? 1 : combine.Length; }
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh { get; set; }
+		public int subMeshIndex { get; set; }
+		public Matrix4x4 transform { get; set; }
+	}
+
+	public struct BoneWeight
+	{
+		public int boneIndex0 { get; set; }
+		public int boneIndex1 { get; set; }
+		public int boneIndex2 { get; set; }
+		public int boneIndex3 { get; set; }
+	}
+
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }

@@ -15,10 +15,16 @@ namespace UnityEngine
 		[SerializeField] internal Material m_Material;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public Material material { get { return m_Material ?? (m_Material = new Material(Shader.Find("Diffuse"))); } set { m_Material = value; } }
+		public Material[] sharedMaterials { get; set; } = new Material[0];
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Bounds bounds { get; set; } }
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Bounds bounds { get; set; }
+		public Mesh sharedMesh { get; set; }
+		public Transform[] bones { get; set; } = new Transform[0];
+	}
 	public class LineRenderer : Renderer { }
 	public class TrailRenderer : Renderer { }
 	public class MeshFilter : Component { }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 // Combines the skinned body parts of an avatar (NvAvatar.CombineBody adds it to the avatar's object) into one
@@ -29,6 +30,12 @@ public class SkinnedMeshCombinertest : MonoBehaviour
 			m_Combined = gameObject.AddComponent<SkinnedMeshRenderer>();
 		}
 
+		List<CombineInstance> combines = new List<CombineInstance>();
+		List<BoneWeight> weights = new List<BoneWeight>();
+		List<Transform> bones = new List<Transform>();
+		List<Matrix4x4> bindposes = new List<Matrix4x4>();
+		List<Material> materials = new List<Material>();
+
 		bool hasBounds = false;
 		Vector3 min = Vector3.zero;
 		Vector3 max = Vector3.zero;
@@ -52,6 +59,44 @@ public class SkinnedMeshCombinertest : MonoBehaviour
 				max = new Vector3(Mathf.Max(max.x, partMax.x), Mathf.Max(max.y, partMax.y), Mathf.Max(max.z, partMax.z));
 			}
 			part.enabled = false;
+
+			Mesh partMesh = part.sharedMesh;
+			if (partMesh != null)
+			{
+				Material[] partMaterials = part.sharedMaterials;
+				BoneWeight[] partWeights = partMesh.boneWeights;
+				for (int s = 0; s < partMesh.subMeshCount; s++)
+				{
+					CombineInstance ci = new CombineInstance();
+					ci.mesh = partMesh;
+					ci.subMeshIndex = s;
+					ci.transform = Matrix4x4.identity;
+					combines.Add(ci);
+					foreach (BoneWeight w in partWeights)
+					{
+						BoneWeight o = w;
+						o.boneIndex0 += bones.Count;
+						o.boneIndex1 += bones.Count;
+						o.boneIndex2 += bones.Count;
+						o.boneIndex3 += bones.Count;
+						weights.Add(o);
+					}
+					materials.Add(partMaterials.Length > 0 ? partMaterials[Mathf.Min(s, partMaterials.Length - 1)] : null);
+				}
+				bones.AddRange(part.bones);
+				bindposes.AddRange(partMesh.bindposes);
+			}
+		}
+
+		if (m_Combined.sharedMesh == null && combines.Count > 0)
+		{
+			Mesh mesh = new Mesh();
+			mesh.CombineMeshes(combines.ToArray(), false, false);
+			mesh.boneWeights = weights.ToArray();
+			mesh.bindposes = bindposes.ToArray();
+			m_Combined.sharedMesh = mesh;
+			m_Combined.bones = bones.ToArray();
+			m_Combined.sharedMaterials = materials.ToArray();
 		}
 
 		if (hasBounds)
