@@ -390,7 +390,7 @@ public class NvUIRightPartTabPage2 : MonoBehaviour,
             NetworkUtils.ENetworkCmd msgType = (NetworkUtils.ENetworkCmd)msgId;
             switch (msgType) {
             case NetworkUtils.ENetworkCmd.eNC_MSG_CHARA_LIST: {
-                ApplyCharaInventory (1);
+                ApplyCharaInventory (mCurrentPortraitPage);
                 break;
             }
           
