@@ -182,6 +182,7 @@ public class NvUnion : MonoBehaviour
 			mUnionCreateDlg.CloseImmed();
 			mUnionMainDlg.CloseImmed();
 			mUnionConfirmDlg.CloseImmed();
+			mUnionBuildDlg.CloseImmed();
 			mUnionManageDlg.CloseImmed();
 		}
 	}
