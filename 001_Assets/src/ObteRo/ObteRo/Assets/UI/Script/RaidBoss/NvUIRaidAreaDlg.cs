@@ -255,6 +255,7 @@ public class NvUIRaidAreaDlg : NvRaidDlgBase
 		while (mChargeSceneCtrl == null)
 		{
 			yield return null;
+			mChargeSceneCtrl = NvPlayerManager.getInstance().ChargeController;
 		}
 
 		mChargeSceneCtrl.ShowBuy(BuyEnergyController.E_BUYTYPE.TYPE_PVE, UpdateEnergy);
