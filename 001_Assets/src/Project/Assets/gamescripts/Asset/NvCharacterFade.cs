@@ -36,10 +36,11 @@ public class NvCharacterFade:MonoBehaviour
 
             if (mAlphaGap <= deltaAmount)
             {
+                FadeState finishedState = m_FadeState;
                 m_FadeState = FadeState.FadeOver;
                 m_CurAlpha = m_TargetAlpha;
 
-                if (m_FadeState == FadeState.FadeIn)
+                if (finishedState == FadeState.FadeIn)
                 {
                     foreach (KeyValuePair<Renderer, Shader> kvp in m_ChangedMaterialMap)
                     {
@@ -110,12 +111,14 @@ public class NvCharacterFade:MonoBehaviour
 
         Renderer[] parts = m_View.m_Avatar.m_ResObj.GetComponentsInChildren<Renderer>();
 
+        Dictionary<Renderer, Shader> prevMap = new Dictionary<Renderer, Shader>(m_ChangedMaterialMap);
         m_ChangedMaterialMap.Clear();
         m_NeedChangeColorMaterialMap.Clear();
 
         foreach (Renderer r in parts)
         {
-            m_ChangedMaterialMap[r] = r.material.shader;
+            Shader orig;
+            m_ChangedMaterialMap[r] = prevMap.TryGetValue(r, out orig) ? orig : r.material.shader;
             m_NeedChangeColorMaterialMap.Add(r);
 
             r.material.shader = Shader.Find("Vertex/Vertex Color Alpha");
