@@ -351,6 +351,12 @@ public class NvMoneyTreeSceneView : NvUIDialogTabPage, IPlayerDataListener
 				Unlock();
 				break;
 			case NetworkUtils.ENetworkCmd.eNC_MSG_SHAKE_MONEY_TREE:
+				if (!mGetRewardProxy.isSuccess)
+				{
+					isUsing = false;
+					Unlock();
+					break;
+				}
 				int freeShakeTimes;
 				if (mShakeType == E_SHAKE_TYPE.TYPE_FREE)
 				{
