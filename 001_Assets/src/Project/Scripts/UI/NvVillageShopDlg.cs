@@ -290,7 +290,7 @@ public class NvVillageShopDlg : NvVillageBaseDlg
 
     private void update_ui_choose()
     {
-        if (mChooseIndex < 0 || mChooseIndex >= m_ListItemList.Count)
+        if (mChooseIndex < 0 || mChooseIndex >= m_ListItemList.Count || mChooseIndex >= m_VillageShopCtr.mData.item_list.Count)
         {
             m_imgItemIcon.gameObject.SetActive(false);
             m_lblShopLevel.text = string.Empty;
@@ -385,12 +385,21 @@ public class NvVillageShopDlg : NvVillageBaseDlg
         foreach (VillageShopItemData data in m_VillageShopCtr.mData.item_list)
         {
             GameObject temp1 = CreateListItem(index);
+            temp1.SetActive(true);
             NvVillageShopItem comp = temp1.GetComponent<NvVillageShopItem>();
             if (comp != null)
             {
                 comp.SetInfo(m_VillageShopCtr.mData.village_shop_lv, index, data, OnItemClick);
             }
             index++;
+        }
+        for (int i = index; i < m_ListItemList.Count; ++i)
+        {
+            GameObject stale = GetListItem(i);
+            if (stale != null)
+            {
+                stale.SetActive(false);
+            }
         }
         SortGrid();
     }
