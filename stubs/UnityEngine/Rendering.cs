@@ -52,6 +52,7 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+		public float depth { get; set; }
 
 		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
 		public static Camera mainCamera { get { return main; } }

@@ -64,6 +64,8 @@ public class NvCommonUIManager : MonoBehaviour
 		camObj.transform.parent = transform;
 		m_SystemUICamera = camObj.AddComponent<Camera>();
 		m_SystemUICamera.cullingMask = 1 << layer;
+		m_SystemUICamera.clearFlags = CameraClearFlags.Depth;
+		m_SystemUICamera.depth = float.MaxValue;
 
 		mNGUI2DDialogCameraTr = CreatePart("NGUI2DDialog", false, true).transform;
 		m_UIBaffle = CreatePart("UIBaffle", true, false);
