@@ -243,19 +243,38 @@ public class NvNetworkMsgRoutine : MonoBehaviour
 
 			// parsing
             Utility.DebugLog("Begin JsonMapper.ToObject");
-			NvLitJson.JsonData jsonData = NvLitJson.JsonMapper.ToObject(finalStr);
-            Utility.DebugLog("End JsonMapper.ToObject");
-
-            int isSuccess = 0;
-			if (jsonData["success"] == null)
-            {
-                isSuccess = 0;
-				Utility.DebugLog("Can not find [success]");
-            }
-			else
+			NvLitJson.JsonData jsonData = null;
+            int isSuccess = -1;
+			try
 			{
-				isSuccess = int.Parse(jsonData["success"].ToString());
-                Utility.DebugLog("End Parse(jsonData[success].ToString()");
+				jsonData = NvLitJson.JsonMapper.ToObject(finalStr);
+	            Utility.DebugLog("End JsonMapper.ToObject");
+
+				if (jsonData["success"] == null)
+	            {
+	                isSuccess = 0;
+					Utility.DebugLog("Can not find [success]");
+	            }
+				else
+				{
+					isSuccess = int.Parse(jsonData["success"].ToString());
+	                Utility.DebugLog("End Parse(jsonData[success].ToString()");
+				}
+			}
+			catch (System.Exception e)
+			{
+				isSuccess = -1;
+				Utility.DebugLog("LitJson Exception: Source = " + e.Source + ", Message = " + e.Message);
+				if (m_cbErr != null)
+	            {
+					m_cbErr(m_msgId, e.Message, m_userObj);
+	            }
+
+	            if (m_msgId != (uint)ENetworkCmd.eAdminLoginID && m_msgId != (uint)ENetworkCmd.eAdminInitializeID && m_msgId != (uint)ENetworkCmd.eAdminDataLinkID)
+	            {
+	                string desc = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("ConnectionFailed");
+	                NvGame.getInstance().ForceBackToTitle(desc);
+	            }
 			}
 
             if (isSuccess == 1)
