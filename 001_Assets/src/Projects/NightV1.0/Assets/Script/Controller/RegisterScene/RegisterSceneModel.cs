@@ -140,6 +140,7 @@ public class RegisterSceneModel : MonoBehaviour
     {
         Utility.DebugLog("=====> OnPlayerLoginOk");
         MsgWorldPlayerLogin msg = obj as MsgWorldPlayerLogin;
+        if (msg == null) { OnPlayerLoginError(msgId, obj, userObj); return; }
         if (msg.isSuccess)
         {
             NvGame.gWorldId = NvPlayerManager.getInstance().current_world_id;
@@ -158,6 +159,7 @@ public class RegisterSceneModel : MonoBehaviour
     void OnPlayerLoginError(uint msgId, object obj, object userObj)
     {
         Utility.DebugLog("=====> OnPlayerLoginError");
+        m_Controller.RegFailed();
     }
 
     private void CreateTutorial(NvTutorialManager.Loadcallback cb = null)
