@@ -14,6 +14,7 @@ public class NvBillboard: MonoBehaviour
     public Vector3  m_scale = Vector3.one;
 
     bool			m_dirty = false;
+    bool			m_spawnPending = false;
     Vector3			m_lastWorldPos = Vector3.zero;
 
     public bool		m_orthographics = true;
@@ -158,15 +159,17 @@ public class NvBillboard: MonoBehaviour
     
     IEnumerator DirtyUpdate()
     {
-        if(m_billboardEntity==null)
+        if(m_billboardEntity==null && !m_spawnPending)
         {
             if(m_billboardPrefab!=null)
             {
                 if(mGameUIManager!=null)
                 {
                     string[] needatlas = (Singlton.getInstance("NvAtlasRecorder") as NvAtlasRecorder).GetUINeedAtlas(m_billboardPrefab.name);
+                    m_spawnPending = true;
                     (Singlton.getInstance("AtlasHoldTable") as AtlasHoldTable).PreLoadAtlasTex(needatlas, ()=>{
                         m_billboardEntity = mGameUIManager.AddBillboardEntity(m_billboardPrefab,m_orthographics,this.gameObject);
+                        m_spawnPending = false;
                         m_billboardEntity.SendMessage("OnActivate", false,SendMessageOptions.DontRequireReceiver);
                     });
                 }
