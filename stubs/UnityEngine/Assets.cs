@@ -13,7 +13,11 @@ namespace UnityEngine
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF'); } }
 	}
 
-	public class ScriptableObject : Object { }
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return System.Activator.CreateInstance<T>(); }
+	}
+
 
 	// A mesh's skinning data; no vertices, as nothing is drawn. Combining without merging keeps a sub-mesh per instance.
 	public sealed class Mesh : Object

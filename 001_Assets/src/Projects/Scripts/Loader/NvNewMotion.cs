@@ -34,7 +34,7 @@ public class NvNewMotion : ScriptableObject
         if (oldTable == null)
             return null;
 
-        NvNewMotion newTable = new NvNewMotion();
+        NvNewMotion newTable = ScriptableObject.CreateInstance<NvNewMotion>();
 
         Dictionary<string, NewCharMotionTable> rootDic = new Dictionary<string, NewCharMotionTable>();
         foreach (var kv in oldTable)
