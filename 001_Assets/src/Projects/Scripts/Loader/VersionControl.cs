@@ -142,12 +142,13 @@ public class VersionControl
         return loadsList;
     }
     public IEnumerator BeginLoadVersion() {
-        WWW signalWWW = new WWW(AssetConst.NET_FILE_PATH + VER_SIGNAL_NAME + AssetConst.GetRandowParams());
+        WWW signalWWW = null;
         int errorCount = 0;
         bool bSucceed = false;
         do
         {
             errorCount++;
+            signalWWW = new WWW(AssetConst.NET_FILE_PATH + VER_SIGNAL_NAME + AssetConst.GetRandowParams());
             yield return signalWWW;
             if (signalWWW != null && string.IsNullOrEmpty(signalWWW.error))
             {
@@ -220,6 +221,9 @@ public class VersionControl
                 if (currRecord == null) {
                     currRecord = GetDefaultRec();
                 }
+                if (handle.ExArg != (object)clientVersion) {
+                    VersionCheckEnd(true);
+                }
             }
         }
         else
@@ -227,6 +231,9 @@ public class VersionControl
             Utility.DebugLogError("version control load error!");
             if (currRecord == null) {
                 currRecord = GetDefaultRec();
+            }
+            if (handle.ExArg != (object)clientVersion) {
+                VersionCheckEnd(true);
             }
         }
     }
