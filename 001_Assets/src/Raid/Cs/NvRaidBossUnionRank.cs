@@ -437,7 +437,10 @@ public class NvRaidBossUnionRank  : NvUIDialogBase
 									}
 									
 									ChangeRankSize(currIndex + i,mDisplayItems[i]);
-									mDisplayItems[i].rank_1.text = (currIndex + i).ToString();
+									if (!IsNeedShowRankIcon(currIndex + i))
+									{
+											mDisplayItems[i].rank_1.text = (currIndex + i).ToString();
+									}
 									mDisplayItems[i].union_2.text = mGuildDic[currIndex + i].guild_name;
 									mDisplayItems[i].master_4.text = mGuildDic[currIndex + i].nickname;
 									mDisplayItems[i].score_5.text = mGuildDic[currIndex + i].raid_boss_score.ToString();
