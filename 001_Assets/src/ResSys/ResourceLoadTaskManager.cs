@@ -185,6 +185,9 @@ public class ResourceLoadTaskManager : MonoBehaviour
 
         public void reset()
         {
+            caller = null;
+            callerParam = null;
+            failedToLoadCaller = null;
             m_requestQueue.Clear();
             internalResourcesBeLoaded.Clear();
             internalResourcesNotBeLoaded.Clear();
@@ -216,6 +219,7 @@ public class ResourceLoadTaskManager : MonoBehaviour
                 /// 资源引用类生命周期结束的时候，可以不做进一步处理了
                 if(owner == null)
                 {
+                    started = false;
                     return true;
                 }
 
@@ -389,7 +393,10 @@ public class ResourceLoadTaskManager : MonoBehaviour
                 return true;
             }
 
-            m_idleTaskPool.Add(task);
+            if (!m_taskList.Contains(task))
+            {
+                m_idleTaskPool.Add(task);
+            }
         }
 
         return false;
