@@ -380,6 +380,11 @@ public class UIHelpManager : MonoBehaviour
 			this.ContentList.Reposition();
 			this.ContentPannel.verticalScrollBar.scrollValue = 0f;
 		}
+		if (this.counter <= 0)
+		{
+			this.counter = 0;
+			this.Block(false);
+		}
 	}
 
 	private IEnumerator Scroll()
