@@ -1044,11 +1044,15 @@ public class NvMainMenuSceneUIView : NvUIDialogBase,IPlayerFieldValueListener
 	        // Level up animation
 	        if (!mExpAnimation && m_CurrentLevel != m_Player.level)
 	        {
+	            bool isLevelUp = m_CurrentLevel != 0;
 	            m_CurrentLevel = m_Player.level;
 	            m_lblLevel.SetNum(m_CurrentLevel, false);
-	            newExp = 0;
-	            m_Player.exp = 0;
-	            StartLevelUpExpAnimation();
+	            if (isLevelUp)
+	            {
+	                newExp = 0;
+	                m_Player.exp = 0;
+	                StartLevelUpExpAnimation();
+	            }
 	        }
 			if(m_CurrentPVPEnergry != m_Player.energy_pvp)
 			{
