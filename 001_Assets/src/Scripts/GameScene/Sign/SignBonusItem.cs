@@ -71,7 +71,7 @@ public class SignBonusItem : MonoBehaviour
         {
             gameObject.SetActiveRecursively(true);
             m_Base.spriteName = "ranking_off";
-            m_Enable = true;
+            m_Enable = false;
             m_Get.enabled = false;
         }
     }
