@@ -228,6 +228,7 @@ public class NvCompoundUISceneView : NvTimerListener, IPlayerDataListener
             }
             ScrollUseAniInit();
             bool iscreatesell = false;
+            if (mItemSellDlg == null)
             Utility.InstantiateAsyn(mItemSellDlgPrefab, delegate(Object realdlg)
             {
                 GameObject gobj = realdlg as GameObject;
@@ -252,6 +253,7 @@ public class NvCompoundUISceneView : NvTimerListener, IPlayerDataListener
 
             });
             bool iscreatecraft = false;
+            if (mCraftCompoundDlg == null)
             Utility.InstantiateAsyn(mCraftCompoundDlgPrefab, delegate(Object realdlg)
             {
                 GameObject gobj = realdlg as GameObject;
