@@ -332,9 +332,9 @@ public abstract class NvUIPagerBase : MonoBehaviour
     public virtual int GetInPageIndexByElement(IPageElement element)
     {
         int index = GetIndexByElement(element);
-        if (index != -1 && index >= currPageIndex * pageMax && index < (currPageIndex + 1) * pageMax)
+        if (index != -1 && index < pageMax)
         {
-            return index % pageMax;
+            return index;
         }
         else
         {
