@@ -59,6 +59,7 @@ public class NvUIListClipCreateHelper : NvTimerListener
         {
             if (pair.Key <= max)
             {
+                max = pair.Key;
                 ret = pair.Value;
             }
         }
@@ -186,8 +187,8 @@ public class NvUIListClipCreateHelper : NvTimerListener
 
                 for (int idx = 0; idx < tPanelItemNums[1]; idx++)
                 {
-                    tempidx++;
                     mNeedToShow[tempidx] = tempidx;
+                    tempidx++;
                 }
             }
             SetShowByDataIndex(mNeedToShow);
@@ -715,6 +716,10 @@ public class NvUIListClipCreateHelper : NvTimerListener
     /// 
     private void SetFullBound()
     {
+        if (m_FirstObj == null)
+        {
+            m_FirstObj = Utility.Instantiate(m_CreateItem.prefab) as GameObject;
+        }
         m_FirstObj.SetActive(true);
         Transform[] tr = m_FirstObj.GetComponentsInChildren<Transform>(true);
         foreach (Transform t in tr)
@@ -723,6 +728,8 @@ public class NvUIListClipCreateHelper : NvTimerListener
         }
 
         m_Bound = NGUIMath.CalculateRelativeWidgetBounds(m_FirstObj.transform);
+        Vector3 tvRatio = Utility.GetScreenRatio();
+        m_Bound.extents = new Vector3(tvRatio.x * m_Bound.extents.x, tvRatio.y * m_Bound.extents.y, m_Bound.extents.z);
     }
 
     private void RealCreateInit(bool isneedgc)
