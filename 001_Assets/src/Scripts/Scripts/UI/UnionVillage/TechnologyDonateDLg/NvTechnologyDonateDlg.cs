@@ -202,7 +202,7 @@ public class NvTechnologyDonateDlg : MonoBehaviour
 
         foreach (MaterialListItemData data0 in m_InventoryMaterialList)
         {
-            m_OriginalMaterialDict[data0.material_id] = data0;
+            m_OriginalMaterialDict[data0.material_id] = data0.Clone();
         }
 
         m_CurrentMaterialPage = 1;
@@ -624,6 +624,7 @@ public class NvTechnologyDonateDlg : MonoBehaviour
         }
         else
         {
+            m_ExperienceProgressBar.gameObject.SetActive(true);
             int current_exp_value = data.science_exp - data.min_exp;
             foreach (MaterialListItemData mat in m_DonateMaterialList)
             {
@@ -806,7 +807,8 @@ public class NvTechnologyDonateDlg : MonoBehaviour
 
     IEnumerator AfterPlayCloseDlgAnim(GameObject dlg)
     {
-        yield return new WaitForSeconds(dlg.animation.clip.length);
+        if (dlg.animation.clip != null)
+            yield return new WaitForSeconds(dlg.animation.clip.length);
         dlg.SetActive(false);
     }
 
