@@ -76,7 +76,7 @@ public class NvVillageHuntDlg : NvVillageBaseDlg
 	/// <param name="goundMsg"></param>
 	public void OnUpdateGroundInfo(MsgUnionHuntGround goundMsg)
 	{
-		enemyInfos = goundMsg.hy_enemy_list;
+		enemyInfos = goundMsg.hy_enemy_list ?? new List<MsgHuntEnemyInfo>();
 
 		if (enemyInfos != null)
 		{
