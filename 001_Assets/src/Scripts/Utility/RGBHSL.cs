@@ -20,7 +20,7 @@ public class RGBHSL
 
             m = l + l - v;
             sv = (v - m) / v;
-            h *= 6.0f;
+            h = (h % 1.0f) * 6.0f;
             sextant = (int)h;
             fract = h - sextant;
             vsf = v * sv * fract;
