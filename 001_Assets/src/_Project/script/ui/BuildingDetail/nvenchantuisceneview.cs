@@ -1340,7 +1340,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 if (mCurrentScrollData.m1_id / 100000 == 1 ||
                     mCurrentScrollData.m1_id / 100000 == 3)
                 {
-                    return;
+                    break;
                 }
 
                 atom = new MaterialAtom();
@@ -1354,7 +1354,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 if (mCurrentScrollData.m2_id / 100000 == 1 ||
                     mCurrentScrollData.m2_id / 100000 == 3)
                 {
-                    return;
+                    break;
                 }
                 atom = new MaterialAtom();
                 atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m2_id).itemId;
@@ -1367,7 +1367,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 if (mCurrentScrollData.m3_id / 100000 == 1 ||
                     mCurrentScrollData.m3_id / 100000 == 3)
                 {
-                    return;
+                    break;
                 }
 
                 atom = new MaterialAtom();
@@ -1421,7 +1421,10 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 	private void ScrollUseAniFinish(UITweener tw)
 	{
 		ScrollUseAniInit();
-		ScrollUseShakeFunction();
+		if (tw.gameObject == mMaterialAniImg[0].gameObject)
+		{
+			ScrollUseShakeFunction();
+		}
 	}
 	
 	private void ScrollUseShakeFunction()
