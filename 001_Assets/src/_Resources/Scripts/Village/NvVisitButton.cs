@@ -36,7 +36,7 @@ public class NvVisitButton : MonoBehaviour {
 	        useType.spriteName = msg.cost_type == 0 ? "money" : "ncoin";
 	        useNum.text = msg.cost_num.ToString();
 
-	        GetComponent<UIButton>().isEnabled = msg.available == 1;
+	        GetComponent<UIButton>().isEnabled = msg.available == 0;
 		}
 		else
 		{
@@ -70,7 +70,7 @@ public class NvVisitButton : MonoBehaviour {
 		        NvLocalizationManager nm = Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager;
 		        if (time > TimeSpan.Zero)
 		        {
-		            label2.text = string.Format(nm.GetValue("VillageStatueBtnLabelNtf"), time.Minutes.ToString().PadLeft(2,'0') + ":" + time.Seconds.ToString().PadLeft(2,'0'));
+		            label2.text = string.Format(nm.GetValue("VillageStatueBtnLabelNtf"), ((int)time.TotalHours > 0 ? ((int)time.TotalHours).ToString() + ":" : "") + time.Minutes.ToString().PadLeft(2,'0') + ":" + time.Seconds.ToString().PadLeft(2,'0'));
 		        }
 				else if(bFrush)
 				{
