@@ -11,6 +11,8 @@ public class Sunmove : MonoBehaviour {
 	private Vector3 riseRelCenter;
 	private Vector3 setRelCenter;
 	
+	private GameObject obj;
+	
 	// Use this for initialization
 	
 	public Sunmove()
@@ -36,7 +38,8 @@ public class Sunmove : MonoBehaviour {
 		
 		transform.position += center;
 		
-		GameObject obj = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+		if (obj == null)
+			obj = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 		obj.transform.position = transform.position;
 	}
 }
