@@ -63,7 +63,7 @@ public class TestAnimation : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
-		if( m_Anim.isPlaying )
+		if( m_Anim != null && m_Anim.isPlaying )
 		{
 			Debug.Log( " time: " + m_Anim[m_Anim.clip.name].time );
 		}
