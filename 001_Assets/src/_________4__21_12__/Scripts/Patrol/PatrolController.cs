@@ -335,6 +335,9 @@ public class PatrolController : ControllerBase {
 	/// 爬塔情報を更新する
 	/// </summary>
 	private void UpdateInfoPatrolData() {
+		if(Area_Monster_Num <= 0) {
+			return;
+		}
 		Quest_Monster_Num += Area_Monster_Num * mModel.miTimes;
 
 		if(Quest_Monster_Num > Quest_Monster_Amount) {
@@ -352,6 +355,7 @@ public class PatrolController : ControllerBase {
 	private void UpdateInfoPatrolUI() {
 		NvPlayerManager PM = Singlton.getInstance("NvPlayerManager") as NvPlayerManager;
 		NvPlayer player = PM.CurrentPlayer;
+		Area_Monster_Num = 0;
 		if (player.m_QuestTarget.m_DungeonID == mAreaController.mModel.mCurrentIconModel.mId)
 		{
 			mInfoNow.text = player.m_QuestTarget.m_QuestName;
