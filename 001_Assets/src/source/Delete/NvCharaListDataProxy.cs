@@ -236,7 +236,7 @@ public class NvCharaListDataProxy : NvProxy
         foreach (KeyValuePair<string, NvPlayerData.NvEquipAttrData> kvp in msg.equip_list) {
             if (index >= mEquipInBag.Length) {
                 Utility.DebugLogWarning("======>    WARNING: player equip in bag(" + msg.equip_list.Count + ") more than the max number(" + mEquipInBag.Length + ")");
-                return;
+                break;
             }
             mEquipInBag[index] = kvp.Value.Clone();
 
@@ -257,7 +257,7 @@ public class NvCharaListDataProxy : NvProxy
         foreach (KeyValuePair<string, NvPlayerData.NvCraftAttrData> kvp in msg.craft_list) {
             if (index >= mCraftInBag.Length) {
                 Utility.DebugLogWarning("======>    WARNING: player craft in bag(" + msg.craft_list.Count + ") more than the max number(" + mCraftInBag.Length + ")");
-                return;
+                break;
             }
             mCraftInBag[index] = kvp.Value.Clone();
 
