@@ -138,6 +138,7 @@ public class NvMailBox : MonoBehaviour
 	
 	void ProcessIncomingNotice(MsgNoticeFetch msg)
 	{
+		mStatus = ENoticeStatus.eNT_Gotten;
 		foreach( NoticeData noticeResponse in msg.system_notice )
 		{
 			Notice notice = new Notice();
