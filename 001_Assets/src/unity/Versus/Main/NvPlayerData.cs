@@ -245,8 +245,8 @@ public class NvPlayerData
 			clone.training = training;
 			
 			// コレクションも当然コピーする
-			clone.equip = equip;
-			clone.craft = craft;
+			clone.equip = equip == null ? null : new Dictionary<string, NvEquipAttrData>(equip);
+			clone.craft = craft == null ? null : new Dictionary<string, NvCraftAttrData>(craft);
 			clone.star = star;
 			clone.star_exp = star_exp;
 			clone.star_exp_max = star_exp_max;
