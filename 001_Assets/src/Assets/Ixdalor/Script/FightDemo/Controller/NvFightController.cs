@@ -2097,6 +2097,7 @@ public class NvFightController : ControllerBase {
             foreach (FightActorBase actor in m_FightRound.p1.Values) {
                 SetOneBattlePlayerSkill(actor);
             }
+            if (m_FightRound.p2 != null)
             foreach (FightActorBase actor in m_FightRound.p2.Values) {
                 SetOneBattlePlayerSkill(actor);
             }
