@@ -620,6 +620,7 @@ public class NvTitleSceneUIView : NvUIDialogBase {
     {
         Utility.DebugLog("=====> OnPlayerLoginOk");
         MsgPlayerList playerRoleMsg = obj as MsgPlayerList;
+        if (playerRoleMsg == null) { OnPlayerListError(msgId, obj, userObj); return; }
         Utility.DebugLog("#####################################" + playerRoleMsg.player_list.Count);
         if (playerRoleMsg.isSuccess)
         {
