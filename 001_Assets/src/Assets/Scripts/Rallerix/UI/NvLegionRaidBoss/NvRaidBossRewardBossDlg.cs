@@ -304,6 +304,7 @@ public class NvRaidBossRewardBossDlg : NvRaidRewardBase
 		while (mChargeSceneCtrl == null)
 		{
 			yield return null;
+			mChargeSceneCtrl = NvPlayerManager.getInstance().ChargeController;
 		}
 		
 		mChargeSceneCtrl.ShowBuy(BuyEnergyController.E_BUYTYPE.TYPE_PVP, new ChargeSceneModel.ReqFinishCb(UpdateEnergyStatus));
