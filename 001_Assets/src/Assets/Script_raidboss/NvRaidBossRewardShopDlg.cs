@@ -179,7 +179,10 @@ public class NvRaidBossRewardShopDlg : NvRaidRewardBase
 	IEnumerator AsyncBuy()
     {
         while (mChargeSceneCtrl == null)
+        {
             yield return null;
+            mChargeSceneCtrl = NvPlayerManager.getInstance().ChargeController;
+        }
 
         mChargeSceneCtrl.BuyNCoin();
     }
