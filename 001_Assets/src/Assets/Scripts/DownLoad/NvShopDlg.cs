@@ -406,6 +406,7 @@ public class NvShopDlg : NvTimerListener, IPlayerDataListener
         while(mChargeSceneCtrl == null)
         {
             yield return null;
+            mChargeSceneCtrl = NvPlayerManager.getInstance().ChargeController;
         }
         
         mChargeSceneCtrl.InsuffientNCoin();
