@@ -170,6 +170,8 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			
 			ScrollUseAniInit();
 			
+            if (mItemSellDlg == null)
+            {
             GameObject tempObj = Utility.Instantiate(mItemSellDlgPrefab) as GameObject;
             tempObj.name = mItemSellDlgPrefab.name;
             if (tempObj.GetComponent<UIPanel>() != null)
@@ -188,7 +190,10 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			mItemSellDlg.mBtnMin.eventOnClick += OnSellMin;
 			mItemSellDlg.mBtnMax.eventOnClick += OnSellMax;
 			mItemSellDlg.setVisible(false);
+            }
 			
+            if (mFuseItemDialog == null)
+            {
             GameObject tempObj2 = Utility.Instantiate(mFuseItemDialogPrefab) as GameObject;
             tempObj2.name = mFuseItemDialogPrefab.name;
             if (tempObj2.GetComponent<UIPanel>() != null)
@@ -200,6 +205,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
             mFuseItemDialog.init(mCommonUIManager);
             mFuseItemDialog.mBtnOk.eventOnClick += OnScrollUseResultOk;
             mFuseItemDialog.setVisible(false);
+            }
             
             OnPanelInit();
 			
@@ -1256,7 +1262,10 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 	private void ScrollUseAniFinish(UITweener tw)
     {
         ScrollUseAniInit();
-        ScrollUseShakeFunction();
+        if (tw.gameObject == mMaterialAniImg[0].gameObject)
+        {
+            ScrollUseShakeFunction();
+        }
     }
 	
     private void ScrollUseShakeFunction()
