@@ -1455,7 +1455,10 @@ public class NvCompoundUISceneView : NvTimerListener, IPlayerDataListener
     void ScrollUseAniFinish(UITweener tw)
     {
         ScrollUseAniInit();
-        ScrollUseShakeFunction();
+        if (tw.gameObject == mMaterAniBase[0].gameObject)
+        {
+            ScrollUseShakeFunction();
+        }
     }
 
     void ScrollUseShakeFunction()
