@@ -252,6 +252,8 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 			
 			ScrollUseAniInit();
 
+            if (mItemSellDlg == null)
+            {
             GameObject itemselldlgObj = Utility.Instantiate(mItemSellDlgPrefab) as GameObject;
             itemselldlgObj.name = mItemSellDlgPrefab.name;
             if (itemselldlgObj.GetComponent<UIPanel>() != null)
@@ -268,7 +270,10 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
             mItemSellDlg.mBtnMin.eventOnClick += OnSellMin;
             mItemSellDlg.mBtnMax.eventOnClick += OnSellMax;
             mItemSellDlg.setVisible(false);
+            }
 
+            if (mEquipSmithDialog == null)
+            {
             GameObject equipsmithdlgObj = (Utility.Instantiate(mEquipSmithDialogPrefab)) as GameObject;
             equipsmithdlgObj.name = mEquipSmithDialogPrefab.name;
             if (equipsmithdlgObj.GetComponent<UIPanel>() != null)
@@ -280,6 +285,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
             mEquipSmithDialog.init(mCommonUIManager);
             mEquipSmithDialog.mBtnOk.eventOnClick += OnScrollUseResultOk;
             mEquipSmithDialog.setVisible(false);
+            }
 			
 			OnPanelInit();
 
