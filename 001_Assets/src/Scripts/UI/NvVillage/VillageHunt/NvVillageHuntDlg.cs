@@ -217,7 +217,7 @@ public class NvVillageHuntDlg : NvVillageBaseDlg
 			TimeSpan span = refreshTime.Subtract(DateTime.Now);
 			if (span > TimeSpan.Zero)
 			{
-				timeLabel.text = span.Minutes.ToString().PadLeft(2, '0') + ":" + span.Seconds.ToString().PadLeft(2, '0');
+				timeLabel.text = ((int)span.TotalMinutes).ToString().PadLeft(2, '0') + ":" + span.Seconds.ToString().PadLeft(2, '0');
 			}
 			else
 			{
