@@ -184,6 +184,18 @@ public class ArenaTests
 		}
 	}
 
+	// A list reply without a log of lost battles: each treasure shows the count the player holds.
+	[Fact]
+	public void TreasureList_WithoutALostBattlesLog_ShowsTheCounts()
+	{
+		using (GameWorld world = new GameWorld("getCollectionList", Treasures("").Replace("\"defeated_log\":[],", ""), "getMaterialList", Traps))
+		{
+			TreasureListTabPage list = OpenTreasureList(world);
+			Assert.True(GameWorld.RunUntil(() => list.m_slots[3].m_Collection != null && list.m_slots[3].m_LblTreasureCount.m_NumLab.text == "3", 300));
+			Assert.Equal("2", list.m_slots[0].m_LblTreasureCount.m_NumLab.text);
+		}
+	}
+
 	const string Holders = "{\"success\":1,\"collection_holders\":[{\"player_id\":4001,\"nickname\":\"Goro\",\"lv\":33,\"rank\":2,\"chara_id\":500002,\"school\":2}],\"resource\":{\"500002\":{\"0\":{\"res_filename\":\"goro_head\"}}}}";
 
 	// Rob: the treasure's holders; the one robbed had set a trap, which goes off (the bomb scene) before the fight.

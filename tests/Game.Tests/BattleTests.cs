@@ -290,6 +290,28 @@ public class BattleTests
 		}
 	}
 
+	// A skill's camera effect that lasts a time (TimeOver) ends by itself after that time: the scene's tint goes and
+	// the fighters it hid show again, though nothing else ends it.
+	[Fact]
+	public void CameraEffects_ATimedCameraEffectEndsAfterItsTime()
+	{
+		string reply = "{\"success\":1,\"dungeon_battle\":{" + Fight("win", Act("craft", 5000013, 1, 1, 2, 1, -100, "hit", true)) + "}," + Win + "}";
+		using (World("dungeonExplore", reply))
+		{
+			NvCameraEfx timed = GameWorld.Manager<NvSkillController>().GetSkillById(5000013).m_CameraEfx;
+			timed.m_CameraEfxOverType = (int)CameraEfxOverType.TimeOver;
+			timed.m_Passtime = 1;
+			Enter(BattleMode.DungeonBattle);
+			NvCameraEfxController efx = GameWorld.Manager<NvCameraEfxController>();
+			Assert.True(GameWorld.RunUntil(efx.IsInCameraEfx, 1000));
+			NvCharacterView other = GameWorld.Manager<NvCharacterController>().GetCharacterView(-1);
+			Assert.False(other.m_IsVisable);
+			Assert.True(GameWorld.RunUntil(() => !efx.IsInCameraEfx(), 45));   // a second at 30 frames a second
+			Assert.True(other.m_IsVisable);
+			Open<NvUIBattleReward>();
+		}
+	}
+
 	// The overlays follow the battle: the banner shows which battle of the dungeon this is, the first-attack banner
 	// who begins, the HUD the acting fighter and his skill queue; a lost dungeon battle offers to fight again, which
 	// asks the server for the same battle once more (cont 1).
@@ -327,6 +349,9 @@ public class BattleTests
 		{
 			Enter(BattleMode.DungeonBattle);
 			NvCharacterController characters = GameWorld.Manager<NvCharacterController>();
+			NvCharacterView runner = null;   // runs in to its place: Combat Prefabs/Motion 1004
+			Assert.True(GameWorld.RunUntil(() => (runner = characters.GetCharacterView(1)) != null && runner.m_CurMotion.m_ClipName == "fight_run_01", 1000));
+			Assert.NotEqual(runner.GetTargetPos(), runner.transform.position);
 			Assert.True(GameWorld.RunUntil(() => View()?.m_BattleFirstAtkShowDlg != null, 1000));   // all in place
 			NvCharacterView ours = characters.GetCharacterView(1), theirs = characters.GetCharacterView(-1);
 			Assert.Equal("yaksha_playerM", ours.GetResObj().name);   // Combat Prefabs/Appearance

@@ -128,7 +128,7 @@ public class FormingTests
 	[Fact]
 	public void Recruit_TenAtOnceAndOne_ShowTheResultAndPutThemInTheBag()
 	{
-		string hired = "{\"success\":1,\"chara_list\":[" + Chara(500021, 301, 0, 2, 1) + "," + Chara(500022, 302, 0, 4, 1) + "],\"pet_list\":["
+		string hired = "{\"success\":1,\"chara_list\":[" + Chara(500021, 301, 0, 2, 1, ",\"fire\":7,\"thunder\":4") + "," + Chara(500022, 302, 0, 4, 1) + "],\"pet_list\":["
 			+ Pet(550003, 303, 0, 1, 103) + "],\"reward\":{\"item_list\":{\"200302\":{\"amount\":2}}}," + Owner.Replace("\"mcoin\":50", "\"mcoin\":20") + ","
 			+ "\"dict\":{\"500021\":{\"name\":\"Tsuchi\"},\"500022\":{\"name\":\"Hi\"},\"550003\":{\"name\":\"Crow\"},\"200302\":{\"name\":\"Medicine\"}}}";
 		using (GameWorld world = new GameWorld("getCharaList", CharaList, "getRandomNinjaEx", hired))
@@ -145,6 +145,8 @@ public class FormingTests
 
 			page.mButtonContinuousOK.SendMessage("OnClick");
 			Assert.Equal(6, page.mCharaInventory.Count(s => s.HasChara));   // the bag: four ninjas and the two hired
+			NvFormingProxy.FormingCharacter tsuchi = page.mCharaInventory.First(s => s.HasChara && s.mChara.name == "Tsuchi").mChara;
+			Assert.Equal(new[] { 7, 4 }, new[] { tsuchi.fire, tsuchi.thunder });   // the elements drawn with it
 			Assert.Equal("[FFFFFF]20", page.mcoinValue.text);
 
 			world.Reply("getRandomNinjaEx", "{\"success\":1,\"chara_list\":[" + Chara(500020, 304, 0, 4, 1) + "],\"pet_list\":[]," + Owner + ","

@@ -153,6 +153,26 @@ public class ShopAndItemTests
 	}
 
 	[Fact]
+	public void ItemBag_AfterTheAppCameBackFromTheBackground_AUseShowsWhatItGave_AndTheNextUseGoesOut()
+	{
+		using (GameWorld world = new GameWorld("getMaterialList", Inventory, "getReward", "{\"success\":1,\"reward\":{\"energy_pve\":30,\"gold\":5}}"))
+		{
+			GameWorld.LogIn(1001);
+			NvItemUISceneView view = OpenItems().m_ItemUISceneView;
+			view.SendMessage("OnApplicationPause", true);   // the player went to another app and came back
+			view.SendMessage("OnApplicationPause", false);
+			NvScrollItem rice = All<NvScrollItem>().First(s => s.mItemId == 203501);
+			view.SendMessage("OnListItemSelected", rice.gameObject);
+			view.m_btnFunctionGroup[1].SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => rice.mItemNumber.text == "2"));
+			Assert.Equal(new[] { "+5", "+30" }, Popup().GetComponentsInChildren<NvItemUseUnit>().Select(u => u.mNumber.text).Where(t => t != "").ToArray());
+			Assert.True(GameWorld.RunUntil(() => view.m_btnFunctionGroup[1].enable));
+			view.m_btnFunctionGroup[1].SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => rice.mItemNumber.text == "1"));
+		}
+	}
+
+	[Fact]
 	public void ItemBag_ATapOnASlotSelectsThatItem()
 	{
 		using (new GameWorld("getMaterialList", Inventory))
@@ -163,6 +183,25 @@ public class ShopAndItemTests
 			Assert.True(GameWorld.RunUntil(() => view.mItemDisplayGroup.mItemName.text == "Iron [-]X5"));   // the first slot, as the list opens
 			All<NvScrollItem>().First(s => s.mItemId == 203501).SendMessage("OnClick");
 			Assert.Equal("Rice [-]X3", view.mItemDisplayGroup.mItemName.text);
+		}
+	}
+
+	[Fact]
+	public void ItemBag_BackFromTheFuseTab_ListsTheInventoryAgain()
+	{
+		using (new GameWorld("getMaterialList", Inventory, "getScrollList", "{\"success\":1," + Dict + ",\"slist\":[]}"))
+		{
+			GameWorld.LogIn(1001);
+			NvUIItemDialog dlg = OpenItems();
+			NvItemUISceneView view = dlg.m_ItemUISceneView;
+			int listed = view.m_BagList.m_AllItemDict.Count;
+			Engine.Step(60);   // the tabs take no tap for two seconds
+			dlg.SendMessage("OnFuseOk");
+			Engine.Step(70);
+			Assert.Equal(0, view.m_BagList.m_AllItemDict.Count);
+			dlg.SendMessage("OnItemOk");
+			Assert.True(GameWorld.RunUntil(() => view.m_BagList.m_AllItemDict.Count == listed));
+			Assert.Contains(view.m_BagList.m_AllItemDict.Values, a => a.GetComponent<NvScrollItem>().mItemId == 203501);
 		}
 	}
 

@@ -116,6 +116,19 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void Chat_EmptyWorldPollsForTheNewest_AndShowsTheFirstMessages()
+	{
+		using (GameWorld world = World("getChatList", "{\"success\":1,\"next_request_time\":1,\"chat\":{\"message_type\":1,\"chat_list\":[]}}"))
+		{
+			UIChatManager chat = OpenChat(ChatSystem.CHATTYPE.TYPE_WORLD, 0, 0);
+			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Split("_slg_getChatList").Length - 1 >= 2));   // it polls the empty chat
+			world.Reply("getChatList", Chats);   // someone speaks
+			Assert.True(GameWorld.RunUntil(() => Lines(chat).Length == 2));
+			Assert.Equal(new[] { "[0000ff]Sora说:  yo", "[0000ff]Hana(3001)说:  hello" }, Lines(chat));
+		}
+	}
+
+	[Fact]
 	public void Chat_PrivateFindsItsTargetById_SendsToHimAndKeepsHimInThePlayerList()
 	{
 		using (GameWorld world = World("getChatList", Chats, "searchByPlayerId", Hana, "commitChat",
@@ -374,6 +387,7 @@ public class SocialTests
 
 			board.SendMessage("on_Btn_Rank");
 			Assert.Equal(new[] { "1. Hana", "2. Kage" }, board.m_Grid.GetComponentsInChildren<UILabel>().Where(l => l.name == "name").Select(l => l.text));
+			Assert.Equal("120分", board.m_selfScore.text);   // the player's own score under the ranking
 			board.SendMessage("on_Btn_Bonus");
 			ActivityBonusItem[] bonus = board.m_GridBonus.GetComponentsInChildren<ActivityBonusItem>();
 			Assert.Equal(new[] { "ranking_on", "ranking_off" }, bonus.Select(b => b.m_Base.spriteName));   // 120 points reach the first step

@@ -66,6 +66,22 @@ public class StartTests
 		}
 	}
 
+	[Fact]
+	public void UnreadableReply_GoesToTheErrorCallbackAndShowsConnectionFailed()
+	{
+		using (new GameWorld("getUserStatus", "<html>busy</html>"))
+		{
+			GameWorld.LogIn(1001);
+			string error = null;
+			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => error = err);
+			NvMessageBox box = null;
+			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
+			Assert.NotNull(error);
+			Assert.Equal("网络连接失败，请检查网络后重试", box.m_LblText.text);
+			Assert.True(GameWorld.RunUntil(() => NvNetworkHandler.getInstance().WorkingRoutineCount == 0));
+		}
+	}
+
 	const string Roles = "{\"success\":1,\"player_list\":[{\"nickname\":\"Kage\",\"lv\":12,\"chara_id\":500001,\"player_id\":1001,\"school\":1},"
 		+ "{\"nickname\":\"Mizu\",\"lv\":3,\"chara_id\":500001,\"player_id\":1002,\"school\":2}],\"resource\":{\"500001\":{\"0\":{\"res_filename\":\"crow_face\"}}}}";
 

@@ -461,12 +461,14 @@ public class UnionTests
 	{
 		string visit = "\"cost_type\":1,\"limit_num\":2,\"exp\":";
 		string statue = "{\"success\":1,\"statue\":{\"exp\":60,\"lv\":2,\"exp_require\":200},\"normal_visit\":{\"cost_num\":100,\"exp\":10},"
-			+ "\"advanced_visit\":{\"cost_num\":20," + visit + "30},\"extreme_visit\":{\"cost_num\":900," + visit + "80},\"half_reward\":{\"gold\":500},\"full_reward\":{\"mcoin\":10}}";
+			+ "\"advanced_visit\":{\"cost_num\":20,\"available\":1," + visit + "30},\"extreme_visit\":{\"cost_num\":900," + visit + "80},\"half_reward\":{\"gold\":500},\"full_reward\":{\"mcoin\":10}}";
 		using (GameWorld world = new GameWorld("yardStatueBillboard", statue, "yardStatueVisit", "{\"success\":1}"))
 		{
 			EnterVillage(500);
 			NvVillageStatueDlg dlg = OpenBuilding<NvVillageStatueDlg>(GameWorld.Manager<NvUnionVillageStatueController>(), d => d.barLable.text == "60/200");
 			Assert.Equal("900", dlg.btn1.GetComponent<NvVisitButton>().useNum.text);
+			Assert.True(dlg.btn3.GetComponent<UIButton>().isEnabled);   // available 0: the visit can be made
+			Assert.False(dlg.btn2.GetComponent<UIButton>().isEnabled);   // available 1: its cost is short
 			NvVillageStatueRewardItem half = dlg.mRewardPos[0].GetComponentInChildren<NvVillageStatueRewardItem>();
 			Assert.Equal("+500", half.m_Num.text);
 			Assert.Equal(Text("MCoin"), dlg.mRewardPos[4].GetComponentInChildren<NvVillageStatueRewardItem>().m_NameLab.text);

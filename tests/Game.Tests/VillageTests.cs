@@ -95,6 +95,18 @@ public class VillageTests
 	}
 
 	[Fact]
+	public void MainMenu_ShowsThePlayersExperienceAsItCame()
+	{
+		using (Village("getBldgList", Buildings.Replace("\"max_exp\":100", "\"exp\":60,\"max_exp\":100")))
+		{
+			NvMainMenuSceneUIView menu = Enter();
+			Engine.Step(60);
+			Assert.Equal(60, NvPlayerManager.getInstance().CurrentPlayer.exp);
+			Assert.Equal(60f, (float)menu.m_ExpPB.Value);
+		}
+	}
+
+	[Fact]
 	public void MainMenu_ALockedButtonSaysWhyAndOpensNothing()
 	{
 		using (Village("getUserStatus", Reply("\"owner\":" + Owner.Replace("\"lv\":20", "\"lv\":9"))))
@@ -447,6 +459,25 @@ public class VillageTests
 	}
 
 	[Fact]
+	public void Help_ATopicTheGuideHasNoPagesFor_LeavesTheScreenFreeToTap()
+	{
+		using (GameWorld world = Village())
+		{
+			world.Reply("getGuideList", Reply("\"base_url\":\"" + world.Server.Url + "/help/\",\"list\":{\"620010\":{\"detail\":[630001]}},"
+				+ "\"dict\":{\"630001\":{\"description\":\"Shake once a day\"}}"));
+			Engine.PlaceOnLoad("Scene - HelpUI", typeof(UIHelpManager), "HelpUI");
+			Engine.PlaceOnLoad("Scene - HelpUI", typeof(UIHelpItem), "HelpButtons/Friend");
+			Enter();
+			GameWorld.Manager<HelpSystem>().Open();
+			Assert.True(GameWorld.RunUntil(() => Find<UIHelpManager>("HelpUI") != null && Find<UIHelpManager>("HelpUI").HelpInfo != null));
+			GameObject.Find("HelpUI").SendMessage("OnClickButton", GameObject.Find("HelpButtons/Friend"));
+			Engine.Step();
+			Assert.False(GameWorld.Manager<NvCommonUIManager>().m_IsRequestingPlatform);
+			Assert.False(Engine.FindByPath("Singlton/NvCommonUIManager/SystemUICamera/Baffle").activeSelf);
+		}
+	}
+
+	[Fact]
 	public void MoneyTree_OpensFromItsBuildingListsFriendsAndShakesTheTree()
 	{
 		string list = Buildings.Replace("{\"bldg_id\":600001", "{\"bldg_id\":600011,\"location\":2,\"bldg_lv\":1,\"max_num\":1},{\"bldg_id\":600001");
@@ -476,6 +507,13 @@ public class VillageTests
 			Assert.True(GameWorld.RunUntil(() => friends.childCount == 1));
 			Assert.Equal("Ame", friends.GetChild(0).GetComponent<MoneyTreeFriendFrame>().mLblName.text);
 
+			world.Reply("shakeMoneytree", "{\"success\":0,\"err\":{\"code\":1,\"message\":{\"title\":\"\",\"message\":\"Busy\"}}}");
+			view.mBtnFreeShake.SendMessage("OnClick");   // the server turns a shake down: the next one may go
+			NvMessageBox box = null;
+			Assert.True(GameWorld.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null && box.isOpened));
+			box.SendMessage("OnOkClicked");
+			Engine.Step(30);
+			world.Reply("shakeMoneytree", Reply("\"reward\":{\"gold\":500,\"drop_id\":762001,\"owner\":" + Owner.Replace("3000", "3500") + "}"));
 			view.mBtnFreeShake.SendMessage("OnClick");
 			Assert.True(GameWorld.RunUntil(() => Money(menu) == "3500"));
 			Assert.EndsWith("1", view.mLblFreeShakeTimes.text);

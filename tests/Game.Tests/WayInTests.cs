@@ -99,6 +99,18 @@ public class WayInTests
 		}
 	}
 
+	[Fact]
+	public void Boot_UnreachableRecordOfTheNewVersion_StillGoesOnToTheTitle()
+	{
+		using (GameWorld world = new GameWorld())
+		{
+			world.Serve(Root + "VERSION.html", "3");   // no verRec3 on the asset root
+			Placed<PlatformRegister>("PlatformRegister");
+			Assert.True(GameWorld.RunUntil(() => Application.loadedLevelName == "TitleScene"));
+			Assert.Contains("verRec3", world.ServerLog.ToString());
+		}
+	}
+
 	// The title as TitleScene places it, with the player id typed into its input.
 	static NvTitleSceneUIView Title(string typedId)
 	{
