@@ -15,10 +15,16 @@ namespace UnityEngine
 		[SerializeField] internal Material m_Material;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public Material material { get { return m_Material ?? (m_Material = new Material(Shader.Find("Diffuse"))); } set { m_Material = value; } }
+		public Material[] sharedMaterials { get; set; } = new Material[0];
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Bounds bounds { get; set; } }
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Bounds bounds { get; set; }
+		public Mesh sharedMesh { get; set; }
+		public Transform[] bones { get; set; } = new Transform[0];
+	}
 	public class LineRenderer : Renderer { }
 	public class TrailRenderer : Renderer { }
 	public class MeshFilter : Component { }
@@ -38,11 +44,15 @@ namespace UnityEngine
 
 	public sealed class AudioListener : Behaviour { }
 
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
 	// A camera with an orthographic identity projection: screen point = world point offset to the screen centre.
 	public sealed class Camera : Behaviour
 	{
 		public Color backgroundColor { get; set; }
 		public int cullingMask { get; set; } = -1;
+		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+		public float depth { get; set; }
 
 		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
 		public static Camera mainCamera { get { return main; } }

@@ -170,6 +170,8 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			
 			ScrollUseAniInit();
 			
+            if (mItemSellDlg == null)
+            {
             GameObject tempObj = Utility.Instantiate(mItemSellDlgPrefab) as GameObject;
             tempObj.name = mItemSellDlgPrefab.name;
             if (tempObj.GetComponent<UIPanel>() != null)
@@ -188,7 +190,10 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			mItemSellDlg.mBtnMin.eventOnClick += OnSellMin;
 			mItemSellDlg.mBtnMax.eventOnClick += OnSellMax;
 			mItemSellDlg.setVisible(false);
+            }
 			
+            if (mFuseItemDialog == null)
+            {
             GameObject tempObj2 = Utility.Instantiate(mFuseItemDialogPrefab) as GameObject;
             tempObj2.name = mFuseItemDialogPrefab.name;
             if (tempObj2.GetComponent<UIPanel>() != null)
@@ -200,6 +205,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
             mFuseItemDialog.init(mCommonUIManager);
             mFuseItemDialog.mBtnOk.eventOnClick += OnScrollUseResultOk;
             mFuseItemDialog.setVisible(false);
+            }
             
             OnPanelInit();
 			
@@ -723,7 +729,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			
 			if (item.itemData == null && mSelectScrollItem != null && mSelectScrollItem != item)
 			{
-				mSelectScrollItem.setVisible(false);
+				mSelectScrollItem.mItemSelect.setVisible(false);
 				OnPanelInit();
 				mSelectScrollItem = null;
 			}
@@ -734,7 +740,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 			
 	            if (mSelectScrollItem != null && mSelectScrollItem != item)
 	            {
-	                mSelectScrollItem.setVisible(false);
+	                mSelectScrollItem.mItemSelect.setVisible(false);
 	            }
 				
 	            mSelectScrollItem = item;
@@ -1173,7 +1179,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
                     mCurrentMaterialAmount[i] = mCurrentMaterialAmount[i] - data.m1_amount;
                     if (mCurrentScrollData.m1_id / 100000 == 1 || mCurrentScrollData.m1_id / 100000 == 3)
                     {
-                        return;
+                        break;
                     }
                     else
                     {
@@ -1188,7 +1194,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
                     mCurrentMaterialAmount[i] = mCurrentMaterialAmount[i] - data.m2_amount;
                     if (mCurrentScrollData.m2_id / 100000 == 1 || mCurrentScrollData.m2_id / 100000 == 3)
                     {
-                        return;
+                        break;
                     }
                     else
                     {
@@ -1203,7 +1209,7 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
                     mCurrentMaterialAmount[i] = mCurrentMaterialAmount[i] - data.m3_amount;
                     if (mCurrentScrollData.m3_id / 100000 == 1 || mCurrentScrollData.m3_id / 100000 == 3)
                     {
-                        return;
+                        break;
                     }
                     else
                     {
@@ -1256,7 +1262,10 @@ public class ItemFuseUISceneView : MonoBehaviour,IPlayerDataListener
 	private void ScrollUseAniFinish(UITweener tw)
     {
         ScrollUseAniInit();
-        ScrollUseShakeFunction();
+        if (tw.gameObject == mMaterialAniImg[0].gameObject)
+        {
+            ScrollUseShakeFunction();
+        }
     }
 	
     private void ScrollUseShakeFunction()

@@ -76,7 +76,7 @@ public class NvVillageHuntDlg : NvVillageBaseDlg
 	/// <param name="goundMsg"></param>
 	public void OnUpdateGroundInfo(MsgUnionHuntGround goundMsg)
 	{
-		enemyInfos = goundMsg.hy_enemy_list;
+		enemyInfos = goundMsg.hy_enemy_list ?? new List<MsgHuntEnemyInfo>();
 
 		if (enemyInfos != null)
 		{
@@ -217,7 +217,7 @@ public class NvVillageHuntDlg : NvVillageBaseDlg
 			TimeSpan span = refreshTime.Subtract(DateTime.Now);
 			if (span > TimeSpan.Zero)
 			{
-				timeLabel.text = span.Minutes.ToString().PadLeft(2, '0') + ":" + span.Seconds.ToString().PadLeft(2, '0');
+				timeLabel.text = ((int)span.TotalMinutes).ToString().PadLeft(2, '0') + ":" + span.Seconds.ToString().PadLeft(2, '0');
 			}
 			else
 			{

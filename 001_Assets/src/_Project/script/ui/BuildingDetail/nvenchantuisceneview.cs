@@ -252,6 +252,8 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 			
 			ScrollUseAniInit();
 
+            if (mItemSellDlg == null)
+            {
             GameObject itemselldlgObj = Utility.Instantiate(mItemSellDlgPrefab) as GameObject;
             itemselldlgObj.name = mItemSellDlgPrefab.name;
             if (itemselldlgObj.GetComponent<UIPanel>() != null)
@@ -268,7 +270,10 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
             mItemSellDlg.mBtnMin.eventOnClick += OnSellMin;
             mItemSellDlg.mBtnMax.eventOnClick += OnSellMax;
             mItemSellDlg.setVisible(false);
+            }
 
+            if (mEquipSmithDialog == null)
+            {
             GameObject equipsmithdlgObj = (Utility.Instantiate(mEquipSmithDialogPrefab)) as GameObject;
             equipsmithdlgObj.name = mEquipSmithDialogPrefab.name;
             if (equipsmithdlgObj.GetComponent<UIPanel>() != null)
@@ -280,6 +285,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
             mEquipSmithDialog.init(mCommonUIManager);
             mEquipSmithDialog.mBtnOk.eventOnClick += OnScrollUseResultOk;
             mEquipSmithDialog.setVisible(false);
+            }
 			
 			OnPanelInit();
 
@@ -1340,7 +1346,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 if (mCurrentScrollData.m1_id / 100000 == 1 ||
                     mCurrentScrollData.m1_id / 100000 == 3)
                 {
-                    return;
+                    break;
                 }
 
                 atom = new MaterialAtom();
@@ -1354,7 +1360,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 if (mCurrentScrollData.m2_id / 100000 == 1 ||
                     mCurrentScrollData.m2_id / 100000 == 3)
                 {
-                    return;
+                    break;
                 }
                 atom = new MaterialAtom();
                 atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m2_id).itemId;
@@ -1367,7 +1373,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 if (mCurrentScrollData.m3_id / 100000 == 1 ||
                     mCurrentScrollData.m3_id / 100000 == 3)
                 {
-                    return;
+                    break;
                 }
 
                 atom = new MaterialAtom();
@@ -1421,7 +1427,10 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 	private void ScrollUseAniFinish(UITweener tw)
 	{
 		ScrollUseAniInit();
-		ScrollUseShakeFunction();
+		if (tw.gameObject == mMaterialAniImg[0].gameObject)
+		{
+			ScrollUseShakeFunction();
+		}
 	}
 	
 	private void ScrollUseShakeFunction()
