@@ -1,4 +1,5 @@
 using UnityEngine;
+using NetworkUtils;
 
 // The controller of the world map scene (object "MapSceneController"): NvMapSceneView asks it for the world map
 // (50000 worldMap: the regions open to the player) when the map opens; the answer goes into the scene's
@@ -23,9 +24,9 @@ public class NvMapSceneController : ControllerBase
 
 	public void requestWorldMapData()
 	{
-		unregisterDataObserver(50000u, ProcessData);
-		registerDataObserver(50000u, new ControllerBase.dataObserver(ProcessData));
-		mModel.requestNetworkMessage(50000u, null);
+		unregisterDataObserver((uint)ENetworkCmd.eNC_MSG_GET_WORLD_MAP, ProcessData);
+		registerDataObserver((uint)ENetworkCmd.eNC_MSG_GET_WORLD_MAP, new ControllerBase.dataObserver(ProcessData));
+		mModel.requestNetworkMessage((uint)ENetworkCmd.eNC_MSG_GET_WORLD_MAP, null);
 	}
 
 	private void ProcessData(object obj)

@@ -140,7 +140,7 @@ public class BuyHarvestController : ChargeSceneBaseController
 			}
 
 			// the structure the player opened the building dialog on can be harvested now
-			NvPlayerDataXChange xchange = player.GetProxy(3) as NvPlayerDataXChange;
+			NvPlayerDataXChange xchange = player.GetProxy((int)NvProxy.EProxyType.ePT_PlayerDataXChange) as NvPlayerDataXChange;
 			if (xchange != null && xchange.LastSelectedStructure != null && xchange.LastSelectedStructure.location == m_Bldg.location)
 			{
 				xchange.LastSelectedStructure.ClearGatherCounter();
