@@ -284,7 +284,7 @@ public class BattleTests
 			Assert.True(GameWorld.RunUntil(() => shake.localPosition != still, 100));   // the skill's shock
 			Assert.False(efx.IsInCameraEfx());
 			NvCharacterView winner = characters.GetCharacterView(1);
-			Assert.True(GameWorld.RunUntil(() => winner.m_CurMotion.m_MotionId == 1009, 300));
+			Assert.True(GameWorld.RunUntil(() => winner.m_CurMotion.m_MotionId == (int)NvConst.RoleActionIndex.WinActionIndex, 300));
 			Assert.Equal(new Vector3(-30, 0, 5), winner.transform.position);
 			Open<NvUIBattleReward>();
 		}
@@ -376,11 +376,11 @@ public class BattleTests
 		using (GameWorld world = World("isDungeonAvail", "{\"success\":1,\"dungeon_avail\":1}"))
 		{
 			NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
-			NvDungeonAvailProxy proxy = player.GetProxy(22) as NvDungeonAvailProxy;
+			NvDungeonAvailProxy proxy = player.GetProxy((int)NvProxy.EProxyType.ePT_DungeonAvail) as NvDungeonAvailProxy;
 			Listener listener = new Listener();
-			proxy.RegisterPlayerDataListener(50004u, listener);
+			proxy.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_DUNGEON_AVAIL, listener);
 			proxy.RequestDungeonAvail(610105);
-			Assert.True(GameWorld.RunUntil(() => listener.OkId == 50004u));
+			Assert.True(GameWorld.RunUntil(() => listener.OkId == (uint)NetworkUtils.ENetworkCmd.eNC_MSG_DUNGEON_AVAIL));
 			Assert.Equal(1, player.dungeon_avail);
 			Assert.Contains("dungeon_id = 610105", world.ServerLog.ToString());
 		}

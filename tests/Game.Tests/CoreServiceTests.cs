@@ -13,10 +13,10 @@ public class CoreServiceTests
 			ModelBase model = new GameObject("Model").AddComponent<ModelBase>();
 			ModelBase.DataContext got = null;
 			model.registerDataListener(ctx => got = ctx);
-			model.requestNetworkMessage(40000u);
+			model.requestNetworkMessage((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS);
 			Assert.True(GameWorld.RunUntil(() => got != null));
 			Assert.Equal(80, Assert.IsType<MsgUserStatus>(got.m_obj).owner.gold);
-			Assert.Equal(40000u, got.m_requestContext.msgId);
+			Assert.Equal((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, got.m_requestContext.msgId);
 		}
 	}
 
@@ -66,11 +66,11 @@ public class CoreServiceTests
 		using (GameWorld world = new GameWorld("shopBuy", reply))
 		{
 			NvPlayer player = GameWorld.LogIn(1001);
-			NvShopProxy shop = (NvShopProxy)player.GetProxy(23);
+			NvShopProxy shop = (NvShopProxy)player.GetProxy((int)NvProxy.EProxyType.ePT_Shop);
 			Listener listener = new Listener();
-			shop.RegisterPlayerDataListener(70011u, listener);
+			shop.RegisterPlayerDataListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_IN_SHOP_BUY, listener);
 			shop.RequestInShopBuy(200302, 2, 0);
-			Assert.True(GameWorld.RunUntil(() => listener.OkId == 70011u));
+			Assert.True(GameWorld.RunUntil(() => listener.OkId == (uint)NetworkUtils.ENetworkCmd.eNC_MSG_IN_SHOP_BUY));
 			Assert.Equal("Medicine", shop.mItemGotten.itemName);
 			Assert.Equal("medicine_icon", shop.mItemGotten.iconName);
 			Assert.Equal(250, player.money);

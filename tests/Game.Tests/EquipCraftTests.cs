@@ -109,7 +109,7 @@ public class EquipCraftTests
 		NvPlayerManager.getInstance().current_player_id = "2014";
 		NvPlayerManager.getInstance().CreateDefaultPlayer("2014");
 		bool status = false;
-		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => status = true, (id, err, user) => { });
+		NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => status = true, (id, err, user) => { });
 		Assert.True(GameWorld.RunUntil(() => status));
 		NvPlayer player = GameWorld.LogIn(2014);
 		NvTutorialManager.getInstance().mPlayerLevel = player.level;   // as the title's CreateTutorial sets it: no tutorial

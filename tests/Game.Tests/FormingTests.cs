@@ -45,7 +45,7 @@ public class FormingTests
 		return player;
 	}
 
-	static NvFormingProxy Forming() { return NvPlayerManager.getInstance().CurrentPlayer.GetProxy(24) as NvFormingProxy; }
+	static NvFormingProxy Forming() { return NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Forming) as NvFormingProxy; }
 
 	// frames until the condition holds; the first replies of a run may take a while
 	static bool Until(System.Func<bool> done) { return GameWorld.RunUntil(done, 1500); }
@@ -293,7 +293,7 @@ public class FormingTests
 			"getMaterialList", "{\"success\":1,\"mlist\":[{\"material_id\":200302,\"amount\":5}]}"))
 		{
 			NvUIRetrainingTabPage2 page = OpenTab<NvUIRetrainingTabPage2>("OnNinjaRetrain");
-			NvInventoryProxy inventory = NvPlayerManager.getInstance().CurrentPlayer.GetProxy(2) as NvInventoryProxy;
+			NvInventoryProxy inventory = NvPlayerManager.getInstance().CurrentPlayer.GetProxy((int)NvProxy.EProxyType.ePT_Inventory) as NvInventoryProxy;
 			Assert.True(Until(() => page.m_CharaInventory[2].HasChara && inventory.FindMaterial(200302) != null));
 			page.m_CharaInventory[2].SendMessage("OnClick");   // Kaze
 			Assert.EndsWith("0/5", page.m_LblMedicine.text);

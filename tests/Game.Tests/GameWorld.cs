@@ -62,7 +62,7 @@ sealed class GameWorld : IDisposable
 		Reply("getUserStatus", "{\"success\":1,\"owner\":" + owner + "}");
 		Reply("getBldgList", "{\"success\":1,\"building_list\":[],\"const_value\":{" + costs + "}}");
 		NvPlayer player = LogIn(2014);
-		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
+		NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => { }, (id, err, user) => { });
 		(player.GetProxy((int)NvProxy.EProxyType.ePT_Building) as NvPlayerBuildingProxy).RequestBuildinglist();
 		RunUntil(() => player.CostSettings != null);
 		return player;

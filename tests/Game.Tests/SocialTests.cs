@@ -40,7 +40,7 @@ public class SocialTests
 		GameWorld world = new GameWorld(new[] { "getUserStatus", "{\"success\":1,\"owner\":" + Owner + "}" }.Concat(replies).ToArray());
 		GameWorld.LogIn(2014);
 		bool status = false;
-		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => status = true, (id, err, user) => { });
+		NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => status = true, (id, err, user) => { });
 		Assert.True(GameWorld.RunUntil(() => status));
 		foreach (string line in ChatScene) Assert.True(Program.Command(line));
 		FriendsSceneController.lastBattleFriendId = -1;

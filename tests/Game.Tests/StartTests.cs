@@ -16,7 +16,7 @@ public class StartTests
 				Assert.NotNull(Engine.FindByPath("Singlton/" + name));
 			Assert.Equal("网络连接失败，请检查网络后重试", GameWorld.Manager<NvLocalizationManager>().GetValue("ConnectionFailed"));
 			Assert.Equal("NoSuchKey", GameWorld.Manager<NvLocalizationManager>().GetValue("NoSuchKey"));
-			Assert.Equal("MsgWorldPlayerLogin", NvNetworkHandler.getInstance().queryRuntimeClass(11005));
+			Assert.Equal("MsgWorldPlayerLogin", NvNetworkHandler.getInstance().queryRuntimeClass((uint)NetworkUtils.ENetworkCmd.eNC_MSG_PLAYER_LOGIN));
 		}
 	}
 
@@ -27,7 +27,7 @@ public class StartTests
 		{
 			NvPlayer player = GameWorld.LogIn(1001);
 			object reply = null;
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => reply = obj, (id, err, user) => { });
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => reply = obj, (id, err, user) => { });
 			Assert.True(GameWorld.RunUntil(() => reply != null));
 			Assert.Equal(450, Assert.IsType<MsgUserStatus>(reply).owner.gold);
 			Assert.Equal(450, player.money);
@@ -42,7 +42,7 @@ public class StartTests
 		{
 			GameWorld.LogIn(1001);
 			object reply = null;
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => reply = obj, (id, err, user) => { });
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => reply = obj, (id, err, user) => { });
 			Assert.True(GameWorld.RunUntil(() => reply != null));
 			Assert.Equal(720100, Assert.IsType<MsgError>(reply).err.code);
 			Assert.True(GameWorld.Manager<NvCommonUIManager>().IsMessageBoxOpen);
@@ -56,7 +56,7 @@ public class StartTests
 		{
 			world.Server.Dispose();
 			string error = null;
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => error = err);
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => { }, (id, err, user) => error = err);
 			NvMessageBox box = null;
 			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
 			Assert.NotNull(error);
@@ -73,7 +73,7 @@ public class StartTests
 		{
 			GameWorld.LogIn(1001);
 			string error = null;
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => error = err);
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => { }, (id, err, user) => error = err);
 			NvMessageBox box = null;
 			Assert.True(GameWorld.RunUntil(() => (box = Object.FindObjectOfType(typeof(NvMessageBox)) as NvMessageBox) != null));
 			Assert.NotNull(error);
@@ -89,7 +89,7 @@ public class StartTests
 	static UIPlayerList RoleList()
 	{
 		object roles = null;
-		NvNetworkHandler.getInstance().postCommandSafe(11010u, new NetworkUtils.NetworkArgument(), (id, obj, user) => roles = obj, (id, err, user) => { });
+		NvNetworkHandler.getInstance().postCommandSafe((uint)NetworkUtils.ENetworkCmd.eNC_MSG_PLAYER_LIST, new NetworkUtils.NetworkArgument(), (id, obj, user) => roles = obj, (id, err, user) => { });
 		Assert.True(GameWorld.RunUntil(() => roles != null));
 		NvPlayerManager.getInstance().mPlayerRoleMsg = (MsgPlayerList)roles;
 		UIPlayerList roleList = (UIPlayerList)Engine.PlaceInScene(typeof(UIPlayerList), "PlayerList");
@@ -112,7 +112,7 @@ public class StartTests
 			NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
 			Assert.Equal(1001, player.playerId);
 			Assert.Equal(300, player.money);
-			Assert.IsType<NvShopProxy>(player.GetProxy(23));
+			Assert.IsType<NvShopProxy>(player.GetProxy((int)NvProxy.EProxyType.ePT_Shop));
 			Assert.Equal("ps-1", NvGame.gPlayerSessionId);
 		}
 	}

@@ -34,7 +34,7 @@ public class VillageTests
 		GameWorld world = new GameWorld(new[] { "getUserStatus", Reply("\"owner\":" + Owner), "getBldgList", Buildings }.Concat(replies).ToArray());
 		GameWorld.LogIn(2014);
 		bool status = false;
-		NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => status = true, (id, err, user) => { });
+		NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => status = true, (id, err, user) => { });
 		Assert.True(GameWorld.RunUntil(() => status));
 		NvTutorialManager.getInstance().mPlayerLevel = NvPlayerManager.getInstance().CurrentPlayer.level;   // as the title does
 		Engine.PlaceOnLoad(Site, typeof(NvConstructionController), "Construction Controller");

@@ -175,7 +175,7 @@ public class WayInTests
 			Find(grid + "frame02/m_Frame1").SendMessage("OnSelectServer");
 			Assert.True(GameWorld.RunUntil(() => title.m_SelectedServer.m_ServerName.text == "Cloud"));
 			Assert.Null(Find("ServerCamera"));
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => { }, (id, err, user) => { });
 			Assert.True(GameWorld.RunUntil(() => world.ServerLog.ToString().Contains("world_id = 4")));
 			title.SendMessage("OnBtnStartClick");
 			Assert.Equal(4, PlayerPrefs.GetInt("NV_PLAYER_WORLD_ID_1"));
@@ -378,11 +378,11 @@ public class WayInTests
 			players.eventQuestFinish += (o, e) => quest = true;
 			players.eventLevelupFinish += (o, e) => levelup = true;
 			players.m_OnEventScorePlayEnd += (o, e) => score = true;
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => { }, (id, err, user) => { });
 			Assert.True(GameWorld.RunUntil(() => player.level == 12));
 			world.Reply("getUserStatus", Status.Replace("\"lv\":12", "\"lv\":13").Replace("}}", "},\"quest_comp\":{\"400001\":1},"
 				+ "\"event_diff\":{\"700001\":{\"diff_score\":40}},\"dict\":{\"400001\":{\"name\":\"First steps\"},\"700001\":{\"name\":\"Summer\"}}}"));
-			NvNetworkHandler.getInstance().postCommand(40000u, null, (id, obj, user) => { }, (id, err, user) => { });
+			NvNetworkHandler.getInstance().postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, null, (id, obj, user) => { }, (id, err, user) => { });
 			QuestFinishEffect effect = null;
 			Assert.True(GameWorld.RunUntil(() => (effect = Object.FindObjectOfType(typeof(QuestFinishEffect)) as QuestFinishEffect) != null && effect.lblQuestName.text != ""));
 			Assert.Equal("[000000]First steps", effect.lblQuestName.text);
@@ -399,7 +399,7 @@ public class WayInTests
 		{
 			GameWorld.LogIn(1001);
 			PollListener listener = new PollListener();
-			NvNetworkSchedular.getInstance().registerListener(40000u, listener);
+			NvNetworkSchedular.getInstance().registerListener((uint)NetworkUtils.ENetworkCmd.eNC_MSG_USER_STATUS, listener);
 			TesterNetworkSchedular tester = Placed<TesterNetworkSchedular>("Poller");
 			Assert.False(GameWorld.RunUntil(() => listener.Replies > 0, 140));   // nothing before its 5 seconds
 			Assert.True(GameWorld.RunUntil(() => listener.Replies == 2));
