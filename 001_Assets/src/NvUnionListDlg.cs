@@ -529,7 +529,7 @@ public class NvUnionListDlg : NvUIBase
 		if(mListInfo.union_max <= 0){
 			mPage = mPageMax = 0;
 		}else{
-			mPageMax = (int)mListInfo.union_max / LIST_DISP_MAX;
+			mPageMax = mListInfo.union_max / LIST_DISP_MAX;
 			if(mListInfo.union_max % LIST_DISP_MAX != 0){
 				mPageMax ++;
 			}	

@@ -37,7 +37,7 @@ public class NvCraftSlotBase : NvDraggableItemBase
 		
 		if(data != null)
 		{
-			int rank = (int)((data.craft_id % 1000) / 100); 
+			int rank = (data.craft_id % 1000) / 100; 
 			switch(rank)
 			{
 			case 0:

@@ -1095,7 +1095,7 @@ public class NvUILineageTabPage2 : NvUIFormTabBase, IPlayerDataListener
 
             float result = num * Mathf.Pow((float)mainchara.pts, (float)mCurrentPlayer.CostSettings.gold_training) / 47.5f;
             
-            int updateMony = (int)Mathf.FloorToInt(result);
+            int updateMony = Mathf.FloorToInt(result);
             if (updateMony != m_ConsumeGold)
             {
                 m_ConsumeGold = updateMony;

@@ -96,7 +96,7 @@ public class NvCharaSlot : NvCharaSlotBase
 		NvCharaSlotBase sourceslot = source as NvCharaSlotBase;
 		if (dropable && sourceslot != null && sourceslot.HasChara)
 		{
-			if ((1 << (int)sourceslot.mChara.mType) == (int)(mCanNotSaveCharaType & (1 << (int)sourceslot.mChara.mType)))
+			if ((1 << (int)sourceslot.mChara.mType) == (mCanNotSaveCharaType & (1 << (int)sourceslot.mChara.mType)))
 			{
 				dropable = false;
 			}
@@ -125,7 +125,7 @@ public class NvCharaSlot : NvCharaSlotBase
 		if(pass && trg != null && trg.HasChara)
 		{
 			bool isInCanNot = (1 << (int)trg.mChara.mType)
-				== (int)(mCanNotSaveCharaType & (1 << (int)trg.mChara.mType));
+				== (mCanNotSaveCharaType & (1 << (int)trg.mChara.mType));
 
 			if (isInCanNot)
 			{
@@ -136,7 +136,7 @@ public class NvCharaSlot : NvCharaSlotBase
 		if (pass && HasChara)
 		{
 			bool isInCanNot = (1 << (int)mChara.mType) ==
-								(int)(sourceslot.mCanNotSaveCharaType & (1 << (int)mChara.mType));
+								(sourceslot.mCanNotSaveCharaType & (1 << (int)mChara.mType));
 			
 			if(isInCanNot && !(sourceslot.mIsSourceSlotAllowDisVisavleAfterExch))
 			{

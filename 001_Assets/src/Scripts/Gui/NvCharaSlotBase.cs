@@ -178,7 +178,7 @@ public class NvCharaSlotBase : NvDraggableItemBase
 		if (HasChara)
 		{
 			bool isInCanNot = (1 << (int)mChara.mType) == 
-				(int)(source.mCanNotSaveCharaType & (1 << (int)mChara.mType));
+				(source.mCanNotSaveCharaType & (1 << (int)mChara.mType));
 			if (isInCanNot)
 			{
 				if (source.mIsSourceSlotAllowDisVisavleAfterExch)

@@ -129,7 +129,7 @@ public class NvSearchButton : MonoBehaviour
 				}
                 else
                 {
-                       mButtonDetail.text = str + ((int)button.price).ToString() + "/" + button.consec_num.ToString() + (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("PatrolTotalTimeSecond");
+                       mButtonDetail.text = str + button.price.ToString() + "/" + button.consec_num.ToString() + (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("PatrolTotalTimeSecond");
                 }
             }
 

@@ -92,7 +92,7 @@ public class WeiboShare {
 	{
 		if(Application.platform == RuntimePlatform.Android)
 		{
-			AndroidJavaObject JavaInst = (AndroidJavaObject)Utility.m_JavaClass.GetStatic<AndroidJavaObject>("m_pInstance");	
+			AndroidJavaObject JavaInst = Utility.m_JavaClass.GetStatic<AndroidJavaObject>("m_pInstance");	
 			if( kind == WeiboShareKind.Sina )
 			{
 				JavaInst.Call("OauthSina",string.Empty);
@@ -108,7 +108,7 @@ public class WeiboShare {
 	{
 		if(Application.platform == RuntimePlatform.Android)
 		{
-			AndroidJavaObject JavaInst = (AndroidJavaObject)Utility.m_JavaClass.GetStatic<AndroidJavaObject>("m_pInstance");	
+			AndroidJavaObject JavaInst = Utility.m_JavaClass.GetStatic<AndroidJavaObject>("m_pInstance");	
 			if( kind == WeiboShareKind.Sina )
 			{
 				JavaInst.Call("SendSinaWeiBo",str);

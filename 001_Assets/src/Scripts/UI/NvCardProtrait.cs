@@ -181,13 +181,13 @@ public class NvCardProtrait : NvUIBase
                 }
             }
 		
-            mAvatarDEF.Value = (int)data.def + petAttr[(int)EAttribute.eAtt_DEF];
-            mAvatarDEX.Value = (int)data.dex + petAttr[(int)EAttribute.eAtt_DEX];
-            mAvatarRES.Value = (int)data.res + petAttr[(int)EAttribute.eAtt_RES];
-            mAvatarSTR.Value = (int)data.str + petAttr[(int)EAttribute.eAtt_STR];
-            mAvatarINT.Value = (int)data.wiz + petAttr[(int)EAttribute.eAtt_INT];
-            mAvatarHP.Value = (int)data.hp + petAttr[(int)EAttribute.eAtt_HP];
-            mAvatarMP.Value = (int)data.mp;
+            mAvatarDEF.Value = data.def + petAttr[(int)EAttribute.eAtt_DEF];
+            mAvatarDEX.Value = data.dex + petAttr[(int)EAttribute.eAtt_DEX];
+            mAvatarRES.Value = data.res + petAttr[(int)EAttribute.eAtt_RES];
+            mAvatarSTR.Value = data.str + petAttr[(int)EAttribute.eAtt_STR];
+            mAvatarINT.Value = data.wiz + petAttr[(int)EAttribute.eAtt_INT];
+            mAvatarHP.Value = data.hp + petAttr[(int)EAttribute.eAtt_HP];
+            mAvatarMP.Value = data.mp;
             mAvatarLV.Value = data.GetLv();
             mPlayerBackAttr.mPlayerLv.Value = mAvatarLV.Value;
                 
@@ -198,11 +198,11 @@ public class NvCardProtrait : NvUIBase
             mPlayerBackAttr.mPlayerEXP.text = mLocalMgr.GetValue("ExpValueSmallColon") + data.exp.ToString();
             mPlayerBackAttr.mPlayerNextLvNeed.text = mLocalMgr.GetValue("LevelupRequest") + (data.max_exp - data.exp).ToString();
             
-            mPlayerBackAttr.mPlayerFire.Value += (int)data.fire;
-            mPlayerBackAttr.mPlayerWater.Value += (int)data.water;
-            mPlayerBackAttr.mPlayerWind.Value += (int)data.air;
-            mPlayerBackAttr.mPlayerEarth.Value += (int)data.earth;
-            mPlayerBackAttr.mPlayerThunder.Value += (int)data.thunder;
+            mPlayerBackAttr.mPlayerFire.Value += data.fire;
+            mPlayerBackAttr.mPlayerWater.Value += data.water;
+            mPlayerBackAttr.mPlayerWind.Value += data.air;
+            mPlayerBackAttr.mPlayerEarth.Value += data.earth;
+            mPlayerBackAttr.mPlayerThunder.Value += data.thunder;
             mPlayerBackAttr.mPlayerSTR.text = data.training.str.ToString();
             mPlayerBackAttr.mPlayerWIZ.text = data.training.wiz.ToString();
             mPlayerBackAttr.mPlayerDEF.text = data.training.def.ToString();
@@ -210,7 +210,7 @@ public class NvCardProtrait : NvUIBase
             mPlayerBackAttr.mPlayerDEX.text = data.training.dex.ToString();
             mPlayerBackAttr.mPlayerTOP.text = data.single_max_pts.ToString();
             mPlayerBackAttr.mPlayerTotalBlood.text = data.pts.ToString() + "/" + data.total_max_pts.ToString();
-            playerid = (int)data.player_id;
+            playerid = data.player_id;
 
             if (data.GetId() <= player.CostSettings.max_hero_id)
             {
@@ -219,23 +219,23 @@ public class NvCardProtrait : NvUIBase
                 player.min_exp = data.min_exp;
             }
             
-            mPtsBar.MaxValue = (int)data.total_max_pts;
+            mPtsBar.MaxValue = data.total_max_pts;
             mPtsBar.Value = Mathf.Max(0.001f, (float)data.pts);
             
 			if(playerName == null)
 			{
-            	mAvatarName.text = Utility.Rank2ColorCode((int)data.rank) + data.charaName;
+            	mAvatarName.text = Utility.Rank2ColorCode(data.rank) + data.charaName;
 				Color shadowColor;
-                if(Utility.RankShadowColor( (int)data.rank, out shadowColor) ){
+                if(Utility.RankShadowColor( data.rank, out shadowColor) ){
 					mAvatarName.effectStyle = UILabel.Effect.Shadow;
 					mAvatarName.effectColor = shadowColor;
 				}else{
 					mAvatarName.effectStyle = UILabel.Effect.None;
 				}
 			}else{
-				mAvatarName.text = Utility.Rank2ColorCode((int)data.rank) + playerName;
+				mAvatarName.text = Utility.Rank2ColorCode(data.rank) + playerName;
 				Color shadowColor;
-                if(Utility.RankShadowColor( (int)data.rank, out shadowColor) ){
+                if(Utility.RankShadowColor( data.rank, out shadowColor) ){
 					mAvatarName.effectStyle = UILabel.Effect.Shadow;
 					mAvatarName.effectColor = shadowColor;
 				}else{
@@ -265,38 +265,38 @@ public class NvCardProtrait : NvUIBase
                 TextAsset asset = Resources.Load("TXT/UserData/FocusAttr") as TextAsset;
                 s_FocusAttrBin = JsonMapper.ToObject<Dictionary<string, string>>(asset.text);
             }
-            mAvatarDEF.Value = (int)chr.def;
-            mAvatarDEX.Value = (int)chr.dex;
-            mAvatarRES.Value = (int)chr.res;
-            mAvatarSTR.Value = (int)chr.str;
-            mAvatarINT.Value = (int)chr.wiz;
-            mAvatarHP.Value = (int)chr.hp;
-            mAvatarMP.Value = (int)chr.mp;
+            mAvatarDEF.Value = chr.def;
+            mAvatarDEX.Value = chr.dex;
+            mAvatarRES.Value = chr.res;
+            mAvatarSTR.Value = chr.str;
+            mAvatarINT.Value = chr.wiz;
+            mAvatarHP.Value = chr.hp;
+            mAvatarMP.Value = chr.mp;
             mAvatarLV.Value = chr.characterLv;
-            mExpBar.MaxValue = (int)chr.max_exp;
+            mExpBar.MaxValue = chr.max_exp;
             mExpBar.Value = Mathf.Max(1f, (float)chr.exp);
-            mPtsBar.MaxValue = (int)chr.max_pts;
+            mPtsBar.MaxValue = chr.max_pts;
             mPtsBar.Value = Mathf.Max(1f, (float)chr.pts);
 
             mPlayerBackAttr.mPlayerLv.Value = mAvatarLV.Value;
 
-            mAvatarName.text = Utility.Rank2ColorCode((int)chr.rank) + chr.name;
+            mAvatarName.text = Utility.Rank2ColorCode(chr.rank) + chr.name;
 			Color shadowColor;
-            if(Utility.RankShadowColor( (int)chr.rank, out shadowColor)){
+            if(Utility.RankShadowColor( chr.rank, out shadowColor)){
                 mAvatarName.effectStyle = UILabel.Effect.Shadow;
                 mAvatarName.effectColor = shadowColor;
 			}else{
                 mAvatarName.effectStyle = UILabel.Effect.None;
 			}
 
-            mPlayerBackAttr.mPlayerName.text = Utility.Rank2ColorCode((int)chr.rank) + chr.name;
+            mPlayerBackAttr.mPlayerName.text = Utility.Rank2ColorCode(chr.rank) + chr.name;
             mPlayerBackAttr.mPlayerEXP.text = mLocalMgr.GetValue("ExpValueSmallColon") + chr.exp.ToString();
             mPlayerBackAttr.mPlayerNextLvNeed.text = mLocalMgr.GetValue("LevelupRequest") + (chr.max_exp - chr.exp).ToString();
-            mPlayerBackAttr.mPlayerFire.Value = (int)chr.fire;
-            mPlayerBackAttr.mPlayerWater.Value = (int)chr.water;
-            mPlayerBackAttr.mPlayerWind.Value = (int)chr.air;
-            mPlayerBackAttr.mPlayerEarth.Value = (int)chr.earth;
-            mPlayerBackAttr.mPlayerThunder.Value = (int)chr.thunder;
+            mPlayerBackAttr.mPlayerFire.Value = chr.fire;
+            mPlayerBackAttr.mPlayerWater.Value = chr.water;
+            mPlayerBackAttr.mPlayerWind.Value = chr.air;
+            mPlayerBackAttr.mPlayerEarth.Value = chr.earth;
+            mPlayerBackAttr.mPlayerThunder.Value = chr.thunder;
             mPlayerBackAttr.mPlayerSTR.text = chr.t_str.ToString();
             mPlayerBackAttr.mPlayerWIZ.text = chr.t_wiz.ToString();
             mPlayerBackAttr.mPlayerDEF.text = chr.t_def.ToString();

@@ -106,7 +106,7 @@ public class NvCharaEquipDataProxy : NvProxy
                 equip.iconName = iconRes.res_filename;
             }
 
-            mEquipOnField[(int)(equip.equip_type - 1)] = equip;
+            mEquipOnField[equip.equip_type - 1] = equip;
 		}
 	}
 	

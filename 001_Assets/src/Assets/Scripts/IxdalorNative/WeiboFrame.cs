@@ -58,7 +58,7 @@ public class WeiboFrame : MonoBehaviour {
 		Utility.enumWidgets(
 			transform
 			,new Utility.widgetCallback(this.setWeiboVisibleCallback)
-			,(object)(bool)false
+			,(object)false
 		);
 	}
 	
@@ -67,7 +67,7 @@ public class WeiboFrame : MonoBehaviour {
 		Utility.enumWidgets(
 			transform
 			,new Utility.widgetCallback(this.setWeiboVisibleCallback)
-			,(object)(bool)true
+			,(object)true
 		);
 		
 		WeiboString = str;

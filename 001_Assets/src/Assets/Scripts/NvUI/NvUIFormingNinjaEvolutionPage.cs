@@ -634,7 +634,7 @@ public class NvUIFormingNinjaEvolutionPage : NvUIFormTabBase, IPlayerDataListene
                 }
             }
 
-            int currPage = (int)(curIndex / 12) + 1;
+            int currPage = (curIndex / 12) + 1;
             return currPage;
         
         

@@ -267,7 +267,7 @@ public class NvNoticeMonitor : MonoBehaviour
 
         if (PlayerPrefs.HasKey("NV_REWARD_NUM"))
         {
-            if (PlayerPrefs.GetInt("NV_REWARD_NUM") == (int)-1)
+            if (PlayerPrefs.GetInt("NV_REWARD_NUM") == -1)
             {
                 isRewardGet = true;
             }

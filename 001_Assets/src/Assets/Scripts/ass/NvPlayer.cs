@@ -198,7 +198,7 @@ public class NvPlayer : MonoBehaviour
         pGo.transform.localPosition = Vector3.zero;
         pGo.transform.localRotation = Quaternion.identity;
         pGo.transform.localScale = Vector3.one;
-        this.mMailBox = ((GameObject)pGo).AddComponent<NvMailBox>(); 
+        this.mMailBox = pGo.AddComponent<NvMailBox>(); 
 
         //Creat ActivityMgr
         pGo = new GameObject("ActivityMgr");
@@ -206,7 +206,7 @@ public class NvPlayer : MonoBehaviour
         pGo.transform.localPosition = Vector3.zero;
         pGo.transform.localRotation = Quaternion.identity;
         pGo.transform.localScale = Vector3.one;
-        this.mActsMgr = ((GameObject)pGo).AddComponent<NvActivityManager>();
+        this.mActsMgr = pGo.AddComponent<NvActivityManager>();
 
 		m_QuestTarget.m_DictItem.Clear();
     }

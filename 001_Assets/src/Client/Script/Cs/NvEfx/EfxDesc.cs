@@ -36,7 +36,7 @@ public class EfxDesc
     public bool IsFinishMySelf()
     {
 
-        if (m_EfxType == (int)0x1 || m_EfxType == (int)0x2 || m_EfxType == (int)0x4 || m_EfxType == (int)0x3)
+        if (m_EfxType == 0x1 || m_EfxType == 0x2 || m_EfxType == 0x4 || m_EfxType == 0x3)
         {
             return false;
         }

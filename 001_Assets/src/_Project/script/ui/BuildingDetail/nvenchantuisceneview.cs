@@ -1342,7 +1342,7 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
 			switch(i)
 			{
 			case 0:
-				mCurrentMaterialAmount[i] -= (int)data.m1_amount;
+				mCurrentMaterialAmount[i] -= data.m1_amount;
                 if (mCurrentScrollData.m1_id / 100000 == 1 ||
                     mCurrentScrollData.m1_id / 100000 == 3)
                 {
@@ -1350,26 +1350,26 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 }
 
                 atom = new MaterialAtom();
-                atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m1_id).itemId;
-                atom.material_type = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m1_id).itemType;
-				atom.amount = -(int)data.m1_amount;
+                atom.material_id = mInventoryProxy.FindMaterial(mCurrentScrollData.m1_id).itemId;
+                atom.material_type = mInventoryProxy.FindMaterial(mCurrentScrollData.m1_id).itemType;
+				atom.amount = -data.m1_amount;
 				mInventoryProxy.AddOrUpdateOverlappedItem(atom, "10100", string.Empty, string.Empty);
 				break;
 			case 1:
-				mCurrentMaterialAmount[i] -= (int)data.m2_amount;
+				mCurrentMaterialAmount[i] -= data.m2_amount;
                 if (mCurrentScrollData.m2_id / 100000 == 1 ||
                     mCurrentScrollData.m2_id / 100000 == 3)
                 {
                     break;
                 }
                 atom = new MaterialAtom();
-                atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m2_id).itemId;
-                atom.material_type = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m2_id).itemType;
-				atom.amount = -(int)data.m2_amount;
+                atom.material_id = mInventoryProxy.FindMaterial(mCurrentScrollData.m2_id).itemId;
+                atom.material_type = mInventoryProxy.FindMaterial(mCurrentScrollData.m2_id).itemType;
+				atom.amount = -data.m2_amount;
 				mInventoryProxy.AddOrUpdateOverlappedItem(atom, "10100", string.Empty, string.Empty);
 				break;
 			case 2:
-				mCurrentMaterialAmount[i] -= (int)data.m3_amount;
+				mCurrentMaterialAmount[i] -= data.m3_amount;
                 if (mCurrentScrollData.m3_id / 100000 == 1 ||
                     mCurrentScrollData.m3_id / 100000 == 3)
                 {
@@ -1377,9 +1377,9 @@ public class NvEnchantUISceneView : MonoBehaviour,IPlayerDataListener
                 }
 
                 atom = new MaterialAtom();
-                atom.material_id = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m3_id).itemId;
-                atom.material_type = (int)mInventoryProxy.FindMaterial((int)mCurrentScrollData.m3_id).itemType;
-				atom.amount = -(int)data.m3_amount;
+                atom.material_id = mInventoryProxy.FindMaterial(mCurrentScrollData.m3_id).itemId;
+                atom.material_type = mInventoryProxy.FindMaterial(mCurrentScrollData.m3_id).itemType;
+				atom.amount = -data.m3_amount;
 				mInventoryProxy.AddOrUpdateOverlappedItem(atom, "10100", string.Empty, string.Empty);
 				break;
 			}

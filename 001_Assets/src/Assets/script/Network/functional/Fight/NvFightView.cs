@@ -377,10 +377,10 @@ public class NvFightView : ViewBase
 	public void OnLoadEfx(int id)
 	{
 		// 如果等待预加载里有id对应的资源
-		if (m_WaitForPreload.ContainsKey((int)id))
+		if (m_WaitForPreload.ContainsKey(id))
 		{
 			// 清掉这个资源
-			m_WaitForPreload.Remove((int)id);
+			m_WaitForPreload.Remove(id);
 			if (m_WaitForPreload.Count <= 0)	// 已经所有资源都弄完了
 			{
 				m_IsPreLoadEfxNeed = true;	//预加载弄完了

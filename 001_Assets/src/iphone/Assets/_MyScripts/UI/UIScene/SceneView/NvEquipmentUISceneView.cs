@@ -1493,7 +1493,7 @@ public class NvEquipmentUISceneView : NvTimerListener, IPlayerDataListener
 	{
 		for (int i = 0; i <newEquipInBag.Length; ++i)
 		{
-            ((NvEquipSlot)newEquipInBag[i]).SetForbidVisible();
+            newEquipInBag[i].SetForbidVisible();
 		}
 	}
 
