@@ -234,7 +234,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         if ((UnityEngine.Object)mItemUseMsgPrefab == (UnityEngine.Object)null) {
             InitItemPrefab();
         }
-        UnityEngine.GameObject msgObj = (object)Utility.Instantiate((UnityEngine.Object)mItemUseMsgPrefab) as UnityEngine.GameObject;
+        UnityEngine.GameObject msgObj = Utility.Instantiate((UnityEngine.Object)mItemUseMsgPrefab) as UnityEngine.GameObject;
         ((UnityEngine.Object)msgObj).name = ((UnityEngine.Object)mItemUseMsgPrefab).name;
         if ((UnityEngine.Object)msgObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
             UnityEngine.Object.Destroy((UnityEngine.Object)msgObj.GetComponent<UIPanel>());
@@ -256,13 +256,13 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
     }
     private void InitItemPrefab() {
         if ((UnityEngine.Object)mRewardFramePrefab == (UnityEngine.Object)null) {
-            mRewardFramePrefab = (object)NvGlobalFunc.ResourceLoad(mRewardFrameUrl, null) as UnityEngine.GameObject;
+            mRewardFramePrefab = NvGlobalFunc.ResourceLoad(mRewardFrameUrl, null) as UnityEngine.GameObject;
         }
         if ((UnityEngine.Object)mInviteGiftPerfab == (UnityEngine.Object)null) {
-            mInviteGiftPerfab = (object)NvGlobalFunc.ResourceLoad(mInviteGiftUrl, null) as UnityEngine.GameObject;
+            mInviteGiftPerfab = NvGlobalFunc.ResourceLoad(mInviteGiftUrl, null) as UnityEngine.GameObject;
         }
         if ((UnityEngine.Object)mItemUseMsgPrefab == (UnityEngine.Object)null) {
-            mItemUseMsgPrefab = (object)NvGlobalFunc.ResourceLoad(mItemUseMsgUrl, null) as UnityEngine.GameObject;
+            mItemUseMsgPrefab = NvGlobalFunc.ResourceLoad(mItemUseMsgUrl, null) as UnityEngine.GameObject;
         }
     }
     public void Close() {
@@ -293,7 +293,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mTabID = 0;
         mDailyRewardList.Clear();
         foreach (DailyRewardDisplayData data in mDailyRewardDataList) {
-            UnityEngine.GameObject frameObj = (object)Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
+            UnityEngine.GameObject frameObj = Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
             if ((UnityEngine.Object)frameObj != (UnityEngine.Object)null) {
                 ((UnityEngine.Object)frameObj).name = ((UnityEngine.Object)mRewardFramePrefab).name;
                 frameObj.transform.parent = ((UnityEngine.Component)mDailyGrid).transform;
@@ -332,7 +332,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mEventRewardList.Clear();
         mEventRewardListNumber = mEventRewardList.Count;
         foreach (EventRewardDisplayData data in mEventRewardDataList) {
-            UnityEngine.GameObject frameObj = (object)Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
+            UnityEngine.GameObject frameObj = Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
             if ((UnityEngine.Object)frameObj != (UnityEngine.Object)null) {
                 ((UnityEngine.Object)frameObj).name = ((UnityEngine.Object)mRewardFramePrefab).name;
                 frameObj.transform.parent = ((UnityEngine.Component)mEventGrid).transform;
@@ -371,7 +371,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
         int index = 0;
         foreach (GiftRewardDisplayData data in mGiftRewardDataList) {
-            UnityEngine.GameObject frameObj = (object)Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
+            UnityEngine.GameObject frameObj = Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
             if ((UnityEngine.Object)frameObj != (UnityEngine.Object)null) {
                 ((UnityEngine.Object)frameObj).name = ((UnityEngine.Object)mRewardFramePrefab).name + index.ToString();
                 index++;
@@ -415,7 +415,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
         mInviteGiftDataList.Clear();
         for (int i = 1; i < mRewardProxy.InviteGiftList.Count; i++) {
-            UnityEngine.GameObject giftObj = (object)Utility.Instantiate((UnityEngine.Object)mInviteGiftPerfab) as UnityEngine.GameObject;
+            UnityEngine.GameObject giftObj = Utility.Instantiate((UnityEngine.Object)mInviteGiftPerfab) as UnityEngine.GameObject;
             if ((UnityEngine.Object)giftObj != (UnityEngine.Object)null) {
                 ((UnityEngine.Object)giftObj).name = ((UnityEngine.Object)mInviteGiftPerfab).name + i.ToString();
                 giftObj.transform.parent = ((UnityEngine.Component)mInviteGiftGrid).transform;
@@ -480,7 +480,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         Utility.enumWidgets(((UnityEngine.Component)mDailyGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
         Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
         Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        RewardFrame[] frames = (object)UnityEngine.Object.FindObjectsOfType(typeof(RewardFrame)) as RewardFrame[];
+        RewardFrame[] frames = UnityEngine.Object.FindObjectsOfType(typeof(RewardFrame)) as RewardFrame[];
         if (frames.Length > 0) {
             foreach (RewardFrame frame in frames) {
                 UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)frame).gameObject);
@@ -501,7 +501,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
     }
     private void DestroyInviteGiftFrames() {
-        InviteGiftFrame[] frames = (object)UnityEngine.Object.FindObjectsOfType(typeof(InviteGiftFrame)) as InviteGiftFrame[];
+        InviteGiftFrame[] frames = UnityEngine.Object.FindObjectsOfType(typeof(InviteGiftFrame)) as InviteGiftFrame[];
         if (frames.Length > 0) {
             foreach (InviteGiftFrame frame in frames) {
                 UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)frame).gameObject);
@@ -967,7 +967,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
                 InitItemPrefab();
             }
             for (int i = 1; i < mRewardProxy.InviteGiftList.Count; i++) {
-                UnityEngine.GameObject giftObj = (object)Utility.Instantiate((UnityEngine.Object)mInviteGiftPerfab) as UnityEngine.GameObject;
+                UnityEngine.GameObject giftObj = Utility.Instantiate((UnityEngine.Object)mInviteGiftPerfab) as UnityEngine.GameObject;
                 if ((UnityEngine.Object)giftObj != (UnityEngine.Object)null) {
                     ((UnityEngine.Object)giftObj).name = ((UnityEngine.Object)mInviteGiftPerfab).name + i.ToString();
                     giftObj.transform.parent = ((UnityEngine.Component)mInviteGiftGrid).transform;
@@ -1057,10 +1057,10 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
     }
     private void InternalInit() {
         if ((UnityEngine.Object)mCurrentPlayer != (UnityEngine.Object)null && (UnityEngine.Object)mRewardProxy == (UnityEngine.Object)null) {
-            mRewardProxy = (object)mCurrentPlayer.GetProxy(28) as NvRewardProxy;
+            mRewardProxy = mCurrentPlayer.GetProxy(28) as NvRewardProxy;
         }
         if ((UnityEngine.Object)mCurrentPlayer != (UnityEngine.Object)null && (UnityEngine.Object)mGetRewardProxy == (UnityEngine.Object)null) {
-            mGetRewardProxy = (object)mCurrentPlayer.GetProxy(27) as NvGetRewardProxy;
+            mGetRewardProxy = mCurrentPlayer.GetProxy(27) as NvGetRewardProxy;
         }
         registerProxy();
     }

@@ -70,7 +70,7 @@ public class SelectCharacterController : MonoBehaviour
             Utility.DebugLogError("stack here WaitForFinishLoad");
             yield return new WaitForSeconds(0.1f);
         }
-        mRegisterController = (RegisterSceneController)FindObjectOfType(typeof(RegisterSceneController)) as RegisterSceneController;
+        mRegisterController = (RegisterSceneController)FindObjectOfType(typeof(RegisterSceneController));
         if (mRegisterController == null)
         {
             Utility.DebugLogError("Can't Find RegisterSceneController.");

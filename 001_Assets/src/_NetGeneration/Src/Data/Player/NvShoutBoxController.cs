@@ -50,7 +50,7 @@ public class NvShoutBoxController : MonoBehaviour, IPlayerDataListener
                 MsgBase mb = msgObj as MsgBase;
                 if (mb.success == 1)
                 {
-                    MsgGetBldgList msgnfo = (object)mb as MsgGetBldgList;
+                    MsgGetBldgList msgnfo = mb as MsgGetBldgList;
                     if (msgnfo != null)
                     {
                         if (!mShoutBoxModel.HadShoutBoxText())
