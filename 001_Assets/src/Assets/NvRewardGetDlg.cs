@@ -96,21 +96,21 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         case 1:
         case 2:
             string animName = m_state == 1 ? "common_in" : "common_out";
-            if ((UnityEngine.Object)mAnim != (UnityEngine.Object)null) {
+            if (mAnim != null) {
                 if (m_state == 1) {
-                    ((UnityEngine.Component)mAnim).gameObject.SetActiveRecursively(true);
+                    mAnim.gameObject.SetActiveRecursively(true);
                     ButtonChange(0);
-                    Utility.enumWidgets(((UnityEngine.Component)mEventGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-                    Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-                    Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-                    Utility.enumWidgets(((UnityEngine.Component)mWeibo).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+                    Utility.enumWidgets(mEventGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+                    Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+                    Utility.enumWidgets(mInviteGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+                    Utility.enumWidgets(mWeibo.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
                     SetBtnPopUp(0, mDailyRewardListNumber);
                     SetBtnPopUp(1, mEventRewardListNumber);
                     SetBtnPopUp(2, mGiftFetchableNumber);
                     UnityEngine.PlayerPrefs.SetInt("NV_REWARD_NUM", mDailyRewardListNumber + mEventRewardListNumber + mGiftFetchableNumber);
                     UnityEngine.PlayerPrefs.Save();
                 }
-                Utility.enumWidgets(((UnityEngine.Component)mAnim).transform, new Utility.widgetCallback(EnableAnchors), (object)false);
+                Utility.enumWidgets(mAnim.transform, new Utility.widgetCallback(EnableAnchors), (object)false);
                 mAnim.Play(animName);
                 m_state = -m_state;
             } else {
@@ -122,10 +122,10 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             string playingAnimName = m_state == -1 ? "common_in" : "common_out";
             if (!mAnim.IsPlaying(playingAnimName)) {
                 m_state = m_state == -2 ? 4 : 0;
-                Utility.enumWidgets(((UnityEngine.Component)mAnim).transform, new Utility.widgetCallback(EnableAnchors), (object)true);
+                Utility.enumWidgets(mAnim.transform, new Utility.widgetCallback(EnableAnchors), (object)true);
                 if (m_state == 4) {
                     mNoRewards.text = string.Empty;
-                    ((UnityEngine.Component)mAnim).gameObject.SetActiveRecursively(false);
+                    mAnim.gameObject.SetActiveRecursively(false);
                     mRewardGetListener.OnCallRewardDlgClose();
                 }
                 if (m_state == 0) {
@@ -138,22 +138,22 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             break;
         }
         if (m_state == 4 || m_state == -4) {
-            if ((UnityEngine.Object)mBGCollider != (UnityEngine.Object)null && ((UnityEngine.Component)((UnityEngine.Component)mBGCollider).transform).collider.enabled) {
+            if (mBGCollider != null && mBGCollider.transform.collider.enabled) {
                 SetBGCollider(false);
             }
             if (m_state == 4) {
                 TryToDestroy();
             }
-        } else if ((UnityEngine.Object)mBGCollider != (UnityEngine.Object)null && !((UnityEngine.Component)((UnityEngine.Component)mBGCollider).transform).collider.enabled) {
+        } else if (mBGCollider != null && !mBGCollider.transform.collider.enabled) {
             SetBGCollider(true);
         }
         if (isClosed) {
             return;
         }
-        if ((UnityEngine.Object)mCommonUIManager != (UnityEngine.Object)null && mCommonUIManager.IsMessageBoxOpen) {
+        if (mCommonUIManager != null && mCommonUIManager.IsMessageBoxOpen) {
             CloseSubUIWhenMsgOpened();
         }
-        if (mTabID == 2 && (UnityEngine.Object)mGiftBtn != (UnityEngine.Object)null && ((UnityEngine.Component)mGiftBtn).gameObject.active && (UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null && (UnityEngine.Object)mGiftBtnSprite != (UnityEngine.Object)null) {
+        if (mTabID == 2 && mGiftBtn != null && mGiftBtn.gameObject.active && mCurSelectFrame != null && mGiftBtnSprite != null) {
             if (mCurSelectFrame.IsValid || mCurSelectFrame.mData.mGiftType == 1) {
                 if (mGiftBtnSprite.spriteName == "draw_off") {
                     mGiftBtnSprite.spriteName = "draw_on";
@@ -172,21 +172,21 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
                 if (mInviteFriendInfo.mIntInviteCodeCDTime > 59f) {
                     mInviteFriendInfo.mLblInviteRequest.text = string.Empty;
                     mInviteFriendInfo.mTrInviteInput.SetActiveRecursively(true);
-                    string timeStr = string.Format("{0:00}", (object)hours) + ":" + string.Format("{0:00}", (object)minutes);
+                    string timeStr = string.Format("{0:00}", hours) + ":" + string.Format("{0:00}", minutes);
                     if (!timeStr.Equals(mInviteFriendInfo.mTimeStr)) {
                         if (mInviteFriendInfo.mIntInviteCodeCDTime <= 120f) {
-                            mInviteFriendInfo.mLblInviteCodeCDTime.text = "[ff0000]" + string.Format("{0:00}", (object)hours) + ":" + string.Format("{0:00}", (object)minutes);
+                            mInviteFriendInfo.mLblInviteCodeCDTime.text = "[ff0000]" + string.Format("{0:00}", hours) + ":" + string.Format("{0:00}", minutes);
                         } else {
-                            mInviteFriendInfo.mLblInviteCodeCDTime.text = string.Format("{0:00}", (object)hours) + ":" + string.Format("{0:00}", (object)minutes);
+                            mInviteFriendInfo.mLblInviteCodeCDTime.text = string.Format("{0:00}", hours) + ":" + string.Format("{0:00}", minutes);
                         }
                         mInviteFriendInfo.mTimeStr = timeStr;
-                        ((UnityEngine.Component)mInviteFriendInfo.mImgBeenInvitedGiftStatus).gameObject.SetActiveRecursively(false);
+                        mInviteFriendInfo.mImgBeenInvitedGiftStatus.gameObject.SetActiveRecursively(false);
                     }
                 } else if (mBeenInvitedOutofDateStatus == -1) {
                     mBeenInvitedGottenStatus = 0;
                     mInviteFriendInfo.mTrInviteInput.SetActiveRecursively(false);
                     mInviteFriendInfo.mLblInviteRequest.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("InviteFriendOutOfdate");
-                    ((UnityEngine.Component)mInviteFriendInfo.mImgBeenInvitedGiftStatus).gameObject.SetActiveRecursively(true);
+                    mInviteFriendInfo.mImgBeenInvitedGiftStatus.gameObject.SetActiveRecursively(true);
                     mInviteFriendInfo.mImgBeenInvitedGiftStatus.spriteName = "pass";
                     mInviteFriendInfo.mImgBeenInvitedGiftStatus.MakePixelPerfect();
                 }
@@ -208,11 +208,11 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
     }
     private void OnApplicationPause(bool bPause) {
         if (!bPause) {
-            if ((bool)(UnityEngine.Object)mWeibo) {
+            if ((bool)mWeibo) {
                 mWeibo.CloseImme();
             }
-            if ((UnityEngine.Object)mAnim != (UnityEngine.Object)null) {
-                ((UnityEngine.Component)mAnim).gameObject.SetActiveRecursively(false);
+            if (mAnim != null) {
+                mAnim.gameObject.SetActiveRecursively(false);
                 mRewardGetListener.OnCallRewardDlgClose();
                 Close();
             }
@@ -231,13 +231,13 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mInviteGiftDataList.Clear();
     }
     private void InitItemUseMsg() {
-        if ((UnityEngine.Object)mItemUseMsgPrefab == (UnityEngine.Object)null) {
+        if (mItemUseMsgPrefab == null) {
             InitItemPrefab();
         }
         UnityEngine.GameObject msgObj = Utility.Instantiate((UnityEngine.Object)mItemUseMsgPrefab) as UnityEngine.GameObject;
-        ((UnityEngine.Object)msgObj).name = ((UnityEngine.Object)mItemUseMsgPrefab).name;
-        if ((UnityEngine.Object)msgObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
-            UnityEngine.Object.Destroy((UnityEngine.Object)msgObj.GetComponent<UIPanel>());
+        msgObj.name = mItemUseMsgPrefab.name;
+        if (msgObj.GetComponent<UIPanel>() != null) {
+            UnityEngine.Object.Destroy(msgObj.GetComponent<UIPanel>());
         }
         NvGlobalFunc.SetLayer(msgObj, "UILayer");
         msgObj.transform.parent = (Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).SystemUICameraTransform;
@@ -255,13 +255,13 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mBeenInvitedGottenStatus = -1;
     }
     private void InitItemPrefab() {
-        if ((UnityEngine.Object)mRewardFramePrefab == (UnityEngine.Object)null) {
+        if (mRewardFramePrefab == null) {
             mRewardFramePrefab = NvGlobalFunc.ResourceLoad(mRewardFrameUrl, null) as UnityEngine.GameObject;
         }
-        if ((UnityEngine.Object)mInviteGiftPerfab == (UnityEngine.Object)null) {
+        if (mInviteGiftPerfab == null) {
             mInviteGiftPerfab = NvGlobalFunc.ResourceLoad(mInviteGiftUrl, null) as UnityEngine.GameObject;
         }
-        if ((UnityEngine.Object)mItemUseMsgPrefab == (UnityEngine.Object)null) {
+        if (mItemUseMsgPrefab == null) {
             mItemUseMsgPrefab = NvGlobalFunc.ResourceLoad(mItemUseMsgUrl, null) as UnityEngine.GameObject;
         }
     }
@@ -275,33 +275,33 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             return;
         }
         isClosed = true;
-        if ((UnityEngine.Object)mItemUseMsg != (UnityEngine.Object)null) {
-            UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)mItemUseMsg).gameObject);
+        if (mItemUseMsg != null) {
+            UnityEngine.Object.Destroy(mItemUseMsg.gameObject);
         }
         unregisterProxy();
         m_state = 2;
     }
     private void TryToDestroy() {
         mRewardGetListener.CloseRewardDlg();
-        UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)base.gameObject.transform.root).gameObject);
+        UnityEngine.Object.Destroy(base.gameObject.transform.root.gameObject);
         NvGlobalFunc.TryToGC();
     }
     private void InitDailyRewardFrames() {
-        if ((UnityEngine.Object)mRewardFramePrefab == (UnityEngine.Object)null) {
+        if (mRewardFramePrefab == null) {
             InitItemPrefab();
         }
         mTabID = 0;
         mDailyRewardList.Clear();
         foreach (DailyRewardDisplayData data in mDailyRewardDataList) {
             UnityEngine.GameObject frameObj = Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
-            if ((UnityEngine.Object)frameObj != (UnityEngine.Object)null) {
-                ((UnityEngine.Object)frameObj).name = ((UnityEngine.Object)mRewardFramePrefab).name;
-                frameObj.transform.parent = ((UnityEngine.Component)mDailyGrid).transform;
+            if (frameObj != null) {
+                frameObj.name = mRewardFramePrefab.name;
+                frameObj.transform.parent = mDailyGrid.transform;
                 frameObj.transform.localPosition = UnityEngine.Vector3.zero;
                 frameObj.transform.localRotation = UnityEngine.Quaternion.identity;
                 frameObj.transform.localScale = UnityEngine.Vector3.one;
-                if ((UnityEngine.Object)frameObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
-                    UnityEngine.Object.Destroy((UnityEngine.Object)frameObj.GetComponent<UIPanel>());
+                if (frameObj.GetComponent<UIPanel>() != null) {
+                    UnityEngine.Object.Destroy(frameObj.GetComponent<UIPanel>());
                 }
                 RewardFrame frame = frameObj.GetComponent<RewardFrame>();
                 RewardData rewardData = new RewardData();
@@ -320,27 +320,27 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mDailyGrid.Reposition();
         if (mDailyRewardListNumber == 0 && mTabID == 0) {
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+            mNoRewards.gameObject.SetActiveRecursively(true);
         } else {
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+            mNoRewards.gameObject.SetActiveRecursively(false);
         }
     }
     private void InitEventRewardFrames() {
-        if ((UnityEngine.Object)mRewardFramePrefab == (UnityEngine.Object)null) {
+        if (mRewardFramePrefab == null) {
             InitItemPrefab();
         }
         mEventRewardList.Clear();
         mEventRewardListNumber = mEventRewardList.Count;
         foreach (EventRewardDisplayData data in mEventRewardDataList) {
             UnityEngine.GameObject frameObj = Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
-            if ((UnityEngine.Object)frameObj != (UnityEngine.Object)null) {
-                ((UnityEngine.Object)frameObj).name = ((UnityEngine.Object)mRewardFramePrefab).name;
-                frameObj.transform.parent = ((UnityEngine.Component)mEventGrid).transform;
+            if (frameObj != null) {
+                frameObj.name = mRewardFramePrefab.name;
+                frameObj.transform.parent = mEventGrid.transform;
                 frameObj.transform.localPosition = UnityEngine.Vector3.zero;
                 frameObj.transform.localRotation = UnityEngine.Quaternion.identity;
                 frameObj.transform.localScale = UnityEngine.Vector3.one;
-                if ((UnityEngine.Object)frameObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
-                    UnityEngine.Object.Destroy((UnityEngine.Object)frameObj.GetComponent<UIPanel>());
+                if (frameObj.GetComponent<UIPanel>() != null) {
+                    UnityEngine.Object.Destroy(frameObj.GetComponent<UIPanel>());
                 }
                 RewardFrame frame = frameObj.GetComponent<RewardFrame>();
                 RewardData rewardData = new RewardData();
@@ -360,27 +360,27 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mEventGrid.Reposition();
         if (mEventRewardListNumber == 0 && mTabID == 1) {
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+            mNoRewards.gameObject.SetActiveRecursively(true);
         } else {
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+            mNoRewards.gameObject.SetActiveRecursively(false);
         }
     }
     private void InitGiftRewardFrames() {
-        if ((UnityEngine.Object)mRewardFramePrefab == (UnityEngine.Object)null) {
+        if (mRewardFramePrefab == null) {
             return;
         }
         int index = 0;
         foreach (GiftRewardDisplayData data in mGiftRewardDataList) {
             UnityEngine.GameObject frameObj = Utility.Instantiate((UnityEngine.Object)mRewardFramePrefab) as UnityEngine.GameObject;
-            if ((UnityEngine.Object)frameObj != (UnityEngine.Object)null) {
-                ((UnityEngine.Object)frameObj).name = ((UnityEngine.Object)mRewardFramePrefab).name + index.ToString();
+            if (frameObj != null) {
+                frameObj.name = mRewardFramePrefab.name + index.ToString();
                 index++;
-                frameObj.transform.parent = ((UnityEngine.Component)mGiftGrid).transform;
+                frameObj.transform.parent = mGiftGrid.transform;
                 frameObj.transform.localPosition = UnityEngine.Vector3.zero;
                 frameObj.transform.localRotation = UnityEngine.Quaternion.identity;
                 frameObj.transform.localScale = UnityEngine.Vector3.one;
-                if ((UnityEngine.Object)frameObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
-                    UnityEngine.Object.Destroy((UnityEngine.Object)frameObj.GetComponent<UIPanel>());
+                if (frameObj.GetComponent<UIPanel>() != null) {
+                    UnityEngine.Object.Destroy(frameObj.GetComponent<UIPanel>());
                 }
                 RewardFrame frame = frameObj.GetComponent<RewardFrame>();
                 RewardData rewardData = new RewardData();
@@ -404,26 +404,26 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         ResetPositions();
         if (mGiftRewardListNumber == 0) {
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+            mNoRewards.gameObject.SetActiveRecursively(true);
         } else {
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+            mNoRewards.gameObject.SetActiveRecursively(false);
         }
     }
     private void InitInviteGiftFrames() {
-        if ((UnityEngine.Object)mInviteGiftPerfab == (UnityEngine.Object)null) {
+        if (mInviteGiftPerfab == null) {
             InitItemPrefab();
         }
         mInviteGiftDataList.Clear();
         for (int i = 1; i < mRewardProxy.InviteGiftList.Count; i++) {
             UnityEngine.GameObject giftObj = Utility.Instantiate((UnityEngine.Object)mInviteGiftPerfab) as UnityEngine.GameObject;
-            if ((UnityEngine.Object)giftObj != (UnityEngine.Object)null) {
-                ((UnityEngine.Object)giftObj).name = ((UnityEngine.Object)mInviteGiftPerfab).name + i.ToString();
-                giftObj.transform.parent = ((UnityEngine.Component)mInviteGiftGrid).transform;
+            if (giftObj != null) {
+                giftObj.name = mInviteGiftPerfab.name + i.ToString();
+                giftObj.transform.parent = mInviteGiftGrid.transform;
                 giftObj.transform.localPosition = UnityEngine.Vector3.zero;
                 giftObj.transform.localRotation = UnityEngine.Quaternion.identity;
                 giftObj.transform.localScale = UnityEngine.Vector3.one;
-                if ((UnityEngine.Object)giftObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
-                    UnityEngine.Object.Destroy((UnityEngine.Object)giftObj.GetComponent<UIPanel>());
+                if (giftObj.GetComponent<UIPanel>() != null) {
+                    UnityEngine.Object.Destroy(giftObj.GetComponent<UIPanel>());
                 }
                 InviteGiftFrame giftFrame = giftObj.GetComponent<InviteGiftFrame>();
                 giftFrame.SetInviteGiftData(mRewardProxy.InviteGiftList[i]);
@@ -435,15 +435,15 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         ResetPositions();
     }
     private void OnFrameClick(RewardFrame frame) {
-        if ((UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null && (UnityEngine.Object)mCurSelectFrame == (UnityEngine.Object)frame || (UnityEngine.Object)frame == (UnityEngine.Object)null) {
+        if (mCurSelectFrame != null && mCurSelectFrame == frame || frame == null) {
             return;
         }
-        if ((UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null && (UnityEngine.Object)mCurSelectFrame.mRewardSelectFrame != (UnityEngine.Object)null) {
-            ((UnityEngine.Component)mCurSelectFrame.mRewardSelectFrame).gameObject.SetActiveRecursively(false);
+        if (mCurSelectFrame != null && mCurSelectFrame.mRewardSelectFrame != null) {
+            mCurSelectFrame.mRewardSelectFrame.gameObject.SetActiveRecursively(false);
         }
         mCurSelectFrame = frame;
-        if ((UnityEngine.Object)mCurSelectFrame.mRewardSelectFrame != (UnityEngine.Object)null) {
-            ((UnityEngine.Component)mCurSelectFrame.mRewardSelectFrame).gameObject.SetActiveRecursively(true);
+        if (mCurSelectFrame.mRewardSelectFrame != null) {
+            mCurSelectFrame.mRewardSelectFrame.gameObject.SetActiveRecursively(true);
         }
         UpdateSelectFrame();
     }
@@ -451,51 +451,51 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         if (mTabID != 2) {
             return;
         }
-        if ((UnityEngine.Object)mCurSelectFrame == (UnityEngine.Object)null) {
-            if ((UnityEngine.Object)mGiftDoc != (UnityEngine.Object)null) {
+        if (mCurSelectFrame == null) {
+            if (mGiftDoc != null) {
                 mGiftDoc.text = string.Empty;
             }
-            if ((UnityEngine.Object)mGiftCodeInput != (UnityEngine.Object)null) {
-                ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(false);
+            if (mGiftCodeInput != null) {
+                mGiftCodeInput.gameObject.SetActiveRecursively(false);
             }
-            if ((UnityEngine.Object)mGiftBtn != (UnityEngine.Object)null) {
-                ((UnityEngine.Component)mGiftBtn).gameObject.SetActiveRecursively(false);
+            if (mGiftBtn != null) {
+                mGiftBtn.gameObject.SetActiveRecursively(false);
             }
         } else {
-            if ((UnityEngine.Object)mGiftDoc != (UnityEngine.Object)null) {
+            if (mGiftDoc != null) {
                 mGiftDoc.text = mCurSelectFrame.mData.mRewardDescribe;
             }
-            if ((UnityEngine.Object)mGiftCodeInput != (UnityEngine.Object)null && mCurSelectFrame.mData.mGiftType == 1) {
-                ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(true);
+            if (mGiftCodeInput != null && mCurSelectFrame.mData.mGiftType == 1) {
+                mGiftCodeInput.gameObject.SetActiveRecursively(true);
             } else {
-                ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(false);
+                mGiftCodeInput.gameObject.SetActiveRecursively(false);
             }
-            if ((UnityEngine.Object)mGiftBtn != (UnityEngine.Object)null) {
-                ((UnityEngine.Component)mGiftBtn).gameObject.SetActiveRecursively(mCurSelectFrame.mData.mEnableFetch || mCurSelectFrame.mData.mGiftType == 1);
+            if (mGiftBtn != null) {
+                mGiftBtn.gameObject.SetActiveRecursively(mCurSelectFrame.mData.mEnableFetch || mCurSelectFrame.mData.mGiftType == 1);
             }
         }
     }
     private void DestroyRewardFrames() {
-        Utility.enumWidgets(((UnityEngine.Component)mEventGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        Utility.enumWidgets(((UnityEngine.Component)mDailyGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mEventGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mDailyGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mInviteGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
         RewardFrame[] frames = UnityEngine.Object.FindObjectsOfType(typeof(RewardFrame)) as RewardFrame[];
         if (frames.Length > 0) {
             foreach (RewardFrame frame in frames) {
-                UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)frame).gameObject);
+                UnityEngine.Object.Destroy((frame).gameObject);
             }
         }
         DestroyInviteGiftFrames();
-        if ((object)mGiftRewardList != null) {
+        if (mGiftRewardList != null) {
             mGiftRewardList.Clear();
             mGiftRewardListNumber = 0;
         }
-        if ((object)mEventRewardList != null) {
+        if (mEventRewardList != null) {
             mEventRewardList.Clear();
             mEventRewardListNumber = 0;
         }
-        if ((object)mDailyRewardList != null) {
+        if (mDailyRewardList != null) {
             mDailyRewardList.Clear();
             mDailyRewardListNumber = 0;
         }
@@ -504,7 +504,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         InviteGiftFrame[] frames = UnityEngine.Object.FindObjectsOfType(typeof(InviteGiftFrame)) as InviteGiftFrame[];
         if (frames.Length > 0) {
             foreach (InviteGiftFrame frame in frames) {
-                UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)frame).gameObject);
+                UnityEngine.Object.Destroy((frame).gameObject);
             }
         }
         mBeenInvitedOutofDateStatus = -1;
@@ -527,12 +527,12 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             mBtnGift.MakePixelPerfect();
             mBtnInviteFriend.spriteName = "invite_off";
             mBtnInviteFriend.MakePixelPerfect();
-            ((UnityEngine.Component)mBarLower).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mNormalScroll).gameObject.SetActiveRecursively(true);
-            ((UnityEngine.Component)mGiftScroll).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftDoc).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftBtn).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(false);
+            mBarLower.gameObject.SetActiveRecursively(false);
+            mNormalScroll.gameObject.SetActiveRecursively(true);
+            mGiftScroll.gameObject.SetActiveRecursively(false);
+            mGiftDoc.gameObject.SetActiveRecursively(false);
+            mGiftBtn.gameObject.SetActiveRecursively(false);
+            mGiftCodeInput.gameObject.SetActiveRecursively(false);
             mInviteFriendPanel.SetActiveRecursively(false);
             DestroyInviteGiftFrames();
             break;
@@ -546,12 +546,12 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             mBtnGift.MakePixelPerfect();
             mBtnInviteFriend.spriteName = "invite_off";
             mBtnInviteFriend.MakePixelPerfect();
-            ((UnityEngine.Component)mBarLower).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mNormalScroll).gameObject.SetActiveRecursively(true);
-            ((UnityEngine.Component)mGiftScroll).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftDoc).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftBtn).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(false);
+            mBarLower.gameObject.SetActiveRecursively(false);
+            mNormalScroll.gameObject.SetActiveRecursively(true);
+            mGiftScroll.gameObject.SetActiveRecursively(false);
+            mGiftDoc.gameObject.SetActiveRecursively(false);
+            mGiftBtn.gameObject.SetActiveRecursively(false);
+            mGiftCodeInput.gameObject.SetActiveRecursively(false);
             mInviteFriendPanel.SetActiveRecursively(false);
             DestroyInviteGiftFrames();
             break;
@@ -565,13 +565,13 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             mBtnGift.MakePixelPerfect();
             mBtnInviteFriend.spriteName = "invite_off";
             mBtnInviteFriend.MakePixelPerfect();
-            ((UnityEngine.Component)mBarLower).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mNormalScroll).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftScroll).gameObject.SetActiveRecursively(true);
-            ((UnityEngine.Component)mGiftDoc).gameObject.SetActiveRecursively(true);
+            mBarLower.gameObject.SetActiveRecursively(false);
+            mNormalScroll.gameObject.SetActiveRecursively(false);
+            mGiftScroll.gameObject.SetActiveRecursively(true);
+            mGiftDoc.gameObject.SetActiveRecursively(true);
             mGiftDoc.text = string.Empty;
-            ((UnityEngine.Component)mGiftBtn).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(false);
+            mGiftBtn.gameObject.SetActiveRecursively(false);
+            mGiftCodeInput.gameObject.SetActiveRecursively(false);
             mInviteFriendPanel.SetActiveRecursively(false);
             DestroyInviteGiftFrames();
             break;
@@ -585,18 +585,18 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             mBtnGift.MakePixelPerfect();
             mBtnInviteFriend.spriteName = "invite_on";
             mBtnInviteFriend.MakePixelPerfect();
-            ((UnityEngine.Component)mGiftDoc).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftBtn).gameObject.SetActiveRecursively(false);
-            ((UnityEngine.Component)mGiftCodeInput).gameObject.SetActiveRecursively(false);
+            mGiftDoc.gameObject.SetActiveRecursively(false);
+            mGiftBtn.gameObject.SetActiveRecursively(false);
+            mGiftCodeInput.gameObject.SetActiveRecursively(false);
             mInviteFriendPanel.SetActiveRecursively(true);
             break;
         }
     }
     private void Lock(bool flag) {
-        if ((UnityEngine.Object)mBlock == (UnityEngine.Object)null) {
+        if (mBlock == null) {
             return;
         }
-        ((UnityEngine.Component)mBlock).gameObject.SetActiveRecursively(flag);
+        mBlock.gameObject.SetActiveRecursively(flag);
         (Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).ShowLoadingIndicator(flag, false);
         (Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).EnableBaffle(flag);
     }
@@ -605,7 +605,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         case NetworkUtils.ENetworkCmd.eNC_MSG_USE_REWARD:
         case NetworkUtils.ENetworkCmd.eNC_MSG_USE_EVENT_REWARD:
             isUsing = false;
-            if ((UnityEngine.Object)mItemUseMsg == (UnityEngine.Object)null) {
+            if (mItemUseMsg == null) {
                 InitItemUseMsg();
             }
             if (mGetRewardProxy.isSuccess) {
@@ -631,7 +631,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             break;
         case NetworkUtils.ENetworkCmd.eNC_MSG_USE_GIFT:
             isUsing = false;
-            if (mGetRewardProxy.isSuccess && (UnityEngine.Object)mItemUseMsg != (UnityEngine.Object)null && (UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null) {
+            if (mGetRewardProxy.isSuccess && mItemUseMsg != null && mCurSelectFrame != null) {
                 NvItemInfo giftItem = new NvItemInfo();
                 giftItem.iconName = mCurSelectFrame.mData.mIconName;
                 giftItem.itemMaxNum = 1;
@@ -678,14 +678,14 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
                 UnityEngine.PlayerPrefs.SetString("NV_INVITE_NICKNAME", mRewardProxy.InvitePlayerNickname);
                 UnityEngine.PlayerPrefs.Save();
                 mRewardProxy.PlayerBeenInvitedFlag = true;
-                Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+                Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
                 RewardFrame[] frames = mGiftRewardList.ToArray();
                 if (frames.Length > 0) {
                     foreach (RewardFrame frame in frames) {
-                        UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)frame).gameObject);
+                        UnityEngine.Object.Destroy((frame).gameObject);
                     }
                 }
-                if ((object)mGiftRewardList != null) {
+                if (mGiftRewardList != null) {
                     mGiftRewardList.Clear();
                     mGiftRewardListNumber = 0;
                 }
@@ -720,12 +720,12 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         string notice = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("InviteFriendRequested");
         notice = notice.Replace("%1", player_nickname);
         mInviteFriendInfo.mLblInviteRequest.text = notice;
-        ((UnityEngine.Component)mInviteFriendInfo.mImgBeenInvitedGiftStatus).gameObject.SetActiveRecursively(true);
+        mInviteFriendInfo.mImgBeenInvitedGiftStatus.gameObject.SetActiveRecursively(true);
         mInviteFriendInfo.mImgBeenInvitedGiftStatus.spriteName = "get";
         mInviteFriendInfo.mImgBeenInvitedGiftStatus.MakePixelPerfect();
     }
     private void CloseSubUIWhenMsgOpened() {
-        if ((UnityEngine.Object)mItemUseMsg != (UnityEngine.Object)null) {
+        if (mItemUseMsg != null) {
             mItemUseMsg.setVisible(false);
         }
         RewardFrameClear();
@@ -746,24 +746,24 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             return;
         }
         isFrameCleared = true;
-        if ((UnityEngine.Object)mCurrentRewardFrame != (UnityEngine.Object)null) {
-            UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)mCurrentRewardFrame).gameObject);
+        if (mCurrentRewardFrame != null) {
+            UnityEngine.Object.Destroy(mCurrentRewardFrame.gameObject);
         }
         mCurrentRewardFrame = null;
         if (mTabID == 0) {
             mDailyRewardListNumber--;
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(mDailyRewardListNumber == 0);
+            mNoRewards.gameObject.SetActiveRecursively(mDailyRewardListNumber == 0);
             SetBtnPopUp(mTabID, mDailyRewardListNumber);
         } else if (mTabID == 1) {
             mEventRewardListNumber--;
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(mEventRewardListNumber == 0);
+            mNoRewards.gameObject.SetActiveRecursively(mEventRewardListNumber == 0);
             SetBtnPopUp(mTabID, mEventRewardListNumber);
         } else if (mTabID == 2) {
             mGiftRewardListNumber--;
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(mGiftRewardListNumber == 0);
+            mNoRewards.gameObject.SetActiveRecursively(mGiftRewardListNumber == 0);
             mGiftFetchableNumber--;
             if (mGiftFetchableNumber < 0) {
                 mGiftFetchableNumber = 0;
@@ -778,21 +778,21 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         mEventGrid.Reposition();
         if (mTabID == 2) {
             if (mCurSelectFrame.mData.mGiftType == 1) {
-                ((UnityEngine.Component)mCurSelectFrame.mRewardSelectFrame).gameObject.SetActiveRecursively(false);
+                mCurSelectFrame.mRewardSelectFrame.gameObject.SetActiveRecursively(false);
                 mCurSelectFrame = null;
                 UpdateSelectFrame();
             } else {
                 mGiftRewardList.Remove(mCurSelectFrame);
-                if ((UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null) {
-                    UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)mCurSelectFrame).gameObject);
+                if (mCurSelectFrame != null) {
+                    UnityEngine.Object.Destroy((mCurSelectFrame).gameObject);
                 }
                 mCurSelectFrame = null;
                 UpdateSelectFrame();
             }
         } else {
             mGiftRewardList.Remove(mCurSelectFrame);
-            if ((UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null) {
-                UnityEngine.Object.Destroy((UnityEngine.Object)((UnityEngine.Component)mCurSelectFrame).gameObject);
+            if (mCurSelectFrame != null) {
+                UnityEngine.Object.Destroy((mCurSelectFrame).gameObject);
             }
             mCurSelectFrame = null;
             UpdateSelectFrame();
@@ -815,7 +815,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
     private void OnRewardGetClicked(object sender, object context) {
         if (sender != null && !isUsing) {
             isUsing = true;
-            mCurrentRewardFrame = ((UnityEngine.Component)((UnityEngine.Component)(sender as NvUIButton)).transform.parent).GetComponent<RewardFrame>();
+            mCurrentRewardFrame = ((sender as NvUIButton)).transform.parent.GetComponent<RewardFrame>();
             if (mCurrentRewardFrame.mData.mRewardEventID > 0) {
                 mGetRewardProxy.RequestGetEventReward(mCurrentRewardFrame.mData.mRewardID, mCurrentRewardFrame.mData.mRewardRegData, mCurrentRewardFrame.mData.mRewardEventID);
             } else {
@@ -825,12 +825,12 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
     }
     private void OnGiftRewerdBtnClick() {
-        if ((UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null && mCurSelectFrame.IsValid && !isUsing) {
+        if (mCurSelectFrame != null && mCurSelectFrame.IsValid && !isUsing) {
             isUsing = true;
             mGetRewardProxy.RequestGetGift(mCurSelectFrame.mData.mRewardID);
             Lock(true);
         }
-        if ((UnityEngine.Object)mCurSelectFrame != (UnityEngine.Object)null && mCurSelectFrame.mData.mGiftType == 1) {
+        if (mCurSelectFrame != null && mCurSelectFrame.mData.mGiftType == 1) {
             if (mGiftCodeInput.text == string.Empty || mGiftCodeInput.text == null) {
                 string notice = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("GiftFillCodeNotice");
                 (Singlton.getInstance("NvCommonUIManager") as NvCommonUIManager).showMessageBox(notice, string.Empty, NvMessageBox.EMessageBoxStyle.eStyle_OkayOnly, null, true, true, null, null, false);
@@ -855,10 +855,10 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         (Singlton.getInstance("NvSoundController") as NvSoundController).PlaySe("se_click", false);
         mTabID = 0;
         ButtonChange(mTabID);
-        Utility.enumWidgets(((UnityEngine.Component)mEventGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mDailyGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mEventGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mDailyGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mInviteGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
         mDailyGrid.repositionNow = true;
         mDailyGrid.Reposition();
         ResetPositions();
@@ -872,9 +872,9 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
         if (mDailyRewardListNumber == 0) {
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+            mNoRewards.gameObject.SetActiveRecursively(true);
         } else if (mDailyRewardListNumber > 0) {
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+            mNoRewards.gameObject.SetActiveRecursively(false);
         }
     }
     private void OnEventClicked() {
@@ -884,10 +884,10 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         (Singlton.getInstance("NvSoundController") as NvSoundController).PlaySe("se_click", false);
         mTabID = 1;
         ButtonChange(mTabID);
-        Utility.enumWidgets(((UnityEngine.Component)mEventGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        Utility.enumWidgets(((UnityEngine.Component)mDailyGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mEventGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mDailyGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mInviteGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
         mEventGrid.repositionNow = true;
         mEventGrid.Reposition();
         ResetPositions();
@@ -901,9 +901,9 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
         if (mEventRewardListNumber == 0) {
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+            mNoRewards.gameObject.SetActiveRecursively(true);
         } else if (mEventRewardListNumber > 0) {
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+            mNoRewards.gameObject.SetActiveRecursively(false);
         }
     }
     private void OnGiftClicked() {
@@ -913,17 +913,17 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         (Singlton.getInstance("NvSoundController") as NvSoundController).PlaySe("se_click", false);
         mTabID = 2;
         ButtonChange(mTabID);
-        Utility.enumWidgets(((UnityEngine.Component)mEventGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mDailyGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
-        Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mEventGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mDailyGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mInviteGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
         mGiftGrid.repositionNow = true;
         mGiftGrid.Reposition();
         ResetPositions();
         if (mGiftRewardList.Count == 0) {
             mRewardProxy.RequestGiftList();
             mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-            ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+            mNoRewards.gameObject.SetActiveRecursively(true);
         } else {
             mIntervalTime = Utility.ConvertToUnixTimestamp(System.DateTime.Now) - mCurrentTime;
             mCurrentTime = Utility.ConvertToUnixTimestamp(System.DateTime.Now);
@@ -935,9 +935,9 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             }
             if (mGiftRewardListNumber == 0) {
                 mNoRewards.text = (Singlton.getInstance("NvLocalizationManager") as NvLocalizationManager).GetValue("NoRewards");
-                ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(true);
+                mNoRewards.gameObject.SetActiveRecursively(true);
             } else if (mGiftRewardListNumber > 0) {
-                ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+                mNoRewards.gameObject.SetActiveRecursively(false);
             }
         }
     }
@@ -945,37 +945,37 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         if (mTabID == 3) {
             return;
         }
-        if ((UnityEngine.Object)mGiftDoc != (UnityEngine.Object)null) {
+        if (mGiftDoc != null) {
             mGiftDoc.text = string.Empty;
         }
         (Singlton.getInstance("NvSoundController") as NvSoundController).PlaySe("se_click", false);
         mTabID = 3;
         ButtonChange(mTabID);
-        Utility.enumWidgets(((UnityEngine.Component)mEventGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mDailyGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
-        Utility.enumWidgets(((UnityEngine.Component)mInviteGiftGrid).transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
+        Utility.enumWidgets(mEventGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mDailyGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)false);
+        Utility.enumWidgets(mInviteGiftGrid.transform, new Utility.widgetCallback(setVisibleCallback), (object)true);
         mInviteGiftGrid.repositionNow = true;
         mInviteGiftGrid.Reposition();
         ResetPositions();
-        ((UnityEngine.Component)mNoRewards).gameObject.SetActiveRecursively(false);
+        mNoRewards.gameObject.SetActiveRecursively(false);
         if (mInviteGiftDataList.Count == 0) {
             mRewardProxy.RequestInviteInfo();
         } else {
-            ((UnityEngine.Component)mInviteFriendInfo.mImgBeenInvitedGiftStatus).gameObject.SetActiveRecursively(false);
-            if ((UnityEngine.Object)mInviteGiftPerfab == (UnityEngine.Object)null) {
+            mInviteFriendInfo.mImgBeenInvitedGiftStatus.gameObject.SetActiveRecursively(false);
+            if (mInviteGiftPerfab == null) {
                 InitItemPrefab();
             }
             for (int i = 1; i < mRewardProxy.InviteGiftList.Count; i++) {
                 UnityEngine.GameObject giftObj = Utility.Instantiate((UnityEngine.Object)mInviteGiftPerfab) as UnityEngine.GameObject;
-                if ((UnityEngine.Object)giftObj != (UnityEngine.Object)null) {
-                    ((UnityEngine.Object)giftObj).name = ((UnityEngine.Object)mInviteGiftPerfab).name + i.ToString();
-                    giftObj.transform.parent = ((UnityEngine.Component)mInviteGiftGrid).transform;
+                if (giftObj != null) {
+                    giftObj.name = mInviteGiftPerfab.name + i.ToString();
+                    giftObj.transform.parent = mInviteGiftGrid.transform;
                     giftObj.transform.localPosition = UnityEngine.Vector3.zero;
                     giftObj.transform.localRotation = UnityEngine.Quaternion.identity;
                     giftObj.transform.localScale = UnityEngine.Vector3.one;
-                    if ((UnityEngine.Object)giftObj.GetComponent<UIPanel>() != (UnityEngine.Object)null) {
-                        UnityEngine.Object.Destroy((UnityEngine.Object)giftObj.GetComponent<UIPanel>());
+                    if (giftObj.GetComponent<UIPanel>() != null) {
+                        UnityEngine.Object.Destroy(giftObj.GetComponent<UIPanel>());
                     }
                     InviteGiftFrame giftFrame = giftObj.GetComponent<InviteGiftFrame>();
                     giftFrame.SetInviteGiftData(mRewardProxy.InviteGiftList[i]);
@@ -1011,61 +1011,61 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             return;
         }
         for (int i = 0; i < mPanelList.Length; i++) {
-            if (((UnityEngine.Component)mPanelList[i]).gameObject.active || ((UnityEngine.Component)mPanelList[i]).transform.childCount != 0) {
+            if (mPanelList[i].gameObject.active || mPanelList[i].transform.childCount != 0) {
                 mPanelList[i].ResetPosition();
             }
         }
     }
     private bool setVisibleCallback(UnityEngine.Transform tr, object args) {
         bool visible = (bool)args;
-        NvUIBase uiBase = ((UnityEngine.Component)tr).GetComponent<NvUIBase>();
-        if ((UnityEngine.Object)uiBase != (UnityEngine.Object)null) {
+        NvUIBase uiBase = tr.GetComponent<NvUIBase>();
+        if (uiBase != null) {
             uiBase.setVisible(visible);
             return true;
         }
-        if ((UnityEngine.Object)((UnityEngine.Component)tr).collider != (UnityEngine.Object)null) {
-            ((UnityEngine.Component)tr).collider.enabled = visible;
+        if (tr.collider != null) {
+            tr.collider.enabled = visible;
         }
-        ((UnityEngine.Component)tr).gameObject.active = visible;
+        tr.gameObject.active = visible;
         return false;
     }
     private bool setWeiboVisibleCallback(UnityEngine.Transform tr, object args) {
         bool visible = (bool)args;
-        if (((UnityEngine.Object)((UnityEngine.Component)tr).gameObject).name == "DEBUGSinaAuth") {
+        if (tr.gameObject.name == "DEBUGSinaAuth") {
             return true;
         }
-        if (((UnityEngine.Object)((UnityEngine.Component)tr).gameObject).name == "DEBUGTencentAuth") {
+        if (tr.gameObject.name == "DEBUGTencentAuth") {
             return true;
         }
-        NvUIBase uiBase = ((UnityEngine.Component)tr).GetComponent<NvUIBase>();
-        if ((UnityEngine.Object)uiBase != (UnityEngine.Object)null) {
+        NvUIBase uiBase = tr.GetComponent<NvUIBase>();
+        if (uiBase != null) {
             uiBase.setVisible(visible);
             return true;
         }
-        if ((UnityEngine.Object)((UnityEngine.Component)tr).collider != (UnityEngine.Object)null) {
-            ((UnityEngine.Component)tr).collider.enabled = visible;
+        if (tr.collider != null) {
+            tr.collider.enabled = visible;
         }
-        ((UnityEngine.Component)tr).gameObject.active = visible;
+        tr.gameObject.active = visible;
         return false;
     }
     private bool EnableAnchors(UnityEngine.Transform tr, object args) {
-        UIAnchor anchor = ((UnityEngine.Component)tr).GetComponent<UIAnchor>();
-        if ((UnityEngine.Object)anchor != (UnityEngine.Object)null) {
-            ((UnityEngine.Behaviour)anchor).enabled = (bool)args;
+        UIAnchor anchor = tr.GetComponent<UIAnchor>();
+        if (anchor != null) {
+            anchor.enabled = (bool)args;
         }
         return false;
     }
     private void InternalInit() {
-        if ((UnityEngine.Object)mCurrentPlayer != (UnityEngine.Object)null && (UnityEngine.Object)mRewardProxy == (UnityEngine.Object)null) {
+        if (mCurrentPlayer != null && mRewardProxy == null) {
             mRewardProxy = mCurrentPlayer.GetProxy(28) as NvRewardProxy;
         }
-        if ((UnityEngine.Object)mCurrentPlayer != (UnityEngine.Object)null && (UnityEngine.Object)mGetRewardProxy == (UnityEngine.Object)null) {
+        if (mCurrentPlayer != null && mGetRewardProxy == null) {
             mGetRewardProxy = mCurrentPlayer.GetProxy(27) as NvGetRewardProxy;
         }
         registerProxy();
     }
     private void registerProxy() {
-        if ((UnityEngine.Object)mRewardProxy != (UnityEngine.Object)null) {
+        if (mRewardProxy != null) {
             mRewardProxy.RegisterPlayerDataListener(70004u, this);
             mRewardProxy.RegisterPlayerDataListener(91002u, this);
             mRewardProxy.RegisterPlayerDataListener(70007u, this);
@@ -1074,7 +1074,7 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
             mRewardProxy.RequestRewardList();
             Lock(true);
         }
-        if ((UnityEngine.Object)mGetRewardProxy != (UnityEngine.Object)null) {
+        if (mGetRewardProxy != null) {
             mGetRewardProxy.RegisterPlayerDataListener(70005u, this);
             mGetRewardProxy.RegisterPlayerDataListener(70006u, this);
             mGetRewardProxy.RegisterPlayerDataListener(91003u, this);
@@ -1082,14 +1082,14 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
         }
     }
     private void unregisterProxy() {
-        if ((UnityEngine.Object)mRewardProxy != (UnityEngine.Object)null) {
+        if (mRewardProxy != null) {
             mRewardProxy.UnregisterPlayerDataListener(70004u, this);
             mRewardProxy.UnregisterPlayerDataListener(91002u, this);
             mRewardProxy.UnregisterPlayerDataListener(70007u, this);
             mRewardProxy.UnregisterPlayerDataListener(70008u, this);
             mRewardProxy.UnregisterPlayerDataListener(70009u, this);
         }
-        if ((UnityEngine.Object)mGetRewardProxy != (UnityEngine.Object)null) {
+        if (mGetRewardProxy != null) {
             mGetRewardProxy.UnregisterPlayerDataListener(70005u, this);
             mGetRewardProxy.UnregisterPlayerDataListener(70006u, this);
             mGetRewardProxy.UnregisterPlayerDataListener(91003u, this);
@@ -1097,23 +1097,23 @@ public class NvRewardGetDlg : NvUIBase, IPlayerDataListener {
     }
     private void SetBtnPopUp(int id, int number) {
         if (number >= 1) {
-            ((UnityEngine.Component)mBtnPopList[id].number).gameObject.SetActiveRecursively(true);
+            mBtnPopList[id].number.gameObject.SetActiveRecursively(true);
             mBtnPopList[id].str.text = number.ToString();
             mBtnPopList[id].str.setVisible(true);
         } else if (number == 0) {
-            ((UnityEngine.Component)mBtnPopList[id].number).gameObject.SetActiveRecursively(false);
+            mBtnPopList[id].number.gameObject.SetActiveRecursively(false);
             mBtnPopList[id].str.setVisible(false);
         } else if (number == -1) {
-            ((UnityEngine.Component)mBtnPopList[id].number).gameObject.SetActiveRecursively(true);
+            mBtnPopList[id].number.gameObject.SetActiveRecursively(true);
             mBtnPopList[id].str.text = "N";
             mBtnPopList[id].str.setVisible(true);
         }
     }
     public void SetBGCollider(bool flag) {
-        ((UnityEngine.Collider)mBGCollider).enabled = flag;
-        ((UnityEngine.Component)((UnityEngine.Component)mBGCollider).transform).collider.enabled = flag;
-        ((UnityEngine.Component)mBGCollider).gameObject.active = flag;
-        ((UnityEngine.Component)mBGCollider).gameObject.SetActiveRecursively(flag);
+        mBGCollider.enabled = flag;
+        mBGCollider.transform.collider.enabled = flag;
+        mBGCollider.gameObject.active = flag;
+        mBGCollider.gameObject.SetActiveRecursively(flag);
     }
     private enum ENUM_TAB_ID : int {
         TAB_DAILY = 0,
