@@ -20,7 +20,7 @@ public class NvUnionVillageHuntGroundController : NvUnionVillageBaseController {
     public void SendRequestHuntGround()
     {
         NvNetworkHandler nh = NvNetworkHandler.getInstance();
-        nh.postCommand((uint)(NetworkUtils.ENetworkCmd)151001, null, new NetworkUtils.NetworkGenericCallback(OnOk),
+        nh.postCommand((uint)NetworkUtils.ENetworkCmd.eNC_MSG_VILLAGE_HUNTGROUND, null, new NetworkUtils.NetworkGenericCallback(OnOk),
             new NetworkUtils.NetworkGenericErrorCallback(OnError));
     }
 
