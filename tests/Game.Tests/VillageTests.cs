@@ -102,7 +102,7 @@ public class VillageTests
 			NvMainMenuSceneUIView menu = Enter();
 			Engine.Step(60);
 			Assert.Equal(60, NvPlayerManager.getInstance().CurrentPlayer.exp);
-			Assert.Equal(60f, (float)menu.m_ExpPB.Value);
+			Assert.Equal(60f, menu.m_ExpPB.Value);
 		}
 	}
 
