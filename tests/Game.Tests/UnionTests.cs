@@ -307,9 +307,10 @@ public class UnionTests
 	[Fact]
 	public void Shop_ListsGoodsAndBuysTheChosenOnes()
 	{
-		string goods = "{\"success\":1,\"shop_lv\":2,\"contribution\":120,\"left_time\":3600,\"current_buy\":1,\"buy_limit\":5,\"owner\":{\"wealth_dot\":500},"
+		string goods = "{\"success\":1,\"shop_lv\":2,\"contribution\":120,\"left_time\":3600,\"current_buy\":1,\"buy_limit\":5,\"owner\":{\"wealth_dot\":500,\"gold\":100},"
 			+ "\"item_list\":[{\"item_id\":203501,\"remain_num\":10,\"wealth_cost\":100,\"contribution_require\":50,\"shop_level_require\":1},"
-			+ "{\"item_id\":203502,\"remain_num\":3,\"wealth_cost\":300,\"shop_level_require\":3}],\"dict\":{\"203501\":{\"name\":\"Pill\"}}}";
+			+ "{\"item_id\":203502,\"remain_num\":3,\"wealth_cost\":300,\"shop_level_require\":3},"
+			+ "{\"item_id\":203503,\"remain_num\":10,\"gold_cost\":40,\"shop_level_require\":1},{\"item_id\":203504,\"remain_num\":1,\"gold_cost\":400}],\"dict\":{\"203501\":{\"name\":\"Pill\"}}}";
 		using (GameWorld world = new GameWorld("guildShopBillboard", goods, "guildShopBuyItem", "{\"success\":1}"))
 		{
 			EnterVillage();
@@ -328,7 +329,16 @@ public class UnionTests
 			shop.OnBuyOK();
 			Assert.Equal(Text("VillageShopBuySuccess").Replace("MMM", "Pill").Replace("NNN", "2"), Answer());
 			Assert.True(Asked(world, "guildShopBuyItem", "item_id = 203501") && Asked(world, "guildShopBuyItem", "buy_num = 2"));
-			Assert.True(GameWorld.RunUntil(() => Count(world, "guildShopBillboard") == 2));
+			Assert.True(GameWorld.RunUntil(() => Count(world, "guildShopBillboard") == 2 && NvNetworkHandler.getInstance().WorkingRoutineCount == 0));
+
+			shop.OnItemClick(3);   // more gold than the player has
+			Assert.False(shop.m_btnBuy.enable);
+			shop.OnItemClick(2);   // priced in gold: the player's 100 buy two
+			shop.m_btnBuy.SendMessage("OnClick");
+			Assert.True(GameWorld.RunUntil(() => shop.m_B_LblItemNum.text == "1"));
+			GameWorld.RunUntil(() => false, 20);
+			shop.m_B_btnMax.SendMessage("OnClick");
+			Assert.Equal("80", shop.m_B_lblWealthAmount.text);
 		}
 	}
 

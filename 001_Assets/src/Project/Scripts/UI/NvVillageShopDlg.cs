@@ -260,10 +260,12 @@ public class NvVillageShopDlg : NvVillageBaseDlg
         VillageShopItemData data = m_VillageShopCtr.mData.item_list[mChooseIndex];
         if (data != null)
         {
-            mBuyItemPrice = data.wealth_cost;
+            NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
+            mBuyItemPrice = data.wealth_cost > 0 ? data.wealth_cost : data.gold_cost > 0 ? data.gold_cost : data.mcoin_cost;
+            int own_amount = data.wealth_cost > 0 ? m_VillageShopCtr.mData.player_wealth : data.gold_cost > 0 ? player.money : player.mCoin;
             if (mBuyItemPrice > 0)
             {
-                int limit_num = m_VillageShopCtr.mData.player_wealth / mBuyItemPrice;
+                int limit_num = own_amount / mBuyItemPrice;
                 mBuyItemMax = Mathf.Min(data.remain_num, limit_num);
             }
             else
@@ -317,7 +319,8 @@ public class NvVillageShopDlg : NvVillageBaseDlg
                     m_imgItemIcon.gameObject.SetActive(true);
                     m_imgItemIcon.spriteName = data.item_icon_name;
                     bool valid_level = m_VillageShopCtr.mData.village_shop_lv >= data.shop_level_require;
-                    bool valid_wealth = m_VillageShopCtr.mData.player_wealth >= data.wealth_cost;
+                    NvPlayer player = NvPlayerManager.getInstance().CurrentPlayer;
+                    bool valid_wealth = m_VillageShopCtr.mData.player_wealth >= data.wealth_cost && player.money >= data.gold_cost && player.mCoin >= data.mcoin_cost;
                     bool valid_contribute = m_VillageShopCtr.mData.player_contribution >= data.contribution_require;
                     bool valid_num = data.remain_num > 0;
                     int temp_price = 0;
