@@ -425,8 +425,8 @@ public class NvParticleListener : MonoBehaviour
                         {
                             NvPlayerBattle playerbattle = m_Efx.m_Owner.GetComponent<NvPlayerBattle>();
                             List<GameObject> targets = playerbattle.GetTargets();
-                            float newoffset = evtdesc.m_FlyUpMaxOffSet;
-                            float splite = evtdesc.m_FlyUpMaxOffSet / (targets.Count / 2f);
+                            float newoffset = evtdesc.m_FlyUpMaxOffSet / 1000f;
+                            float splite = newoffset / (targets.Count / 2f);
                             foreach (GameObject mgame in targets)
                             {
                                 if (mgame != m_Efx.m_Owner)
