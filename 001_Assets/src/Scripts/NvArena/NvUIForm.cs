@@ -144,8 +144,8 @@ public class TeamTab
                 {
 				    m_TabBtn.m_TabBtnList.Add(sp);
                 }
-                m_TabObj.m_TabBtn = m_TabBtn;
             }
+            m_TabObj.m_TabBtn = m_TabBtn;
         }
         SetVisable(false);
         m_IsInit = true;
