@@ -15,7 +15,7 @@ public class AssetBytesUtility {
         return true;
     }
 
-    public static void Swap<T>(T a, T b) {
+    public static void Swap<T>(ref T a, ref T b) {
         T temp = a;
         a = b;
         b = temp;
