@@ -19,7 +19,7 @@ public class IxdalorCNService{
 	}
 
 	public static void getMarketCode(MarketCodeCallBackLib.OnGetMarketCode onMarketcode) {
-        IxdalorManager.IxdalorGetMarketCode();
+        IxdalorManager.IxdalorGetMarketCode(onMarketcode);
 	}
 #endif
 }
